@@ -1,0 +1,9 @@
+using System;
+
+[MarkerAttribute2]
+internal sealed class MarkerAttribute : Attribute
+{
+    public MarkerAttribute()
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using valtara.DataAccess.WebService.Base;
+namespace valtara.DataAccess.WebService.UserAPI.Request
+{
+    /// <summary>
+    /// Exchanges an app token for a web token.
+    /// </summary>
+    class UserGetTokenWebRequest : BaseRequest
+    {
+        public UserGetTokenWebRequest(string token)
+        {
+            this.Token = token;
+        }
+
+        [Newtonsoft.Json.JsonProperty("token")]
+        public string Token
+        {
+            get;
+            set;
+        }
+    }
+}
