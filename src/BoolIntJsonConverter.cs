@@ -12,7 +12,7 @@ internal sealed class BoolIntJsonConverter : JsonConverter
     {
         writer.WriteValue((bool)value ? 1 : 0);
     }
-    public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+    public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
         // Trả về giá trị default an toàn (false hoặc null) thay vì ném Exception
         object fallbackValue = (objectType == typeof(bool?)) ? (object)null : false;

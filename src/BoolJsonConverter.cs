@@ -11,7 +11,7 @@ internal sealed class BoolJsonConverter : Newtonsoft.Json.JsonConverter
         writer.WriteValue(((bool)value) == true ? 1 : 0);
     }
 
-    public override object ReadJson(JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
+    public override object ReadJson(Newtonsoft.Json.JsonReader reader, System.Type objectType, object existingValue, JsonSerializer serializer)
     {
         // A JSON null is read as false instead of failing.
         if (reader.Value is null)

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
-public static class RegexPairExtractor
+public static partial class RegexPairExtractor
 {
     private static readonly System.Text.RegularExpressions.Regex Matcher = new System.Text.RegularExpressions.Regex(CallerCheck.anw(1061126283));
     /// <summary>
