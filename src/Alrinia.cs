@@ -873,14 +873,14 @@ internal sealed class ArrayValue2 : ValueNode
         copy.SetValues(this.GetValues());
         copy.SetIndices(this.GetIndices());
         copy.ValueType(this.ValueType());
-        copy.fef(this.lqq());
+        copy.SetFlags(this.GetFlags());
         return copy;
     }
 
-    public override ValueBase __n310eacb7cfed30388e9efe0e(ValueBase source)
+    public override ValueBase AssignFrom(ValueBase source)
     {
-        this.fef(source.lqq());
-        if (source.fef() != 11)
+        this.SetFlags(source.GetFlags());
+        if (source.GetKind() != 11)
         {
             throw new System.ArgumentOutOfRangeException();
         }

@@ -26,25 +26,25 @@ internal sealed class BooleanValue2 : ValueBase
 	/// Unknown codes throw ArgumentOutOfRangeException after the base state has already been
 	/// copied.
 	/// </summary>
-	public override ValueBase CopyFrom(ValueBase source)
+	public override ValueBase AssignFrom(ValueBase source)
 	{
-		this.fef(source.lqq());
-		switch (source.fef())
+		this.SetFlags(source.GetFlags());
+		switch (source.GetKind())
 		{
 			case 15:
 				Value = ((BooleanValue2)source).Value;
 				break;
 			case 1:
-				Value = Convert.ToBoolean(((ByteValue)source).idc());
+				Value = Convert.ToBoolean(((ByteValue)source).Value());
 				break;
 			case 13:
 				Value = Convert.ToBoolean(((LongValue)source).GetValue());
 				break;
 			case 26:
-				Value = Convert.ToBoolean(((ShortValue)source).Value);
+				Value = Convert.ToBoolean(((ShortValue)source).Value());
 				break;
 			case 3:
-				Value = Convert.ToBoolean(((BooleanValue)source).iek());
+				Value = Convert.ToBoolean(((BooleanValue)source).Value());
 				break;
 			case 14:
 				Value = Convert.ToBoolean(((UInt64Holder)source).GetValue());
@@ -53,10 +53,10 @@ internal sealed class BooleanValue2 : ValueBase
 				Value = Convert.ToBoolean(((UInt16Value)source).GetValue());
 				break;
 			case 0:
-				Value = Convert.ToBoolean((object)((IntPtrVariant)source).GetHandle());
+				Value = ((IntPtrVariant)source).GetHandle() != IntPtr.Zero;
 				break;
 			case 20:
-				Value = Convert.ToBoolean((object)((UIntPtrValue)source).Value);
+				Value = ((UIntPtrValue)source).Value() != UIntPtr.Zero;
 				break;
 			case 7:
 				Value = Convert.ToBoolean(((ObjectValue)source).Payload);
@@ -68,7 +68,7 @@ internal sealed class BooleanValue2 : ValueBase
 				Value = Convert.ToBoolean(((ByteValue2)source).GetByte());
 				break;
 			case 19:
-				Value = Convert.ToBoolean((object)((EnumVariant)source).han());
+				Value = Convert.ToBoolean((object)((EnumVariant)source).GetValue());
 				break;
 			default:
 				throw new ArgumentOutOfRangeException();
@@ -80,7 +80,7 @@ internal sealed class BooleanValue2 : ValueBase
 	{
 		var copy = new BooleanValue2();
 		copy.Value = _value;
-		copy.fef(lqq());
+		copy.SetFlags(GetFlags());
 		return copy;
 	}
 }

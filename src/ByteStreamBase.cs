@@ -1,11 +1,14 @@
 using System;
+using System.IO;
 
-internal abstract partial class ByteStreamBase : IDisposable
+internal abstract partial class ByteStreamBase : Stream
 {
-	public abstract bool CanSeek();
-	public abstract void SetLength2(long value);
 	public abstract long Seek2(long offset, int origin);
 	public abstract void SetPosition(long value);
+
+	public override long Seek(long offset, SeekOrigin origin) => Seek2(offset, (int)origin);
+
+	public override void SetLength(long value) => SetPosition(value);
 
 	protected ByteStreamBase() { }
 
@@ -15,9 +18,10 @@ internal abstract partial class ByteStreamBase : IDisposable
 		GC.SuppressFinalize(this);
 	}
 
-	public void Dispose()
+	protected override void Dispose(bool disposing)
 	{
-		ReleaseResources();
+		ReleaseResources(disposing);
+		base.Dispose(disposing);
 	}
 
 	protected virtual void ReleaseResources(bool disposing) { }
@@ -25,7 +29,7 @@ internal abstract partial class ByteStreamBase : IDisposable
 	/// <summary>
 	/// Returns -1 at end of stream, otherwise the byte as 0 to 255.
 	/// </summary>
-	public virtual int ReadByte()
+	public override int ReadByte()
 	{
 		byte[] buffer = new byte[1];
 		if (Read(buffer, 0, 1) == 0)
@@ -33,7 +37,7 @@ internal abstract partial class ByteStreamBase : IDisposable
 		return buffer[0];
 	}
 
-	public virtual void WriteByte(byte value)
+	public override void WriteByte(byte value)
 	{
 		byte[] buffer = new byte[1];
 		buffer[0] = value;

@@ -45,14 +45,14 @@ internal interface IStringSink
 
 internal interface ICryptoOperations
 {
-    int Process();
+    int GetInputBlockSize();
     int NextIndex();
     /// <summary>
     /// Follows the offset and count convention for buffers: it reads count bytes from input
     /// starting at inputOffset and writes into output starting at outputOffset, with the random
     /// source passed in by the caller.
     /// </summary>
-    int Process(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random);
+    int ProcessBlock(byte[] input, int inputOffset, int count, byte[] output, int outputOffset, RandomNumberGenerator random);
 }
 
 internal interface IAsyncOperations

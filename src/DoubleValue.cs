@@ -24,22 +24,24 @@ internal sealed class DoubleValue : ValueBase
 		storedValue = value;
 	}
 
-	public override object __n310eacb7cfed30388e9efe0e()
+	public override object BoxedValue
 	{
-		return Value();
-	}
-
-	public override void __n310eacb7cfed30388e9efe0e(object value)
-	{
-		Value(Convert.ToDouble(value));
+		get
+		{
+			return Value();
+		}
+		set
+		{
+			Value(Convert.ToDouble(value));
+		}
 	}
 
 	public override ValueBase Clone()
 	{
 		DoubleValue copy = new DoubleValue();
 		copy.Value(storedValue);
-		// The copy also takes over the extra state from lqq, not just the number.
-		copy.fef(lqq());
+		// The copy also takes over the extra state from GetFlags, not just the number.
+		copy.SetFlags(GetFlags());
 		return copy;
 	}
 
@@ -47,10 +49,10 @@ internal sealed class DoubleValue : ValueBase
 	/// Copies the other value's extra state first, then converts its number by type code; this
 	/// returns itself, not a new instance.
 	/// </summary>
-	public override ValueBase __n310eacb7cfed30388e9efe0e(ValueBase t)
+	public override ValueBase AssignFrom(ValueBase t)
 	{
-		fef(t.lqq());
-		switch (t.fef())
+		SetFlags(t.GetFlags());
+		switch (t.GetKind())
 		{
 		case 8:
 			Value(((DoubleValue)t).Value());
@@ -64,9 +66,9 @@ internal sealed class DoubleValue : ValueBase
 		case 26:
 			Value((double)((ShortValue)t).Value());
 			break;
-		// Booleans map through iek to a number.
+		// Booleans map through Value() to a number.
 		case 1:
-			Value((double)((ByteValue)t).idc());
+			Value((double)((ByteValue)t).Value());
 			break;
 		case 13:
 			Value((double)((LongValue)t).GetValue());
@@ -78,14 +80,14 @@ internal sealed class DoubleValue : ValueBase
 			Value((double)((UInt16Value)t).GetValue());
 			break;
 		case 3:
-			Value((double)((BooleanValue)t).iek());
+			Value((double)((BooleanValue)t).Value());
 			break;
 		case 14:
 			// Large unsigned 64-bit values lose precision when widened to double.
 			Value((double)((UInt64Holder)t).GetValue());
 			break;
 		case 7:
-			Value((double)((ObjectValue)t).Payload());
+			Value((double)((ObjectValue)t).Payload);
 			break;
 		default:
 			// An unknown type code throws after the extra state has already been copied.

@@ -26,7 +26,7 @@ internal sealed class SegmentLayout
 	public void Initialize(bool inverted, EndpointPair pair)
 	{
 		endpoints = pair;
-		bitLength = endpoints.GetPrimary().lqu();
+		bitLength = endpoints.GetPrimary().GetBitLength();
 		this.SetStartIndex(ComputeStart(bitLength, inverted));
 		this.SetEndIndex(ComputeEnd(bitLength, inverted));
 	}

@@ -20,19 +20,18 @@ internal sealed class MethodReference : ValueBase {
 		return GetMethod().MethodHandle.GetFunctionPointer();
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public override object __n310eacb7cfed30388e9efe0e() {
-		return GetMethod();
+	public override object BoxedValue {
+		get {
+			return GetMethod();
+		}
+		set {
+			SetMethod((MethodBase)value);
+		}
 	}
 
-	[System.Runtime.CompilerServices.SpecialName]
-	public override void __n310eacb7cfed30388e9efe0e(object value) {
-		SetMethod((MethodBase)value);
-	}
-
-	public override ValueBase __n310eacb7cfed30388e9efe0e(ValueBase other) {
-		fef(other.lqq());
-		if (other.fef() != 21) {
+	public override ValueBase AssignFrom(ValueBase other) {
+		SetFlags(other.GetFlags());
+		if (other.GetKind() != 21) {
 			throw new ArgumentOutOfRangeException();
 		}
 
@@ -43,7 +42,7 @@ internal sealed class MethodReference : ValueBase {
 	public override ValueBase Clone() {
 		MethodReference copy = new MethodReference();
 		copy.SetMethod(method);
-		copy.fef(lqq());
+		copy.SetFlags(GetFlags());
 		return copy;
 	}
 }

@@ -22,9 +22,9 @@ internal sealed class ObjectValue : ValueBase
 	/// Copies the base state, then takes the source's boxed value as is. The payload is not
 	/// deep-copied.
 	/// </summary>
-	public override ValueBase CopyFrom(ValueBase source)
+	public override ValueBase AssignFrom(ValueBase source)
 	{
-		this.fef(source.lqq());
+		this.SetFlags(source.GetFlags());
 		Payload = source.BoxedValue;
 		return this;
 	}
@@ -36,7 +36,7 @@ internal sealed class ObjectValue : ValueBase
 	{
 		var copy = new ObjectValue();
 		copy.Payload = _payload;
-		copy.fef(lqq());
+		copy.SetFlags(GetFlags());
 		return copy;
 	}
 }

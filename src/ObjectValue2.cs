@@ -35,7 +35,7 @@ internal sealed class ObjectValue2 : ValueBase
         objectValue = a;
     }
 
-    public override object RawValue
+    public override object BoxedValue
     {
         get
         {
@@ -65,13 +65,13 @@ internal sealed class ObjectValue2 : ValueBase
         return true;
     }
 
-    public override ValueBase Assign(ValueBase a)
+    public override ValueBase AssignFrom(ValueBase a)
     {
         SetFlags(a.GetFlags());
         switch (a.GetKind())
         {
             case 7:
-                Value(((ObjectValue)a).Payload());
+                Value(((ObjectValue)a).Payload);
                 break;
             case 25:
                 // When both sides hold the same non-primitive, non-enum struct type, fields are
@@ -101,7 +101,7 @@ internal sealed class ObjectValue2 : ValueBase
             default:
                 // Other kinds go through the setter, which throws if the raw value is a reference
                 // type.
-                Value(a.RawValue);
+                Value(a.BoxedValue);
                 break;
         }
 

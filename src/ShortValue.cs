@@ -23,7 +23,7 @@ internal sealed class ShortValue : ValueBase
 		shortValue = a;
 	}
 
-	public override object RawValue
+	public override object BoxedValue
 	{
 		get
 		{
@@ -98,13 +98,13 @@ internal sealed class ShortValue : ValueBase
 	/// Flags are copied before the kind switch, so they are already overwritten even when an
 	/// unknown kind throws.
 	/// </summary>
-	public override ValueBase Assign(ValueBase a)
+	public override ValueBase AssignFrom(ValueBase a)
 	{
 		SetFlags(a.GetFlags());
 		switch (a.GetKind())
 		{
 			case 15:
-				Value((short)Convert.ToByte(((BooleanValue2)a).Value()));
+				Value((short)Convert.ToByte(((BooleanValue2)a).Value));
 				break;
 			case 12:
 				Value((short)((ByteValue2)a).GetByte());
@@ -116,7 +116,7 @@ internal sealed class ShortValue : ValueBase
 				Value(((ShortValue)a).Value());
 				break;
 			case 1:
-				Value((short)((ByteValue)a).GetValue());
+				Value((short)((ByteValue)a).Value());
 				break;
 			case 13:
 				Value((short)((LongValue)a).GetValue());
@@ -128,7 +128,7 @@ internal sealed class ShortValue : ValueBase
 				Value((short)((UInt16Value)a).GetValue());
 				break;
 			case 3:
-				Value((short)((BooleanValue)a).GetValue());
+				Value((short)((BooleanValue)a).Value());
 				break;
 			case 14:
 				Value((short)((UInt64Holder)a).GetValue());
@@ -143,7 +143,7 @@ internal sealed class ShortValue : ValueBase
 				Value((short)(int)((IntPtrVariant)a).GetHandle());
 				break;
 			case 7:
-				Value(Convert.ToInt16(((ObjectValue)a).Payload()));
+				Value(Convert.ToInt16(((ObjectValue)a).Payload));
 				break;
 			// Kinds without a conversion listed here are rejected rather than coerced.
 			default:

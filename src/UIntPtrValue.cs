@@ -23,35 +23,37 @@ internal sealed class UIntPtrValue : ValueBase
     }
 
     /// <summary>
-    /// Copies both the value and the state read through lqq, so the clone matches the original.
+    /// Copies both the value and the state read through GetFlags, so the clone matches the original.
     /// </summary>
     public override ValueBase Clone()
     {
         UIntPtrValue copy = new UIntPtrValue();
         copy.Value(pointerValue);
-        copy.fef(lqq());
+        copy.SetFlags(GetFlags());
         return copy;
     }
 
-    public override object __n310eacb7cfed30388e9efe0e()
+    public override object BoxedValue
     {
-        return Value();
-    }
-
-    public override void __n310eacb7cfed30388e9efe0e(object value)
-    {
-        Value((nuint)value);
+        get
+        {
+            return Value();
+        }
+        set
+        {
+            Value((nuint)value);
+        }
     }
 
     /// <summary>
     /// Converts from another wrapper chosen by its type tag. The casts are unchecked, so negative
     /// or fractional sources wrap or truncate. Unknown tags throw ArgumentOutOfRangeException.
     /// </summary>
-    public override ValueBase __n310eacb7cfed30388e9efe0e(ValueBase other)
+    public override ValueBase AssignFrom(ValueBase other)
     {
-        // The other wrapper's lqq state is copied before the value is converted.
-        fef(other.lqq());
-        switch (other.fef())
+        // The other wrapper's GetFlags state is copied before the value is converted.
+        SetFlags(other.GetFlags());
+        switch (other.GetKind())
         {
             case 20:
                 Value(((UIntPtrValue)other).Value());
@@ -60,13 +62,13 @@ internal sealed class UIntPtrValue : ValueBase
                 Value((nuint)((ByteValue2)other).GetByte());
                 break;
             case 1:
-                Value((nuint)((ByteValue)other).idc());
+                Value((nuint)((ByteValue)other).Value());
                 break;
             case 16:
                 Value((nuint)((UInt16Value)other).GetValue());
                 break;
             case 3:
-                Value((nuint)((BooleanValue)other).iek());
+                Value((nuint)((BooleanValue)other).Value());
                 break;
             case 13:
                 Value((nuint)((LongValue)other).GetValue());
@@ -75,13 +77,13 @@ internal sealed class UIntPtrValue : ValueBase
                 Value((nuint)((UInt64Holder)other).GetValue());
                 break;
             case 7:
-                Value((nuint)((ObjectValue)other).Payload());
+                Value((nuint)((ObjectValue)other).Payload);
                 break;
             case 22:
                 Value((nuint)((FloatVariant)other).GetFloat());
                 break;
             case 19:
-                Value(new UIntPtr(Convert.ToUInt64(((EnumVariant)other).han())));
+                Value(new UIntPtr(Convert.ToUInt64(((EnumVariant)other).GetValue())));
                 break;
             case 8:
                 Value((nuint)((DoubleValue)other).Value());

@@ -15,9 +15,9 @@ internal sealed class ValueWrapper : DelegatingBase {
 		wrapped = value;
 	}
 
-	public override ValueBase __n310eacb7cfed30388e9efe0e(ValueBase other) {
-		fef(other.lqq());
-		if (other.fef() != 2) {
+	public override ValueBase AssignFrom(ValueBase other) {
+		SetFlags(other.GetFlags());
+		if (other.GetKind() != 2) {
 			throw new ArgumentOutOfRangeException();
 		}
 
@@ -28,7 +28,7 @@ internal sealed class ValueWrapper : DelegatingBase {
 	public override ValueBase Clone() {
 		ValueWrapper copy = new ValueWrapper();
 		copy.SetWrapped(GetWrapped());
-		copy.fef(lqq());
+		copy.SetFlags(GetFlags());
 		return copy;
 	}
 }

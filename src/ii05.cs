@@ -674,7 +674,7 @@ internal abstract class DelegatingBase : ValueBase
     /// <summary>
     /// Subclasses cannot read or set Value directly; both accessors throw.
     /// </summary>
-    public override object Value
+    public override object BoxedValue
     {
         get
         {

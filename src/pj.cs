@@ -25,7 +25,7 @@ internal sealed class CipherBlockTransform : ICryptoOperations
     }
 
     [SpecialName]
-    public int Block_Cycle_Length()
+    public int GetInputBlockSize()
     {
         return this.m_minInputSize;
     }
@@ -36,7 +36,7 @@ internal sealed class CipherBlockTransform : ICryptoOperations
         return this.m_minOutputSize;
     }
 
-    public int Data_Frame_Cycle(byte[] inputm, int _spin, int yourEmptyunused, byte[] m_isACopy, int _key, RandomNumberGenerator outputBuffer)
+    public int ProcessBlock(byte[] inputm, int _spin, int yourEmptyunused, byte[] m_isACopy, int _key, RandomNumberGenerator outputBuffer)
     {
         CipherBuffer yourEncryptionControl = this.m_blockEncryptor.CreateSegment(inputm, _spin, yourEmptyunused);
         CipherBuffer yourEncryptionControl2 = this.m_blockEncryptor.Finish(yourEncryptionControl);
@@ -84,10 +84,10 @@ internal sealed class ArrayElementSlot : ValueNode
         this.m_array.SetValue(newVal, this.m_index);
     }
 
-    public override ValueBase CopyFrom(ValueBase v)
+    public override ValueBase AssignFrom(ValueBase v)
     {
-        this.Kind(v.SourceKind());
-        bool flag = v.Kind() == 24;
+        this.SetFlags(v.GetFlags());
+        bool flag = v.GetKind() == 24;
         if (flag)
         {
             ArrayElementSlot other = (ArrayElementSlot)v;
@@ -101,13 +101,13 @@ internal sealed class ArrayElementSlot : ValueNode
         return this;
     }
 
-    public override ValueBase Duplicate()
+    public override ValueBase Clone()
     {
         ArrayElementSlot copy = new ArrayElementSlot();
         copy.Elements(this.m_array);
         copy.Index(this.m_index);
         copy.ValueType(this.ValueType());
-        copy.Kind(this.SourceKind());
+        copy.SetFlags(this.GetFlags());
 
         return copy;
     }

@@ -41,28 +41,28 @@ internal sealed class ByteValue : ValueBase
         value = newValue;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public override object GetBoxedValue()
+    public override object BoxedValue
     {
-        return Value();
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public override void SetBoxedValue(object boxed)
-    {
-        // A boxed value unboxes only to its exact type, so each numeric type is tested before
-        // casting. Float and double truncate toward zero. The wider integer casts keep the low 32
-        // bits in an unchecked context. Anything else goes through Convert.ToInt32, which throws
-        // on overflow.
-        int num = (boxed is ushort) ? ((ushort)boxed) : ((boxed is uint) ? ((int)(uint)boxed) : ((boxed is long) ? ((int)(long)boxed) : ((boxed is ulong) ? ((int)(ulong)boxed) : ((boxed is float) ? ((int)(float)boxed) : ((boxed is double) ? ((int)(double)boxed) : Convert.ToInt32(boxed))))));
-        Value(num);
+        get
+        {
+            return Value();
+        }
+        set
+        {
+            // A boxed value unboxes only to its exact type, so each numeric type is tested before
+            // casting. Float and double truncate toward zero. The wider integer casts keep the low 32
+            // bits in an unchecked context. Anything else goes through Convert.ToInt32, which throws
+            // on overflow.
+            int num = (value is ushort) ? ((ushort)value) : ((value is uint) ? ((int)(uint)value) : ((value is long) ? ((int)(long)value) : ((value is ulong) ? ((int)(ulong)value) : ((value is float) ? ((int)(float)value) : ((value is double) ? ((int)(double)value) : Convert.ToInt32(value))))));
+            Value(num);
+        }
     }
 
     public override ValueBase Clone()
     {
         ByteValue copy = new ByteValue();
         copy.Value(value);
-        copy.SetTag(GetTag());
+        copy.SetFlags(GetFlags());
         return copy;
     }
 
@@ -70,13 +70,13 @@ internal sealed class ByteValue : ValueBase
     {
         // The tag is copied before the kind check, so an unsupported kind throws after the tag has
         // already changed.
-        this.SetTag(source.GetTag());
+        this.SetFlags(source.GetFlags());
         int num = source.GetKind();
         int items;
         switch (num)
         {
             case 15:
-                items = Convert.ToByte(((BooleanValue2)source).Value());
+                items = Convert.ToByte(((BooleanValue2)source).Value);
                 break;
             case 12:
                 items = ((ByteValue2)source).GetByte();
@@ -102,7 +102,7 @@ internal sealed class ByteValue : ValueBase
                 items = Convert.ToInt32(((EnumVariant)source).GetValue());
                 break;
             case 7:
-                items = Convert.ToInt32(((ObjectValue)source).Payload());
+                items = Convert.ToInt32(((ObjectValue)source).Payload);
                 break;
             case 0:
                 items = (int)((IntPtrVariant)source).GetHandle();
@@ -695,35 +695,35 @@ internal sealed class BooleanValue : ValueBase
         value = newValue;
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
-    public override object GetBoxedValue()
+    public override object BoxedValue
     {
-        return Value();
-    }
-
-    [System.Runtime.CompilerServices.SpecialName]
-    public override void SetBoxedValue(object boxed)
-    {
-        // Same dispatch as in ByteValue, but it lands in a uint. Negative sources wrap in an
-        // unchecked context, e.g. -1 becomes 4294967295.
-        Value((boxed is short) ? ((uint)(short)boxed) : ((boxed is int) ? ((uint)(int)boxed) : ((boxed is long) ? ((uint)(long)boxed) : ((boxed is ulong) ? ((uint)(ulong)boxed) : ((boxed is float) ? ((uint)(float)boxed) : ((boxed is double) ? ((uint)(double)boxed) : Convert.ToUInt32(boxed)))))));
+        get
+        {
+            return Value();
+        }
+        set
+        {
+            // Same dispatch as in ByteValue, but it lands in a uint. Negative sources wrap in an
+            // unchecked context, e.g. -1 becomes 4294967295.
+            Value((value is short) ? ((uint)(short)value) : ((value is int) ? ((uint)(int)value) : ((value is long) ? ((uint)(long)value) : ((value is ulong) ? ((uint)(ulong)value) : ((value is float) ? ((uint)(float)value) : ((value is double) ? ((uint)(double)value) : Convert.ToUInt32(value)))))));
+        }
     }
 
     public override ValueBase Clone()
     {
         BooleanValue copy = new BooleanValue();
         copy.Value(value);
-        copy.SetTag(GetTag());
+        copy.SetFlags(GetFlags());
         return copy;
     }
 
     public override ValueBase AssignFrom(ValueBase source)
     {
-        this.SetTag(source.GetTag());
+        this.SetFlags(source.GetFlags());
         switch (source.GetKind())
         {
             case 15:
-                Value(Convert.ToByte(((BooleanValue2)source).Value()));
+                Value(Convert.ToByte(((BooleanValue2)source).Value));
                 break;
             case 12:
                 Value((uint)((ByteValue2)source).GetByte());
@@ -753,7 +753,7 @@ internal sealed class BooleanValue : ValueBase
                 Value(Convert.ToUInt32(((EnumVariant)source).GetValue()));
                 break;
             case 7:
-                Value(Convert.ToUInt32(((ObjectValue)source).Payload()));
+                Value(Convert.ToUInt32(((ObjectValue)source).Payload));
                 break;
             // The handle is narrowed to int first, so only its low 32 bits reach the uint.
             case 0:

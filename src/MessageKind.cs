@@ -1,0 +1,10 @@
+public enum MessageKind
+{
+    None,
+    Notice,
+    Error,
+    Info,
+    Warning,
+    Prompt,
+    Caption
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of Packet.
+/// </summary>
+internal abstract class PacketBase
+{
+}
