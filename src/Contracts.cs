@@ -151,6 +151,8 @@ internal interface IByteStream : IDisposable
     /// </summary>
     void ReadByte(int index, out byte value);
     void ExchangeByte(int index, ref byte value);
+    int GetLength();
+    void Clear();
 }
 
 internal interface IRefreshable
