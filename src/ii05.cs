@@ -169,6 +169,7 @@ internal sealed class BitmapConverter
         using var memoryStream = new MemoryStream();
         using var outputArgumentException = new GnuNonClosingStreamWrapper(memoryStream);
         bitmap.Save(outputArgumentException, ImageFormat.Bmp);
+        outputArgumentException.Position = 0;
         // OnLoad decodes the whole stream now, so the frame stays valid after the streams are
         // disposed at method exit.
         var bitmapFrame = BitmapFrame.Create(outputArgumentException, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
