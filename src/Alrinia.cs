@@ -157,7 +157,7 @@ internal sealed class XmlParsing
         }
 
         System.Xml.Linq.XDocument xDocument;
-        using (FileStream fileStream = System.IO.File.Open(filePath, FileMode.Open))
+        using (FileStream fileStream = System.IO.File.OpenRead(filePath))
         {
             xDocument = System.Xml.Linq.XDocument.Load(fileStream);
         }

@@ -852,7 +852,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			FilteredItems = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(Items.Where((BookShelfItem b) => b.IsBookIsFamiShare).ToList());
 		}
-		else if (ActiveFilterKey.Equals(ConfigTexts.err))
+		else if (ActiveFilterKey.Equals(ConfigTexts.ConfigText08))
 		{
 			FilteredItems = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(Items.Where((BookShelfItem b) => b.IsBookIsShare).ToList());
 		}

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 
 internal sealed class ManifestReader
@@ -14,6 +15,19 @@ internal sealed class ManifestReader
             var entries = root.Element("Versions").Element("Win").Element("Practice01");
             _version = entries.Attribute("Version").Value;
             _updateUrl = entries.Attribute("Url").Value;
+            return true;
+        }
+
+        if (path.ToLower().EndsWith("container.xml"))
+        {
+            // The package file is the rootfile of the OPF media type; without one the attribute
+            // read throws NullReferenceException, which the caller reports as a media type mismatch.
+            var root = XmlParsing.LoadXmlFile(path).Root;
+            var ns = root.Name.Namespace;
+            var rootFile = root.Element(ns + "rootfiles").Elements(ns + "rootfile")
+                .FirstOrDefault(e => (string)e.Attribute("media-type") == "application/oebps-package+xml");
+            _version = rootFile.Attribute("full-path").Value;
+            _updateUrl = rootFile.Attribute("media-type").Value;
             return true;
         }
 
