@@ -16,7 +16,6 @@ using System.Windows.Media.Imaging;
 using App.Views;
 using FluentResults;
 using valtara.Business;
-using valtara.Business.Model;
 using valtara.Business.MyBook;
 using valtara.Business.MyBook.Model;
 using valtara.DataAccess.WebService;
@@ -324,7 +323,7 @@ internal static class TypeHelper
         var stack = new Stack<PageOffset>();
         while (true)
         {
-            if (text.EndsWith(Strings.GetText("byRef"), StringComparison.Ordinal))
+            if (text.EndsWith("&", StringComparison.Ordinal))
             {
                 stack.Push(new PageOffset
                 {
@@ -334,7 +333,7 @@ internal static class TypeHelper
                 // dropped for the rank-1 array suffix.
                 text = text.Substring(0, text.Length - 1);
             }
-            else if (text.EndsWith(Strings.GetText("star"), StringComparison.Ordinal))
+            else if (text.EndsWith("*", StringComparison.Ordinal))
             {
                 stack.Push(new PageOffset
                 {
@@ -342,7 +341,7 @@ internal static class TypeHelper
                 });
                 text = text.Substring(0, text.Length - 1);
             }
-            else if (text.EndsWith(Strings.GetText("arrayIndicator"), StringComparison.Ordinal))
+            else if (text.EndsWith("[]", StringComparison.Ordinal))
             {
                 stack.Push(new PageOffset
                 {
@@ -353,7 +352,7 @@ internal static class TypeHelper
             }
             else
             {
-                if (!text.EndsWith(Strings.GetText("arraySign"), StringComparison.Ordinal))
+                if (!text.EndsWith("]", StringComparison.Ordinal))
                 {
                     break;
                 }
@@ -376,14 +375,14 @@ internal static class TypeHelper
                             i = -1;
                             break;
                         default:
-                            throw new InvalidOperationException(Strings.GetText("ExpectedNothingFoundSomethingElse"));
+                            throw new InvalidOperationException("ExpectedNothingFoundSomethingElse");
                     }
                 }
 
                 // Throws when no opening bracket was found.
                 if (num2 < 0)
                 {
-                    throw new InvalidOperationException(Strings.GetText("ExpectedArrayType"));
+                    throw new InvalidOperationException("ExpectedArrayType");
                 }
 
                 text = text.Substring(0, num2);
@@ -517,7 +516,7 @@ internal static class BookActions
         }
 
         // The book qualifies only when the app setting matches the option passed in by the caller.
-        return GetOperations().GetAppSetting().MarkAsFinishOption == finishOption;
+        return GetOperations().GetCurrentUser().MarkAsFinishOption == finishOption;
     }
 
     public static async Task<bool> TryFinishBookAsync(Window owner, Book book) // 設定完成
@@ -541,7 +540,7 @@ internal static class BookActions
         if (result.IsSuccess)
         {
             book.IsFinished = 1;
-            GetRepository().GetBookUpdatedCallback()?.Invoke();
+            GetRepository().GetSyncOptions()?.Invoke();
             return true;
         }
 
@@ -565,7 +564,7 @@ internal static class BookActions
         if (result.IsSuccess)
         {
             book.IsFinished = 1;
-            GetRepository().GetBookUpdatedCallback()?.Invoke();
+            GetRepository().GetSyncOptions()?.Invoke();
             return true;
         }
 
@@ -574,7 +573,7 @@ internal static class BookActions
 
     public static void ShowInfoDialog(Window owner) // 顯示訊息對話框
     {
-        var classmessageBox = new MessageDialog2(Strings.GetText("privacyStatement_179_title"), Strings.GetText("privacyStatement_179_information"));
+        var classmessageBox = new MessageDialog(StringExtensions.Translate("privacyStatement_179_title"), StringExtensions.Translate("privacyStatement_179_information"));
         classmessageBox.SetWidth(280);
         // With no owner, the dialog opens without a parent window.
         if (owner != null)
