@@ -658,7 +658,7 @@ internal abstract class DelegatingBase : ValueBase
     }
 
     /// <summary>
-    /// Subclasses cannot read or set Value directly; both accessors throw.
+    /// Subclasses cannot read or set BoxedValue directly; both accessors throw.
     /// </summary>
     public override object BoxedValue
     {
