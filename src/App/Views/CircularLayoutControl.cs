@@ -155,13 +155,13 @@ namespace App.Views
 
         private void UpdatePoints()
         {
-            float width = this.GetWidth() / 2;
-            float height = this.GetHeight() / 2;
+            float width = this.GetWidth() / 2f;
+            float height = this.GetHeight() / 2f;
 
             float radius = (float)Math.Min(this.GetWidth(), this.GetHeight()) / 2f;
             double degree = 44.8;
-            float cos = (float)Math.Cos(degree);
-            float sin = (float)Math.Sin(degree);
+            float cos = (float)Math.Cos(degree * Math.PI / 180);
+            float sin = (float)Math.Sin(degree * Math.PI / 180);
 
             this.PointTop = this.CreatePosition(width, height - radius);
             this.PointTopRight = CreatePosition(width + radius * cos, height - radius * sin);

@@ -12,6 +12,8 @@ namespace App.Views
         COMPLETED = 4,
         RECOVERING = 5,
         FAILED = 6,
+        NONE = 7,
+        Loading = 8,
     }
 
     public enum PageDirection
