@@ -443,8 +443,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		BookSelectionMap.Clear();
 		InitializeSettings();
 		LoadBooks();
-		SearchCommand = new RelayCommand2(ApplySearch);
-		ClearSearchCommand = new RelayCommand2(ClearSearch);
+		SearchCommand = new RelayCommand(_ => ApplySearch());
+		ClearSearchCommand = new RelayCommand(_ => ClearSearch());
 		StartWatching();
 	}
 
