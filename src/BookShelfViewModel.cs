@@ -852,7 +852,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			FilteredItems = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(Items.Where((BookShelfItem b) => b.IsBookIsFamiShare).ToList());
 		}
-		else if (ActiveFilterKey.Equals(ConfigTexts.err))
+		else if (ActiveFilterKey.Equals(ConfigTexts.ConfigText08))
 		{
 			FilteredItems = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(Items.Where((BookShelfItem b) => b.IsBookIsShare).ToList());
 		}
@@ -948,8 +948,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	}
 
 	/// <summary>
-	/// Returns the distinct category names of the shown books, with sample books left out. Books in
-	/// groups count as well as single books.
+	/// Returns the distinct ids of the shown books, with sample books left out ("mark all
+	/// finished" sends them on). Books in groups count as well as single books.
 	/// </summary>
 	public System.Collections.Generic.List<string> GetDistinctNames()
 	{
@@ -957,7 +957,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			return new System.Collections.Generic.List<string>();
 		}
-		return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(FilteredItems.SelectMany((BookShelfItem it) => it.Books).Where((valtara.Business.MyBook.Model.Book b) => !b.IsSamplePath).Select((valtara.Business.MyBook.Model.Book b) => b.CategoryName)));
+		return System.Linq.Enumerable.ToList(System.Linq.Enumerable.Distinct(FilteredItems.SelectMany((BookShelfItem it) => it.Books).Where((valtara.Business.MyBook.Model.Book b) => !b.IsSample).Select((valtara.Business.MyBook.Model.Book b) => b.BookID)));
 	}
 
 	/// <summary>
@@ -1058,8 +1058,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	}
 
 	/// <summary>
-	/// Returns entries from Items whose Tag equals the BookID of any book in the active list, not
-	/// the shown entries themselves.
+	/// Returns entries from Items whose Tag equals the BookID of any book in a selected entry of the
+	/// active list, not the shown entries themselves.
 	/// </summary>
 	public System.Collections.Generic.List<BookShelfItem> GetSelectedItems()
 	{
@@ -1232,11 +1232,11 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 
 	private bool IsInSeriesItems(BookShelfItem item)
 	{
-		return SeriesItems.Any((BookShelfItem series) => series.Books.Any((valtara.Business.MyBook.Model.Book book) => book.BookID == item.Tag));
+		return SeriesItems.Any((BookShelfItem series) => series.IsSelected && series.Books.Any((valtara.Business.MyBook.Model.Book book) => book.BookID == item.Tag));
 	}
 
 	private bool IsInFilteredItems(BookShelfItem item)
 	{
-		return FilteredItems.Any((BookShelfItem filtered) => filtered.Books.Any((valtara.Business.MyBook.Model.Book book) => book.BookID == item.Tag));
+		return FilteredItems.Any((BookShelfItem filtered) => filtered.IsSelected && filtered.Books.Any((valtara.Business.MyBook.Model.Book book) => book.BookID == item.Tag));
 	}
 }

@@ -272,6 +272,30 @@ namespace App.Views
                 this.RaisePropertyChanged(CallerCheck.GetString(1061100367));
             }
         }
+        // The filters of the shelf (BookShelfViewModel.ApplyFilterKey). A tile matches when one of its books does.
+        public bool IsBookUnRead => this.Books.Any(b => b.IsFinished != 1 && ReadingProgress.CalculateReadPercent(b) <= 0);
+
+        public bool IsBookInProgress => this.Books.Any(b => b.IsFinished != 1 && ReadingProgress.CalculateReadPercent(b) > 0);
+
+        public bool IsBookFinishRead => this.Books.Any(b => b.IsFinished == 1);
+
+        public bool IsBookDownload => this.Books.Any(b => !string.IsNullOrEmpty(b.DownloadDate));
+
+        public bool IsBookNotDownload => !this.IsBookDownload;
+
+        public bool IsBookIsFamiShare => this.Books.Any(b => b.ExpireType == valtara.Business.MyBook.Model.Book.BOOK_EXPIRE_TYPE_BUNDLE);
+
+        public bool IsBookIsShare => this.Books.Any(b => b.ExpireType == valtara.Business.MyBook.Model.Book.BOOK_EXPIRE_TYPE_BORROW);
+
+        /// <summary>Read to the end but not yet marked finished.</summary>
+        public bool IsLikelyFinished => this.Books.Any(b => b.CanMarkAsFinished && b.IsFinished != 1 && ReadingProgress.CalculateReadPercent(b) >= 100);
+
+        /// <summary>Tells the view that a cover file has arrived (name: First/Second/ThirdThumbPath).</summary>
+        public void ViewLoadCover(string propertyName)
+        {
+            this.RaisePropertyChanged(propertyName);
+        }
+
         public bool manageFlag;
         public bool IsManageBook
         {

@@ -590,7 +590,7 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Sends every distinct name from the view model to DeleteBooksAsync. Unlike the remove
+        /// Sends the ids of every shown book to DeleteBooksAsync (mark finished). Unlike the remove
         /// path, it always resets the filter afterwards.
         /// </summary>
         private async void OnSyncAllClick(object sender, RoutedEventArgs e)

@@ -472,7 +472,7 @@ namespace valtara.Business.MyBook.Model
         public ReadingState DownloadState
         {
             get { return _downloadState; }
-            set { _downloadState = value; RaisePropertyChanged("Thumb"); }
+            set { _downloadState = value; RaisePropertyChanged(nameof(DownloadState)); }
         }
 
         private double _downloadPercent = 0;
@@ -482,7 +482,7 @@ namespace valtara.Business.MyBook.Model
             set
             {
                 _downloadPercent = value;
-                RaisePropertyChanged("Thumb");
+                RaisePropertyChanged(nameof(DownloadPercent));
             }
         }
 
