@@ -1,6 +1,5 @@
 using System;
 using valtara.Business.MyBook.Model;
-using valtara.db;
 
 /// <summary>
 /// Seven entries built once from CallerCheck.anw on first use of the class; the field is public and

@@ -5,7 +5,6 @@ using System.Threading;
 using App.Views;
 using valtara;
 using valtara.Business.MyBook.Model;
-using valtara.db;
 
 /// <summary>
 /// Background worker that determines for every shelf item whether its book is
