@@ -31,9 +31,9 @@ public sealed class DownloadItemViewModel : NotifyingModel {
         this.isEpub = isEpub;
         fileTypeText = isEpub ? "ePUB" : "ePDF";
         // The alternate file's size is used only when an alternate is available and its type
-        // matches the requested format ("EPUB" or "PDF"). Otherwise the main book or sample size
-        // is used.
-        int fileSize = book.AlterIsAvailable && book.AlterFileType != null && book.AlterFileType.Equals(isEpub ? "EPUB" : "PDF")
+        // matches the requested format ("epub" or "doc", the file types as the books carry them).
+        // Otherwise the main book or sample size is used.
+        int fileSize = book.AlterIsAvailable && book.AlterFileType != null && book.AlterFileType.Equals(isEpub ? "epub" : "doc")
             ? (book.IsSample ? book.AlterSampleFileSize : book.AlterBookFileSize)
             : (book.IsSample ? book.SampleFileSize : book.BookFileSize);
         // Sizes are stored in bytes and shown in MiB with one decimal, e.g. 5242880 bytes gives
