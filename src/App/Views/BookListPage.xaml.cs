@@ -41,7 +41,7 @@ public sealed partial class BookListPage
         // Paging restarts at 1 together with the cleared list; leaving the old page number would
         // append later pages to an empty list.
         viewModel.PageNo = 1;
-        viewModel.SearchBooksAsync(string.Empty);
+        viewModel.SearchBooksAsync(searchBox.Text);
     }
 
     private void ResetButton_Click(object sender, RoutedEventArgs e)
@@ -94,6 +94,12 @@ public sealed partial class BookListPage
         // Only items with a series or subs name that hold more than one book open the series view;
         // single books stay in the main list.
         if (item.SeriesName == null && item.SubsName == null) return;
+        // The trailing placeholder (no books) stands for the next page.
+        if (item.BookList == null)
+        {
+            viewModel.LoadMoreAsync(searchBox.Text);
+            return;
+        }
         if (item.BookList.Length <= 1) return;
 
         // The two lists share one grid cell, so one is collapsed while the other is shown.
@@ -149,7 +155,7 @@ public sealed partial class BookListPage
     
     private async void NewBookButton_Click(object sender, RoutedEventArgs e)
     {
-        ConfirmDialog2 win = new(tt.pu_btn_search, tt.pu_btn_explore_book)
+        ConfirmDialog2 win = new(StringExtensions.evu(tt.pu_btn_search), StringExtensions.evu(tt.pu_btn_explore_book))
         {
             Owner = Window.GetWindow(this)
         };
