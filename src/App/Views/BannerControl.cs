@@ -94,7 +94,7 @@ namespace App.Views {
                 if (!string.IsNullOrEmpty(link)
                     && Uri.TryCreate(link, UriKind.Absolute, out Uri target)
                     && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)) {
-                    Process.Start(target.AbsoluteUri);
+                    Process.Start(new ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
                 }
             } catch (Exception) {
             }

@@ -911,7 +911,7 @@ namespace App.Views
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145913), item.Books.FirstOrDefault().BookID, CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145913), item.Books.FirstOrDefault().BookID, CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenSeriesClick(object sender, RoutedEventArgs e)
@@ -919,21 +919,21 @@ namespace App.Views
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
             // Names are escaped for the URL; a null name becomes an empty segment.
-            Process.Start(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SeriesName ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SeriesName ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenSubscriptionClick(object sender, RoutedEventArgs e)
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SubsName ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SubsName ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenAuthorClick(object sender, RoutedEventArgs e)
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145845), Uri.EscapeDataString(item.Books.FirstOrDefault().BookAuthor ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145845), Uri.EscapeDataString(item.Books.FirstOrDefault().BookAuthor ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private void OnSearchKeyUp(object sender, KeyEventArgs e)
