@@ -1108,8 +1108,7 @@ namespace App.Views
         private string option = string.Empty;
 
         /// <summary>
-        /// Name and Option store the raw text and localize it on every read; Option also appends
-        /// "ml".
+        /// Name and Option store the raw text and localize it on every read.
         /// </summary>
         public string Name
         {
@@ -1128,7 +1127,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(option) + "ml";
+                return StringExtensions.Localize(option);
             }
             set
             {
