@@ -21,6 +21,10 @@ namespace App.Views {
 			BodyText.Text = title;
 		}
 
+		public void SetWidth(int width) {
+			Width = width;
+		}
+
 		void btnOk_Click(object a, RoutedEventArgs e) {
 			Choice = DialogChoice.Ok;
 			DialogResult = true;
