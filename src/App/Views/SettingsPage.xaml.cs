@@ -87,7 +87,7 @@ public sealed partial class SettingsPage : Page {
     private void OnWorkerDoWork(object sender, DoWorkEventArgs e) {
         string text = (string)e.Argument;
         AppUtilities.ApplyFolderSelection(text, service.GetFolderSettings());
-        foreach (NamedOption item in viewModel.GetAppItems()) {
+        foreach (LoadingItem item in viewModel.GetAppItems()) {
             // Only the data-folder row, matched by its localised name, has its Option text
             // replaced with the chosen path.
             if (item.Name == StringExtensions.Localize("収集端末")) {
@@ -341,11 +341,11 @@ public sealed partial class SettingsPage : Page {
             NavigationService!.Navigate(logPage);
         }
         else {
-            if (!(dataContext is NamedOption)) {
+            if (!(dataContext is LoadingItem)) {
                 return;
             }
 
-            NamedOption loadingItem = dataContext as NamedOption;
+            LoadingItem loadingItem = dataContext as LoadingItem;
             if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061139194))) {
                 ItemPickerDialog displayPicker = new ItemPickerDialog(loadingItem.Name);
                 displayPicker.Owner = Window.GetWindow(this);
@@ -561,7 +561,7 @@ public sealed partial class SettingsPage : Page {
                 service.SetLanguageAsync(text);
                 // Looked up by its localised name. If no row matches, only the service setting
                 // changes.
-                NamedOption translationItem = viewModel.GetAppItems().FirstOrDefault(x => x.Name == StringExtensions.Localize("翻訳言語設定"));
+                LoadingItem translationItem = viewModel.GetAppItems().FirstOrDefault(x => x.Name == StringExtensions.Localize("翻訳言語設定"));
                 if (translationItem != null) {
                     translationItem.Option = text;
                 }
