@@ -155,7 +155,7 @@ public sealed partial class BookListPage
     
     private async void NewBookButton_Click(object sender, RoutedEventArgs e)
     {
-        ConfirmDialog2 win = new(StringExtensions.evu(tt.pu_btn_search), StringExtensions.evu(tt.pu_btn_explore_book))
+        ConfirmDialog2 win = new(StringExtensions.Translate(tt.pu_btn_search), StringExtensions.Translate(tt.pu_btn_explore_book))
         {
             Owner = Window.GetWindow(this)
         };
