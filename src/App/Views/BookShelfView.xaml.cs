@@ -281,7 +281,7 @@ namespace App.Views
             {
                 // Manage mode, series and single book are checked in that order. In manage mode a
                 // click only toggles selection and never opens anything.
-                if (GetViewModel().IsManageBook) { GetViewModel().ToggleSelection(item); return; }
+                if (GetViewModel().IsManageBook) { GetViewModel().ToggleItemSelection(item); return; }
                 if (item.IsSeries) { GetViewModel().OpenSeries(item); return; }
                 OpenBook(item.Books.FirstOrDefault());
             }
@@ -631,8 +631,8 @@ namespace App.Views
 
         private void ShowBookPage(Book book, string fileType)
         {
-            BookPage bookPage = new BookPage(false);
-            bookPage.LoadBook(book, fileType);
+            DownloadPage bookPage = new DownloadPage(false);
+            bookPage.StartDownload(book, fileType);
             ((MainWindow2)Application.Current.MainWindow).contentFrame.NavigationService.Navigate(bookPage);
         }
 
@@ -1425,6 +1425,25 @@ namespace App.Views
                 return false;
             }
             return ReadingProgress.IsBookPackCompleteFor(book, fileType) && bookRepository.SaveBook(book, ReadingProgress.IsAlterFileTypeMatch(book, fileType));
+        }
+
+        /// <summary>
+        /// Mark finished (deleteFiles) takes the books that can be marked and are not yet; unmark
+        /// takes the finished ones.
+        /// </summary>
+        private bool MatchesRemoveMode(Book book, bool deleteFiles)
+        {
+            return deleteFiles ? CanChangeFinishedState(book) && book.IsFinished != 1 : book.IsFinished == 1;
+        }
+
+        private bool CanChangeFinishedState(Book book)
+        {
+            return book.CanMarkAsFinished;
+        }
+
+        private bool IsItemDownloaded(BookShelfItem item)
+        {
+            return item.Books.Any(ReadingProgress.IsBookDownloaded);
         }
 
         private void ShowMessageDialog(string title, string message)
