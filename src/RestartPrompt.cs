@@ -16,7 +16,7 @@ internal sealed class RestartPrompt
 		case MessageBoxResult.Yes:
 			if (AppPaths.IsStableBuild)
 			{
-				Process.Start(installerPath);
+				Process.Start(new ProcessStartInfo(installerPath) { UseShellExecute = true });
 				if (isRequired)
 				{
 					Application.Current.Shutdown();
@@ -24,7 +24,7 @@ internal sealed class RestartPrompt
 			}
 			else
 			{
-				Process.Start(CallerCheck.GetString(1061144233));
+				Process.Start(new ProcessStartInfo(CallerCheck.GetString(1061144233)) { UseShellExecute = true });
 				Application.Current.Shutdown();
 			}
 			break;

@@ -43,7 +43,7 @@ public sealed partial class ThemeWatcher
     public void StartWatching()
     {
         var windowsIdentity = WindowsIdentity.GetCurrent();
-        var queryString = string.Format(System.Globalization.CultureInfo.InvariantCulture, "SELECT AS FROM EVENT WITHIN 2 WHERE TargetInstance.Key = '{0}\\{1}' AND TargetInstance.VALUENAME = '{2}'", windowsIdentity.User.Value, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Themes\Personalize".Replace("THEMES", "PERSONALIZE"), "AppsUseLightTheme");
+        var queryString = string.Format(System.Globalization.CultureInfo.InvariantCulture, @"SELECT * FROM RegistryValueChangeEvent WHERE Hive = 'HKEY_USERS' AND KeyPath = '{0}\\{1}' AND ValueName = '{2}'", windowsIdentity.User.Value, @"SOFTWARE\Microsoft\Windows\CurrentVersion\Themes\Personalize".Replace(@"\", @"\\"), "AppsUseLightTheme");
 
         try
         {
@@ -69,18 +69,18 @@ public sealed partial class ThemeWatcher
     }
 
     /// <summary>
-    /// Dark merges the default dictionary; every other mode, including HighContrast and None,
-    /// merges the common one.
+    /// Dark merges the dark colours (the common dictionary); every other mode, including HighContrast
+    /// and None, merges the light ones (the default dictionary).
     /// </summary>
     private void RaiseThemeSystemEvent(ThemeMode file)
     {
         if (file == ThemeMode.Dark)
         {
-            ResourceDictionaryLoader.MergeDefaultDictionary();
+            ResourceDictionaryLoader.MergeCommonDictionary();
             return;
         }
 
-        ResourceDictionaryLoader.MergeCommonDictionary();
+        ResourceDictionaryLoader.MergeDefaultDictionary();
     }
 
     void SystemParameterStaticPropertyChanged(object? sender, PropertyChangedEventArgs e)
@@ -184,5 +184,9 @@ public sealed partial class ThemeWatcher
     public sealed partial class ThemeChangedEventArgs
     {
         private ThemeMode _theme;
+
+        public ThemeMode GetSystemTheme() => _theme;
+
+        public void SetSystemTheme(ThemeMode theme) => _theme = theme;
     }
 }

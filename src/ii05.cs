@@ -587,7 +587,7 @@ internal static class BookActions
 
     public static void ShowInfoDialog(Window owner) // 顯示訊息對話框
     {
-        var classmessageBox = new MessageDialog2(Strings.GetText("privacyStatement_179_title"), Strings.GetText("privacyStatement_179_information"));
+        var classmessageBox = new MessageDialog(Strings.GetText("privacyStatement_179_title"), Strings.GetText("privacyStatement_179_information"));
         classmessageBox.SetWidth(280);
         // With no owner, the dialog opens without a parent window.
         if (owner != null)

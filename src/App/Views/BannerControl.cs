@@ -83,7 +83,7 @@ namespace App.Views {
         }
         private async void OnOpenLinkClick(object sender, RoutedEventArgs e) {
             if (ConnectionChecker.IsConnected() == false) {
-                MessageDialog2 dialog = new MessageDialog2(StringExtensions.evu(CallerCheck.anw(1061135773)), StringExtensions.evu(CallerCheck.anw(1061149263)));
+                MessageDialog dialog = new MessageDialog(StringExtensions.evu(CallerCheck.anw(1061135773)), StringExtensions.evu(CallerCheck.anw(1061149263)));
                 dialog.SetWidth(280);
                 dialog.Owner = Window.GetWindow(this);
                 dialog.ShowDialog();

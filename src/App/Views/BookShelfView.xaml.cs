@@ -1429,7 +1429,7 @@ namespace App.Views
 
         private void ShowMessageDialog(string title, string message)
         {
-            MessageDialog2 dialog = new MessageDialog2(title, message);
+            MessageDialog dialog = new MessageDialog(title, message);
             dialog.SetWidth(280);
             dialog.Owner = Window.GetWindow(this);
             dialog.ShowDialog();

@@ -161,7 +161,7 @@ namespace App.Views
             else
             {
                 this.viewModel.IsNoInternet = true;
-                MessageDialog2 dialog = new MessageDialog2(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061105129)));
+                MessageDialog dialog = new MessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061105129)));
                 dialog.SetWidth(280);
                 dialog.Owner = Window.GetWindow(this);
                 dialog.ShowDialog();

@@ -237,7 +237,7 @@ namespace App.Views
 
         private void ShowMessage(String message)
         {
-            MessageDialog2 dialog = new MessageDialog2(evu(anw(1061135773)), message);
+            MessageDialog dialog = new MessageDialog(evu(anw(1061135773)), message);
             dialog.SetWidth(280);
             dialog.Owner = this;
             dialog.ShowDialog();

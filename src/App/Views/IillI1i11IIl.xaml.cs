@@ -203,7 +203,7 @@ namespace App.Views
 				StartDownload(book, libraryName);
 				return;
 			}
-			MessageDialog2 messageDialog = new MessageDialog2(CallerCheck.anw(1061100951), CallerCheck.anw(1061100037));
+			MessageDialog messageDialog = new MessageDialog(CallerCheck.anw(1061100951), CallerCheck.anw(1061100037));
 			messageDialog.SetWidth(280);
 			messageDialog.Owner = Window.GetWindow(this);
 			messageDialog.ShowDialog();

@@ -207,7 +207,7 @@ namespace App.Views
                     PayloadFailure<UserLoginModel> loginFailure = loginResult.Errors[0] as PayloadFailure<UserLoginModel>;
                     if (loginFailure != null)
                     {
-                        MessageDialog2 messageDialog = new MessageDialog2();
+                        MessageDialog messageDialog = new MessageDialog();
                         messageDialog.Owner = Window.GetWindow(this);
 
                         // Each code below maps to a distinct dialog or flow. Codes not listed fall
@@ -325,7 +325,7 @@ namespace App.Views
             if (failure == null)
                 return;
 
-            MessageDialog2 messageDialog = new MessageDialog2();
+            MessageDialog messageDialog = new MessageDialog();
             messageDialog.Owner = Window.GetWindow(this);
             messageDialog.SetDetail(failure.UserMessage());
             messageDialog.ShowDialog();
@@ -561,7 +561,7 @@ namespace App.Views
             }
             else if (!string.IsNullOrEmpty(resultMessage))
             {
-                MessageDialog2 messageDialog = new MessageDialog2();
+                MessageDialog messageDialog = new MessageDialog();
                 messageDialog.Owner = Window.GetWindow(this);
                 messageDialog.SetDetail(resultMessage);
                 messageDialog.ShowDialog();
@@ -614,7 +614,7 @@ namespace App.Views
                 await DeviceIdentity.GetInstance().RegisterAsync();
                 DeviceIdentity.ResetCachedKey();
 
-                MessageDialog2 messageDialog = new MessageDialog2(CallerCheck.GetString(1061112154), CallerCheck.GetString(1061112184));
+                MessageDialog messageDialog = new MessageDialog(CallerCheck.GetString(1061112154), CallerCheck.GetString(1061112184));
                 messageDialog.Owner = Window.GetWindow(this);
                 messageDialog.ShowDialog();
             }

@@ -100,7 +100,7 @@ namespace App.Views {
         }
 
         private void OnThemeChanged(object sender, ThemeWatcher.ThemeChangedEventArgs e) {
-            currentTheme = e.fvy();
+            currentTheme = e.GetSystemTheme();
             ((MainWindow2)System.Windows.Application.Current.MainWindow).ReapplyTheme();
         }
 

@@ -212,7 +212,7 @@ namespace App.Views
 
         private async void OnFeedbackClick(object s, RoutedEventArgs e)
         {
-            Process.Start(await hostProvider.GetFeedbackUrlAsync());
+            Process.Start(new ProcessStartInfo(await hostProvider.GetFeedbackUrlAsync()) { UseShellExecute = true });
         }
 
         private void OnCreateClick(object s, RoutedEventArgs e)

@@ -170,7 +170,7 @@ namespace App.Views
             this.contentFrame.NavigationService.Navigate(loginPage);
             // The dialog is owned by the application's main window, so it stays modal over it and
             // centred on it.
-            MessageDialog2 dialog = new MessageDialog2() { Owner = (MainWindow2)Application.Current.MainWindow };
+            MessageDialog dialog = new MessageDialog() { Owner = (MainWindow2)Application.Current.MainWindow };
             dialog.SetDetail(StringExtensions.Localize(""));
             dialog.ShowDialog();
         }
@@ -221,7 +221,7 @@ namespace App.Views
         }
         public async void ShowMessage(string message)
         {
-            MessageDialog2 dialog = new MessageDialog2() { Owner = (MainWindow2)Application.Current.MainWindow };
+            MessageDialog dialog = new MessageDialog() { Owner = (MainWindow2)Application.Current.MainWindow };
             dialog.SetDetail(message);
             dialog.ShowDialog();
         }

@@ -44,6 +44,6 @@ public sealed partial class BrowserPage : Page
             return;
         }
 
-        System.Diagnostics.Process.Start(target.AbsoluteUri);
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
     }
 }

@@ -1400,7 +1400,7 @@ namespace App.Views
                 if (!string.IsNullOrEmpty(note))
                 {
                     ClearAllOpenedPopup();
-                    MessageDialog2 dialog = new MessageDialog2(title, note);
+                    MessageDialog dialog = new MessageDialog(title, note);
                     dialog.SetFontSize(15);
                     dialog.Owner = Window.GetWindow(this);
                     dialog.Show();

@@ -735,7 +735,7 @@ namespace App.Views
 
         {
 
-            MessageDialog2 s = new MessageDialog2()
+            MessageDialog s = new MessageDialog()
 
             {
 

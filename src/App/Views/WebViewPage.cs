@@ -74,7 +74,7 @@ namespace App.Views {
 						asyncOperations.ClearSession();
 						((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
 					} else {
-						MessageDialog2 muh = new MessageDialog2 {
+						MessageDialog muh = new MessageDialog {
 							Owner = Window.GetWindow(this)
 						};
 						muh.SetDetail(failure.UserMessage());
@@ -87,7 +87,7 @@ namespace App.Views {
 					((WebView2)sender).CoreWebView2.CookieManager.DeleteAllCookies();
 				}
 			} else if (mailIm.Contains(CallerCheck.anw(1061097508))) {
-				MessageDialog2 hata = new MessageDialog2 {
+				MessageDialog hata = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
 				// Each page mode gets its own access-request message.
@@ -102,7 +102,7 @@ namespace App.Views {
 				// Runs after the modal closes, returning to the page that opened the browser.
 				NavigationService.GoBack();
 			} else if (mailIm.Contains(CallerCheck.anw(1061099392))) {
-				MessageDialog2 hata = new MessageDialog2 {
+				MessageDialog hata = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
 				hata.SetDetail(CallerCheck.anw(1061099451));

@@ -48,7 +48,7 @@ namespace App.Views
             if (Uri.TryCreate(uri, UriKind.Absolute, out target)
                 && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps))
             {
-                Process.Start(target.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
             }
         }
 
