@@ -30,7 +30,7 @@ sealed class ItemTemplateSelector: DataTemplateSelector {
             return element.FindResource("ConnectionImageTemplate") as DataTemplate;
         }
 
-        if(item is LoadingItem) {
+        if(item is NamedOption) {
             return element.FindResource("LoadingItemTemplate") as DataTemplate;
         }
 

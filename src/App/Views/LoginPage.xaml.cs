@@ -359,7 +359,7 @@ namespace App.Views
         {
             this.OnBackClick(null, null);
 
-            ((MainApplication)Application.Current).Core.Reload();
+            ((MainApplication)Application.Current).Core.ScheduleRefresh();
             // -1 is the "no result" value that OnLoaded also restores; 973 and 888 are the codes
             // it acts on.
             WebConsentPage.RetryCount = -1;

@@ -318,7 +318,7 @@ namespace App.Views
 
             if (textInputDialog.ShowDialog() == true)
             {
-                GetViewModel().SetCollectionFilter(textInputDialog.GetText());
+                GetViewModel().AddCollectionAsync(textInputDialog.GetText());
             }
         }
 
@@ -327,11 +327,11 @@ namespace App.Views
             if (!(((Button)s).DataContext is CollectionItemViewModel t))
                 return;
 
-            await GetViewModel().AddCollectionAsync(t.Collection.CollectionID);
+            GetViewModel().SetCollectionFilter(t.Collection.CollectionID);
 
             // Marking the bookshelf dirty makes the next ShowBookshelf reload it.
             bookRepository.SetBookshelfDirty(true);
-            collectionPage.LoadCollection(GetViewModel().SelectedCollectionId);
+            collectionPage?.LoadCollection(GetViewModel().SelectedCollectionId);
         }
 
         private void OnCollectionButtonDrop(object a, System.Windows.DragEventArgs e)

@@ -135,9 +135,14 @@ namespace App.Views
                 if (!string.IsNullOrEmpty(token))
                 {
                     await this.asyncOperations.LoginWithTokenAsync(token);
-                    this.asyncOperations.SetFlagsAsync(true, true, false);
-                    this.asyncOperations.ClearSessionAsync();
+                    await this.asyncOperations.SetFlagsAsync(true, true, false);
+                    await this.asyncOperations.ClearSessionAsync();
+                    // The login page with its notice is the first page; the token check below
+                    // would navigate a second time.
+                    ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
                     this.NavigateAndShowDialog();
+                    this.RunUpdaters();
+                    return;
                 }
                 ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
             }
@@ -307,6 +312,14 @@ namespace App.Views
         }
         public void OnOverlayMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+        }
+        /// <summary>
+        /// The window has no system title bar: a press on the strip beside its buttons drags it and a
+        /// double click maximizes it, as TitleBarPage does.
+        /// </summary>
+        private void OnChromeMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            new TitleBarPage().HandleTitleBarMouseDown(sender, e);
         }
         public void ReapplyTheme()
         {

@@ -87,10 +87,10 @@ public sealed partial class SettingsPage : Page {
     private void OnWorkerDoWork(object sender, DoWorkEventArgs e) {
         string text = (string)e.Argument;
         AppUtilities.ApplyFolderSelection(text, service.GetFolderSettings());
-        foreach (LoadingItem item in viewModel.GetAppItems()) {
+        foreach (NamedOption item in viewModel.GetAppOptionItems()) {
             // Only the data-folder row, matched by its localised name, has its Option text
             // replaced with the chosen path.
-            if (item.Name == StringExtensions.Localize("収集端末")) {
+            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061138982))) {
                 item.Option = text;
             }
         }
@@ -103,10 +103,10 @@ public sealed partial class SettingsPage : Page {
     /// </summary>
     private void LoadSettings() {
         viewModel = new SettingsViewModel();
-        CompositeCollection fields = viewModel.GetAllItems();
+        CompositeCollection fields = viewModel.BuildCompositeItems();
         settingsList.ItemsSource = fields;
         settingsList.DataContext = fields;
-        viewModel.Reload();
+        viewModel.RefreshUserProfile();
     }
 
     /// <summary>
@@ -130,7 +130,7 @@ public sealed partial class SettingsPage : Page {
     /// an empty string when none is needed.
     /// </summary>
     private void OpenConsentPage(string applicationId, string additionalQuery) {
-        WebConsentPage page = new WebConsentPage();
+        WebConsentPage page = consentPage = new WebConsentPage();
         page.ConsentVersion = "consent@mail.example";
         page.ApplicationId = applicationId;
         page.ExtraQuery = service.GetAccessToken();
@@ -341,11 +341,11 @@ public sealed partial class SettingsPage : Page {
             NavigationService!.Navigate(logPage);
         }
         else {
-            if (!(dataContext is LoadingItem)) {
+            if (!(dataContext is NamedOption)) {
                 return;
             }
 
-            LoadingItem loadingItem = dataContext as LoadingItem;
+            NamedOption loadingItem = dataContext as NamedOption;
             if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061139194))) {
                 ItemPickerDialog displayPicker = new ItemPickerDialog(loadingItem.Name);
                 displayPicker.Owner = Window.GetWindow(this);
@@ -359,7 +359,7 @@ public sealed partial class SettingsPage : Page {
                 service.SubmitAsync(displayPicker.GetSelectedName());
                 // GetDisplayItems is indexed by position: 0 for this row, 1 for the size row, 2
                 // for the mode row. Reordering those items breaks these updates.
-                viewModel.GetDisplayItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), displayPicker.GetSelectedName());
+                viewModel.GetOptionItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), displayPicker.GetSelectedName());
                 returnKey = KeyNames.TertiaryKey;
                 return;
             }
@@ -369,9 +369,9 @@ public sealed partial class SettingsPage : Page {
                 sizePicker.Owner = Window.GetWindow(this);
                 string[] items2 = new string[3]
                 {
-                    LabelMapper.MapToCanonical("9,072,000,000"),
-                    LabelMapper.MapToCanonical("10,800,000,000"),
-                    LabelMapper.MapToCanonical("14,400,000,000")
+                    LabelMapper.MapToCanonical(CallerCheck.anw(1061143204)),
+                    LabelMapper.MapToCanonical(CallerCheck.anw(1061143208)),
+                    LabelMapper.MapToCanonical(CallerCheck.anw(1061143256))
                 };
                 sizePicker.LoadItems(items2);
                 bool? flag = sizePicker.ShowDialog();
@@ -383,7 +383,7 @@ public sealed partial class SettingsPage : Page {
                 // produced by LabelMapper.MapToLegacy.
                 string defaultMaxFileSize = LabelMapper.MapToLegacy(sizePicker.GetSelectedName());
                 service.SetMaxFileSizeAsync(defaultMaxFileSize);
-                viewModel.GetDisplayItems()[1].Option = string.Format(CallerCheck.GetText(1061137877), sizePicker.GetSelectedName());
+                viewModel.GetOptionItems()[1].Option = string.Format(CallerCheck.GetText(1061137877), sizePicker.GetSelectedName());
                 returnKey = KeyNames.TertiaryKey;
                 return;
             }
@@ -407,7 +407,7 @@ public sealed partial class SettingsPage : Page {
                 // only those three values.
                 int defaultMaxUploadCount = ModeLabels.FromLabel(modePicker.GetSelectedName());
                 service.SetZoomAsync(defaultMaxUploadCount);
-                viewModel.GetDisplayItems()[2].Option = string.Format(CallerCheck.GetText(1061137877), modePicker.GetSelectedName());
+                viewModel.GetOptionItems()[2].Option = string.Format(CallerCheck.GetText(1061137877), modePicker.GetSelectedName());
                 return;
             }
 
@@ -432,7 +432,7 @@ public sealed partial class SettingsPage : Page {
                 bool flag2 = true;
                 if (num == 2) {
                     ConfirmDialog2 confirmDialog = new ConfirmDialog2(StringExtensions.Localize("1CA72C4E"), StringExtensions.Localize("ヒトへ反応するＡＩ心電図計測を選択なさいました。\r\nその場合、マウロゴの判定を選択する必要はありません。\n\nこのまま選択するとすべての項目が黒字になりますが、よろしいですか？"));
-                    confirmDialog.SetButtonTexts(StringExtensions.Localize("¥1:¥1_1¥1:1:1:1¥1"), StringExtensions.Localize("はい"));
+                    confirmDialog.SetButtonTexts(StringExtensions.Localize("はい"), StringExtensions.Localize("¥1:¥1_1¥1:1:1:1¥1"));
                     confirmDialog.Owner = Window.GetWindow(this);
                     confirmDialog.ShowDialog();
                     flag2 = confirmDialog.IsConfirmed;
@@ -446,7 +446,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize("収集端末")) {
+            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061138982))) {
                 ItemPickerDialog folderPicker = new ItemPickerDialog(loadingItem.Name);
                 folderPicker.Owner = Window.GetWindow(this);
                 string[] items5 = new string[2] { CallerCheck.GetText(1061114992), CallerCheck.GetText(1061120921) };
@@ -479,7 +479,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == CallerCheck.GetText(1061145480)) {
+            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061145480))) {
                 ItemPickerDialog languagePicker = new ItemPickerDialog(loadingItem.Name);
                 languagePicker.Owner = Window.GetWindow(this);
                 _ = service.GetCurrentUser().LanguageMode;
@@ -510,7 +510,7 @@ public sealed partial class SettingsPage : Page {
                 // The same language index is sent to both setters.
                 service.SetLanguageModeAsync(num2);
                 service.SetPageSpacingAsync(num2);
-                viewModel.GetAppItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), text);
+                viewModel.GetAppOptionItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), text);
                 // Refresh redraws rows whose Option text changed without a collection change.
                 settingsList.Items.Refresh();
                 returnKey = KeyNames.QuinaryKey;
@@ -524,7 +524,7 @@ public sealed partial class SettingsPage : Page {
                 MainApplication app = System.Windows.Application.Current as MainApplication;
                 // The first translation option is offered only when translation is enabled in the
                 // running application.
-                if (app.Core.IsTranslationEnabled) {
+                if (app.Core.Watching) {
                     string[] items7 = new string[3]
                     {
                         StringExtensions.Localize("5EF65CD2"),
@@ -561,17 +561,17 @@ public sealed partial class SettingsPage : Page {
                 service.SetLanguageAsync(text);
                 // Looked up by its localised name. If no row matches, only the service setting
                 // changes.
-                LoadingItem translationItem = viewModel.GetAppItems().FirstOrDefault(x => x.Name == StringExtensions.Localize("翻訳言語設定"));
+                NamedOption translationItem = viewModel.GetAppOptionItems().FirstOrDefault(x => x.Name == StringExtensions.Localize(CallerCheck.GetText(1061138445)));
                 if (translationItem != null) {
                     translationItem.Option = text;
                 }
 
                 settingsList.Items.Refresh();
-                app.Core.ApplyLanguage();
+                app.Core.ScheduleRefresh();
                 return;
             }
 
-            if (!(loadingItem.Name == StringExtensions.Localize("¥350F3¥D02F¥7D70¥28DB7BEE12F3"))) {
+            if (!(loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061135705)))) {
                 return;
             }
 
@@ -581,7 +581,7 @@ public sealed partial class SettingsPage : Page {
             // Both sizes are computed before the picker opens, so the labels show sizes from
             // before any clearing.
             string databaseSize = await FileSizeHelper.GetTotalSizeAsync(new string[] { AppPaths.GetEncodedDatabasePath() });
-            string cacheSize = await FileSizeHelper.GetTotalSizeAsync(viewModel.GetCacheFolders());
+            string cacheSize = await FileSizeHelper.GetTotalSizeAsync(viewModel.GetStoragePaths());
             string[] items9 = new string[2]
             {
                 StringExtensions.Localize(CallerCheck.GetText(1061134549)) + CallerCheck.GetText(1061120937) + databaseSize,
@@ -597,7 +597,7 @@ public sealed partial class SettingsPage : Page {
                     folders.Add(AppPaths.GetEncodedDatabasePath());
                 }
                 else if (cachePicker.GetSelectedName().Contains(StringExtensions.Localize(CallerCheck.GetText(1061134541)))) {
-                    folders.AddRange(viewModel.GetCacheFolders());
+                    folders.AddRange(viewModel.GetStoragePaths());
                 }
 
                 foreach (string folder in folders.ToArray()) {
@@ -606,7 +606,7 @@ public sealed partial class SettingsPage : Page {
 
                 // Runs only after the user chooses an entry, and follows the clearing so the sizes
                 // are refreshed.
-                viewModel.RefreshCacheInfo();
+                viewModel.UpdateStorageOptionAsync();
                 returnKey = KeyNames.QuinaryKey;
             }
         }
@@ -687,7 +687,7 @@ public sealed partial class SettingsPage : Page {
         FluentResults.Result result = await service.UpdatePictureAsync(token, encodedImage);
 
         if (result.IsSuccess) {
-            viewModel.Reload();
+            viewModel.RefreshUserProfile();
             returnKey = KeyNames.SenaryKey;
         }
     }
@@ -716,7 +716,7 @@ public sealed partial class SettingsPage : Page {
         string base64 = Convert.ToBase64String((byte[])new ImageConverter().ConvertTo(cropped, typeof(byte[])));
         // The MIME type comes from the file extension of the path the user picked, not from the
         // bytes just encoded.
-        string mimeType = System.Web.MimeMapping.GetMimeMapping(imagePath);
+        string mimeType = Registry.ClassesRoot.OpenSubKey(System.IO.Path.GetExtension(imagePath))?.GetValue("Content Type") as string;
         return string.Format(CallerCheck.GetText(1061120727), mimeType, base64);
     }
 

@@ -642,7 +642,7 @@ namespace App.Views
 
                 resendTimer.Stop();
 
-                resendTimer.Tick -= ExpiryTimer_Tick;
+                resendTimer.Tick -= ResendTimer_Tick;
 
                 resendTimer = null;
 
