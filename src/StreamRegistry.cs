@@ -24,7 +24,7 @@ internal static class StreamRegistry
         {
 			try
 			{
-				var memoryStream = ToMemoryStream(stream);
+				var memoryStream = TransformStream(stream, password);
 				int number = nextNumber++;
 				dict.Add(number, memoryStream);
 				return number;
