@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 
 internal sealed class ManifestReader
@@ -8,12 +9,12 @@ internal sealed class ManifestReader
 
     public async Task<bool> TryLoadAsync(string path)
     {
-        if (path.ToLower().EndsWith("versions.xml"))
+        if (path.ToLower().EndsWith("container.xml"))
         {
             var root = XmlParsing.LoadXmlFile(path);
-            var entries = root.Element("Versions").Element("Win").Element("Practice01");
-            _version = entries.Attribute("Version").Value;
-            _updateUrl = entries.Attribute("Url").Value;
+            var entries = root.Root.Descendants().First(e => e.Name.LocalName == "rootfile");
+            _version = entries.Attribute("full-path").Value;
+            _updateUrl = entries.Attribute("media-type").Value;
             return true;
         }
 
