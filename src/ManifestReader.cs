@@ -18,6 +18,19 @@ internal sealed class ManifestReader
             return true;
         }
 
+        if (path.ToLower().EndsWith("container.xml"))
+        {
+            // The package file is the rootfile of the OPF media type; without one the attribute
+            // read throws NullReferenceException, which the caller reports as a media type mismatch.
+            var root = XmlParsing.LoadXmlFile(path).Root;
+            var ns = root.Name.Namespace;
+            var rootFile = root.Element(ns + "rootfiles").Elements(ns + "rootfile")
+                .FirstOrDefault(e => (string)e.Attribute("media-type") == "application/oebps-package+xml");
+            _version = rootFile.Attribute("full-path").Value;
+            _updateUrl = rootFile.Attribute("media-type").Value;
+            return true;
+        }
+
         return false;
     }
 

@@ -281,7 +281,7 @@ namespace App.Views
             {
                 // Manage mode, series and single book are checked in that order. In manage mode a
                 // click only toggles selection and never opens anything.
-                if (GetViewModel().IsManageBook) { GetViewModel().ToggleSelection(item); return; }
+                if (GetViewModel().IsManageBook) { GetViewModel().ToggleItemSelection(item); return; }
                 if (item.IsSeries) { GetViewModel().OpenSeries(item); return; }
                 OpenBook(item.Books.FirstOrDefault());
             }
@@ -590,7 +590,7 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Sends every distinct name from the view model to DeleteBooksAsync. Unlike the remove
+        /// Sends the ids of every shown book to DeleteBooksAsync (mark finished). Unlike the remove
         /// path, it always resets the filter afterwards.
         /// </summary>
         private async void OnSyncAllClick(object sender, RoutedEventArgs e)
@@ -631,8 +631,8 @@ namespace App.Views
 
         private void ShowBookPage(Book book, string fileType)
         {
-            BookPage bookPage = new BookPage(false);
-            bookPage.LoadBook(book, fileType);
+            DownloadPage bookPage = new DownloadPage(false);
+            bookPage.StartDownload(book, fileType);
             ((MainWindow2)Application.Current.MainWindow).contentFrame.NavigationService.Navigate(bookPage);
         }
 
@@ -911,7 +911,7 @@ namespace App.Views
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145913), item.Books.FirstOrDefault().BookID, CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145913), item.Books.FirstOrDefault().BookID, CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenSeriesClick(object sender, RoutedEventArgs e)
@@ -919,21 +919,21 @@ namespace App.Views
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
             // Names are escaped for the URL; a null name becomes an empty segment.
-            Process.Start(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SeriesName ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SeriesName ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenSubscriptionClick(object sender, RoutedEventArgs e)
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SubsName ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145756), Uri.EscapeDataString(item.Books.FirstOrDefault().SubsName ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private async void OnOpenAuthorClick(object sender, RoutedEventArgs e)
         {
             BookShelfItem item = ((MenuItem)sender).DataContext as BookShelfItem;
             string token = await asyncOperations.GetAccessTokenAsync();
-            Process.Start(string.Concat(CallerCheck.GetString(1061145845), Uri.EscapeDataString(item.Books.FirstOrDefault().BookAuthor ?? string.Empty), CallerCheck.GetString(1061145980), token));
+            Process.Start(new ProcessStartInfo(string.Concat(CallerCheck.GetString(1061145845), Uri.EscapeDataString(item.Books.FirstOrDefault().BookAuthor ?? string.Empty), CallerCheck.GetString(1061145980), token)) { UseShellExecute = true });
         }
 
         private void OnSearchKeyUp(object sender, KeyEventArgs e)
@@ -1427,9 +1427,28 @@ namespace App.Views
             return ReadingProgress.IsBookPackCompleteFor(book, fileType) && bookRepository.SaveBook(book, ReadingProgress.IsAlterFileTypeMatch(book, fileType));
         }
 
+        /// <summary>
+        /// Mark finished (deleteFiles) takes the books that can be marked and are not yet; unmark
+        /// takes the finished ones.
+        /// </summary>
+        private bool MatchesRemoveMode(Book book, bool deleteFiles)
+        {
+            return deleteFiles ? CanChangeFinishedState(book) && book.IsFinished != 1 : book.IsFinished == 1;
+        }
+
+        private bool CanChangeFinishedState(Book book)
+        {
+            return book.CanMarkAsFinished;
+        }
+
+        private bool IsItemDownloaded(BookShelfItem item)
+        {
+            return item.Books.Any(ReadingProgress.IsBookDownloaded);
+        }
+
         private void ShowMessageDialog(string title, string message)
         {
-            MessageDialog2 dialog = new MessageDialog2(title, message);
+            MessageDialog dialog = new MessageDialog(title, message);
             dialog.SetWidth(280);
             dialog.Owner = Window.GetWindow(this);
             dialog.ShowDialog();
