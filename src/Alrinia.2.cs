@@ -450,7 +450,7 @@ internal sealed class NotificationStatusService : WebServiceClient, INotificatio
 
     public async System.Threading.Tasks.Task<valtara.DataAccess.WebService.ServerResponse<valtara.DataAccess.WebService.NotificationAPI.Response.UserGetNotificationStatusResponse>> GetNotificationStatus(valtara.DataAccess.WebService.NotificationAPI.Request.UserGetNotificationStatusRequest request)
     {
-        return await lrd<valtara.DataAccess.WebService.NotificationAPI.Response.UserGetNotificationStatusResponse>(CallerCheck.anw(1061158344), request);
+        return await SendGetRequest<valtara.DataAccess.WebService.NotificationAPI.Response.UserGetNotificationStatusResponse>(CallerCheck.anw(1061158344), request);
     }
 }
 public sealed class FileSizeHelper

@@ -280,11 +280,11 @@ internal sealed class FitModeConverter
 
     public static FitMode ParseFitMode(string value)
     {
-        if (value == StringExtensions.evu(FitMode.fit_auto.ToString()))
+        if (value == StringExtensions.Translate(FitMode.fit_auto.ToString()))
         {
             return FitMode.fit_auto;
         }
-        if (value != StringExtensions.evu(FitMode.fit_height.ToString()))
+        if (value != StringExtensions.Translate(FitMode.fit_height.ToString()))
         {
             return FitMode.fit_width;
         }
@@ -813,7 +813,7 @@ internal sealed class UserCreationService
     {
         try
         {
-            ServerResponse<object> serverResponse = await this.userService.RegisterUserWithVerify(request);
+            ServerResponse<object> serverResponse = await this.userService.CreateUserWithVerify(request);
             if (serverResponse.Status.success)
             {
                 return Result.Ok<object>(serverResponse.Data);

@@ -34,7 +34,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
     ObservableCollection<BookItemViewModel> _subBookList;
 
-    string _resultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
+    string _resultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
 
     EmptyGridModel _emptyModel;
 
@@ -127,7 +127,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     {
         _cloudList = new ObservableCollection<BookItemViewModel>();
         _subBookList = new ObservableCollection<BookItemViewModel>();
-        SortBookByTitle = StringExtensions.GetResource(_cloudService.GetSortOrder());
+        SortBookByTitle = StringExtensions.Translate(_cloudService.GetSortOrder());
     }
 
     int CountListedBooks()
@@ -156,7 +156,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     {
         int no = PageNo;
 
-        FluentResults.Result<CloudResult> res = await _cloudService.GetBooksAsync(no, searchText);
+        FluentResults.Result<CloudResult> res = await _cloudService.SearchAsync(no, searchText);
 
         SetLoading(false);
 
@@ -172,25 +172,25 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
             }
             else if (_Failure.Message == "D7")
             {
-                ResultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
+                ResultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
 
                 if (string.IsNullOrEmpty(searchText))
                 {
-                    EmptyModel = new EmptyGridModel((StringExtensions.GetResource(Lang.No_book_title)), StringExtensions.GetResource(Lang.Search_no_book_found), FontType.NoBook);
+                    EmptyModel = new EmptyGridModel((StringExtensions.Translate(Lang.No_book_title)), StringExtensions.Translate(Lang.Search_no_book_found), FontType.NoBook);
                 }
                 else
                 {
-                    EmptyModel = new EmptyGridModel(StringExtensions.GetResource(Lang.No_result_title), StringExtensions.GetResource((Lang.No_result_message)), FontType.Warning);
+                    EmptyModel = new EmptyGridModel(StringExtensions.Translate(Lang.No_result_title), StringExtensions.Translate((Lang.No_result_message)), FontType.Warning);
                 }
 
             }
             else if (!ConnectionChecker.IsConnected())
             {
-                EmptyModel = new EmptyGridModel(StringExtensions.GetResource((Lang.No_connection)), StringExtensions.GetResource((string.Empty)), FontType.Warning);
+                EmptyModel = new EmptyGridModel(StringExtensions.Translate((Lang.No_connection)), StringExtensions.Translate((string.Empty)), FontType.Warning);
             }
             else
             {
-                EmptyModel = new EmptyGridModel(StringExtensions.GetResource((Lang.Error_title)), _Failure.Message, FontType.Warning);
+                EmptyModel = new EmptyGridModel(StringExtensions.Translate((Lang.Error_title)), _Failure.Message, FontType.Warning);
             }
         }
         else
@@ -199,11 +199,11 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
             {
                 if (string.IsNullOrEmpty(searchText))
                 {
-                    ResultSearch = string.Format(Lang.All_0_count_1, StringExtensions.GetResource(UStr.office()), res.Value.TotalBookCount);
+                    ResultSearch = string.Format(Lang.All_0_count_1, StringExtensions.Translate(UStr.office()), res.Value.TotalBookCount);
                 }
                 else
                 {
-                    ResultSearch = string.Format(Lang.All_0_results_1, StringExtensions.GetResource(Lang.Search_8__), searchText, res.Value.TotalBookCount);
+                    ResultSearch = string.Format(Lang.All_0_results_1, StringExtensions.Translate(Lang.Search_8__), searchText, res.Value.TotalBookCount);
                 }
 
                 foreach (TitleList item in res.Value.TitleList)
@@ -273,7 +273,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         {
             int nextPage = PageNo + 1;
 
-            FluentResults.Result<CloudResult> res = await _cloudService.GetBooksAsync(nextPage, searchTextx);
+            FluentResults.Result<CloudResult> res = await _cloudService.SearchAsync(nextPage, searchTextx);
 
             if (res.IsSuccess)
             {
@@ -366,13 +366,13 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
         if (bookIDs.Count > 0)
         {
-            FluentResults.Result res = await _cloudService.RefreshBooksAsync(bookIDs.ToArray());
+            FluentResults.Result res = await _cloudService.RemoveAsync(bookIDs.ToArray());
 
             if (res.IsSuccess)
             {
                 CloudList.Clear();
 
-                ResultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
+                ResultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
 
                 PageNo = 1;
 
@@ -409,13 +409,13 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
             if (bookIDs.Count > 0)
             {
-                FluentResults.Result res = await _cloudService.RefreshBooksAsync(bookIDs.ToArray());
+                FluentResults.Result res = await _cloudService.RemoveAsync(bookIDs.ToArray());
 
                 if (res.IsSuccess)
                 {
                     CloudList.Clear();
 
-                    ResultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
+                    ResultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
 
                     PageNo = 1;
 
@@ -429,12 +429,12 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
     {
         if (CloudList.Count == 0)
         {
-            ResultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
-            EmptyModel = new EmptyGridModel(StringExtensions.GetResource(Lang.No_book_title), StringExtensions.GetResource(Lang.Search_no_book_found), FontType.NoBook);
+            ResultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
+            EmptyModel = new EmptyGridModel(StringExtensions.Translate(Lang.No_book_title), StringExtensions.Translate(Lang.Search_no_book_found), FontType.NoBook);
             return;
         }
 
-        ResultSearch = string.Format(Lang.All_0_count_1, StringExtensions.GetResource(UStr.office()), TotalBookCount);
+        ResultSearch = string.Format(Lang.All_0_count_1, StringExtensions.Translate(UStr.office()), TotalBookCount);
     }
 
     public async void ClearAndReloadAsync()
@@ -443,13 +443,13 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
         List<int> bookIDs = new List<int>();
 
-        FluentResults.Result res = await _cloudService.SyncBooksAsync(-1, bookIDs.ToArray());
+        FluentResults.Result res = await _cloudService.ArchiveAsync(-1, bookIDs.ToArray());
 
         if (res.IsSuccess)
         {
             _bookRepository.ResetBooks(true);
 
-            ResultSearch = string.Format("All {0}", StringExtensions.GetResource(UStr.office()));
+            ResultSearch = string.Format("All {0}", StringExtensions.Translate(UStr.office()));
 
             CloudList.Clear();
 
@@ -481,7 +481,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         {
             string order = sortType;
             _settings.SaveSortOrder(order);
-            SortBookByTitle = StringExtensions.GetResource(order);
+            SortBookByTitle = StringExtensions.Translate(order);
         }
     }
 

@@ -247,9 +247,9 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		}
 	}
 
-	public string MarkAllActionText => StringExtensions.evu(CallerCheck.anw(1061100625));
+	public string MarkAllActionText => StringExtensions.Translate(CallerCheck.anw(1061100625));
 
-	public string SeeLikelyLinkText => StringExtensions.evu(CallerCheck.anw(1061100669));
+	public string SeeLikelyLinkText => StringExtensions.Translate(CallerCheck.anw(1061100669));
 
 	public bool IsFilterActive
 	{
@@ -406,7 +406,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		}
 	}
 
-	public string SearchPlaceHolderText => StringExtensions.evu(CallerCheck.anw(1061141574));
+	public string SearchPlaceHolderText => StringExtensions.Translate(CallerCheck.anw(1061141574));
 
 	public System.Windows.Input.ICommand SearchCommand
 	{
@@ -483,17 +483,17 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	private void InitializeSettings()
 	{
 		SetFilterKey(ConfigTexts.ConfigText01);
-		if (!string.IsNullOrEmpty(asyncOperations.__nbe2bc90c911b2f106699eb4e().SortBookBy))
+		if (!string.IsNullOrEmpty(asyncOperations.GetCurrentUser().SortBookBy))
 		{
-			SetSortKey(asyncOperations.__nbe2bc90c911b2f106699eb4e().SortBookBy);
+			SetSortKey(asyncOperations.GetCurrentUser().SortBookBy);
 		}
 		else
 		{
 			SetSortKey(DisplayStrings.CaptionKey);
 		}
-		if (!string.IsNullOrEmpty(asyncOperations.__nbe2bc90c911b2f106699eb4e().ShelfMode))
+		if (!string.IsNullOrEmpty(asyncOperations.GetCurrentUser().ShelfMode))
 		{
-			SetShelfMode(asyncOperations.__nbe2bc90c911b2f106699eb4e().ShelfMode);
+			SetShelfMode(asyncOperations.GetCurrentUser().ShelfMode);
 		}
 		else
 		{
@@ -629,11 +629,11 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			{
 				continue;
 			}
-			if (asyncOperations.__nbe2bc90c911b2f106699eb4e().SortSeriesBy == CallerCheck.anw(1061143256))
+			if (asyncOperations.GetCurrentUser().SortSeriesBy == CallerCheck.anw(1061143256))
 			{
 				item.Books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderByDescending((valtara.Business.MyBook.Model.Book b) => b.SeriesIssueID));
 			}
-			else if (asyncOperations.__nbe2bc90c911b2f106699eb4e().SortSeriesBy == CallerCheck.anw(1061143208))
+			else if (asyncOperations.GetCurrentUser().SortSeriesBy == CallerCheck.anw(1061143208))
 			{
 				item.Books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderBy((valtara.Business.MyBook.Model.Book b) => b.SeriesIssueID));
 			}
@@ -761,8 +761,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		if (!string.IsNullOrEmpty(key))
 		{
 			sortKey = key;
-			asyncOperations.__nbe2bc90c911b2f106699eb4e(sortKey);
-			SortBookByTitle = StringExtensions.evu(sortKey);
+			asyncOperations.SubmitAsync(sortKey);
+			SortBookByTitle = StringExtensions.Translate(sortKey);
 		}
 	}
 
@@ -772,7 +772,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			ShelfMode = mode;
 			asyncOperations.SetThemeNameAsync(ShelfMode);
-			ShelfModeTitle = StringExtensions.evu(ShelfMode);
+			ShelfModeTitle = StringExtensions.Translate(ShelfMode);
 		}
 	}
 
@@ -783,7 +783,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	private void SetFilterKey(string key)
 	{
 		ActiveFilterKey = (string.IsNullOrEmpty(key) ? ActiveFilterKey : key);
-		FilterDisplayName = StringExtensions.evu(ActiveFilterKey);
+		FilterDisplayName = StringExtensions.Translate(ActiveFilterKey);
 		UpdateFilterActive();
 	}
 
@@ -931,7 +931,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			IsLikelyFinishedBanner = true;
 			IsMarkFinishedBannerVisible = ShownCount > 0;
-			MarkFinishedBannerText = string.Format(StringExtensions.evu(CallerCheck.anw(1061098317)), ShownCount);
+			MarkFinishedBannerText = string.Format(StringExtensions.Translate(CallerCheck.anw(1061098317)), ShownCount);
 			return;
 		}
 		if (ActiveFilterKey.Equals(ConfigTexts.ConfigText13))
@@ -939,7 +939,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			IsLikelyFinishedBanner = false;
 			bool flag = Items != null && Items.Any((BookShelfItem b) => b.IsLikelyFinished);
 			IsMarkFinishedBannerVisible = flag;
-			MarkFinishedBannerText = string.Format(StringExtensions.evu(CallerCheck.anw(1061098346)), ShownCount);
+			MarkFinishedBannerText = string.Format(StringExtensions.Translate(CallerCheck.anw(1061098346)), ShownCount);
 		}
 		else
 		{
@@ -972,16 +972,16 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			{
 				if (ActiveFilterKey.Equals(ConfigTexts.ConfigText01))
 				{
-					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(CallerCheck.anw(1061137541)), ShownCount);
+					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(CallerCheck.anw(1061137541)), ShownCount);
 				}
 				else
 				{
-					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(ActiveFilterKey), ShownCount);
+					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(ActiveFilterKey), ShownCount);
 				}
 			}
 			else
 			{
-				TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(CallerCheck.anw(1061141611)), ShownCount);
+				TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(CallerCheck.anw(1061141611)), ShownCount);
 			}
 		}
 		else
@@ -1072,7 +1072,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 
 	private void UpdateSelectedAllTitle()
 	{
-		SelectedAllTitle = ((!isAllSelected) ? StringExtensions.evu(CallerCheck.anw(1061139335)) : StringExtensions.evu(CallerCheck.anw(1061135137)));
+		SelectedAllTitle = ((!isAllSelected) ? StringExtensions.Translate(CallerCheck.anw(1061139335)) : StringExtensions.Translate(CallerCheck.anw(1061135137)));
 	}
 
 	/// <summary>
@@ -1197,11 +1197,11 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			if (CurrentCollectionID == CallerCheck.anw(1061127153))
 			{
-				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.evu(CallerCheck.anw(1061139517)), StringExtensions.evu(CallerCheck.anw(1061139947)), CallerCheck.anw(1061098151));
+				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.Translate(CallerCheck.anw(1061139517)), StringExtensions.Translate(CallerCheck.anw(1061139947)), CallerCheck.anw(1061098151));
 			}
 			else
 			{
-				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.evu(CallerCheck.anw(1061139485)), StringExtensions.evu(CallerCheck.anw(1061139889)), CallerCheck.anw(1061098151));
+				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.Translate(CallerCheck.anw(1061139485)), StringExtensions.Translate(CallerCheck.anw(1061139889)), CallerCheck.anw(1061098151));
 			}
 		}
 		else

@@ -144,12 +144,12 @@ internal sealed class BookStoreViewModel : NotifyingModel
 
     public void LoadUserInfo()
     {
-        Username = userManager.GetLocalUserInfo().UserName;
+        Username = userManager.GetCurrentUser().UserName;
         var thumbUrlQueryKey = Clock.GetThumbQueryKey();
         var thumbUrlQueryValue = ReadOnlyContainer.GetReadOnly().CodeTableReadOnly.THUMB_NORMAL_SIZE_QUERY_VALUE;
         // Picture path is the page folder plus the user ID plus a query string built from the
         // thumb key and size value.
-        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetLocalUserInfo().UserID, string.Format(HTML_CONSTANTS.QUESTION_CHARACTER_STRING_FORMAT, thumbUrlQueryKey, thumbUrlQueryValue));
+        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetCurrentUser().UserID, string.Format(HTML_CONSTANTS.QUESTION_CHARACTER_STRING_FORMAT, thumbUrlQueryKey, thumbUrlQueryValue));
     }
 
     public bool SelectMenuItem(FilterGroupItem selectedTarget)

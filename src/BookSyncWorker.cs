@@ -145,7 +145,7 @@ sealed class BookSyncWorker
     {
         // The loop stops on cancellation, on the operations host becoming unavailable, or on an
         // empty queue. Items still queued are dropped, not retried.
-        while (!cancellationToken.IsCancellationRequested && _operations.IsAvailable()
+        while (!cancellationToken.IsCancellationRequested && _operations.IsReady()
                && queue.TryDequeue(out var item))
         {
             // An existing file counts as done. It is still reported to the view if it was written

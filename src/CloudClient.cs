@@ -12,31 +12,31 @@ internal sealed class CloudClient : ICloudService
         InitializeOperations(ref _operations);
     }
 
-    public Task<Result<CloudResult>> SyncFromCloudAsync(int cloudId, string cloudKey)
+    public Task<Result<CloudResult>> SearchAsync(int cloudId, string cloudKey)
     {
         var args = new object[] { this, cloudId, cloudKey };
         return (Task<Result<CloudResult>>)EmbeddedResourceLoader.AcquireHandle().Invoke(EmbeddedResourceLoader.GetResourceStream(), "1ng\\=V51#(", args);
     }
 
-    public Task<Result> SyncToCloudAsync(int requestId, int[] ids)
+    public Task<Result> ArchiveAsync(int requestId, int[] ids)
     {
         var args = new object[] { this, requestId, ids };
         return (Task<Result>)EmbeddedResourceLoader.AcquireHandle().Invoke(EmbeddedResourceLoader.GetResourceStream(), "TqS6UV51#/", args);
     }
 
-    public Task<Result> SyncToCloudAsync(int[] ids)
+    public Task<Result> RemoveAsync(int[] ids)
     {
         var args = new object[] { this, ids };
         return (Task<Result>)EmbeddedResourceLoader.AcquireHandle().Invoke(EmbeddedResourceLoader.GetResourceStream(), "#c\"/hV51#8", args);
     }
 
-    public void StopSyncToCloud(string path)
+    public void SetSortOrder(string path)
     {
         var args = new object[] { this, path };
         EmbeddedResourceLoader.AcquireHandle().Run(EmbeddedResourceLoader.GetResourceStream(), "]VD6rV51\"Z", args);
     }
 
-    public string GetClientId()
+    public string GetSortOrder()
     {
         var args = new object[] { this };
         return (string)EmbeddedResourceLoader.AcquireHandle().Invoke(EmbeddedResourceLoader.GetResourceStream(), "(8IY!V51\"Z", args);

@@ -27,7 +27,7 @@ internal sealed class CollectionSyncService
     {
         try
         {
-            var res = await _collectionService.SyncAll(req);
+            var res = await _collectionService.SyncMyCollection(req);
 
             if (res.Status.success)
             {

@@ -15,14 +15,14 @@ internal sealed class ConsentService : WebServiceClient, IConsentService {
 	public ConsentService(string callerTypeName) : base(callerTypeName) { }
 
 	public async Task<ServerResponse<UserGetRegisterAgreementDescriptionResponse>> GetRegisterAgreementDescription(UserGetRegisterAgreementDescriptionRequest request) {
-        return await this.client.GetRegisterAgreementDescription(request);
+        return await SendGetRequest<UserGetRegisterAgreementDescriptionResponse>(StringResources.Api_Request_UserGetRegisterAgreementDescription, request);
     }
 
     public async Task<ServerResponse<ConsentModel>> GetConsent(UserGetConsentRequest request) {
-        return await this.client.GetConsent(request);
+        return await SendGetRequest<ConsentModel>(StringResources.Api_Request_UserGetConsent, request);
     }
 
     public async Task<ServerResponse<object>> SetConsent(UserSetConsentRequest request) {
-        return await this.client.SetConsent(request);
+        return await SendGetRequest<object>(StringResources.Api_Request_UserSetConsent, request);
     }
 }

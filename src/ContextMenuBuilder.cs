@@ -26,7 +26,7 @@ sealed class ContextMenuBuilder
 
         // Header
         menuItem = new MenuItem();
-        menuItem.Header = StringExtensions.Tr("129%%%25RkYq");
+        menuItem.Header = StringExtensions.Translate("129%%%25RkYq");
         // The header is disabled so it shows as a title and never raises the click handler.
         menuItem.IsEnabled = false;
 

@@ -57,7 +57,6 @@ internal interface ICryptoOperations
 
 internal interface IAsyncOperations
 {
-    Task SetFontSizeAsync(int size);
     Task SetLineSpacingAsync(int spacing);
     Task SetMarginAsync(int margin);
     Task SetNightModeAsync(bool enabled);
@@ -66,10 +65,6 @@ internal interface IAsyncOperations
     Task SetVolumeAsync(int volume);
     Task SetFontNameAsync(string fontName);
     Task SetThemeNameAsync(string themeName);
-    /// <summary>
-    /// Has int and string overloads, so a call with a literal picks its overload by argument type.
-    /// </summary>
-    Task SetCustomValueAsync(int value);
     Task SetPageIndexAsync(int pageIndex);
     Task SetAutoScrollAsync(bool enabled);
     Task SetFitModeAsync(FitMode fitMode);
@@ -77,36 +72,42 @@ internal interface IAsyncOperations
     Task SetLanguageAsync(string language);
     Task SetCoverImageAsync(string coverImage);
     Task SetLastPageAsync(int page);
-    Task SetCustomValueAsync(string value);
-    Task SetAuthorAsync(string author);
     Task SetRotationAsync(int rotation);
-    /// <summary>
-    /// Takes both ends of the range in one call, so they are set together.
-    /// </summary>
-    Task SetPageRangeAsync(int startPage, int endPage);
-    Task SetTitleAsync(string title);
     Task SetFullScreenAsync(bool enabled);
-    Task<FluentResults.Result> SaveBookmarkAsync(string bookId, string page, string title, string createdAt);
-    /// <summary>
-    /// Every field is passed positionally, and many adjacent parameters are strings, so argument
-    /// order must match exactly.
-    /// </summary>
-    Task<FluentResults.Result> SaveBookDetailsAsync(string bookId, string title, string author, string publisher, int pageCount, string coverUrl, string category, string language, string isbn, string format, string fileName, string filePath, string version, string description, int status, string updatedAt);
-    Task<FluentResults.Result> SaveNoteAsync(string bookId, string noteId, string text, string createdAt, int page, string color);
-    /// <summary>
-    /// startOffset and endOffset are not next to each other in this signature; check positions
-    /// carefully when calling.
-    /// </summary>
-    Task<FluentResults.Result> SaveHighlightAsync(string bookId, string highlightId, string text, string note, string color, int page, string startPosition, string endPosition, int startOffset, string chapter, string createdAt, int endOffset, string updatedAt, string style, int status);
-    Task<FluentResults.Result> SaveSettingsAsync(string userId, string fontName, string fontSize, string theme, string lineSpacing, string margin, string fitMode, string readMode, string language, bool syncEnabled);
-    Task SetSyncEnabledAsync(bool enabled);
     Task SetFlagsAsync(bool first, bool second, bool third);
     /// <summary>
     /// Callers can check this before sending settings.
     /// </summary>
     bool IsReady();
-    Task SetSourceAsync(string source);
     Task<FluentResults.Result> SetOptionAsync(string key, string value);
+    valtara.Business.User.Model.UserModel GetCurrentUser();
+    string GetAccessToken();
+    Task<string> GetAccessTokenAsync();
+    Task SetAccessTokenAsync(string token);
+    Task LoadAsync();
+    Task<FluentResults.Result> ClearSessionAsync();
+    Task<FluentResults.Result> SignInAsync(string username, string password);
+    Task<FluentResults.Result> SignInWithSessionAsync(string sessionToken);
+    Task<FluentResults.Result> SignInWithTempTokenAsync(string tempToken);
+    Task<FluentResults.Result> LoginWithTokenAsync(string token);
+    Task<FluentResults.Result> CompleteSignInAsync(string token, string code);
+    Task<FluentResults.Result<string>> GetSessionTokenAsync(string token);
+    Task<FluentResults.Result> RefreshUserAsync(string token, string password);
+    Task<FluentResults.Result> UpdateProfileAsync(string token, string password, string passcode, string facebookToken, string lineAccessToken, string idToken, string code, string googleToken);
+    Task<FluentResults.Result> UpdatePictureAsync(string token, string imageBase64);
+    Task<FluentResults.Result<string>> EnableTwoFactorAsync(string token, string passcode);
+    Task<FluentResults.Result<string>> VerifyTwoFactorAsync(string tempToken, string passcode);
+    Task<FluentResults.Result<string>> ResendPasscodeAsync(string tempToken, string token);
+    Task SetLanguageModeAsync(int languageMode);
+    Task SetMaxFileSizeAsync(string sortSeriesBy);
+    Task SetOptionFlagAsync(int anonymousReview);
+    Task SetFontFamilyAsync(string fontFamily);
+    Task SubmitAsync(string sortBookBy);
+    Task SaveSortOrder(string sortMyCloud);
+    bool IsNewsFeedEnabled();
+    string GetMacAddress();
+    Task<string> GetFeedbackUrlAsync();
+    Task<string> GetDefaultNewsUrlAsync();
 }
 
 public delegate void MessageHandler(string message);
@@ -122,6 +123,10 @@ internal interface IEventSubscriber
     void AddChanged(EventHandler handler);
     void RemoveChanged(EventHandler handler);
     Task NotifyAsync(bool force);
+    Task RefreshIfDueAsync();
+    UrlBuilder GetActiveBubble();
+    Task<string> GetTargetUrlAsync();
+    Task CloseBubbleAsync();
 }
 
 internal interface IEventSource

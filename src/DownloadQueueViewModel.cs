@@ -20,17 +20,17 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	private readonly List<string> _pendingBookIds = new();
 	private readonly Dictionary<string, DownloadItemViewModel> _itemCache = new();
 	private readonly ObservableCollection<DownloadItemViewModel> _items = new();
-	private readonly string _pauseButtonLabel = StringExtensions.evu("PauseButtonLabel");
-	private readonly string _resumeButtonLabel = StringExtensions.evu("ResumeButtonLabel");
-	private readonly string _moreMenuToolTip = StringExtensions.evu("MoreMenuToolTip");
-	private readonly string _pausedTitle = StringExtensions.evu("PausedTitle");
-	private readonly string _pausedDescription = StringExtensions.evu("PausedDescription");
-	private readonly string _noInternetLabel = StringExtensions.evu("NoInternetLabel");
-	private readonly string _emptyTitle = StringExtensions.evu("EmptyTitle");
-	private readonly string _emptyDescriptionFirst = StringExtensions.evu("EmptyDescriptionFirst");
-	private readonly string _emptyDescriptionSecond = StringExtensions.evu("EmptyDescriptionSecond");
-	private readonly string _reorderToolTip = StringExtensions.evu("ReorderToolTip");
-	private string _title = StringExtensions.evu("DownloadQueue");
+	private readonly string _pauseButtonLabel = StringExtensions.Translate("PauseButtonLabel");
+	private readonly string _resumeButtonLabel = StringExtensions.Translate("ResumeButtonLabel");
+	private readonly string _moreMenuToolTip = StringExtensions.Translate("MoreMenuToolTip");
+	private readonly string _pausedTitle = StringExtensions.Translate("PausedTitle");
+	private readonly string _pausedDescription = StringExtensions.Translate("PausedDescription");
+	private readonly string _noInternetLabel = StringExtensions.Translate("NoInternetLabel");
+	private readonly string _emptyTitle = StringExtensions.Translate("EmptyTitle");
+	private readonly string _emptyDescriptionFirst = StringExtensions.Translate("EmptyDescriptionFirst");
+	private readonly string _emptyDescriptionSecond = StringExtensions.Translate("EmptyDescriptionSecond");
+	private readonly string _reorderToolTip = StringExtensions.Translate("ReorderToolTip");
+	private string _title = StringExtensions.Translate("DownloadQueue");
 
 	public DownloadQueueViewModel()
 	{
@@ -265,7 +265,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 		IsEmpty = items.Count == 0;
 		IsPaused = _service.IsPaused();
 		// The title shows the unfinished count only when it is above zero, e.g. "(3)".
-		Title = StringExtensions.evu("DownloadQueue") + (UnfinishedCount > 0 ? string.Format(" ({0})", UnfinishedCount) : string.Empty);
+		Title = StringExtensions.Translate("DownloadQueue") + (UnfinishedCount > 0 ? string.Format(" ({0})", UnfinishedCount) : string.Empty);
 	}
 
 	public void PauseAll()
@@ -291,7 +291,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 		if (book == null)
 			return;
 
-		var path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.__nbe2bc90c911b2f106699eb4e().UserName + @"\";
+		var path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.GetCurrentUser().UserName + @"\";
 		IEventSource task;
 		if (item.IsEpub)
 			task = new BookArchiveHandler(book.BookID, _booksDataProvider, path);

@@ -65,7 +65,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     /// This instance initializer reads the static settingsStore, which is set before any instance
     /// is created.
     /// </summary>
-    private ReadingTheme currentTheme = ThemeHelper.ParseThemeInvariant(settingsStore.__nbe2bc90c911b2f106699eb4e().ColorMode);
+    private ReadingTheme currentTheme = ThemeHelper.ParseThemeInvariant(settingsStore.GetCurrentUser().ColorMode);
 
     private PageDirection currentReadMode;
 
@@ -339,7 +339,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
     }
 
-    public string ThemeDisplay => StringExtensions.evu(CurrentTheme.ToString());
+    public string ThemeDisplay => StringExtensions.Translate(CurrentTheme.ToString());
 
     public string ThemeImage => $"pack://application:,,,/UI;component/Page/Epub/Image/Theme/Theme_{CurrentTheme}.png";
 
@@ -401,9 +401,9 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             if (CurrentReadMode != PageDirection.Vertical)
             {
-                return StringExtensions.evu("ReaderMenu_ReadModeHorizontal");
+                return StringExtensions.Translate("ReaderMenu_ReadModeHorizontal");
             }
-            return StringExtensions.evu("ReaderMenu_ReadModeVertical");
+            return StringExtensions.Translate("ReaderMenu_ReadModeVertical");
         }
     }
 
@@ -415,9 +415,9 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             if (!FullScreenMode)
             {
-                return StringExtensions.evu("ReaderMenu_FullScreenOn");
+                return StringExtensions.Translate("ReaderMenu_FullScreenOn");
             }
-            return StringExtensions.evu("ReaderMenu_FullScreenOff");
+            return StringExtensions.Translate("ReaderMenu_FullScreenOff");
         }
     }
 
@@ -433,15 +433,15 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
     }
 
-    public string ReviewText => StringExtensions.evu("ReaderMenu_Review");
+    public string ReviewText => StringExtensions.Translate("ReaderMenu_Review");
 
-    public string BookmarkText => StringExtensions.evu("ReaderMenu_Bookmark");
+    public string BookmarkText => StringExtensions.Translate("ReaderMenu_Bookmark");
 
-    public string ShareText => StringExtensions.evu("ReaderMenu_Share");
+    public string ShareText => StringExtensions.Translate("ReaderMenu_Share");
 
-    public string TOCDisplay => StringExtensions.evu("PageEReader_StackMenuPanel_TitleMenuText_TOC");
+    public string TOCDisplay => StringExtensions.Translate("PageEReader_StackMenuPanel_TitleMenuText_TOC");
 
-    public string TOCHeaderName => StringExtensions.evu("PageEReader_StackMenuPanel_TitleTextTOC");
+    public string TOCHeaderName => StringExtensions.Translate("PageEReader_StackMenuPanel_TitleTextTOC");
 
     public bool isVisibleReview => true;
 
@@ -517,7 +517,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
     }
 
-    public bool isOriginalFontActive => HasOriginalFont && settingsStore.__nbe2bc90c911b2f106699eb4e().EnableOriginalFont;
+    public bool isOriginalFontActive => HasOriginalFont && settingsStore.GetCurrentUser().EnableOriginalFont;
 
     public void BindPage(ViewerOptions options, IBookView view)
     {
@@ -531,22 +531,22 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     public void LoadSettings()
     {
-        CurrentFont = settingsStore.__nbe2bc90c911b2f106699eb4e().FontFamily ?? "Batang";
+        CurrentFont = settingsStore.GetCurrentUser().FontFamily ?? "Batang";
         // "BrowserFont" needs a custom font file; without one the reader falls back to Batang.
         if (CurrentFont == "BrowserFont" && DocumentHelper.GetLatestCollectionFile().IsEmpty())
         {
             CurrentFont = "Batang";
         }
-        CurrentTheme = ThemeHelper.ParseThemeInvariant(settingsStore.__nbe2bc90c911b2f106699eb4e().ColorMode);
-        FontSize = DocumentHelper.GetStatusName(settingsStore.__nbe2bc90c911b2f106699eb4e().FontSize);
+        CurrentTheme = ThemeHelper.ParseThemeInvariant(settingsStore.GetCurrentUser().ColorMode);
+        FontSize = DocumentHelper.GetStatusName(settingsStore.GetCurrentUser().FontSize);
         // Only the value 1 means vertical scrolling; any other value gives horizontal pages.
-        CurrentReadMode = ((settingsStore.__nbe2bc90c911b2f106699eb4e().IsVerticalScroll != 1) ? PageDirection.Horizontal : PageDirection.Vertical);
-        FullScreenMode = settingsStore.__nbe2bc90c911b2f106699eb4e().isFullScreenMode == 1;
-        EnableReaderTransition = settingsStore.__nbe2bc90c911b2f106699eb4e().EnableReaderTransition == 1;
-        EnableOriginalFont = settingsStore.__nbe2bc90c911b2f106699eb4e().EnableOriginalFont;
+        CurrentReadMode = ((settingsStore.GetCurrentUser().IsVerticalScroll != 1) ? PageDirection.Horizontal : PageDirection.Vertical);
+        FullScreenMode = settingsStore.GetCurrentUser().isFullScreenMode == 1;
+        EnableReaderTransition = settingsStore.GetCurrentUser().EnableReaderTransition == 1;
+        EnableOriginalFont = settingsStore.GetCurrentUser().EnableOriginalFont;
         // The backing field is set directly, which avoids writing the setting back to the store
         // during loading.
-        doublePageMode = settingsStore.__nbe2bc90c911b2f106699eb4e().DoublePageMode == 1;
+        doublePageMode = settingsStore.GetCurrentUser().DoublePageMode == 1;
     }
 
     private void DetectWindowsVersion()
@@ -564,7 +564,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private string GetFallbackFontFamily()
     {
-        string text = settingsStore.__nbe2bc90c911b2f106699eb4e().FontFamily ?? "Batang";
+        string text = settingsStore.GetCurrentUser().FontFamily ?? "Batang";
         // These fonts are replaced by Batang; every other stored family is returned as-is.
         if (text == "Malgun Gothic" || text == "Arial" || text == "Times New Roman" || text == "Segoe UI" || text == "Georgia")
         {
@@ -586,7 +586,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         DirectoryInfo sourceDirectory = new DirectoryInfo(originResourceFolderPath);
         DirectoryInfo targetDirectory = new DirectoryInfo(Path.GetDirectoryName(fileFullpath) + "\\EbookOrigin");
         AppUtilities.CopyDirectory(sourceDirectory, targetDirectory);
-        string userId = settingsStore.__nbe2bc90c911b2f106699eb4e().UserID;
+        string userId = settingsStore.GetCurrentUser().UserID;
         string text = Path.Combine(AppPaths.GetAppRoot(), "CustomStyle", userId);
         Directory.CreateDirectory(text);
         DirectoryInfo sourceDirectory2 = new DirectoryInfo(text);
@@ -941,7 +941,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         int chapterIndex = GetCurrentChapterIndex();
         int pagePosition = GetCurrentPagePosition();
-        if (settingsStore.__nbe2bc90c911b2f106699eb4e().IsSyncReadingPage == 1)
+        if (settingsStore.GetCurrentUser().IsSyncReadingPage == 1)
         {
             Result<UserOpenBookResponse> result = await bookRepository.OpenBookAsync(openBookArgs.PageIndex.ToString());
             if (result.IsSuccess)
@@ -966,7 +966,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             return;
         }
-        if (settingsStore.__nbe2bc90c911b2f106699eb4e().IsSyncReadingPage == 1)
+        if (settingsStore.GetCurrentUser().IsSyncReadingPage == 1)
         {
             ReadingTimer.Instance.StartTimer("reading");
         }
@@ -993,7 +993,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     public void SaveBookLocally(Book book)
     {
         List<MyBookDBTable> rows = new List<MyBookDBTable>();
-        rows.Add(new MyBookDBTable(settingsStore.__nbe2bc90c911b2f106699eb4e().UserName, book));
+        rows.Add(new MyBookDBTable(settingsStore.GetCurrentUser().UserName, book));
         localBookRepository.SaveBooks(rows);
     }
 
@@ -1321,7 +1321,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             SaveBookLocally(CurrentBook);
             if (syncRemote)
             {
-                if (settingsStore.__nbe2bc90c911b2f106699eb4e().IsSyncReadingPage == 1)
+                if (settingsStore.GetCurrentUser().IsSyncReadingPage == 1)
                 {
                     double progressPercentage;
                     if (CurrentReadMode == PageDirection.Vertical)
@@ -1598,7 +1598,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     /// </summary>
     public void GoToBookmark(string fontFilePath)
     {
-        string userId = settingsStore.__nbe2bc90c911b2f106699eb4e().UserID;
+        string userId = settingsStore.GetCurrentUser().UserID;
         string text = Path.Combine(AppPaths.GetAppRoot(), "CustomStyle", userId);
         string text2 = Path.Combine(text, Path.GetFileName(fontFilePath));
         try

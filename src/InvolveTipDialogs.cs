@@ -23,7 +23,7 @@ internal sealed class ThemeMenuBuilder
         // A disabled header item followed by a separator sits above the selectable themes, so the
         // theme items start at index 2.
         var label = new System.Windows.Controls.MenuItem();
-        label.Header = StringExtensions.evu("DEFAULT");
+        label.Header = StringExtensions.Translate("DEFAULT");
         label.IsEnabled = false;
         var separator = new System.Windows.Controls.Separator();
 
@@ -40,12 +40,12 @@ internal sealed class ThemeMenuBuilder
         {
             var nmi = new System.Windows.Controls.MenuItem();
 
-            nmi.Header = StringExtensions.evu(item.ToString());
+            nmi.Header = StringExtensions.Translate(item.ToString());
             nmi.Click += theme_Clicked;
             nmi.Style = itemstyle;
             // The icon is chosen from the current colorMode, not from the item being added, so
             // every item gets the same header value for the icon lookup.
-            AppUtilities.ApplyIconForHeader(nmi, StringExtensions.evu(colorMode.ToString()));
+            AppUtilities.ApplyIconForHeader(nmi, StringExtensions.Translate(colorMode.ToString()));
 
             arrowContextMenu.Items.Add(nmi);
         }
@@ -94,7 +94,7 @@ public sealed class ReaderState2
         // "0000000042". A revision longer than ten digits keeps only its last ten.
         var orderBook = "0000000000" + Revision.ToString();
         var last10BookId = orderBook.Substring(orderBook.Length - 10, 10);
-        var book_base_path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.__nbe2bc90c911b2f106699eb4e().UserName + @"\" + CurrentBook.BookID;
+        var book_base_path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.GetCurrentUser().UserName + @"\" + CurrentBook.BookID;
         var book_unpack_path = book_base_path + @"\" + last10BookId;
         // When an alternate "doc" file is present, its page count, pack size and saved position
         // are used instead of the main file's.
@@ -134,17 +134,17 @@ public sealed class ReaderState2
         PageGroup = packChunk;
         Suffix = last10BookId;
 
-        CurrentReadMode = !CurrentBook.IsVerticalReadDirection && _settingService.__nbe2bc90c911b2f106699eb4e().IsVerticalScroll != 1
+        CurrentReadMode = !CurrentBook.IsVerticalReadDirection && _settingService.GetCurrentUser().IsVerticalScroll != 1
             ? PageDirection.horizontal : PageDirection.vertical;
-        DoublePageMode = !CurrentBook.IsVerticalReadDirection && _settingService.__nbe2bc90c911b2f106699eb4e().DoublePageMode == 1;
-        fitMode = FitModeConverter.FromFitModeIndex(_settingService.__nbe2bc90c911b2f106699eb4e().IsPdfFitWidthMode);
-        IsFullScreen = _settingService.__nbe2bc90c911b2f106699eb4e().isFullScreenMode == 1;
+        DoublePageMode = !CurrentBook.IsVerticalReadDirection && _settingService.GetCurrentUser().DoublePageMode == 1;
+        fitMode = FitModeConverter.FromFitModeIndex(_settingService.GetCurrentUser().IsPdfFitWidthMode);
+        IsFullScreen = _settingService.GetCurrentUser().isFullScreenMode == 1;
 
         // Vertical reading always uses fit-width, overriding the stored fit setting.
         if (CurrentBook.IsVerticalReadDirection == true)
             fitMode = FitMode.fit_width;
-        CurrentTheme = ThemeHelper.ParseThemeInvariant(_settingService.__nbe2bc90c911b2f106699eb4e().ColorMode);
-        IsTransitionEnabled = _settingService.__nbe2bc90c911b2f106699eb4e().EnableReaderTransition == 1;
+        CurrentTheme = ThemeHelper.ParseThemeInvariant(_settingService.GetCurrentUser().ColorMode);
+        IsTransitionEnabled = _settingService.GetCurrentUser().EnableReaderTransition == 1;
         CurrentBook = CurrentBook;
 
     }

@@ -1,4 +1,3 @@
-using Alrinia;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -11,7 +10,6 @@ using valtara.DataAccess.WebService.CollectionAPI.Request;
 using valtara.DataAccess.WebService.MyBookAPI.Request;
 using valtara.DataAccess.WebService.MyBookAPI.Response;
 using Newtonsoft.Json;
-using WPFCustomMessageBox;
 
 internal sealed class MyBookServiceClient : WebServiceClient, IMyBookService
 {
@@ -72,13 +70,9 @@ internal sealed class MyBookServiceClient : WebServiceClient, IMyBookService
         return await SendGetRequest<UserOpenBookResponse>(StringResources.Api_Request_UserOpenBook, req);
     }
 
-    /// <summary>
-    /// The token argument is not passed on, so this request goes out with whatever authorization
-    /// the base client already holds.
-    /// </summary>
     public async Task<BookDownloadStartResponse> StartBookDownload(BookDownloadStartRequest req, TokenRecord token)
     {
-        return await SendGetRequest<BookDownloadStartResponse>(StringResources.Api_Request_BookDownloadStart, req);
+        return await GetServiceClient().SendAndDeserializeAsync<BookDownloadStartResponse>(new ServerRequest(StringResources.Api_Request_Controller_, StringResources.Api_Request_BookDownloadStart, req, token));
     }
 
     public async Task<(ResponseStatus, ServerResponse<T1>, ServerResponse<T2>, ServerResponse<T3>)> FetchBatch<T1, T2, T3>(string userGuid, int userBookNo, int userBundleActiveNo, TokenRecord token)
@@ -165,12 +159,9 @@ internal sealed class MyBookServiceClient : WebServiceClient, IMyBookService
         return await SendRawAsync(StringResources.Api_Request_Controller_, StringResources.Api_Request_BookStructDownloadAlrinia, req, null);
     }
 
-    /// <summary>
-    /// As with StartBookDownload, the token parameter is not forwarded to the request.
-    /// </summary>
     public async Task<ServerResponse<UserGetMultipleOptkeyResponse>> GetMultipleOptKeys(UserGetMultipleOptkeyRequest req, TokenRecord token)
     {
-        return await SendGetRequest<UserGetMultipleOptkeyResponse>(StringResources.Api_Request_UserGetMultipleOptkey, req);
+        return await SendGetRequest<UserGetMultipleOptkeyResponse>(StringResources.Api_Request_UserGetMultipleOptkey, req, token);
     }
 
     public async Task<ServerResponse<object>> AddBookReview(AddBookReviewRequest req)

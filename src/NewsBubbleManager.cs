@@ -277,7 +277,14 @@ internal sealed class NewsBubbleManager : IEventSubscriber
 
         // At least one requirement must have a rule that matches the app version. Requirements
         // with a null rule never count.
-        return bubble.RequirementList.Any((Requirement requirement) => requirement.VersionRule?.filterVersionRules(appVersion) == true);
+        return bubble.RequirementList.Any((Requirement requirement) => MatchesVersion(requirement, appVersion));
+    }
+
+    private static bool MatchesVersion(Requirement requirement, Version appVersion)
+    {
+        Version min = ParseVersion(requirement.MinAppVersion);
+        Version max = ParseVersion(requirement.MaxAppVersion);
+        return (min != null || max != null) && (min == null || appVersion >= min) && (max == null || appVersion <= max);
     }
 
     private static DateTime? ParseDate(string text)
@@ -347,7 +354,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
             }
         }
 
-        if (bubble != activeBubble || bubble != null)
+        if (bubble != activeBubble)
         {
             activeBubble = bubble;
             changed?.Invoke(this, EventArgs.Empty);
@@ -356,7 +363,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
 
     private bool IsClosedToday(DateTime now)
     {
-        string lastCloseNewsFeedBubbleDate = operations.GetSettings().LastCloseNewsFeedBubbleDate;
+        string lastCloseNewsFeedBubbleDate = operations.GetCurrentUser().LastCloseNewsFeedBubbleDate;
         string aText = now.ToString(CallerCheck.GetString(1061146218), CultureInfo.InvariantCulture);
         if (!string.IsNullOrEmpty(lastCloseNewsFeedBubbleDate))
         {
@@ -441,7 +448,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
             if (value.Length != 0)
             {
                 string escaped = Uri.EscapeDataString(value);
-                string token = await operations.GetAuthTokenAsync();
+                string token = await operations.GetAccessTokenAsync();
                 return CallerCheck.GetString(1061145913) + escaped + CallerCheck.GetString(1061145980) + token;
             }
         }
@@ -451,7 +458,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
             if (value2.Length != 0)
             {
                 string escaped2 = Uri.EscapeDataString(value2);
-                string token2 = await operations.GetAuthTokenAsync();
+                string token2 = await operations.GetAccessTokenAsync();
                 return CallerCheck.GetString(1061145756) + escaped2 + CallerCheck.GetString(1061145980) + token2;
             }
         }
@@ -461,7 +468,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
             if (value3.Length != 0)
             {
                 string escaped3 = Uri.EscapeDataString(value3);
-                string token3 = await operations.GetAuthTokenAsync();
+                string token3 = await operations.GetAccessTokenAsync();
                 return CallerCheck.GetString(1061145845) + escaped3 + CallerCheck.GetString(1061145980) + token3;
             }
         }
@@ -505,7 +512,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
         string baseUrl = (hashIndex >= 0) ? text.Substring(0, hashIndex) : text;
         // The separator depends on whether the base already contains the query marker.
         string separator = baseUrl.Contains(CallerCheck.GetString(1061146121)) ? CallerCheck.GetString(1061126710) : CallerCheck.GetString(1061146121);
-        string token = await operations.GetAuthTokenAsync();
+        string token = await operations.GetAccessTokenAsync();
         return baseUrl + separator + CallerCheck.GetString(1061145717) + token + fragment;
     }
 

@@ -258,7 +258,7 @@ public static class ReadingProgress
 	public static bool BookFolderExists(Book book)
 	{
 		var provider = ServiceRegistry.GetHostProvider();
-		if (Directory.Exists(AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.__nbe2bc90c911b2f106699eb4e().UserName + CallerCheck.anw(1061127968) + book.BookID))
+		if (Directory.Exists(AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.GetCurrentUser().UserName + CallerCheck.anw(1061127968) + book.BookID))
 		{
 			return true;
 		}
@@ -354,7 +354,7 @@ public static class ReadingProgress
 		}
 
 		var provider = ServiceRegistry.GetHostProvider();
-		string path = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.__nbe2bc90c911b2f106699eb4e().UserName + CallerCheck.anw(1061127968);
+		string path = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.GetCurrentUser().UserName + CallerCheck.anw(1061127968);
 
 		path = path + book.BookID;
 
@@ -438,7 +438,7 @@ public static class ReadingProgress
 		#region 检查书旧本地化文件是否存在
 
 		var provider = ServiceRegistry.GetHostProvider();
-		string path = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.__nbe2bc90c911b2f106699eb4e().UserName + CallerCheck.anw(1061127968) + bookInfo.BookID;
+		string path = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + provider.GetCurrentUser().UserName + CallerCheck.anw(1061127968) + bookInfo.BookID;
 
 		if (!Directory.Exists(path))
 		{

@@ -120,18 +120,18 @@ internal sealed class ReviewViewModel : NotifyingModel
         }
     }
 
-    public string SendTitle => StringExtensions.evu(CallerCheck.anw(1061139382));
+    public string SendTitle => StringExtensions.Translate(CallerCheck.anw(1061139382));
 
     /// <summary>
     /// The book is looked up in the constructor. A null lookup result makes this getter throw.
     /// </summary>
-    public string ReviewTitle => StringExtensions.evu(CallerCheck.anw(1061139592)) + CallerCheck.anw(1061128087) + GetCurrentBook().BookName;
+    public string ReviewTitle => StringExtensions.Translate(CallerCheck.anw(1061139592)) + CallerCheck.anw(1061128087) + GetCurrentBook().BookName;
 
-    public string SuccessReviewText => StringExtensions.evu(CallerCheck.anw(1061139038));
+    public string SuccessReviewText => StringExtensions.Translate(CallerCheck.anw(1061139038));
 
-    public string DoneReviewText => StringExtensions.evu(CallerCheck.anw(1061139870));
+    public string DoneReviewText => StringExtensions.Translate(CallerCheck.anw(1061139870));
 
-    public string CloseText => StringExtensions.evu(CallerCheck.anw(1061135185));
+    public string CloseText => StringExtensions.Translate(CallerCheck.anw(1061135185));
 
     public bool IsEnableSendButton
     {
@@ -179,17 +179,17 @@ internal sealed class ReviewViewModel : NotifyingModel
 
     private void LoadUserInfo()
     {
-        DisplayName = hostProvider.__nbe2bc90c911b2f106699eb4e().DisplayName;
+        DisplayName = hostProvider.GetCurrentUser().DisplayName;
         string oldValue = Clock.cjn();
         string newValue = CallerCheck.anw(1061127153);
         // The thumbnail path is built from the page folder, the user id and a formatted suffix
         // made from two strings.
-        Thumbnail = AppPaths.PageFolderName + hostProvider.__nbe2bc90c911b2f106699eb4e().UserID + string.Format(CallerCheck.anw(1061104574), oldValue, newValue);
+        Thumbnail = AppPaths.PageFolderName + hostProvider.GetCurrentUser().UserID + string.Format(CallerCheck.anw(1061104574), oldValue, newValue);
         // The anonymous-review title appears only when the flag equals exactly 1. Any other value
         // clears it.
-        if (hostProvider.__nbe2bc90c911b2f106699eb4e().AnonyMousReview == 1)
+        if (hostProvider.GetCurrentUser().AnonyMousReview == 1)
         {
-            AnonymousReviewTitle = CallerCheck.anw(1061128381) + StringExtensions.evu(CallerCheck.anw(1061137624)) + CallerCheck.anw(1061128357);
+            AnonymousReviewTitle = CallerCheck.anw(1061128381) + StringExtensions.Translate(CallerCheck.anw(1061137624)) + CallerCheck.anw(1061128357);
         }
         else
         {

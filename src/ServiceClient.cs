@@ -1,4 +1,4 @@
-using valtara.Business.Failure;
+using static valtara.Business.Failure;
 using valtara.DataAccess.WebService;
 using Newtonsoft.Json;
 using System;
@@ -42,12 +42,16 @@ public sealed class ServiceClient
     /// Sends the form-encoded request and returns the raw reply text, or null on any exception; the
     /// HTTP status is not checked.
     /// </summary>
-    async public Task<string> SendAsync(ServerRequest srAsync)
+    async public Task<string> SendAsync(ServerRequest srAsync, System.Collections.Specialized.NameValueCollection headers = null, int timeout = 0)
     {
         string json = JsonConvert.SerializeObject(srAsync.GetBody());
         try
         {
             HttpClient serverworker = GetHttpClient();
+            foreach (string key in headers?.AllKeys ?? new string[0])
+                serverworker.DefaultRequestHeaders.TryAddWithoutValidation(key, headers[key]);
+            if (timeout > 0)
+                serverworker.Timeout = TimeSpan.FromMilliseconds(timeout);
 
             string kullaniciAdi = srAsync.GetPath();
             string sifre = srAsync.GetHost();
@@ -129,12 +133,12 @@ public sealed class ServiceClient
     /// Despite its name, this goes through the form-encoded SendAsync, so a request's options token
     /// is used for signing here.
     /// </summary>
-    async public Task<ServerResponse<T>> PostJsonAsync<T>(ServerRequest srAsync)
+    async public Task<ServerResponse<T>> PostJsonAsync<T>(ServerRequest srAsync, System.Collections.Specialized.NameValueCollection headers = null, int timeout = 0)
     {
         ServerResponse<T> deserializedProduct;
         try
         {
-            var js = await SendAsync(srAsync);
+            var js = await SendAsync(srAsync, headers, timeout);
 
             if (js == null || js.Length == 0)
             {
@@ -215,14 +219,12 @@ public sealed class ServiceClient
     /// </summary>
     async public Task<MultipleRequestServerResponse> SendMultipleAsync(List<ServerRequest> srAsyncs, bool compress, TokenRecord hp)
     {
-        var lst = new MultipleRequestServerRequest("GroupName", compress ? 1 : 0, srAsyncs.Count(), srAsyncs);
+        var lst = new MultipleRequestServerRequest("0", compress ? 1 : 0, srAsyncs.Count(), srAsyncs);
         var json = JsonConvert.SerializeObject(lst);
         try
         {
             HttpClient serverworker = GetHttpClient();
-            string username = "<username>";
-            string password = "<password>";
-            string post = CreateRequestString(username, password, json);
+            string post = CreateRequestString(json);
 
             // Signed after building the post string for the same reason as in SendAsync. A null hp
             // sends the batch unsigned.

@@ -124,8 +124,8 @@ internal interface ICloudService
     /// The search text is kept between calls, so a later search or paging step can reuse the last
     /// keyword.
     /// </summary>
-    void SetSearchText(string text);
-    string GetSearchText();
+    void SetSortOrder(string sortOrder);
+    string GetSortOrder();
 }
 
 internal interface IUserService
@@ -159,6 +159,8 @@ internal interface IUserService
     Task<ServerResponse<UserGetTokenWebResponse>> GetWebToken(UserGetTokenWebRequest request);
     Task<ServerResponse<UserVerify2FAPasscodeResponse>> Verify2FAPasscode(UserVerify2FAPasscodeRequest request);
     Task<ServerResponse<ResendPasscodeResponse>> ResendPasscode(UserResendPasscodeRequest request);
+    Task<ServerResponse<UserEnableMFAResponse>> UserEnableMFA(UserEnableMFARequest request);
+    Task<ServerResponse<object>> ConfirmEnableMfa(UserEnableMFARequest request);
 }
 
 internal interface IConsentQuery

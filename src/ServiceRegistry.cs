@@ -74,7 +74,7 @@ internal sealed class ServiceRegistry
 	{
 		if (dialogService == null)
 		{
-			dialogService = new CloudClient();
+			dialogService = new CloudSearchService();
 		}
 		return dialogService;
 	}

@@ -33,13 +33,13 @@ internal sealed class SettingsViewModel
         // the 2FA entry take their on/off state from the user model.
         _accountItems = new ObservableCollection<ConnectionItem>() {
             new (string.Empty, CallerCheck.GetString(1061139060)),
-            new (CallerCheck.GetString(1061120299), CallerCheck.GetString(1061135038), _hostProvider.GetUserModel().IsMatchFacebook),
-            new (CallerCheck.GetString(1061120367), CallerCheck.GetString(1061135096), _hostProvider.GetUserModel().IsMatchLine),
-            new (CallerCheck.GetString(1061120167), CallerCheck.GetString(1061135007), _hostProvider.GetUserModel().IsMatchApple),
-            new (CallerCheck.GetString(1061120254), CallerCheck.GetString(1061135066), _hostProvider.GetUserModel().IsMatchGoogle),
+            new (CallerCheck.GetString(1061120299), CallerCheck.GetString(1061135038), _hostProvider.GetCurrentUser().IsMatchFacebook),
+            new (CallerCheck.GetString(1061120367), CallerCheck.GetString(1061135096), _hostProvider.GetCurrentUser().IsMatchLine),
+            new (CallerCheck.GetString(1061120167), CallerCheck.GetString(1061135007), _hostProvider.GetCurrentUser().IsMatchApple),
+            new (CallerCheck.GetString(1061120254), CallerCheck.GetString(1061135066), _hostProvider.GetCurrentUser().IsMatchGoogle),
             new (string.Empty, CallerCheck.GetString(1061136205)),
             new (string.Empty, CallerCheck.GetString(1061135358)),
-            new (string.Empty, CallerCheck.GetString(1061140399), _hostProvider.GetUserModel().Enable2FA),
+            new (string.Empty, CallerCheck.GetString(1061140399), _hostProvider.GetCurrentUser().Enable2FA),
             new (string.Empty, CallerCheck.GetString(1061141343))
         };
 
@@ -64,23 +64,23 @@ internal sealed class SettingsViewModel
         // Integer settings count as on only when they equal 1. EnableOriginalFont is already a
         // boolean.
         _toggleItems = new ObservableCollection<SwitchItemViewModel>() {
-            new (CallerCheck.GetString(1061140163), _hostProvider.GetUserModel().IsVerticalScroll == 1),
-            new (CallerCheck.GetString(1061139040), _hostProvider.GetUserModel().IsSyncReadingPage == 1),
-            new (CallerCheck.GetString(1061142277), _hostProvider.GetUserModel().EnableReaderTransition == 1),
-            new (CallerCheck.GetString(1061142464), _hostProvider.GetUserModel().EnableOriginalFont)
+            new (CallerCheck.GetString(1061140163), _hostProvider.GetCurrentUser().IsVerticalScroll == 1),
+            new (CallerCheck.GetString(1061139040), _hostProvider.GetCurrentUser().IsSyncReadingPage == 1),
+            new (CallerCheck.GetString(1061142277), _hostProvider.GetCurrentUser().EnableReaderTransition == 1),
+            new (CallerCheck.GetString(1061142464), _hostProvider.GetCurrentUser().EnableOriginalFont)
         };
 
         // Every value goes through the same format string. The series sort, reading format and
         // finish option are first mapped to display text.
         _optionItems = new ObservableCollection<NamedOption>() {
-            new (CallerCheck.GetString(1061139194), string.Format(CallerCheck.GetString(1061137877), _hostProvider.GetUserModel().SortBookBy)),
-            new (CallerCheck.GetString(1061138963), string.Format(CallerCheck.GetString(1061137877), LabelMapper.MapToCanonical(_hostProvider.GetUserModel().SortSeriesBy))),
-            new (CallerCheck.GetString(1061142052), string.Format(CallerCheck.GetString(1061137877), ModeLabels.ToLabel(_hostProvider.GetUserModel().PreferredReadingFormat))),
-            new (CallerCheck.GetString(1061114972), string.Format(CallerCheck.GetString(1061137877), StatusMapper.StatusToText(_hostProvider.GetUserModel().MarkAsFinishOption)))
+            new (CallerCheck.GetString(1061139194), string.Format(CallerCheck.GetString(1061137877), _hostProvider.GetCurrentUser().SortBookBy)),
+            new (CallerCheck.GetString(1061138963), string.Format(CallerCheck.GetString(1061137877), LabelMapper.MapToCanonical(_hostProvider.GetCurrentUser().SortSeriesBy))),
+            new (CallerCheck.GetString(1061142052), string.Format(CallerCheck.GetString(1061137877), ModeLabels.ToLabel(_hostProvider.GetCurrentUser().PreferredReadingFormat))),
+            new (CallerCheck.GetString(1061114972), string.Format(CallerCheck.GetString(1061137877), StatusMapper.StatusToText(_hostProvider.GetCurrentUser().MarkAsFinishOption)))
         };
 
         _syncToggleItems = new ObservableCollection<SwitchItemViewModel>() {
-            new (CallerCheck.GetString(1061138830), _hostProvider.GetUserModel().IsSyncAcrossDevice == 1)
+            new (CallerCheck.GetString(1061138830), _hostProvider.GetCurrentUser().IsSyncAcrossDevice == 1)
         };
 
         // LanguageMode 0 selects the first label and any other value selects the second. An empty
@@ -88,11 +88,11 @@ internal sealed class SettingsViewModel
         // UpdateStorageOptionAsync replaces it.
         _appOptionItems = new ObservableCollection<NamedOption>() {
             new (CallerCheck.GetString(1061145480), string.Format(CallerCheck.GetString(1061137877),
-                _hostProvider.GetUserModel().LanguageMode == 0 ? CallerCheck.GetString(1061138749) : CallerCheck.GetString(1061135889))),
+                _hostProvider.GetCurrentUser().LanguageMode == 0 ? CallerCheck.GetString(1061138749) : CallerCheck.GetString(1061135889))),
             new (CallerCheck.GetString(1061138982), AppPaths.GetDatabaseFolder()),
             new (CallerCheck.GetString(1061135705), CallerCheck.GetString(1061093814)),
             new (CallerCheck.GetString(1061138445), string.Format(CallerCheck.GetString(1061137877),
-                _hostProvider.GetUserModel().SystemTheme == string.Empty ? CallerCheck.GetString(1061140103) : _hostProvider.GetUserModel().SystemTheme))
+                _hostProvider.GetCurrentUser().SystemTheme == string.Empty ? CallerCheck.GetString(1061140103) : _hostProvider.GetCurrentUser().SystemTheme))
         };
 
         _supportItems = new ObservableCollection<ConnectionItem>() {
@@ -175,7 +175,7 @@ internal sealed class SettingsViewModel
         {
             // Items are matched by their localized name, so Name must hold the localized form of
             // the key used at construction. If no item matches, the computed size is not shown.
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetString(1061135705)))
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetString(1061135705)))
             {
                 item.Option = size;
             }
@@ -231,7 +231,7 @@ internal sealed class SettingsViewModel
 
     public void RefreshUserProfile()
     {
-        var model = _hostProvider.GetUserModel();
+        var model = _hostProvider.GetCurrentUser();
 
         // Needs at least one profile item. The constructor seeds one, but a setter could replace
         // the list with an empty one.

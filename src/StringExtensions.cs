@@ -5,11 +5,11 @@ public static class StringExtensions
 {
     public static string Translate(this string a)
     {
-        return ServiceRegistry.GetLanguageManager().Translate(a);
+        return ServiceRegistry.GetLanguageManager().FormatText(a);
     }
 
     public static string TranslateBack(this string a)
     {
-        return ServiceRegistry.GetLanguageManager().TranslateBack(a);
+        return ServiceRegistry.GetLanguageManager().TrimText(a);
     }
 }

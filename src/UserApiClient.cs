@@ -9,19 +9,13 @@ using Newtonsoft.Json;
 using FluentResults;
 
 using valtara.DataAccess.Common.LoginHelpers;
-using valtara.DataAccess.CustomException;
 using valtara.Business.User;
-using valtara.Database;
-using valtara.Database.Models;
-using valtara.DataAccess.ResultStateHandler;
 using valtara.DataAccess.Common;
 using valtara.Business.User.Model;
 using valtara.DataAccess.WebService;
 using valtara.DataAccess.WebService.UserAPI.Request;
 using valtara.DataAccess.WebService.UserAPI.Response;
-using valtara.Database.User;
 using valtara.DataAccess.Common.KeyHelper;
-using valtara.DataAccess.Common.LoggerManager;
 
 /// <summary>
 /// This client wraps the user-account endpoints on top of WebServiceClient. The three login methods
@@ -44,7 +38,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // puts null into the Token header, and the login request is still sent.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               onlyToken: true
+               token: null
            )
        );
 
@@ -59,7 +53,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource, 
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -68,7 +62,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         );
         // Credentials are written to safe storage only after the server reports success, so a
         // rejected attempt leaves the previously stored login untouched.
-        if (response.Successful)
+        if (response.Status.success)
         {
             // This runs after the response has arrived but before it is returned. A caller
             // awaiting this method therefore sees the credentials already saved.
@@ -84,7 +78,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
     {
         var getTokenResult = await GetWebToken(
             new UserGetTokenWebRequest(
-                onlyToken: true
+                token: null
             )
         );
 
@@ -98,7 +92,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -108,7 +102,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // This is the same rule as the plain login: storage is written only when the
         // hashed-password login succeeds. The helper receives request.Password as the request
         // holds it.
-        if (response.Successful)
+        if (response.Status.success)
         {
             await new LoginSafeStorageHelper(request.Username, request.Password).SaveLoginInfoToSafeStorage();
         }
@@ -137,10 +131,9 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<UserModel>> GetUserInfo(GetUserInfoRequest request)
     {
-        // The token travels inside the JSON body as authorization_token, not as a header.
         var response = await GetDataFromServer<UserModel>(
             apiType: ApiType.UserInfo,
-            data: JsonConvert.SerializeObject(new { authorization_token = request.Token })
+            data: JsonConvert.SerializeObject(request)
         );
 
         return response;
@@ -148,13 +141,9 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<object>> RestoreDeletedBook(UserRestoreDeletedBookRequest request)
     {
-        // The book id and telecode are encoded, but the authorization token is passed through
-        // unchanged.
         var response = await GetDataFromServer<object>(
             apiType: ApiType.UserRestoreDeletedBook,
-            data: JsonConvert.SerializeObject(new UserRestoreDeletedBookRequestSub(
-                ubookid: request.u_book_id.Encode(), istc: request.simple_telecode.Encode(), authorization_token: request.authorization_token
-            ))
+            data: JsonConvert.SerializeObject(request)
         );
 
         return response;
@@ -214,7 +203,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // here, because the request body is serialised as plain JSON rather than encrypted.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               onlyToken: true
+               token: null
            )
        );
 
@@ -224,7 +213,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: null,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -240,7 +229,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // AskUsernameResponse.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               onlyToken: true
+               token: null
            )
        );
         var response = await GetDataFromServer<AskUsernameResponse>(
@@ -249,7 +238,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: null,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -307,7 +296,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
     {
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               onlyToken: true
+               token: null
            )
        );
 
@@ -321,7 +310,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -330,7 +319,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         );
         // Saving happens only on success, so a failed remote login never overwrites stored
         // credentials.
-        if (response.Successful)
+        if (response.Status.success)
         {
             await new LoginSafeStorageHelper(request.Username, request.Password).SaveLoginInfoToSafeStorage();
         }

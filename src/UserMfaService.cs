@@ -23,7 +23,7 @@ internal sealed class UserMfaService
 	{
 		try
 		{
-			ServerResponse<UserEnableMFAResponse> response = await userService.ConfirmEnableMfa(request);
+			ServerResponse<UserEnableMFAResponse> response = await userService.UserEnableMFA(request);
 			if (response.Status.success)
 			{
 				if (response.Data == null)

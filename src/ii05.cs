@@ -530,7 +530,7 @@ internal static class BookActions
         }
 
         // The book qualifies only when the app setting matches the option passed in by the caller.
-        return GetOperations().GetAppSetting().MarkAsFinishOption == finishOption;
+        return GetOperations().GetCurrentUser().MarkAsFinishOption == finishOption;
     }
 
     public static async Task<bool> TryFinishBookAsync(Window owner, Book book) // 設定完成

@@ -13,9 +13,9 @@ namespace App.Views {
         }
 
         private void ApplyTexts() {
-            Title = StringExtensions.evu(CallerCheck.anw(1061138711));
-            AcceptButton.Content = StringExtensions.evu(CallerCheck.anw(1061137698));
-            CancelButton.Content = StringExtensions.evu(CallerCheck.anw(1061137526));
+            Title = StringExtensions.Translate(CallerCheck.anw(1061138711));
+            AcceptButton.Content = StringExtensions.Translate(CallerCheck.anw(1061137698));
+            CancelButton.Content = StringExtensions.Translate(CallerCheck.anw(1061137526));
         }
 
         private async void InitWebView(AgreementData[] agreements) {

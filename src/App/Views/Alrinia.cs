@@ -124,28 +124,28 @@ namespace App.Views
 
         private void ApplyLabels()
         {
-            userNameLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061139991)) + CallerCheck.GetString(1061126718);
-            emailLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061136028)) + CallerCheck.GetString(1061126718);
-            displayNameLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061134456)) + CallerCheck.GetString(1061126718);
-            firstNameLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061135825));
-            lastNameLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061135448));
-            phoneLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061142380));
-            birthdayLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061137434));
-            genderLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061135716));
-            maleRadio.Content = StringExtensions.Localize(CallerCheck.GetString(1061141314));
-            femaleRadio.Content = StringExtensions.Localize(CallerCheck.GetString(1061135790));
-            unspecifiedRadio.Content = StringExtensions.Localize(CallerCheck.GetString(1061140973));
-            saveButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061135220));
-            reviewLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061137572));
-            anonymousReviewRadio.Content = StringExtensions.Localize(CallerCheck.GetString(1061136000));
-            publicReviewRadio.Content = StringExtensions.Localize(CallerCheck.GetString(1061134384));
+            userNameLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061139991)) + CallerCheck.GetString(1061126718);
+            emailLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061136028)) + CallerCheck.GetString(1061126718);
+            displayNameLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061134456)) + CallerCheck.GetString(1061126718);
+            firstNameLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061135825));
+            lastNameLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061135448));
+            phoneLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061142380));
+            birthdayLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061137434));
+            genderLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061135716));
+            maleRadio.Content = StringExtensions.Translate(CallerCheck.GetString(1061141314));
+            femaleRadio.Content = StringExtensions.Translate(CallerCheck.GetString(1061135790));
+            unspecifiedRadio.Content = StringExtensions.Translate(CallerCheck.GetString(1061140973));
+            saveButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061135220));
+            reviewLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061137572));
+            anonymousReviewRadio.Content = StringExtensions.Translate(CallerCheck.GetString(1061136000));
+            publicReviewRadio.Content = StringExtensions.Translate(CallerCheck.GetString(1061134384));
         }
 
         private async void LoadProfile()
         {
             contentPanel.Visibility = Visibility.Hidden;
-            string userToken = operations.GetUserToken();
-            Result result = await operations.LoadProfileAsync(userToken, null);
+            string userToken = operations.GetAccessToken();
+            Result result = await operations.RefreshUserAsync(userToken, null);
             if (result.IsSuccess)
             {
                 ShowProfile();
@@ -294,7 +294,7 @@ namespace App.Views
 
         private async void SubmitProfile(string password, string twoFactorCode, string recordThird, string recordFourth, string recordFifth, string recordSixth, string recordSeventh)
         {
-            string userToken = operations.GetUserToken();
+            string userToken = operations.GetAccessToken();
             Result result = await operations.UpdateProfileAsync(userToken, password, twoFactorCode, recordThird, recordFourth, recordFifth, recordSixth, recordSeventh);
             if (result.IsSuccess)
             {
@@ -477,9 +477,9 @@ namespace App.Views
         {
             InitializeComponent();
             Owner = owner;
-            Title = StringExtensions.Localize(CallerCheck.GetString(1061135206));
-            passwordLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061135206));
-            titleLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061135206));
+            Title = StringExtensions.Translate(CallerCheck.GetString(1061135206));
+            passwordLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061135206));
+            titleLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061135206));
             if (hasApple)
             {
                 appleButton.Visibility = Visibility.Visible;
@@ -659,7 +659,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(name);
+                return StringExtensions.Translate(name);
             }
 
             set

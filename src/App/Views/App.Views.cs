@@ -34,9 +34,9 @@ namespace App.Views
         public NotificationPanel()
         {
             InitializeComponent();
-            messageText.Text = StringExtensions.Localize(CallerCheck.GetString(1061149075));
-            dismissButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061149107));
-            confirmButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061149097));
+            messageText.Text = StringExtensions.Translate(CallerCheck.GetString(1061149075));
+            dismissButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061149107));
+            confirmButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061149097));
         }
 
         public void AddConfirmed(System.EventHandler handler)
@@ -146,13 +146,13 @@ namespace App.Views
 
         private void OnMenuClick(object sender, System.Windows.RoutedEventArgs e)
         {
-            string currentOption = StringExtensions.Localize(StatusMapper.StatusToText(operations.GetSettings().MarkAsFinishOption));
+            string currentOption = StringExtensions.Translate(StatusMapper.StatusToText(operations.GetCurrentUser().MarkAsFinishOption));
             ContextMenu menu = new ContextMenu();
-            MenuItem firstItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061143331)), OnFirstOptionClick, null, null, true);
+            MenuItem firstItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061143331)), OnFirstOptionClick, null, null, true);
             AppUtilities.ApplyIconForHeader(firstItem, currentOption);
-            MenuItem secondItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061143379)), OnSecondOptionClick, null, null, true);
+            MenuItem secondItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061143379)), OnSecondOptionClick, null, null, true);
             AppUtilities.ApplyIconForHeader(secondItem, currentOption);
-            MenuItem thirdItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061143362)), OnThirdOptionClick, null, null, true);
+            MenuItem thirdItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061143362)), OnThirdOptionClick, null, null, true);
             AppUtilities.ApplyIconForHeader(thirdItem, currentOption);
             menu.Items.Add(firstItem);
             menu.Items.Add(secondItem);
@@ -165,8 +165,8 @@ namespace App.Views
         {
             if (option == 2)
             {
-                ConfirmDialog2 dialog = new ConfirmDialog2(StringExtensions.Localize(CallerCheck.GetString(1061148945)), StringExtensions.Localize(CallerCheck.GetString(1061148986)));
-                dialog.SetButtonTexts(StringExtensions.Localize(CallerCheck.GetString(1061148993)), StringExtensions.Localize(CallerCheck.GetString(1061137526)));
+                ConfirmDialog2 dialog = new ConfirmDialog2(StringExtensions.Translate(CallerCheck.GetString(1061148945)), StringExtensions.Translate(CallerCheck.GetString(1061148986)));
+                dialog.SetButtonTexts(StringExtensions.Translate(CallerCheck.GetString(1061148993)), StringExtensions.Translate(CallerCheck.GetString(1061137526)));
                 System.Windows.Window owner = System.Windows.Window.GetWindow(this);
 
                 if (owner != null)
@@ -317,7 +317,7 @@ namespace App.Views
 
         public string TitleUsername
         {
-            get => StringExtensions.Localize(titleUsername) + CallerCheck.GetString(1061111871);
+            get => StringExtensions.Translate(titleUsername) + CallerCheck.GetString(1061111871);
             set
             {
                 titleUsername = value;
@@ -327,7 +327,7 @@ namespace App.Views
 
         public string TitleDisplayName
         {
-            get => StringExtensions.Localize(titleDisplayName) + CallerCheck.GetString(1061111871);
+            get => StringExtensions.Translate(titleDisplayName) + CallerCheck.GetString(1061111871);
             set
             {
                 titleDisplayName = value;
@@ -337,7 +337,7 @@ namespace App.Views
 
         public string TitleDescription
         {
-            get => StringExtensions.Localize(titleDescription);
+            get => StringExtensions.Translate(titleDescription);
             set
             {
                 titleDescription = value;

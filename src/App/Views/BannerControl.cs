@@ -25,18 +25,18 @@ namespace App.Views {
                 return;
             this.updateService.RemoveChanged(new System.EventHandler(this.OnBannerChanged));
             this.updateService.AddChanged(new System.EventHandler(this.OnBannerChanged));
-            this.ShowBanner(this.updateService.__n6265dc072fe4101830ae0103());
+            this.ShowBanner(this.updateService.GetActiveBubble());
         }
         private void OnUnloaded(object sender, System.Windows.RoutedEventArgs e) {
             this.updateService.RemoveChanged(new System.EventHandler(this.OnBannerChanged));
         }
         private void OnBannerChanged(object sender, EventArgs e) {
-            this.ShowBanner(this.updateService.__n6265dc072fe4101830ae0103());
+            this.ShowBanner(this.updateService.GetActiveBubble());
         }
         private void ShowBanner(UrlBuilder builder) {
             BannerControl.ImageLoadContext context = new BannerControl.ImageLoadContext();
             context.Owner = this;
-            context.ImageUrl = builder?.BuildUrl(this.hostProvider.__nbe2bc90c911b2f106699eb4e().LanguageMode == 1);
+            context.ImageUrl = builder?.BuildUrl(this.hostProvider.GetCurrentUser().LanguageMode == 1);
             if (context.ImageUrl == null) {
                 this.currentImageUrl = null;
                 this.isImageShown = false;
@@ -83,14 +83,14 @@ namespace App.Views {
         }
         private async void OnOpenLinkClick(object sender, RoutedEventArgs e) {
             if (ConnectionChecker.IsConnected() == false) {
-                MessageDialog2 dialog = new MessageDialog2(StringExtensions.evu(CallerCheck.anw(1061135773)), StringExtensions.evu(CallerCheck.anw(1061149263)));
+                MessageDialog2 dialog = new MessageDialog2(StringExtensions.Translate(CallerCheck.anw(1061135773)), StringExtensions.Translate(CallerCheck.anw(1061149263)));
                 dialog.SetWidth(280);
                 dialog.Owner = Window.GetWindow(this);
                 dialog.ShowDialog();
                 return;
             }
             try {
-                string link = await this.updateService.__n6265dc072fe4101830ae0103();
+                string link = await this.updateService.GetTargetUrlAsync();
                 if (!string.IsNullOrEmpty(link)
                     && Uri.TryCreate(link, UriKind.Absolute, out Uri target)
                     && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)) {
@@ -101,7 +101,7 @@ namespace App.Views {
         }
         private async void OnDismissClick(object sender, RoutedEventArgs e) {
             try {
-                await this.updateService.__n11ec5b0ce4d8626e86ee13e6();
+                await this.updateService.CloseBubbleAsync();
             } catch (Exception) {
             }
         }

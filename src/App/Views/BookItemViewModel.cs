@@ -347,7 +347,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.evu(CallerCheck.anw(1061141696));
+                return StringExtensions.Translate(CallerCheck.anw(1061141696));
             }
             set
             {
@@ -359,7 +359,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.evu(CallerCheck.anw(1061134689));
+                return StringExtensions.Translate(CallerCheck.anw(1061134689));
             }
             set
             {

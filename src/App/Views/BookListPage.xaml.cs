@@ -249,9 +249,9 @@ public sealed partial class BookListPage
 
     public void ApplyLocalizedText()
     {
-        newBookButton.Content = StringExtensions.evu(tt.pu_btn_snpurlnd);
-        clearAllButton.Content = StringExtensions.evu(tt.pu_btn_clear);
-        searchHint.Text = StringExtensions.evu(tt.pu_btn_search);
+        newBookButton.Content = StringExtensions.Translate(tt.pu_btn_snpurlnd);
+        clearAllButton.Content = StringExtensions.Translate(tt.pu_btn_clear);
+        searchHint.Text = StringExtensions.Translate(tt.pu_btn_search);
     }
     
     private void SortButton_Click(object sender, RoutedEventArgs e)
@@ -264,7 +264,7 @@ public sealed partial class BookListPage
 
         foreach (var ts in menuItems)
         {
-            var menu = MenuItemFactory.CreateMenuItem(StringExtensions.evu(ts), SortMenuItem_Click, null, null, true);
+            var menu = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(ts), SortMenuItem_Click, null, null, true);
             // Each entry gets an icon from the current sort setting, so the menu reflects the
             // active order.
             AppUtilities.ApplyIconForHeader(menu, viewModel.SortBookByTitle);
@@ -279,7 +279,7 @@ public sealed partial class BookListPage
         // The header text is the shown caption, so it is turned back through evv before it is
         // passed as the sort order.
         var n = (sender as MenuItem).Header as string;
-        viewModel.ChangeSortOrder(StringExtensions.evv(n));
+        viewModel.ChangeSortOrder(StringExtensions.TranslateBack(n));
         ResetScrollAndReload();
     }
 

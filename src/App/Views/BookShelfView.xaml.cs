@@ -142,10 +142,10 @@ namespace App.Views
         /// </summary>
         public void RefreshLabels()
         {
-            RefreshButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061141370));
-            SyncButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061137526));
-            ReadAllButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061141367));
-            ReadHistoryButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061136190));
+            RefreshButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061141370));
+            SyncButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061137526));
+            ReadAllButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061141367));
+            ReadHistoryButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061136190));
             OnSyncClick(null, null);
             GetViewModel().IsSeriesMode = false;
         }
@@ -176,12 +176,12 @@ namespace App.Views
         {
             if (isSearchMode)
             {
-                FooterText.Text = StringExtensions.Localize(CallerCheck.GetString(1061138862));
+                FooterText.Text = StringExtensions.Translate(CallerCheck.GetString(1061138862));
                 viewModel.isShowLoading = isShowLoading;
                 return;
             }
 
-            LoadingText.Text = StringExtensions.Localize(CallerCheck.GetString(1061138862));
+            LoadingText.Text = StringExtensions.Translate(CallerCheck.GetString(1061138862));
             LoadingPanel.Visibility = isShowLoading ? Visibility.Visible : Visibility.Collapsed;
         }
 
@@ -204,15 +204,15 @@ namespace App.Views
 
             Failure failure = (Failure)result.Errors[0];
             // Timeout and parse failures fall through every branch and show nothing to the user.
-            if (failure.Code == Failure.ErrorCodes.MaxRetryCount)
+            if (failure.Code == Failure.FailureCode.UpdateRequired)
             {
                 mainWindow.CheckForUpdates(true);
             }
-            else if (failure.Code == 51 || failure.Code == Failure.ErrorCodes.FirstCode || failure.Code == Failure.ErrorCodes.RetryInterval)
+            else if (failure.Code == 51 || failure.Code == Failure.FailureCode.LoginRequired || failure.Code == Failure.FailureCode.SessionExpired)
             {
                 mainWindow.NavigateAndShowDialog();
             }
-            else if (failure.Code != Failure.ErrorCodes.TimeoutError && failure.Code != Failure.ErrorCodes.ParseError)
+            else if (failure.Code != Failure.FailureCode.FailProgramData && failure.Code != Failure.FailureCode.lbx)
             {
                 mainWindow.ShowMessage(failure.Message);
             }
@@ -393,7 +393,7 @@ namespace App.Views
             // other value asks the user.
             if (book.isUseAlter == -1 && book.AlterIsAvailable)
             {
-                int preferredFormat = asyncOperations.GetUserSettings().PreferredReadingFormat;
+                int preferredFormat = asyncOperations.GetCurrentUser().PreferredReadingFormat;
                 if (preferredFormat == 1)
                 {
                     Proceed(pageFormat);
@@ -468,7 +468,7 @@ namespace App.Views
             // A non-positive pack size is reported before the viewer is constructed.
             if (book.PackSize <= 0)
             {
-                MessageBox.Show(StringExtensions.Localize(CallerCheck.GetString(1061135247)));
+                MessageBox.Show(StringExtensions.Translate(CallerCheck.GetString(1061135247)));
                 return;
             }
 
@@ -547,7 +547,7 @@ namespace App.Views
 
             if (!ConnectionChecker.IsConnected())
             {
-                ShowMessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061149263)));
+                ShowMessageDialog(StringExtensions.Translate(CallerCheck.GetString(1061135773)), StringExtensions.Translate(CallerCheck.GetString(1061149263)));
                 return;
             }
 
@@ -586,7 +586,7 @@ namespace App.Views
                 return;
             }
 
-            ShowMessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061100225)));
+            ShowMessageDialog(StringExtensions.Translate(CallerCheck.GetString(1061135773)), StringExtensions.Translate(CallerCheck.GetString(1061100225)));
         }
 
         /// <summary>
@@ -597,7 +597,7 @@ namespace App.Views
         {
             if (!ConnectionChecker.IsConnected())
             {
-                ShowMessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061149263)));
+                ShowMessageDialog(StringExtensions.Translate(CallerCheck.GetString(1061135773)), StringExtensions.Translate(CallerCheck.GetString(1061149263)));
                 return;
             }
 
@@ -620,7 +620,7 @@ namespace App.Views
                 return;
             }
 
-            ShowMessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061100225)));
+            ShowMessageDialog(StringExtensions.Translate(CallerCheck.GetString(1061135773)), StringExtensions.Translate(CallerCheck.GetString(1061100225)));
         }
 
         private void OnShowDownloadsClick(object sender, RoutedEventArgs e)
@@ -667,29 +667,29 @@ namespace App.Views
             List<DialogRequest> bookActions = new List<DialogRequest>();
             List<DialogRequest> storeActions = new List<DialogRequest>();
 
-            DialogRequest storeAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061134359)), CallerCheck.GetString(1061099558), bind(item, OnOpenBookStoreClick));
-            DialogRequest moveAction = new DialogRequest(string.Concat(StringExtensions.Localize(CallerCheck.GetString(1061141231)), CallerCheck.GetString(1061128087), StringExtensions.Localize(CallerCheck.GetString(1061141042))), CallerCheck.GetString(1061099585), bind(selection, OnMoveClick));
-            DialogRequest webAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061139445)), CallerCheck.GetString(1061099624), bind(item, OnOpenWebPageClick));
-            DialogRequest feedbackAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061137781)), CallerCheck.GetString(1061101490), bind(item, OnFeedbackClick));
-            DialogRequest seriesAction = new DialogRequest(string.Concat(StringExtensions.Localize(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.SeriesName), CallerCheck.GetString(1061101533), bind(item, OnOpenSeriesClick));
-            DialogRequest subscriptionAction = new DialogRequest(string.Concat(StringExtensions.Localize(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.SubsName), CallerCheck.GetString(1061101533), bind(item, OnOpenSubscriptionClick));
-            DialogRequest authorAction = new DialogRequest(string.Concat(StringExtensions.Localize(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.BookAuthor), CallerCheck.GetString(1061101542), bind(item, OnOpenAuthorClick));
-            DialogRequest downloadAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061145542)), CallerCheck.GetString(1061101327), bind(item, OnDownloadClick));
-            DialogRequest pageFormatAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061141982)), CallerCheck.GetString(1061101327), bind(item, OnDownloadPageFormatClick));
-            DialogRequest archiveFormatAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061141944)), CallerCheck.GetString(1061101327), bind(item, OnDownloadArchiveFormatClick));
-            DialogRequest resetAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061134524)), CallerCheck.GetString(1061101399), bind(selection, OnResetProgressClick));
+            DialogRequest storeAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061134359)), CallerCheck.GetString(1061099558), bind(item, OnOpenBookStoreClick));
+            DialogRequest moveAction = new DialogRequest(string.Concat(StringExtensions.Translate(CallerCheck.GetString(1061141231)), CallerCheck.GetString(1061128087), StringExtensions.Translate(CallerCheck.GetString(1061141042))), CallerCheck.GetString(1061099585), bind(selection, OnMoveClick));
+            DialogRequest webAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061139445)), CallerCheck.GetString(1061099624), bind(item, OnOpenWebPageClick));
+            DialogRequest feedbackAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061137781)), CallerCheck.GetString(1061101490), bind(item, OnFeedbackClick));
+            DialogRequest seriesAction = new DialogRequest(string.Concat(StringExtensions.Translate(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.SeriesName), CallerCheck.GetString(1061101533), bind(item, OnOpenSeriesClick));
+            DialogRequest subscriptionAction = new DialogRequest(string.Concat(StringExtensions.Translate(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.SubsName), CallerCheck.GetString(1061101533), bind(item, OnOpenSubscriptionClick));
+            DialogRequest authorAction = new DialogRequest(string.Concat(StringExtensions.Translate(CallerCheck.GetString(1061141247)), CallerCheck.GetString(1061128087), book.BookAuthor), CallerCheck.GetString(1061101542), bind(item, OnOpenAuthorClick));
+            DialogRequest downloadAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061145542)), CallerCheck.GetString(1061101327), bind(item, OnDownloadClick));
+            DialogRequest pageFormatAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061141982)), CallerCheck.GetString(1061101327), bind(item, OnDownloadPageFormatClick));
+            DialogRequest archiveFormatAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061141944)), CallerCheck.GetString(1061101327), bind(item, OnDownloadArchiveFormatClick));
+            DialogRequest resetAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061134524)), CallerCheck.GetString(1061101399), bind(selection, OnResetProgressClick));
 
-            DialogRequest sampleMoveAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061134478)), CallerCheck.GetString(1061101399), bind(selection, OnMoveClick));
+            DialogRequest sampleMoveAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061134478)), CallerCheck.GetString(1061101399), bind(selection, OnMoveClick));
             sampleMoveAction.SetIsDefault(true);
-            DialogRequest sampleStoreAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061137498)), CallerCheck.GetString(1061101425), bind(item, OnOpenBookStoreClick));
+            DialogRequest sampleStoreAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061137498)), CallerCheck.GetString(1061101425), bind(item, OnOpenBookStoreClick));
             sampleStoreAction.SetIsModal(true);
 
             bool isFinished = book.IsFinished == 1;
             // One entry toggles the finished state. A finished book uses the remove path; any
             // other uses the delete path.
-            DialogRequest finishAction = new DialogRequest(StringExtensions.Localize(isFinished ? CallerCheck.GetString(1061099718) : CallerCheck.GetString(1061099682)), CallerCheck.GetString(1061101212), bind(selection, isFinished ? new RoutedEventHandler(OnRemoveItemsClick) : new RoutedEventHandler(OnDeleteItemsClick)));
-            DialogRequest deleteAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061099768)), CallerCheck.GetString(1061101212), bind(selection, OnDeleteItemsClick));
-            DialogRequest removeAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061099544)), CallerCheck.GetString(1061101212), bind(selection, OnRemoveItemsClick));
+            DialogRequest finishAction = new DialogRequest(StringExtensions.Translate(isFinished ? CallerCheck.GetString(1061099718) : CallerCheck.GetString(1061099682)), CallerCheck.GetString(1061101212), bind(selection, isFinished ? new RoutedEventHandler(OnRemoveItemsClick) : new RoutedEventHandler(OnDeleteItemsClick)));
+            DialogRequest deleteAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061099768)), CallerCheck.GetString(1061101212), bind(selection, OnDeleteItemsClick));
+            DialogRequest removeAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061099544)), CallerCheck.GetString(1061101212), bind(selection, OnRemoveItemsClick));
 
             if (item.IsSeries)
             {
@@ -809,9 +809,9 @@ namespace App.Views
             }
             if (storeActions.Count > 0)
             {
-                DialogRequest moreAction = new DialogRequest(StringExtensions.Localize(CallerCheck.GetString(1061101222)), CallerCheck.GetString(1061101278), (Action)null);
+                DialogRequest moreAction = new DialogRequest(StringExtensions.Translate(CallerCheck.GetString(1061101222)), CallerCheck.GetString(1061101278), (Action)null);
                 moreAction.SetIsVisible(true);
-                moreAction.SetHelpText(StringExtensions.Localize(CallerCheck.GetString(1061101222)));
+                moreAction.SetHelpText(StringExtensions.Translate(CallerCheck.GetString(1061101222)));
                 moreAction.SetActions(new List<ItemList> { new ItemList(storeActions) });
                 groups.Add(new ItemList(new List<DialogRequest> { moreAction }));
             }
@@ -961,7 +961,7 @@ namespace App.Views
             {
                 // The shared context menu is cleared and refilled on each open, so items never
                 // accumulate.
-                MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(filterKey), new RoutedEventHandler(OnFilterItemClick), null, null, true);
+                MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(filterKey), new RoutedEventHandler(OnFilterItemClick), null, null, true);
                 AppUtilities.ApplyIconForHeader(menuItem, GetViewModel().FilterDisplayName);
                 contextMenu.Items.Add(menuItem);
             }
@@ -973,7 +973,7 @@ namespace App.Views
         private void OnFilterItemClick(object sender, RoutedEventArgs e)
         {
             string header = ((MenuItem)sender).Header as string;
-            GetViewModel().ApplyFilterKey(StringExtensions.ToKey(header));
+            GetViewModel().ApplyFilterKey(StringExtensions.TranslateBack(header));
             RefreshLabels();
         }
 
@@ -989,7 +989,7 @@ namespace App.Views
             };
             foreach (string sortKey in sortKeys)
             {
-                MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(sortKey), new RoutedEventHandler(OnSortItemClick), null, null, true);
+                MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(sortKey), new RoutedEventHandler(OnSortItemClick), null, null, true);
                 AppUtilities.ApplyIconForHeader(menuItem, GetViewModel().SortBookByTitle);
                 contextMenu.Items.Add(menuItem);
             }
@@ -1002,7 +1002,7 @@ namespace App.Views
         {
             string header = ((MenuItem)sender).Header as string;
             // Not awaited; RefreshLabels runs at once while the sort may still be pending.
-            GetViewModel().ChangeSortAsync(StringExtensions.ToKey(header));
+            GetViewModel().ChangeSortAsync(StringExtensions.TranslateBack(header));
             RefreshLabels();
         }
 
@@ -1011,9 +1011,9 @@ namespace App.Views
             contextMenu.Style = (Style)Application.Current.FindResource(CallerCheck.GetString(1061143645));
             contextMenu.Items.Clear();
 
-            MenuItem allShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(KnownValues.PrimaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
-            MenuItem secondShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(KnownValues.SecondaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
-            MenuItem thirdShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(KnownValues.TertiaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
+            MenuItem allShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.PrimaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
+            MenuItem secondShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.SecondaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
+            MenuItem thirdShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.TertiaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
             AppUtilities.ApplyIconForHeader(thirdShelfItem, GetViewModel().ShelfModeTitle);
 
             contextMenu.Items.Add(allShelfItem);
@@ -1027,7 +1027,7 @@ namespace App.Views
         private void OnShelfModeItemClick(object sender, RoutedEventArgs e)
         {
             string header = ((MenuItem)sender).Header as string;
-            GetViewModel().ChangeShelfMode(StringExtensions.ToKey(header));
+            GetViewModel().ChangeShelfMode(StringExtensions.TranslateBack(header));
             // Runs the back action so search text, series items and the title header are reset for
             // the new mode.
             OnBackClick(null, null);
@@ -1046,14 +1046,14 @@ namespace App.Views
         {
             List<BookShelfItem> selectedItems = GetViewModel().GetSelectedItems();
 
-            MenuItem moveItem = MenuItemFactory.CreateMenuItem(string.Concat(StringExtensions.Localize(CallerCheck.GetString(1061141231)), CallerCheck.GetString(1061128087), StringExtensions.Localize(CallerCheck.GetString(1061141042))), new RoutedEventHandler(OnMoveClick), selectedItems, null, true);
-            MenuItem resetItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061134524)), new RoutedEventHandler(OnResetProgressClick), selectedItems, null, true);
-            MenuItem markItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061099682)), new RoutedEventHandler(OnSelectionDeleteClick), selectedItems, null, true);
-            MenuItem unmarkItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061099718)), new RoutedEventHandler(OnSelectionRemoveClick), selectedItems, null, true);
-            MenuItem removeFromAllItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061141837)), new RoutedEventHandler(viewModel.OnRemoveFromAllCollectionsClick), selectedItems, null, true);
-            MenuItem removeSelectedItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061141868)), new RoutedEventHandler(viewModel.OnRemoveSelectedClick), selectedItems, null, true);
-            MenuItem moveToItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061141009)), null, selectedItems, null, true);
-            MenuItem removeFromItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061134914)), null, selectedItems, null, true);
+            MenuItem moveItem = MenuItemFactory.CreateMenuItem(string.Concat(StringExtensions.Translate(CallerCheck.GetString(1061141231)), CallerCheck.GetString(1061128087), StringExtensions.Translate(CallerCheck.GetString(1061141042))), new RoutedEventHandler(OnMoveClick), selectedItems, null, true);
+            MenuItem resetItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061134524)), new RoutedEventHandler(OnResetProgressClick), selectedItems, null, true);
+            MenuItem markItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061099682)), new RoutedEventHandler(OnSelectionDeleteClick), selectedItems, null, true);
+            MenuItem unmarkItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061099718)), new RoutedEventHandler(OnSelectionRemoveClick), selectedItems, null, true);
+            MenuItem removeFromAllItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061141837)), new RoutedEventHandler(viewModel.OnRemoveFromAllCollectionsClick), selectedItems, null, true);
+            MenuItem removeSelectedItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061141868)), new RoutedEventHandler(viewModel.OnRemoveSelectedClick), selectedItems, null, true);
+            MenuItem moveToItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061141009)), null, selectedItems, null, true);
+            MenuItem removeFromItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061134914)), null, selectedItems, null, true);
 
             collectionStore.GetCollections();
             foreach (CollectionDBTable collection in collectionStore.GetCollections())
@@ -1156,7 +1156,7 @@ namespace App.Views
                 return;
             }
 
-            string downloadFolder = string.Concat(AppPaths.GetEncodedDatabasePath(), CallerCheck.GetString(1061127968), asyncOperations.GetUserSettings().UserName, CallerCheck.GetString(1061127968));
+            string downloadFolder = string.Concat(AppPaths.GetEncodedDatabasePath(), CallerCheck.GetString(1061127968), asyncOperations.GetCurrentUser().UserName, CallerCheck.GetString(1061127968));
             IEventSource downloadJob;
             if (CallerCheck.GetString(1061145003).Equals(fileType))
             {
@@ -1352,7 +1352,7 @@ namespace App.Views
                     string fileType = null;
                     if (book.isUseAlter == -1 && book.AlterIsAvailable)
                     {
-                        int preferredFormat = asyncOperations.GetUserSettings().PreferredReadingFormat;
+                        int preferredFormat = asyncOperations.GetCurrentUser().PreferredReadingFormat;
                         if (preferredFormat == 1)
                         {
                             fileType = pageFormat;
@@ -1410,7 +1410,7 @@ namespace App.Views
             // The notice appears only when every counted book was already present.
             if (queuedCount == 0 && skippedCount > 0)
             {
-                ShowMessageDialog(StringExtensions.Localize(CallerCheck.GetString(1061136190)), StringExtensions.Localize(CallerCheck.GetString(1061100847)));
+                ShowMessageDialog(StringExtensions.Translate(CallerCheck.GetString(1061136190)), StringExtensions.Translate(CallerCheck.GetString(1061100847)));
             }
         }
 
@@ -1442,7 +1442,7 @@ namespace App.Views
             MenuItem item = MenuItemFactory.CreateMenuItem(null, null, null, null, false);
             item.Header = new TextBlock
             {
-                Text = StringExtensions.Localize(key),
+                Text = StringExtensions.Translate(key),
                 FontSize = 11d,
                 Foreground = (Brush)(TryFindResource(CallerCheck.GetString(1061142934)) ?? Brushes.Gray),
                 Opacity = 0.55

@@ -29,8 +29,8 @@ public sealed partial class ConfirmDialog2: Window {
     }
 
     private void SetDefaultButtonTexts() {
-        CancelButton.Content = StringExtensions.Localize("SSA5tuYADEpOA2FQHZlVyg==");
-        ConfirmButton.Content = StringExtensions.Localize("SSA5tuYACChnNmBQAw==");
+        CancelButton.Content = StringExtensions.Translate("SSA5tuYADEpOA2FQHZlVyg==");
+        ConfirmButton.Content = StringExtensions.Translate("SSA5tuYACChnNmBQAw==");
     }
 
     /// <summary>

@@ -124,8 +124,8 @@ namespace App.Views
 
         private void OnClearFinishedClick(object sender, RoutedEventArgs e)
         {
-            ConfirmDialog2 dialog = new ConfirmDialog2(StringExtensions.Localize(CallerCheck.GetString(1061105198)), StringExtensions.Localize(CallerCheck.GetString(1061105265)));
-            dialog.SetButtonTexts(StringExtensions.Localize(CallerCheck.GetString(1061105026)), StringExtensions.Localize(CallerCheck.GetString(1061105117)));
+            ConfirmDialog2 dialog = new ConfirmDialog2(StringExtensions.Translate(CallerCheck.GetString(1061105198)), StringExtensions.Translate(CallerCheck.GetString(1061105265)));
+            dialog.SetButtonTexts(StringExtensions.Translate(CallerCheck.GetString(1061105026)), StringExtensions.Translate(CallerCheck.GetString(1061105117)));
             dialog.Owner = Window.GetWindow(this);
             dialog.ShowDialog();
             bool isConfirmed = dialog.IsConfirmed;
@@ -161,7 +161,7 @@ namespace App.Views
             else
             {
                 this.viewModel.IsNoInternet = true;
-                MessageDialog2 dialog = new MessageDialog2(StringExtensions.Localize(CallerCheck.GetString(1061135773)), StringExtensions.Localize(CallerCheck.GetString(1061105129)));
+                MessageDialog2 dialog = new MessageDialog2(StringExtensions.Translate(CallerCheck.GetString(1061135773)), StringExtensions.Translate(CallerCheck.GetString(1061105129)));
                 dialog.SetWidth(280);
                 dialog.Owner = Window.GetWindow(this);
                 dialog.ShowDialog();
@@ -210,7 +210,7 @@ namespace App.Views
             {
                 RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(MenuItem), 1)
             });
-            MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(textKey), handler, dataContext, (Style)base.FindResource(isLast ? CallerCheck.GetString(1061104830) : CallerCheck.GetString(1061104793)), true);
+            MenuItem menuItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(textKey), handler, dataContext, (Style)base.FindResource(isLast ? CallerCheck.GetString(1061104830) : CallerCheck.GetString(1061104793)), true);
             menuItem.Icon = rectangle;
             return menuItem;
         }

@@ -45,9 +45,9 @@ public sealed partial class ConfirmDialog : Window
 
     private void ApplyTexts()
     {
-        this.titleBlock.Text = StringExtensions.Localize(CallerCheck.GetString(1061142052));
-        this.messageBlock.Text = StringExtensions.Localize(CallerCheck.GetString(1061136259));
-        this.confirmCheckBox.Content = StringExtensions.Localize(CallerCheck.GetString(1061136354));
+        this.titleBlock.Text = StringExtensions.Translate(CallerCheck.GetString(1061142052));
+        this.messageBlock.Text = StringExtensions.Translate(CallerCheck.GetString(1061136259));
+        this.confirmCheckBox.Content = StringExtensions.Translate(CallerCheck.GetString(1061136354));
     }
 
     /// <summary>

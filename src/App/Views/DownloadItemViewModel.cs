@@ -15,7 +15,7 @@ public sealed class DownloadItemViewModel : NotifyingModel {
     private readonly string fileSizeText;
     private readonly bool isEpub;
     private IEventSource task;
-    private readonly string errorMessage = StringExtensions.Localize("SSA5BC7kAQsvJgt2XA==");
+    private readonly string errorMessage = StringExtensions.Translate("SSA5BC7kAQsvJgt2XA==");
     private DownloadState state = DownloadState.Queued;
     private int progress;
 
@@ -168,13 +168,13 @@ public sealed class DownloadItemViewModel : NotifyingModel {
         get {
             switch(state) {
                 case DownloadState.Started:
-                    return StringExtensions.Localize("SSQEUS5EAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUS5EAQsvJgt2XA==");
                 case DownloadState.Completed:
-                    return StringExtensions.Localize("SSQEUSFxAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUSFxAQsvJgt2XA==");
                 case DownloadState.Failed:
-                    return StringExtensions.Localize("SSQEUSFLAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUSFLAQsvJgt2XA==");
                 default:
-                    return StringExtensions.Localize("SSA5BCVWAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSA5BCVWAQsvJgt2XA==");
             }
         }
     }

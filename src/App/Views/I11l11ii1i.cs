@@ -1115,7 +1115,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(name);
+                return StringExtensions.Translate(name);
             }
             set
             {
@@ -1128,7 +1128,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(option) + "ml";
+                return StringExtensions.Translate(option) + "ml";
             }
             set
             {

@@ -56,7 +56,7 @@ namespace App.Views
 				libraryName = sourceName;
 				actionButton.Visibility = Visibility.Visible;
 				progressBar.Visibility = Visibility.Hidden;
-				statusText.Text = StringExtensions.evu(CallerCheck.anw(1061117469)) + CallerCheck.anw(1061117524);
+				statusText.Text = StringExtensions.Translate(CallerCheck.anw(1061117469)) + CallerCheck.anw(1061117524);
 				return;
 			}
 			actionButton.Visibility = Visibility.Hidden;
@@ -70,13 +70,13 @@ namespace App.Views
 			{
 				taskScheduler.RemoveTask(book.BookID);
 			}
-			statusText.Text = StringExtensions.evu(CallerCheck.anw(1061142085)) + CallerCheck.anw(1061117524);
+			statusText.Text = StringExtensions.Translate(CallerCheck.anw(1061142085)) + CallerCheck.anw(1061117524);
 			book = newBook;
 			libraryName = sourceName;
 			titleText.Text = newBook.BookName;
 			// Holds the database path and the current user name, each followed by the same
 			// separator.
-			string header = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + hostProvider.__nbe2bc90c911b2f106699eb4e().UserName + CallerCheck.anw(1061127968);
+			string header = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + hostProvider.GetCurrentUser().UserName + CallerCheck.anw(1061127968);
 			IEventSource listener;
 			// The source name picks the loader here, and the same comparison in OnTaskCompleted
 			// picks the reader page. Keep the two in step.
@@ -114,7 +114,7 @@ namespace App.Views
 			// Example: 3,145,728 progress bytes plus 1,048,576 completed bytes is 4 MB.
 			double num = (double)(downloadJob.GetProgressBytes() + downloadJob.GetCompletedBytes()) / 1024.0 / 1024.0;
 			double num2 = (double)downloadJob.GetTotalBytes() / 1024.0 / 1024.0;
-			statusText.Text = StringExtensions.evu(CallerCheck.anw(1061136175)) + CallerCheck.anw(1061117530) + num.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061137075) + num2.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061117556);
+			statusText.Text = StringExtensions.Translate(CallerCheck.anw(1061136175)) + CallerCheck.anw(1061117530) + num.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061137075) + num2.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061117556);
 			// The bar's Maximum is 1000, so a value of 0.425 fills it to 425. The fraction is
 			// truncated, not rounded.
 			progressBar.Value = (int)(source.__n57b3196ce76b8bd83a088f49() * 1000f);
@@ -129,7 +129,7 @@ namespace App.Views
 				UnsubscribeEvents();
 				progressBar.Visibility = Visibility.Hidden;
 				actionButton.Visibility = Visibility.Visible;
-				statusText.Text = StringExtensions.evu(CallerCheck.anw(1061117561));
+				statusText.Text = StringExtensions.Translate(CallerCheck.anw(1061117561));
 			}
 		}
 
@@ -151,7 +151,7 @@ namespace App.Views
 				}
 				else if (book.PackSize <= 0)
 				{
-					MessageBox.Show(StringExtensions.evu(CallerCheck.anw(1061135247)));
+					MessageBox.Show(StringExtensions.Translate(CallerCheck.anw(1061135247)));
 					NavigationService.GoBack();
 				}
 				else

@@ -23,13 +23,13 @@ namespace App.Views
 		{
 			get
 			{
-				string text = StringExtensions.evu(name);
+				string text = StringExtensions.Translate(name);
 				// When the lookup gives nothing, the raw name is shown instead of a blank label.
 				if (text == string.Empty || text == null)
 				{
 					return name;
 				}
-				return StringExtensions.evu(name);
+				return StringExtensions.Translate(name);
 			}
 		}
 

@@ -5,7 +5,7 @@ namespace App.Views {
 
     public sealed class LocalizedTextConverter : System.Windows.Data.IValueConverter {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
-            return StringExtensions.evu(((ReadingTheme)value).ToString());
+            return StringExtensions.Translate(((ReadingTheme)value).ToString());
         }
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             return null;

@@ -10,7 +10,7 @@ namespace App.Views
 		{
 			// The FitMode member name, not its number, is the key passed on, so renaming a member
 			// changes the text shown.
-			return StringExtensions.evu(((FitMode)value).ToString());
+			return StringExtensions.Translate(((FitMode)value).ToString());
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -58,9 +58,9 @@ namespace App.Views
             this.LoginPanel.Visibility = Visibility.Visible;
             this.SecondaryPanel.Visibility = Visibility.Collapsed;
 
-            if (this.hostProvider.GetUserSettings() != null)
+            if (this.hostProvider.GetCurrentUser() != null)
             {
-                int languageMode = this.hostProvider.GetUserSettings().LanguageMode;
+                int languageMode = this.hostProvider.GetCurrentUser().LanguageMode;
                 this.SetLanguageHighlight(languageMode == 0);
             }
 
@@ -76,26 +76,26 @@ namespace App.Views
         /// </summary>
         private void UpdateTexts()
         {
-            ShowLoginButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061141301));
-            OpenRegisterButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061134771));
+            ShowLoginButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061141301));
+            OpenRegisterButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061134771));
 
-            HeaderText.Text = StringExtensions.Localize(CallerCheck.GetString(1061141495));
-            SubHeaderText.Text = StringExtensions.Localize(CallerCheck.GetString(1061141273));
-            NoteText.Text = StringExtensions.Localize(CallerCheck.GetString(1061141422));
-            FooterText.Text = StringExtensions.Localize(CallerCheck.GetString(1061141487));
+            HeaderText.Text = StringExtensions.Translate(CallerCheck.GetString(1061141495));
+            SubHeaderText.Text = StringExtensions.Translate(CallerCheck.GetString(1061141273));
+            NoteText.Text = StringExtensions.Translate(CallerCheck.GetString(1061141422));
+            FooterText.Text = StringExtensions.Translate(CallerCheck.GetString(1061141487));
 
-            SignInButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061141434));
-            BackButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061137429));
+            SignInButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061141434));
+            BackButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061137429));
 
-            TitleText.Text = StringExtensions.Localize(CallerCheck.GetString(1061134882));
-            CaptionText.Text = StringExtensions.Localize(CallerCheck.GetString(1061142489));
+            TitleText.Text = StringExtensions.Translate(CallerCheck.GetString(1061134882));
+            CaptionText.Text = StringExtensions.Translate(CallerCheck.GetString(1061142489));
 
-            SupportButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061135669));
-            HelpLinkButton.Content = StringExtensions.Localize(CallerCheck.GetString(1061135663));
+            SupportButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061135669));
+            HelpLinkButton.Content = StringExtensions.Translate(CallerCheck.GetString(1061135663));
 
             // A fixed suffix is appended after localizing, so it is the same in both languages.
-            UsernameLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061139991)) + CallerCheck.GetString(1061111871);
-            PasswordLabel.Text = StringExtensions.Localize(CallerCheck.GetString(1061142335)) + CallerCheck.GetString(1061111871);
+            UsernameLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061139991)) + CallerCheck.GetString(1061111871);
+            PasswordLabel.Text = StringExtensions.Translate(CallerCheck.GetString(1061142335)) + CallerCheck.GetString(1061111871);
 
             // Stable builds get a prefix in front of the version; other builds show the bare
             // version.
@@ -176,7 +176,7 @@ namespace App.Views
         private async void OnSignInClick(object sender, RoutedEventArgs e)
         {
             this.SetBusy(true);
-            this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061141401)));
+            this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061141401)));
 
             var loginResult = await this.hostProvider.SignInAsync(this.UsernameBox.Text, this.PasswordBox.Password);
 
@@ -194,12 +194,12 @@ namespace App.Views
                 // Assumes a failed result carries at least one error, and that the first one is a
                 // Failure. Any other error type would make this cast throw.
                 Failure failure = (Failure)loginResult.Errors[0];
-                if (failure.Code == Failure.FailureCode.AuthError)
+                if (failure.Code == Failure.FailureCode.AuthExpired)
                 {
                     // An auth error clears the stored access token before the main window takes
                     // over navigation.
                     await this.hostProvider.SetAccessTokenAsync(null);
-                    this.hostProvider.GetUserSettings();
+                    this.hostProvider.GetCurrentUser();
                     ((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
                 }
                 else
@@ -214,10 +214,10 @@ namespace App.Views
                         // through to the server's user message.
                         if (loginFailure.Code == 8)
                         {
-                            messageDialog.SetDetail(StringExtensions.Localize(CallerCheck.GetString(1061140030)));
+                            messageDialog.SetDetail(StringExtensions.Translate(CallerCheck.GetString(1061140030)));
                             messageDialog.ShowDialog();
                         }
-                        else if (loginFailure.Code == Failure.FailureCode.MaxRetryCount) //需強制更新
+                        else if (loginFailure.Code == Failure.FailureCode.UpdateRequired) //需強制更新
                         {
                             // The forced check runs fire-and-forget; whether a restart follows
                             // depends on the version it reports.
@@ -225,7 +225,7 @@ namespace App.Views
                         }
                         else if (loginFailure.Code == 12)
                         {
-                            MessageDialog confirmDialog = new MessageDialog(CallerCheck.GetString(1061112309), StringExtensions.Localize(CallerCheck.GetString(1061141353)));
+                            MessageDialog confirmDialog = new MessageDialog(CallerCheck.GetString(1061112309), StringExtensions.Translate(CallerCheck.GetString(1061141353)));
                             bool? dialogResult = confirmDialog.ShowDialog();
                             // Continues only when the dialog was accepted and the first choice was
                             // picked. Closing the dialog counts as cancel.
@@ -237,14 +237,14 @@ namespace App.Views
                                 // change-password URL with the version and fixed parameters.
                                 string changePasswordUrl = string.Format(CallerCheck.GetString(1061112082), tempToken, CallerCheck.GetString(1061145209), AppPaths.AppVersion, CallerCheck.GetString(1061146212));
 
-                                WebViewPage2 webViewPage = new WebViewPage2(StringExtensions.Localize(CallerCheck.GetString(1061141027)));
+                                WebViewPage2 webViewPage = new WebViewPage2(StringExtensions.Translate(CallerCheck.GetString(1061141027)));
                                 webViewPage.OpenRawUrlAsync(AppPaths.ServerDataRoot, changePasswordUrl);
                                 this.NavigationService.Navigate(webViewPage);
                             }
                         }
                         else if (loginFailure.Code == 6 || loginFailure.Code == 7)
                         {
-                            messageDialog.SetDetail(StringExtensions.Localize(CallerCheck.GetString(1061135586)));
+                            messageDialog.SetDetail(StringExtensions.Translate(CallerCheck.GetString(1061135586)));
                             messageDialog.ShowDialog();
                         }
                         else if (loginFailure.Code == 111)
@@ -405,20 +405,20 @@ namespace App.Views
         /// </summary>
         private void OnLanguageMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (this.hostProvider.GetUserSettings() != null)
+            if (this.hostProvider.GetCurrentUser() != null)
             {
-                if (this.hostProvider.GetUserSettings().LanguageMode == 0)
+                if (this.hostProvider.GetCurrentUser().LanguageMode == 0)
                 {
-                    this.hostProvider.SetLanguageMode(1);
+                    this.hostProvider.SetLanguageModeAsync(1);
                     // Not awaited; the highlight and texts update without waiting for the spacing
                     // to be saved.
-                    this.hostProvider.SetPageSpacingAsync(1);
+                    this.hostProvider.SetLanguageModeAsync(1);
                     this.SetLanguageHighlight(false);
                 }
                 else
                 {
-                    this.hostProvider.SetLanguageMode(0);
-                    this.hostProvider.SetPageSpacingAsync(0);
+                    this.hostProvider.SetLanguageModeAsync(0);
+                    this.hostProvider.SetLanguageModeAsync(0);
                     this.SetLanguageHighlight(true);
                 }
             }
@@ -457,7 +457,7 @@ namespace App.Views
         #region Others
         private void OnHelpClick(object sender, RoutedEventArgs e)
         {
-            WebViewPage2 helpPage = new WebViewPage2(StringExtensions.Localize(CallerCheck.GetString(1061134882)));
+            WebViewPage2 helpPage = new WebViewPage2(StringExtensions.Translate(CallerCheck.GetString(1061134882)));
             helpPage.OpenUrlAsync(AppPaths.ServerApiRoot + CallerCheck.GetString(1061146121), string.Empty);
             this.NavigationService.Navigate(helpPage);
         }
@@ -474,7 +474,7 @@ namespace App.Views
                 this.progressDialog.Owner = Window.GetWindow(this);
                 this.progressDialog.Show();
 
-                this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061141809)));
+                this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061141809)));
 
                 // At most two attempts; the loop stops at the first success. A double failure is
                 // not reported.
@@ -500,7 +500,7 @@ namespace App.Views
                 this.progressDialog.Owner = Window.GetWindow(this);
                 this.progressDialog.Show();
 
-                this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061141874)));
+                this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061141874)));
 
                 // Any exception is swallowed; the finally block still closes the progress dialog.
                 var tokenResult = await this.hostProvider.GetSessionTokenAsync(string.Empty);
@@ -547,7 +547,7 @@ namespace App.Views
             if (!string.IsNullOrEmpty(sessionToken))
             {
                 this.SetBusy(true);
-                this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061113751)));
+                this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061113751)));
                 this.SignInWithSession(sessionToken);
             }
             else if (resultCode == 973 && !string.IsNullOrEmpty(tempToken))
@@ -631,7 +631,7 @@ namespace App.Views
         {
             this.progressDialog.Owner = Window.GetWindow(this);
             this.progressDialog.Show();
-            this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061113751)));
+            this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061113751)));
 
             try
             {
@@ -648,10 +648,10 @@ namespace App.Views
                 {
                     // Failures other than an auth error end with no message to the user.
                     Failure failure = (Failure)sessionResult.Errors[0];
-                    if (failure.Code == Failure.FailureCode.AuthError)
+                    if (failure.Code == Failure.FailureCode.AuthExpired)
                     {
                         await this.hostProvider.SetAccessTokenAsync(null);
-                        this.hostProvider.GetUserSettings();
+                        this.hostProvider.GetCurrentUser();
                         ((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
                     }
                 }
@@ -679,7 +679,7 @@ namespace App.Views
             {
                 this.progressDialog.Owner = Window.GetWindow(this);
                 this.progressDialog.Show();
-                this.progressDialog.SetMessage(StringExtensions.Localize(CallerCheck.GetString(1061141809)));
+                this.progressDialog.SetMessage(StringExtensions.Translate(CallerCheck.GetString(1061141809)));
 
                 var tokenResult = await this.hostProvider.SignInWithTempTokenAsync(tempToken);
                 if (tokenResult.IsSuccess)
@@ -708,10 +708,10 @@ namespace App.Views
                     this.SetBusy(false);
 
                     Failure failure = (Failure)tokenResult.Errors[0];
-                    if (failure.Code == Failure.FailureCode.AuthError)
+                    if (failure.Code == Failure.FailureCode.AuthExpired)
                     {
                         await this.hostProvider.SetAccessTokenAsync(null);
-                        this.hostProvider.GetUserSettings();
+                        this.hostProvider.GetCurrentUser();
                         ((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
                     }
                 }

@@ -123,7 +123,7 @@ namespace App.Views
                     MenuItemsControl.Items.Refresh();
                     UpdateNotificationCount();
                 }
-                updateService.NotifyChanged();
+                updateService.RefreshIfDueAsync();
                 RefreshCollectionSelection();
                 await bookRepository.SyncAllAsync();
             }
@@ -140,7 +140,7 @@ namespace App.Views
 
         private async void OnMainWindowActivated(object a, EventArgs e)
         {
-            updateService.NotifyChanged();
+            updateService.RefreshIfDueAsync();
             if (bookshelfPage == null)
                 return;
 
@@ -187,23 +187,23 @@ namespace App.Views
             if (viewModel.SelectMenuItem(menuItem))
             {
                 MenuItemsControl.Items.Refresh();
-                if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061140887))))
+                if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061140887))))
                 {
                     ShowBookshelf();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061135173))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061135173))))
                 {
                     ShowCollection();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061141042))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061141042))))
                 {
                     ShowBookList();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061140911))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061140911))))
                 {
                     ShowBrowser();
                 }
-                else if (menuItem.Title.Contains(StringExtensions.Localize(CallerCheck.GetString(1061140761))))
+                else if (menuItem.Title.Contains(StringExtensions.Translate(CallerCheck.GetString(1061140761))))
                 {
                     ShowWebView();
                 }
@@ -314,7 +314,7 @@ namespace App.Views
 
         private void OnNewCollectionClick(object a, System.Windows.RoutedEventArgs e)
         {
-            PasswordPromptWindow textInputDialog = new PasswordPromptWindow(StringExtensions.Localize(CallerCheck.GetString(1061134785)), StringExtensions.Localize(CallerCheck.GetString(1061135551)), Window.GetWindow(this));
+            PasswordPromptWindow textInputDialog = new PasswordPromptWindow(StringExtensions.Translate(CallerCheck.GetString(1061134785)), StringExtensions.Translate(CallerCheck.GetString(1061135551)), Window.GetWindow(this));
 
             if (textInputDialog.ShowDialog() == true)
             {

@@ -131,7 +131,7 @@ namespace App.Views
             // token, so a missing token is not retried on every start.
             if (ConfigProvider.GetInstance().NeedsTokenMigration())
             {
-                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetSettings().EncToken);
+                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetCurrentUser().EncToken);
                 if (!string.IsNullOrEmpty(token))
                 {
                     await this.asyncOperations.LoginWithTokenAsync(token);
@@ -141,7 +141,7 @@ namespace App.Views
                 }
                 ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
             }
-            string userToken = this.asyncOperations.GetUserToken();
+            string userToken = this.asyncOperations.GetAccessToken();
             // An empty or missing user token clears the session and opens the login page;
             // otherwise the saved session is synced and the main page opens.
             if (userToken == null || userToken == string.Empty)
@@ -171,7 +171,7 @@ namespace App.Views
             // The dialog is owned by the application's main window, so it stays modal over it and
             // centred on it.
             MessageDialog2 dialog = new MessageDialog2() { Owner = (MainWindow2)Application.Current.MainWindow };
-            dialog.SetDetail(StringExtensions.Localize(""));
+            dialog.SetDetail(StringExtensions.Translate(""));
             dialog.ShowDialog();
         }
         public async void CheckForUpdates(bool forceCheck)
@@ -196,7 +196,7 @@ namespace App.Views
             {
                 this.bookRepository.MarkBookError(book, source + "" + ex.GetType().Name);
             }
-            this.ShowMessage(StringExtensions.Localize(isAccessError ? "" : ""));
+            this.ShowMessage(StringExtensions.Translate(isAccessError ? "" : ""));
             return isAccessError;
         }
         public void NavigateBackFrom(Page page, bool removeBackEntry, string message)
@@ -257,7 +257,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow runtimeSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    runtimeSplash.SetMessage(StringExtensions.Localize("") + "");
+                    runtimeSplash.SetMessage(StringExtensions.Translate("") + "");
                     runtimeSplash.SetProgress(1);
                     // The progress range is two steps per installer. With both missing the maximum
                     // is 4: the runtime goes 1 to 2, then WebView2 goes 3 to 4. With only WebView2
@@ -289,7 +289,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow webViewSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    webViewSplash.SetMessage(StringExtensions.Localize("") + "");
+                    webViewSplash.SetMessage(StringExtensions.Translate("") + "");
                     webViewSplash.SetProgress(installCount == 2 ? 3 : 0);
                     webViewSplash.SetMaximum(2 * installCount);
                     webViewSplash.Show();

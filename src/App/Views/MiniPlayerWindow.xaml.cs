@@ -26,7 +26,7 @@ public sealed partial class ImageViewerWindow : Window
 
 	private void SetTexts()
 	{
-		StatusLabel.Content = StringExtensions.evu(CallerCheck.anw(1061141523));
+		StatusLabel.Content = StringExtensions.Translate(CallerCheck.anw(1061141523));
 	}
 
 	private void LoadImage()

@@ -10,8 +10,8 @@ namespace App.Views
         public NotificationBadge()
         {
             InitializeComponent();
-            titleText.Text = (StringExtensions.Localize(CallerCheck.GetText(1061097993)));
-            openButton.ToolTip = StringExtensions.Localize(CallerCheck.GetText(1061098024));
+            titleText.Text = (StringExtensions.Translate(CallerCheck.GetText(1061097993)));
+            openButton.ToolTip = StringExtensions.Translate(CallerCheck.GetText(1061098024));
         }
 
         private void OnLoaded(object a, RoutedEventArgs e)

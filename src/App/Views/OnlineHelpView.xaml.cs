@@ -12,7 +12,7 @@ public sealed partial class BrowserPage : Page
     {
         InitializeComponent();
         InitializeBrowser();
-        StatusText.Text = StringExtensions.Localize("Online_Help_Collecting_Data");
+        StatusText.Text = StringExtensions.Translate("Online_Help_Collecting_Data");
     }
 
     private async void InitializeBrowser()

@@ -132,10 +132,10 @@ internal sealed class PageViewModel :
     isRotatedSideways = sideways;
   }
 
-  public string ReviewText => StringExtensions.evu("");
-  public string BookmarkText => StringExtensions.evu("");
-  public string ShareText => StringExtensions.evu("");
-  public string TOCDisplay => StringExtensions.evu("");
+  public string ReviewText => StringExtensions.Translate("");
+  public string BookmarkText => StringExtensions.Translate("");
+  public string ShareText => StringExtensions.Translate("");
+  public string TOCDisplay => StringExtensions.Translate("");
 
   public bool HasToc
   {
@@ -164,10 +164,10 @@ internal sealed class PageViewModel :
 
   public string FullScreenDisplay
   {
-    get => isFullScreen ? StringExtensions.evu("") : StringExtensions.evu("");
+    get => isFullScreen ? StringExtensions.Translate("") : StringExtensions.Translate("");
   }
 
-  public string MediaDisplay => StringExtensions.evu("");
+  public string MediaDisplay => StringExtensions.Translate("");
 
   public int currentPage
   {
@@ -529,7 +529,7 @@ internal sealed class PageViewModel :
       pageTracker.SetInitialPage(ToTrackerPage(currentPage), state.PageCount(), IsDoublePageMode ? 2 : 1);
     }
 
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
       ReadingTimer.Instance.StartTimer("");
     }
@@ -1000,7 +1000,7 @@ internal sealed class PageViewModel :
   public async Task LoadPagesAsync(ReaderState2 state)
   {
     var page = state.CurrentPageIndex();
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
       var result = await repository.GetMyBookPdfReadingRecord(state.CurrentBook().BookID);
       if (result.IsSuccess)
@@ -1714,7 +1714,7 @@ internal sealed class PageViewModel :
     }
     else if (entry.GetDetail().Title == "")
     {
-      string text = entry.GetDetail().Category + "" + settings.GetSettings();
+      string text = entry.GetDetail().Category + "" + settings.GetCurrentUser();
       ViewHost.SetLabelsVisible(text, string.Empty, false);
     }
   }
@@ -1828,7 +1828,7 @@ internal sealed class PageViewModel :
 
   private async void SyncNewEdition(Book book)
   {
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
       int seconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(""));
       int pageCount = pageTracker != null ? pageTracker.ReadingPageCount : 0;

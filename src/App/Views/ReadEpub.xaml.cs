@@ -838,7 +838,7 @@ namespace App.Views
             Style itemStyle = (Style)Application.Current.FindResource(MenuItemStyleKey);
 
             MenuItem title = new MenuItem();
-            title.Header = StringExtensions.Localize(FontMenuTitle);
+            title.Header = StringExtensions.Translate(FontMenuTitle);
             title.IsEnabled = false;
             Separator separator = new Separator();
             menu_tool.Items.Add(title);
@@ -847,8 +847,8 @@ namespace App.Views
             string customFont = Path.GetFileNameWithoutExtension(DocumentHelper.GetLatestCollectionFile());
             string customLabel = string.IsNullOrEmpty(customFont) ? DefaultCustomFontLabel : customFont;
             string importText = string.IsNullOrEmpty(customFont)
-                ? StringExtensions.Localize(ImportFontText)
-                : StringExtensions.Localize(ChangeFontText);
+                ? StringExtensions.Translate(ImportFontText)
+                : StringExtensions.Translate(ChangeFontText);
 
             List<string> fonts = new List<string>(FontFamilyNames);
             fonts.Add(CustomFontPrefix + customLabel);
@@ -1127,7 +1127,7 @@ namespace App.Views
             Style itemStyle = (Style)Application.Current.FindResource(MenuItemStyleKey);
 
             MenuItem title = new MenuItem();
-            title.Header = StringExtensions.Localize(FontSizeMenuTitle);
+            title.Header = StringExtensions.Translate(FontSizeMenuTitle);
             title.IsEnabled = false;
             Separator separator = new Separator();
             menu_tool.Items.Add(title);
@@ -1165,7 +1165,7 @@ namespace App.Views
 
             ViewModel.CurrentTheme = ThemeHelper.ParseThemeLocalized(((MenuItem)sender).Header.ToString());
 
-            ViewModel.ApplyTheme(StringExtensions.AddTag(selectedHeader));
+            ViewModel.ApplyTheme(StringExtensions.TranslateBack(selectedHeader));
             UpdateDoublePageStateAsync();
             this.UC();
         }

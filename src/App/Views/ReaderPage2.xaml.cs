@@ -1143,7 +1143,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		Style style = ThemeHelper.FindStyle((object)CallerCheck.GetString(1061143645));
 		contextMenu.Style = style;
 		contextMenu.Items.Clear();
-		MenuItem newItem = MenuItemFactory.CreateMenuItem(StringExtensions.Localize(CallerCheck.GetString(1061141523)), OnContextCommandClick, null, null, true);
+		MenuItem newItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061141523)), OnContextCommandClick, null, null, true);
 		contextMenu.Items.Add(newItem);
 		contextMenu.PlacementTarget = sender as Button;
 		contextMenu.IsOpen = true;

@@ -58,15 +58,15 @@ namespace App.Views
             }else if (sub.TotalDays >= 1)
             {
                 // Days are truncated, so 2.9 days reads as 2.
-                userRead = ((int)sub.TotalDays).ToString() + CallerCheck.GetText(1061128087) + StringExtensions.Localize(CallerCheck.GetText(1061134657));
+                userRead = ((int)sub.TotalDays).ToString() + CallerCheck.GetText(1061128087) + StringExtensions.Translate(CallerCheck.GetText(1061134657));
             }else if (sub.TotalDays >= 0)
             {
                 // Less than one day left, but not yet past.
-                userRead = StringExtensions.Localize(CallerCheck.GetText(1061140376));
+                userRead = StringExtensions.Translate(CallerCheck.GetText(1061140376));
             }
             else
             {
-                userRead = StringExtensions.Localize(CallerCheck.GetText(1061135804));
+                userRead = StringExtensions.Translate(CallerCheck.GetText(1061135804));
                 unAvailable = true;
             }
 

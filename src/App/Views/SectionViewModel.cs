@@ -26,7 +26,7 @@ namespace App.Views {
 			get {
 				// The stored name is passed through evu on every read; the setter stores the raw
 				// value.
-				return StringExtensions.evu(sectionName);
+				return StringExtensions.Translate(sectionName);
 			}
 
 			set {

@@ -90,7 +90,7 @@ public sealed partial class SettingsPage : Page {
         foreach (LoadingItem item in viewModel.GetAppItems()) {
             // Only the data-folder row, matched by its localised name, has its Option text
             // replaced with the chosen path.
-            if (item.Name == StringExtensions.Localize("収集端末")) {
+            if (item.Name == StringExtensions.Translate("収集端末")) {
                 item.Option = text;
             }
         }
@@ -147,25 +147,25 @@ public sealed partial class SettingsPage : Page {
         if (dataContext is ConnectionItem item) {
             // Some rows only set returnKey and reuse the back logic, leaving the decision about
             // what to do to the previous page.
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061139060))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061139060))) {
                 returnKey = KeyNames.SecondaryKey;
                 OnBackClick(sender, e);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061136205))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061136205))) {
                 UserProfilePage profilePage = new UserProfilePage();
                 this.NavigationService!.Navigate(profilePage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061135358))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061135358))) {
                 PasswordSetupPage passwordPage = new PasswordSetupPage();
                 this.NavigationService!.Navigate(passwordPage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061140399))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140399))) {
                 // The dialog mode follows the current two-factor state. Settings are reloaded only
                 // when the dialog returns true and also reports that verification passed.
                 VerificationWindow verificationWindow = new VerificationWindow(service.GetCurrentUser().Enable2FA ? DialogMode.TwoFactorOn : DialogMode.TwoFactorOff);
@@ -178,57 +178,57 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061140790))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140790))) {
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061141343))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061141343))) {
                 ValidateSession();
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061141074))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061141074))) {
                 WebViewPage2 imagePage = new WebViewPage2(item.Name);
                 imagePage.OpenUrlAsync(AppPaths.ServerImageRoot, string.Empty);
                 NavigationService!.Navigate(imagePage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061140888))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140888))) {
                 WebViewPage2 supportPage = new WebViewPage2(item.Name);
                 supportPage.OpenUrlAsync(AppPaths.ServerSupportRoot, string.Empty);
                 NavigationService!.Navigate(supportPage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061141027))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061141027))) {
                 WebViewPage2 dataPage = new WebViewPage2(item.Name);
                 dataPage.OpenUrlAsync(AppPaths.ServerDataRoot, string.Empty);
                 NavigationService!.Navigate(dataPage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061141067))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061141067))) {
                 WebViewPage2 updatePage = new WebViewPage2(item.Name);
                 updatePage.OpenUrlAsync(AppPaths.ServerUpdateRoot, string.Empty);
                 NavigationService!.Navigate(updatePage);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061145495))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061145495))) {
                 HelpDialog helpDialog = new HelpDialog();
                 helpDialog.Owner = Window.GetWindow(this);
                 helpDialog.ShowDialog();
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061141913))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061141913))) {
                 returnKey = KeyNames.QuaternaryKey;
                 OnBackClick(sender, e);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061134882))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061134882))) {
                 WebViewPage2 adminPage = new WebViewPage2(item.Name);
                 string userInfo = string.Format("メールアドレス：{0}　　ユーザー：{1}", service.GetCurrentUser().Email, service.GetCurrentUser().UserName);
                 adminPage.OpenUrlAsync(AppPaths.ServerApiRoot + "　　ユーザー管理者画面", userInfo);
@@ -239,7 +239,7 @@ public sealed partial class SettingsPage : Page {
             // For users with two-factor enabled, linking a provider first requires the
             // confirmation dialog. The consent page opens only if that dialog returns true with a
             // non-empty address. Cancelling or leaving it empty ends silently.
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061135038))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061135038))) {
                 if (service.GetCurrentUser().IsMatchFacebook) {
                     CustomMessageBox.Show("ユーザーは健診期間中のため変更できません");
                 }
@@ -260,7 +260,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061135096))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061135096))) {
                 if (service.GetCurrentUser().IsMatchLine) {
                     CustomMessageBox.Show("ユーザーは健診期間中のため変更できません");
                     return;
@@ -284,7 +284,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061135007))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061135007))) {
                 if (service.GetCurrentUser().IsMatchApple) {
                     CustomMessageBox.Show("ユーザーは健診期間中のため変更できません");
                     return;
@@ -308,7 +308,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061135066))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061135066))) {
                 if (service.GetCurrentUser().IsMatchGoogle) {
                     CustomMessageBox.Show("ユーザーは健診期間中のため変更できません");
                     return;
@@ -332,7 +332,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (item.Name != StringExtensions.Localize(CallerCheck.GetText(1061135432))) {
+            if (item.Name != StringExtensions.Translate(CallerCheck.GetText(1061135432))) {
                 return;
             }
 
@@ -346,7 +346,7 @@ public sealed partial class SettingsPage : Page {
             }
 
             LoadingItem loadingItem = dataContext as LoadingItem;
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061139194))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061139194))) {
                 ItemPickerDialog displayPicker = new ItemPickerDialog(loadingItem.Name);
                 displayPicker.Owner = Window.GetWindow(this);
                 string[] items = new string[6] { DisplayStrings.CaptionKey, DisplayStrings.NoticeKey, DisplayStrings.ErrorKey, DisplayStrings.WarningKey, DisplayStrings.InfoKey, DisplayStrings.PromptKey };
@@ -364,7 +364,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061138963))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061138963))) {
                 ItemPickerDialog sizePicker = new ItemPickerDialog(loadingItem.Name);
                 sizePicker.Owner = Window.GetWindow(this);
                 string[] items2 = new string[3]
@@ -388,7 +388,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061142052))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061142052))) {
                 ItemPickerDialog modePicker = new ItemPickerDialog(loadingItem.Name);
                 modePicker.Owner = Window.GetWindow(this);
                 string[] items3 = new string[3]
@@ -411,7 +411,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061114972))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061114972))) {
                 ItemPickerDialog statusPicker = new ItemPickerDialog(loadingItem.Name);
                 statusPicker.Owner = Window.GetWindow(this);
                 string[] items4 = new string[3]
@@ -431,8 +431,8 @@ public sealed partial class SettingsPage : Page {
                 // applied only if the user confirms the dialog.
                 bool flag2 = true;
                 if (num == 2) {
-                    ConfirmDialog2 confirmDialog = new ConfirmDialog2(StringExtensions.Localize("1CA72C4E"), StringExtensions.Localize("ヒトへ反応するＡＩ心電図計測を選択なさいました。\r\nその場合、マウロゴの判定を選択する必要はありません。\n\nこのまま選択するとすべての項目が黒字になりますが、よろしいですか？"));
-                    confirmDialog.SetButtonTexts(StringExtensions.Localize("¥1:¥1_1¥1:1:1:1¥1"), StringExtensions.Localize("はい"));
+                    ConfirmDialog2 confirmDialog = new ConfirmDialog2(StringExtensions.Translate("1CA72C4E"), StringExtensions.Translate("ヒトへ反応するＡＩ心電図計測を選択なさいました。\r\nその場合、マウロゴの判定を選択する必要はありません。\n\nこのまま選択するとすべての項目が黒字になりますが、よろしいですか？"));
+                    confirmDialog.SetButtonTexts(StringExtensions.Translate("¥1:¥1_1¥1:1:1:1¥1"), StringExtensions.Translate("はい"));
                     confirmDialog.Owner = Window.GetWindow(this);
                     confirmDialog.ShowDialog();
                     flag2 = confirmDialog.IsConfirmed;
@@ -446,7 +446,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize("収集端末")) {
+            if (loadingItem.Name == StringExtensions.Translate("収集端末")) {
                 ItemPickerDialog folderPicker = new ItemPickerDialog(loadingItem.Name);
                 folderPicker.Owner = Window.GetWindow(this);
                 string[] items5 = new string[2] { CallerCheck.GetText(1061114992), CallerCheck.GetText(1061120921) };
@@ -509,7 +509,7 @@ public sealed partial class SettingsPage : Page {
 
                 // The same language index is sent to both setters.
                 service.SetLanguageModeAsync(num2);
-                service.SetPageSpacingAsync(num2);
+                service.SetLanguageModeAsync(num2);
                 viewModel.GetAppItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), text);
                 // Refresh redraws rows whose Option text changed without a collection change.
                 settingsList.Items.Refresh();
@@ -517,7 +517,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061138445))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061138445))) {
                 ItemPickerDialog translationPicker = new ItemPickerDialog(loadingItem.Name);
                 translationPicker.Owner = Window.GetWindow(this);
                 _ = service.GetCurrentUser().LanguageMode;
@@ -527,17 +527,17 @@ public sealed partial class SettingsPage : Page {
                 if (app.Core.IsTranslationEnabled) {
                     string[] items7 = new string[3]
                     {
-                        StringExtensions.Localize("5EF65CD2"),
-                        StringExtensions.Localize("72336677"),
-                        StringExtensions.Localize("1AD50396")
+                        StringExtensions.Translate("5EF65CD2"),
+                        StringExtensions.Translate("72336677"),
+                        StringExtensions.Translate("1AD50396")
                     };
                     translationPicker.LoadItems(items7);
                 }
                 else {
                     string[] items8 = new string[2]
                     {
-                        StringExtensions.Localize("72336677"),
-                        StringExtensions.Localize("1AD50396")
+                        StringExtensions.Translate("72336677"),
+                        StringExtensions.Translate("1AD50396")
                     };
                     translationPicker.LoadItems(items8);
                 }
@@ -548,10 +548,10 @@ public sealed partial class SettingsPage : Page {
                 }
 
                 string text;
-                if (translationPicker.GetSelectedName() == StringExtensions.Localize("5EF65CD2")) {
+                if (translationPicker.GetSelectedName() == StringExtensions.Translate("5EF65CD2")) {
                     text = "5EF65CD2";
                 }
-                else if (translationPicker.GetSelectedName() == StringExtensions.Localize("1AD50396")) {
+                else if (translationPicker.GetSelectedName() == StringExtensions.Translate("1AD50396")) {
                     text = "1AD50396";
                 }
                 else {
@@ -561,7 +561,7 @@ public sealed partial class SettingsPage : Page {
                 service.SetLanguageAsync(text);
                 // Looked up by its localised name. If no row matches, only the service setting
                 // changes.
-                LoadingItem translationItem = viewModel.GetAppItems().FirstOrDefault(x => x.Name == StringExtensions.Localize("翻訳言語設定"));
+                LoadingItem translationItem = viewModel.GetAppItems().FirstOrDefault(x => x.Name == StringExtensions.Translate("翻訳言語設定"));
                 if (translationItem != null) {
                     translationItem.Option = text;
                 }
@@ -571,7 +571,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (!(loadingItem.Name == StringExtensions.Localize("¥350F3¥D02F¥7D70¥28DB7BEE12F3"))) {
+            if (!(loadingItem.Name == StringExtensions.Translate("¥350F3¥D02F¥7D70¥28DB7BEE12F3"))) {
                 return;
             }
 
@@ -584,8 +584,8 @@ public sealed partial class SettingsPage : Page {
             string cacheSize = await FileSizeHelper.GetTotalSizeAsync(viewModel.GetCacheFolders());
             string[] items9 = new string[2]
             {
-                StringExtensions.Localize(CallerCheck.GetText(1061134549)) + CallerCheck.GetText(1061120937) + databaseSize,
-                StringExtensions.Localize(CallerCheck.GetText(1061134541)) + CallerCheck.GetText(1061120937) + cacheSize
+                StringExtensions.Translate(CallerCheck.GetText(1061134549)) + CallerCheck.GetText(1061120937) + databaseSize,
+                StringExtensions.Translate(CallerCheck.GetText(1061134541)) + CallerCheck.GetText(1061120937) + cacheSize
             };
             cachePicker.LoadItems(items9);
             bool? cacheResult = cachePicker.ShowDialog();
@@ -593,10 +593,10 @@ public sealed partial class SettingsPage : Page {
                 List<string> folders = new List<string>();
                 // Selections are matched with Contains, because each label also carries a
                 // separator and a size. Only one of the two groups is ever cleared per click.
-                if (cachePicker.GetSelectedName().Contains(StringExtensions.Localize(CallerCheck.GetText(1061134549)))) {
+                if (cachePicker.GetSelectedName().Contains(StringExtensions.Translate(CallerCheck.GetText(1061134549)))) {
                     folders.Add(AppPaths.GetEncodedDatabasePath());
                 }
-                else if (cachePicker.GetSelectedName().Contains(StringExtensions.Localize(CallerCheck.GetText(1061134541)))) {
+                else if (cachePicker.GetSelectedName().Contains(StringExtensions.Translate(CallerCheck.GetText(1061134541)))) {
                     folders.AddRange(viewModel.GetCacheFolders());
                 }
 
@@ -621,32 +621,32 @@ public sealed partial class SettingsPage : Page {
         object dataContext = toggle.DataContext;
         if (dataContext is SwitchItemViewModel) {
             SwitchItemViewModel item = dataContext as SwitchItemViewModel;
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061138830))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061138830))) {
                 service.SetMarginAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061140163))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140163))) {
                 service.SetPageIndexAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061140158))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140158))) {
                 service.SetOptionFlagAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061139040))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061139040))) {
                 service.SetLineSpacingAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061142277))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061142277))) {
                 service.SetBrightnessAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
-            if (item.Name == StringExtensions.Localize(CallerCheck.GetText(1061142464))) {
+            if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061142464))) {
                 service.SetNightModeAsync(toggle.IsOn());
             }
         }
@@ -657,7 +657,7 @@ public sealed partial class SettingsPage : Page {
     /// entry, so Back cannot return to settings. RemoveBackEntry has to come after Navigate.
     /// </summary>
     private async void ValidateSession() {
-        FluentResults.Result result = await service.SubmitAsync(null);
+        FluentResults.Result result = await service.ClearSessionAsync();
         if (result.IsSuccess) {
             LoginPage loginPage = new LoginPage();
             NavigationService.Navigate(loginPage);

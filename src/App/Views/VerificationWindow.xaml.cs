@@ -40,7 +40,7 @@ namespace App.Views
 
             this.mode = mode;
 
-            maskedEmail = MaskEmail(operations.__nbe2bc90c911b2f106699eb4e().Email);
+            maskedEmail = MaskEmail(operations.GetCurrentUser().Email);
 
             ApplyMode();
 
@@ -70,9 +70,9 @@ namespace App.Views
 
             {
 
-                TitleText.Text = StringExtensions.evu(CallerCheck.anw(1061136051));
+                TitleText.Text = StringExtensions.Translate(CallerCheck.anw(1061136051));
 
-                SubmitButton.Content = StringExtensions.evu(CallerCheck.anw(1061137752));
+                SubmitButton.Content = StringExtensions.Translate(CallerCheck.anw(1061137752));
 
                 EmailPanelGrid.Visibility    = Visibility.Visible;
 
@@ -90,9 +90,9 @@ namespace App.Views
 
             {
 
-                TitleText.Text = StringExtensions.evu(CallerCheck.anw(1061134416));
+                TitleText.Text = StringExtensions.Translate(CallerCheck.anw(1061134416));
 
-                SubmitButton.Content = StringExtensions.evu(CallerCheck.anw(1061134370));
+                SubmitButton.Content = StringExtensions.Translate(CallerCheck.anw(1061134370));
 
                 EmailPanelGrid.Visibility    = Visibility.Hidden;
 
@@ -116,9 +116,9 @@ namespace App.Views
 
             {
 
-                TitleText.Text = StringExtensions.evu(CallerCheck.anw(1061140310));
+                TitleText.Text = StringExtensions.Translate(CallerCheck.anw(1061140310));
 
-                SubmitButton.Content = StringExtensions.evu(CallerCheck.anw(1061140778));
+                SubmitButton.Content = StringExtensions.Translate(CallerCheck.anw(1061140778));
 
                 EmailPanelGrid.Visibility   = Visibility.Hidden;
 
@@ -142,9 +142,9 @@ namespace App.Views
 
             {
 
-                TitleText.Text = StringExtensions.evu(CallerCheck.anw(1061140310));
+                TitleText.Text = StringExtensions.Translate(CallerCheck.anw(1061140310));
 
-                SubmitButton.Content = StringExtensions.evu(CallerCheck.anw(1061140778));
+                SubmitButton.Content = StringExtensions.Translate(CallerCheck.anw(1061140778));
 
                 EmailPanelGrid.Visibility   = Visibility.Hidden;
 
@@ -162,15 +162,15 @@ namespace App.Views
 
             }
 
-            SubtitleText.Text = StringExtensions.evu(CallerCheck.anw(1061140425));
+            SubtitleText.Text = StringExtensions.Translate(CallerCheck.anw(1061140425));
 
-            HintText.Text = StringExtensions.evu(CallerCheck.anw(1061140817));
+            HintText.Text = StringExtensions.Translate(CallerCheck.anw(1061140817));
 
-            MaskedEmailText.Text = StringExtensions.evu(CallerCheck.anw(1061135875)) + CallerCheck.anw(1061128087) + maskedEmail;
+            MaskedEmailText.Text = StringExtensions.Translate(CallerCheck.anw(1061135875)) + CallerCheck.anw(1061128087) + maskedEmail;
 
-            ResendButton.Content = StringExtensions.evu(CallerCheck.anw(1061134929));
+            ResendButton.Content = StringExtensions.Translate(CallerCheck.anw(1061134929));
 
-            RequestCodeButton.Content = StringExtensions.evu(CallerCheck.anw(1061141714));
+            RequestCodeButton.Content = StringExtensions.Translate(CallerCheck.anw(1061141714));
 
         }
 
@@ -278,7 +278,7 @@ namespace App.Views
 
             ExpiredPanel.Visibility = Visibility.Hidden;
 
-            ExpiredMessageText.Text = StringExtensions.evu(CallerCheck.anw(1061139538));
+            ExpiredMessageText.Text = StringExtensions.Translate(CallerCheck.anw(1061139538));
 
             CodeTextBox.Visibility = Visibility.Collapsed;
 
@@ -288,7 +288,7 @@ namespace App.Views
 
             SubmitButton.IsEnabled = true;
 
-            SubmitButton.Content = StringExtensions.evu(CallerCheck.anw(1061135185));
+            SubmitButton.Content = StringExtensions.Translate(CallerCheck.anw(1061135185));
 
         }
 
@@ -317,11 +317,11 @@ namespace App.Views
                 {
                     string ad =
 
-                        operations.__nbe2bc90c911b2f106699eb4e();
+                        operations.GetAccessToken();
 
                     Result<string> adResult =
 
-                        await operations.__n0481c947fd304d963a1a6db5(ad, code);
+                        await operations.EnableTwoFactorAsync(ad, code);
 
                     if (adResult.IsSuccess)
 
@@ -373,7 +373,7 @@ namespace App.Views
                 else if (mode == DialogMode.TELEFON)
 
                 {
-                    string ad = operations.__nbe2bc90c911b2f106699eb4e();
+                    string ad = operations.GetAccessToken();
 
                     Result telefonResult =
 
@@ -437,7 +437,7 @@ namespace App.Views
 
                     Result<string> tokenResult =
 
-                        await operations.__nbe2bc90c911b2f106699eb4e(identifier, code);
+                        await operations.VerifyTwoFactorAsync(identifier, code);
 
                     if (tokenResult.IsSuccess)
                     {
@@ -540,11 +540,11 @@ namespace App.Views
             if (mode == DialogMode.AD_SOYAD)
 
             {
-                string ad = operations.__nbe2bc90c911b2f106699eb4e();
+                string ad = operations.GetAccessToken();
 
                 FluentResults.Result<string> namaResult =
 
-                await operations.__n0481c947fd304d963a1a6db5(ad, string.Empty);
+                await operations.EnableTwoFactorAsync(ad, string.Empty);
 
                 if (namaResult.IsSuccess)
                     maskedEmail = MaskEmail(namaResult.Value);
@@ -564,7 +564,7 @@ namespace App.Views
             else if (mode == DialogMode.TELEFON)
 
             {
-                string ad = operations.__nbe2bc90c911b2f106699eb4e();
+                string ad = operations.GetAccessToken();
 
                 FluentResults.Result birlesmeKontrol =
 
@@ -586,11 +586,11 @@ namespace App.Views
             else if (mode == DialogMode.FCM_G_T)
 
             {
-                string ad = operations.__nbe2bc90c911b2f106699eb4e();
+                string ad = operations.GetAccessToken();
 
                 FluentResults.Result<string> kimlikResult =
 
-                await operations.__nbb1c4eb2fd31df3a056d576b(string.Empty, ad);
+                await operations.ResendPasscodeAsync(string.Empty, ad);
 
                 if (kimlikResult.IsSuccess)
                     maskedEmail = MaskEmail(kimlikResult.Value);
@@ -615,7 +615,7 @@ namespace App.Views
 
                 FluentResults.Result<string> vericek =
 
-                await operations.__nbb1c4eb2fd31df3a056d576b(kimlikNo, string.Empty);
+                await operations.ResendPasscodeAsync(kimlikNo, string.Empty);
 
                 if (!vericek.IsSuccess)
                 {
@@ -650,7 +650,7 @@ namespace App.Views
 
             resendRemaining = TimeSpan.FromMinutes(1);
 
-            ResendCountdownText.Text = CallerCheck.anw(1061128087) + StringExtensions.evu(CallerCheck.anw(1061135496)) + CallerCheck.anw(1061128087)
+            ResendCountdownText.Text = CallerCheck.anw(1061128087) + StringExtensions.Translate(CallerCheck.anw(1061135496)) + CallerCheck.anw(1061128087)
                 + resendRemaining.ToString(CallerCheck.anw(1061121980));
 
             resendTimer = new DispatcherTimer();
@@ -673,7 +673,7 @@ namespace App.Views
                 resendRemaining = resendRemaining.Add(TimeSpan.FromSeconds(-1));
 
                 ResendCountdownText.Text = CallerCheck.anw(1061128087)
-                    + StringExtensions.evu(CallerCheck.anw(1061135496)) + CallerCheck.anw(1061128087)
+                    + StringExtensions.Translate(CallerCheck.anw(1061135496)) + CallerCheck.anw(1061128087)
                     + resendRemaining.ToString(CallerCheck.anw(1061121980));
 
             }
@@ -747,7 +747,7 @@ namespace App.Views
 
             s.ShowDialog();
 
-            if (failure != null && failure.Code == Failure.FailureCode.FirstCode)
+            if (failure != null && failure.Code == Failure.FailureCode.LoginRequired)
 
             {
 
@@ -774,7 +774,7 @@ namespace App.Views
 
             if (failure == null)
 
-                return StringExtensions.evu(CallerCheck.anw(1061137864));
+                return StringExtensions.Translate(CallerCheck.anw(1061137864));
 
             return failure.UserMessage();
 

@@ -69,9 +69,9 @@ namespace App.Views {
 					Failure failure = (Failure)result.Errors[0];
 					// Auth failures clear the token and session and hand off to the main window;
 					// other failures show their message.
-					if (failure.Code == Failure.FailureCode.AuthError) {
-						await asyncOperations.SetTokenAsync(null);
-						asyncOperations.ClearSession();
+					if (failure.Code == Failure.FailureCode.AuthExpired) {
+						await asyncOperations.SetAccessTokenAsync(null);
+						asyncOperations.ClearSessionAsync();
 						((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
 					} else {
 						MessageDialog2 muh = new MessageDialog2 {

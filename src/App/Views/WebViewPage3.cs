@@ -16,7 +16,7 @@ namespace App.Views
         {
             InitializeComponent();
             InitializeWebViewAsync();
-            StatusText.Text = (StringExtensions.Localize(CallerCheck.GetText(1061140761)));
+            StatusText.Text = (StringExtensions.Translate(CallerCheck.GetText(1061140761)));
         }
 
         private async void InitializeWebViewAsync()
@@ -31,7 +31,7 @@ namespace App.Views
             WebViewControl.CoreWebView2.Settings.UserAgent = AppPaths.BaseFolderName;
             WebViewControl.CoreWebView2.NewWindowRequested += new
             System.EventHandler<CoreWebView2NewWindowRequestedEventArgs>(OnNewWindowRequested);
-            string str = (CallerCheck.GetText(1061145717) + asyncOperations.GetRequestPayload());
+            string str = (CallerCheck.GetText(1061145717) + asyncOperations.GetAccessToken());
             byte[] bytes = new System.Text.UTF8Encoding().GetBytes(str);
             MemoryStream memoryStream = new MemoryStream(str.Length);
             memoryStream.Write(bytes, 0, bytes.Length);

@@ -38,7 +38,7 @@ class Failure: Error {
             return result;
         }
         else {
-            return StringExtensions.Localize("qNqbgLqHp8jPqNrBj8TR2w==");
+            return StringExtensions.Translate("qNqbgLqHp8jPqNrBj8TR2w==");
         }
     }
 
@@ -59,5 +59,13 @@ class Failure: Error {
         public static int TokenExpired = -102; //bearertoken 만료(robot api 호출)
         public static int ServerConnectionFailed = 888; //서버연결실패
         public static int AuthExpired = 5; //bearertoken 만료(robot api 호출)
+        public static int LoginRequired = 4;
+        public static int UpdateRequired = 9;
+        public static int FailProgramData = -1;
+        public static int UNKNOWN_ERROR = -2;
+        public static int JSON_ERROR = -3;
+        public static int lbx = -4;
+        public static int lby = -5;
+        public static int lca = -6;
     }
 }

@@ -18,7 +18,7 @@ sealed class LanguageManager: ITextHandler {
 
     public void ClearText() //기본 언어 설정
     {
-        int languageMode = ServiceRegistry.GetHostProvider().GetSettings().LanguageMode;
+        int languageMode = ServiceRegistry.GetHostProvider().GetCurrentUser().LanguageMode;
         // Mode 0 picks the first culture. Any other value picks the second.
         m_CurrentLanguage = languageMode == 0 ? "Uha9BAs1E7fdS5gs" : "Uha9BAs1ELXId4IQ";
 
@@ -90,6 +90,6 @@ sealed class LanguageManager: ITextHandler {
         IAsyncOperations instance = ServiceRegistry.GetHostProvider();
         int languageMode = mode == "Uha9BAs1E7fdS5gs" ? 0 : 1;
         // The mode is saved as 0 or 1, matching the mapping ClearText reads back.
-        instance.SetPageSpacingAsync(languageMode);
+        instance.SetLanguageModeAsync(languageMode);
     }
 }

@@ -1,6 +1,7 @@
 using valtara.DataAccess.Database.MyBookDB;
 using App.Views;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -434,7 +435,7 @@ namespace valtara.Business.MyBook.Model
 
         public string FinishedBadgeText
         {
-            get { return StringExtensions.evu(Defines.LocString.BookFinishedBadgeText); }
+            get { return StringExtensions.Translate(Defines.LocString.BookFinishedBadgeText); }
         }
 
         [JsonProperty("allow_capture"), JsonConverter(typeof(BoolJsonConverter))]
@@ -507,8 +508,8 @@ namespace valtara.Business.MyBook.Model
             // reflected until the field is cleared.
             if (allowCaptureCode == null || allowCaptureCode.IsEmpty())
             {
-                string str =  ServiceRegistry.GetHostProvider().getCurrLoginInfo().UserID + BookID + allowCapture.ToString() ;
-                this.allowCaptureCode = AppUtilities.GetMd5Hash(str);
+                string str =  ServiceRegistry.GetHostProvider().GetCurrentUser().UserID + BookID + allowCapture.ToString() ;
+                this.allowCaptureCode = TextCrypto.ComputeMd5Hex(str);
             }
             return allowCaptureCode;
         }
@@ -518,8 +519,8 @@ namespace valtara.Business.MyBook.Model
             // The comparison is against the cached field as it stands, not a fresh
             // getAllowCaptureCode call. It matches only when that field holds the hash of the
             // current user, this BookID and true.
-            string str =  ServiceRegistry.GetHostProvider().getCurrLoginInfo().UserID + BookID + true.ToString();
-            return AppUtilities.GetMd5Hash(str) == allowCaptureCode;
+            string str =  ServiceRegistry.GetHostProvider().GetCurrentUser().UserID + BookID + true.ToString();
+            return TextCrypto.ComputeMd5Hex(str) == allowCaptureCode;
         }
         #endregion
     }

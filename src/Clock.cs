@@ -1,0 +1,17 @@
+using System;
+
+/// <summary>
+/// The local time as the app uses it: a date, or seconds since 1970 for signing.
+/// </summary>
+internal static class Clock
+{
+    public static int CurrentTime()
+    {
+        return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
+    public static DateTime GetNow()
+    {
+        return DateTime.Now;
+    }
+}
