@@ -507,7 +507,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	/// </summary>
 	public void LoadBooks()
 	{
-		System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book> books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(bookRepository.__n1b72ab3f0350ba271de39d78()) ?? new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>();
+		System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book> books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(bookRepository.GetBooks()) ?? new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>();
 		BookList = books;
 		System.Collections.Generic.List<BookShelfItem> created = CreateItems(BookList, true);
 		Items = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(created);
@@ -531,7 +531,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		System.Collections.Generic.List<BookShelfItem> result = new System.Collections.Generic.List<BookShelfItem>();
 		foreach (valtara.Business.MyBook.Model.Book item in books)
 		{
-			BookShelfItem shelfItem = new BookShelfItem(item, ShelfMode, bookRepository.__n1b72ab3f0350ba271de39d78(item), isSelected, IsManageBook);
+			BookShelfItem shelfItem = new BookShelfItem(item, ShelfMode, bookRepository.IsExpired(item), isSelected, IsManageBook);
 			result.Add(shelfItem);
 		}
 		return result;
@@ -548,7 +548,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		System.Collections.Generic.Dictionary<string, BookShelfItem> groups;
 		System.Collections.Generic.List<BookShelfItem> grouped = new System.Collections.Generic.List<BookShelfItem>();
 		groups = new System.Collections.Generic.Dictionary<string, BookShelfItem>();
-		System.Collections.Generic.List<string> bookIds = collectionStore.__n959fb65b149427f0c16f282a(CurrentCollectionID);
+		System.Collections.Generic.List<string> bookIds = collectionStore.LoadCollection(CurrentCollectionID);
 		// For the default collection id, books listed by the store for that id are left out; for
 		// any other id only the listed books are kept. BookList itself is replaced by the narrowed
 		// list, so it only holds the full set again after LoadBooks.
@@ -599,7 +599,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			}
 			// The expiry flag is overwritten for every book added, so a group keeps the value of
 			// its last book.
-			group.IsExpired = bookRepository.__n1b72ab3f0350ba271de39d78(item);
+			group.IsExpired = bookRepository.IsExpired(item);
 			if (!groups.ContainsKey(group.Tag))
 			{
 				groups.Add(group.Tag, group);
@@ -1087,13 +1087,13 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		await collectionStore.SaveListAsync(menuItem.DataContext as string, categorySelectedTags);
 		if (CurrentCollectionID != CallerCheck.anw(1061127153))
 		{
-			await collectionStore.__n3acb80baffba287b753d2fd7(CurrentCollectionID, categorySelectedTags);
+			await collectionStore.RemoveAsync(CurrentCollectionID, categorySelectedTags);
 		}
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	public async void OnRemoveItemClick(object sender, RoutedEventArgs e)
@@ -1105,7 +1105,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1114,12 +1114,12 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async void OnRemoveSelectedClick(object sender, RoutedEventArgs e)
 	{
 		List<string> categorySelectedTags = (((MenuItem)sender).DataContext as List<BookShelfItem>).SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		await collectionStore.__n3acb80baffba287b753d2fd7(CurrentCollectionID, categorySelectedTags);
+		await collectionStore.RemoveAsync(CurrentCollectionID, categorySelectedTags);
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1129,16 +1129,16 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async void OnRemoveFromAllCollectionsClick(object sender, RoutedEventArgs e)
 	{
 		List<string> categorySelectedTags = (((MenuItem)sender).DataContext as List<BookShelfItem>).SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> reqModel = collectionStore.__n959fb65b149427f0c16f282a();
+		List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> reqModel = collectionStore.GetUserCollections();
 		foreach (valtara.DataAccess.Database.CollectionDB.CollectionDBTable item in reqModel)
 		{
-			await collectionStore.__n3acb80baffba287b753d2fd7(item.collection_id, categorySelectedTags);
+			await collectionStore.RemoveAsync(item.collection_id, categorySelectedTags);
 		}
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1148,7 +1148,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async System.Threading.Tasks.Task ResetSelectionAsync(List<BookShelfItem> selectedItems)
 	{
 		List<string> selectedBook = selectedItems.Select((BookShelfItem b) => b.Books.FirstOrDefault().BookID).ToList();
-		await bookRepository.__n1b72ab3f0350ba271de39d78(selectedBook);
+		await bookRepository.MarkBooksUnfinishedAsync(selectedBook);
 		foreach (BookShelfItem item in selectedItems)
 		{
 			if (BookSelectionMap.ContainsKey(item.Books.FirstOrDefault().BookID))
@@ -1166,7 +1166,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async System.Threading.Tasks.Task<bool> TryRemoveItemsAsync(List<BookShelfItem> selectedItems)
 	{
 		List<string> books = selectedItems.SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		FluentResults.Result result = await bookRepository.__n1b72ab3f0350ba271de39d78(books);
+		FluentResults.Result result = await bookRepository.RemoveBooksAsync(books);
 		if (result.IsSuccess)
 		{
 			await bookRepository.SyncBookAsync(0);

@@ -91,7 +91,7 @@ internal static class ChapterStats {
             return;
         }
         book.LocalChapterStat = statsJson;
-        repository.IsBookDownloaded(book);
-        repository.GetChangeNotifier()?.Invoke();
+        repository.SaveBook(book);
+        repository.GetSyncOptions()?.Invoke();
     }
 }

@@ -10,6 +10,11 @@ internal static class Clock
         return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
+    public static string GetUnixTime()
+    {
+        return CurrentTime().ToString();
+    }
+
     public static DateTime GetNow()
     {
         return DateTime.Now;

@@ -235,7 +235,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 			if (!_itemCache.TryGetValue(entry.BookId, out var item)
 				|| (entry.Task != null && item.IsEpub != (entry.Task is BookArchiveHandler)))
 			{
-				var book = _booksDataProvider.__n1b72ab3f0350ba271de39d78(entry.BookId);
+				var book = _booksDataProvider.GetBook(entry.BookId);
 				if (book == null)
 					continue;
 
@@ -287,7 +287,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 	public void EnqueueItemDownload(DownloadItemViewModel item)
 	{
-		var book = _booksDataProvider.__n1b72ab3f0350ba271de39d78(item.BookId);
+		var book = _booksDataProvider.GetBook(item.BookId);
 		if (book == null)
 			return;
 

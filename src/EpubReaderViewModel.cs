@@ -976,7 +976,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     public async void LoadBook(Book book)
     {
-        await bookRepository.LoginAsync(book.BookID, string.Empty, book.CurrentChapter.ToString(), book.CurrentPage.ToString());
+        await bookRepository.SetCurrentReadingPageAsync(book.BookID, string.Empty, book.CurrentChapter.ToString(), book.CurrentPage.ToString());
     }
 
     public void SaveChapterPosition(int chapterIndex, int pageIndex, double progress, int pageCount)
@@ -987,7 +987,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private async void SyncReadingSession(Book book, int readingTimeSeconds, int pagesReadCount)
     {
-        await bookRepository.CreateUserAsync(book.BookID, string.Empty, book.CurrentChapter.ToString(), book.CurrentPage.ToString(), readingTimeSeconds, pagesReadCount);
+        await bookRepository.SetCurrentReadingPageAsync(book.BookID, string.Empty, book.CurrentChapter.ToString(), book.CurrentPage.ToString(), readingTimeSeconds, pagesReadCount);
     }
 
     public void SaveBookLocally(Book book)
@@ -1014,7 +1014,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         if (CurrentBook == null)
         {
-            CurrentBook = bookRepository.GetBookByKey(openBookArgs.PageIndex.ToString());
+            CurrentBook = bookRepository.GetBook(openBookArgs.PageIndex.ToString());
         }
         string text = CurrentBook.EpubBookmarks;
         try
@@ -1136,12 +1136,12 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     public void RefreshLibrary()
     {
-        bookRepository.GetRefreshAction().Invoke();
+        bookRepository.GetSyncOptions().Invoke();
     }
 
     public Book GetBook(string bookId)
     {
-        return bookRepository.GetBookByKey(bookId);
+        return bookRepository.GetBook(bookId);
     }
 
     public Book GetBook(int seriesId, int seriesIssueId)

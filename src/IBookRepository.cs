@@ -10,24 +10,40 @@ using System.Threading.Tasks;
 internal interface IBookRepository
 {
     void SetSyncOptions(RefreshHandler handler);
+    RefreshHandler GetSyncOptions();
     Task SyncBookAsync(int bookId);
     void SetAutoSync(bool enabled);
+    bool IsAutoSync();
     void SetOfflineMode(bool enabled);
-    /// <summary>
-    /// Book ids are passed as strings here, while GetBook and SyncBookAsync take ints.
-    /// </summary>
+    bool IsOfflineMode();
+    void SetBookshelfDirty(bool dirty);
+    bool IsBookshelfDirty();
+    void Initialize();
+    List<Book> GetBooks();
     Task<Result> DeleteBooksAsync(List<string> bookIds);
+    Task<Result> MarkBooksUnfinishedAsync(List<string> bookIds);
     Task<Result> RemoveBooksAsync(List<string> bookIds);
-    Task<Result> LoginAsync(string deviceId, string deviceName, string username, string password);
-    Task<Result> CreateUserAsync(string username, string password, string email, string displayName, int gender, int newsLetter);
-    Book GetBook(int bookId, int userId);
-    Task<string> GetTokenAsync(string token);
-    bool IsBookDownloaded(Book book);
+    Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position);
+    Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position, int readingTime, int readingPageCount);
+    Book GetBook(int seriesId, int seriesIssueId);
+    Book GetBook(string bookId);
+    Task<string> GetBookStructureAsync(string bookId);
     bool CanDeleteBook(Book book);
-    /// <summary>
-    /// The overwrite flag decides whether an existing entry is replaced. The bool result reports
-    /// whether the save succeeded.
-    /// </summary>
-    bool SaveBook(Book book, bool overwrite);
+    bool SaveBook(Book book);
+    bool SaveBook(Book book, bool isAlter);
+    bool IsExpired(Book book);
+    bool IsFileMissing(Book book, string fileType);
+    void MarkBookError(Book book, string reason);
+    int GetPageCount(Book book);
+    string GetBookKey(string bookId);
+    string GetResourcePath(string resourceId);
+    void ResetBooks(bool dirty);
+    Task<Result<valtara.DataAccess.WebService.MyBookAPI.Response.UserOpenBookResponse>> OpenBookAsync(string bookId);
+    Task<string> GetPdfTocAsync(string bookId);
+    Task<Result<TextPair>> GetDownloadUrlsAsync(string bookId, bool isAlter);
     Task<Result> ChangePasswordAsync(string token, string currentPassword, string newPassword, int isHashPassword);
+    Task<Result<bool>> CheckForChangesAsync();
+    Task<Result<bool>> SyncLibraryAsync(bool force);
+    Task SyncAllAsync();
+    Task UpdateCompanyAsync();
 }

@@ -86,7 +86,7 @@ public sealed class ReaderState2
         IAsyncOperations _settingService = ServiceRegistry.GetHostProvider();
         IBookRepository _booksDataProvider = ServiceRegistry.GetAccountProvider();
 
-        CurrentBook = _booksDataProvider.__n1b72ab3f0350ba271de39d78(myBookTitle);
+        CurrentBook = _booksDataProvider.GetBook(myBookTitle);
         // BookID must parse as an integer, or int.Parse throws here.
         Revision = int.Parse(CurrentBook.BookID) - CurrentBook.BookIDOffset;
 
@@ -130,7 +130,7 @@ public sealed class ReaderState2
         BookFolder = book_base_path;
         // PageCount is replaced here after the page index and group have already been computed
         // from the earlier value.
-        PageCount = ServiceRegistry.GetAccountProvider().__n1b72ab3f0350ba271de39d78(CurrentBook);
+        PageCount = ServiceRegistry.GetAccountProvider().GetPageCount(CurrentBook);
         PageGroup = packChunk;
         Suffix = last10BookId;
 

@@ -172,7 +172,7 @@ internal sealed class ReviewViewModel : NotifyingModel
         // construction.
         isEnableSendButton = true;
         feedbackWindow = window;
-        SetCurrentBook(accountProvider.__n1b72ab3f0350ba271de39d78(bookId));
+        SetCurrentBook(accountProvider.GetBook(bookId));
         RaisePropertyChanged(CallerCheck.anw(1061098558));
         LoadUserInfo();
     }
@@ -180,7 +180,7 @@ internal sealed class ReviewViewModel : NotifyingModel
     private void LoadUserInfo()
     {
         DisplayName = hostProvider.GetCurrentUser().DisplayName;
-        string oldValue = Clock.cjn();
+        string oldValue = Clock.GetUnixTime();
         string newValue = CallerCheck.anw(1061127153);
         // The thumbnail path is built from the page folder, the user id and a formatted suffix
         // made from two strings.

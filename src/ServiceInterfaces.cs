@@ -96,13 +96,15 @@ internal interface ITokenProvider
 internal interface ICollectionStore
 {
     void SetDirty(bool dirty);
-    void LoadCollection(CollectionSyncRequest request);
-    /// <summary>
-    /// The three RemoveAsync overloads differ in scope: with no argument it clears everything, with
-    /// an id it removes one collection, and with an id and book ids it removes only those books
-    /// from that collection.
-    /// </summary>
-    Task RemoveAsync();
+    bool IsDirty();
+    object GetPendingMessage();
+    List<CollectionDBTable> GetUserCollections();
+    List<string> LoadCollection(string collectionId);
+    Task AddCollectionAsync(string collectionName);
+    Task RenameCollection(string collectionId, string collectionName);
+    Task SyncAllUserCollectionAsync();
+    Task UpdateCollectionFilterAsync(string collectionId);
+    void UpdateUserCollectionCountForEditMode();
     Task SaveModelAsync(MyCollectionDataModel model);
     Task SaveEntriesAsync(CollectionSyncRequest request, List<CollectionDBTable> entries);
     Task RemoveAsync(string collectionId);

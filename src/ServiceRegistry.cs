@@ -110,7 +110,7 @@ internal sealed class ServiceRegistry
 	{
 		if (clipboardService == null)
 		{
-			clipboardService = new ConsentService2();
+			clipboardService = new ConsentClient();
 		}
 		return clipboardService;
 	}

@@ -238,7 +238,7 @@ internal sealed class SettingsViewModel
         GetProfileItems()[0].DisplayName = model.DisplayName;
         GetProfileItems()[0].UserName = model.UserName;
 
-        string timestamp = Clock.GetTimestamp();
+        string timestamp = Clock.GetUnixTime();
         string separator = CallerCheck.GetString(1061127153);
 
         // The path is the page folder, then the user id, then the timestamp and separator put

@@ -5,6 +5,9 @@ internal static class StringResources
 {
     public const string Api_Request_Controller_ = "Api";
     public const string Api_Request_SaveMsgController = "SaveMsg";
+    public const string Api_Request_MarkBooksFinishedController = "MarkBooksFinished";
+    public const string Api_Request_MarkBooksUnfinishedController = "MarkBooksUnfinished";
+    public const string Api_Request_DeleteFromMyBookController = "DeleteFromMyBook";
     public const string Api_Request_FormUrlEncodedPropertyName = "data";
     public const string Api_Request_FormUrlEncode = "{0}";
     public const string Api_Request_ParameterDevelopmentPropertyName = "book_id_list";

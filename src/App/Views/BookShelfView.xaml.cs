@@ -340,7 +340,7 @@ namespace App.Views
             string archiveFormat = CallerCheck.GetString(1061145003);
             string pageFormat = CallerCheck.GetString(1061145167);
 
-            Book book = bookRepository.FindBook(selectedBook.BookID);
+            Book book = bookRepository.GetBook(selectedBook.BookID);
             if (bookRepository.IsExpired(selectedBook))
             {
                 return;
@@ -454,7 +454,7 @@ namespace App.Views
         {
             try
             {
-                ReaderPage readerPage = new ReaderPage(bookRepository.LoadReaderData(book.BookID, false), false);
+                ReaderPage readerPage = new ReaderPage(bookRepository.GetViewerOptions(book.BookID, false), false);
                 ((MainWindow2)Application.Current.MainWindow).contentFrame.NavigationService.Navigate(readerPage);
             }
             catch (Exception ex)
@@ -1055,8 +1055,8 @@ namespace App.Views
             MenuItem moveToItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061141009)), null, selectedItems, null, true);
             MenuItem removeFromItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(CallerCheck.GetString(1061134914)), null, selectedItems, null, true);
 
-            collectionStore.GetCollections();
-            foreach (CollectionDBTable collection in collectionStore.GetCollections())
+            collectionStore.GetUserCollections();
+            foreach (CollectionDBTable collection in collectionStore.GetUserCollections())
             {
                 bool isOtherCollection = GetViewModel().CurrentCollectionID != collection.collection_id;
                 moveToItem.Items.Add(MenuItemFactory.CreateMenuItem(collection.collection_name, new RoutedEventHandler(viewModel.OnMoveItemClick), collection.collection_id, null, isOtherCollection));

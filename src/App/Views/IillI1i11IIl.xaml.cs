@@ -146,7 +146,7 @@ namespace App.Views
 			{
 				if (libraryName.Equals(CallerCheck.anw(1061145003)))
 				{
-					ReaderPage readerPage = new ReaderPage(bookRepository.__n1b72ab3f0350ba271de39d78(book.BookID, replaceHistory), true);
+					ReaderPage readerPage = new ReaderPage(bookRepository.GetViewerOptions(book.BookID, replaceHistory), true);
 					((MainWindow2)Application.Current.MainWindow).contentFrame.NavigationService.Navigate(readerPage);
 				}
 				else if (book.PackSize <= 0)
@@ -164,7 +164,7 @@ namespace App.Views
 			{
 				// The repository's copy of the book is reported when found. Otherwise the
 				// in-memory book is used.
-				Book reportBook = bookRepository.__n1b72ab3f0350ba271de39d78(book?.BookID ?? "") ?? book;
+				Book reportBook = bookRepository.GetBook(book?.BookID ?? "") ?? book;
 				((MainWindow2)Application.Current.MainWindow).ReportError(reportBook, ex, CallerCheck.anw(1061117336) + libraryName + CallerCheck.anw(1061128357));
 				// NavigationService is null once the page is detached, hence the check.
 				if (NavigationService != null && NavigationService.CanGoBack)

@@ -1002,7 +1002,7 @@ internal sealed class PageViewModel :
     var page = state.CurrentPageIndex();
     if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
-      var result = await repository.GetMyBookPdfReadingRecord(state.CurrentBook().BookID);
+      var result = await repository.OpenBookAsync(state.CurrentBook().BookID);
       if (result.IsSuccess)
       {
         var record = result.Value;
@@ -1734,7 +1734,7 @@ internal sealed class PageViewModel :
     }
     else
     {
-      string text3 = await repository.GetTokenAsync(BookSession.lvn().BookID);
+      string text3 = await repository.GetBookStructureAsync(BookSession.lvn().BookID);
       Directory.CreateDirectory(text);
       FileUtils.WriteFileText(text3, text2);
       structureModel = new ModelImporter(text3);
@@ -1815,14 +1815,14 @@ internal sealed class PageViewModel :
       book.LastOpenDate = newLastOpenDate;
     }
 
-    bool result = repository.IsBookDownloaded(book);
+    bool result = repository.SaveBook(book);
     if (reader)
     {
       SyncNewEdition(book);
     }
 
     BookSession.ifp(book);
-    repository.GetBookChangedCallback().Invoke();
+    repository.GetSyncOptions().Invoke();
     return result;
   }
 
@@ -1833,10 +1833,10 @@ internal sealed class PageViewModel :
       int seconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(""));
       int pageCount = pageTracker != null ? pageTracker.ReadingPageCount : 0;
       pageTracker?.ResetCount();
-      await repository.CreateUserAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty, seconds, pageCount);
+      await repository.SetCurrentReadingPageAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty, seconds, pageCount);
       return;
     }
-    await repository.LoginAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty);
+    await repository.SetCurrentReadingPageAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty);
   }
 
   public void AddBookmark()
@@ -1909,7 +1909,7 @@ internal sealed class PageViewModel :
   private void SaveBookmarks()
   {
     BookSession.lvn().PdfBookmarks = JsonConvert.SerializeObject(BookSession.lvp());
-    repository.IsBookDownloaded(BookSession.lvn());
+    repository.SaveBook(BookSession.lvn());
   }
 
   public void SetPageIndex(int bookmarkIndex)

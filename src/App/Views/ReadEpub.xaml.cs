@@ -1470,11 +1470,11 @@ namespace App.Views
         public void OpenBook(Book book)
         {
             IBookRepository repository = ServiceRegistry.GetAccountProvider();
-            if (book == null || repository.IsBookUnavailable(book))
+            if (book == null || repository.IsExpired(book))
             {
                 return;
             }
-            if (ReadingProgress.IsBookDownloaded(book) && !repository.HasAlternateFile(book, AlterFileType))
+            if (ReadingProgress.IsBookDownloaded(book) && !repository.IsFileMissing(book, AlterFileType))
             {
                 try
                 {

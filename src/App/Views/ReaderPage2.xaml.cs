@@ -202,7 +202,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		bool isAccessError = ReadingProgress.IsFileAccessError(error);
 		if (isAccessError)
 		{
-			ServiceRegistry.GetAccountProvider().FlagBook(book, CallerCheck.GetString(1061116263) + error.GetType().Name);
+			ServiceRegistry.GetAccountProvider().MarkBookError(book, CallerCheck.GetString(1061116263) + error.GetType().Name);
 		}
 		// Deferred at Background priority so the window change does not run inside the failing
 		// load's call stack; its own errors are logged rather than rethrown.
@@ -807,13 +807,13 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		IBookRepository repository = ServiceRegistry.GetAccountProvider();
 		// Locked books and null are ignored; resources are released before navigating, because the
 		// new reader page replaces this one.
-		if (book != null && !repository.IsBookLocked(book))
+		if (book != null && !repository.IsExpired(book))
 		{
 			ReleaseResources();
 			MainWindow2 mainWindow = (MainWindow2)Application.Current.MainWindow;
 			// A downloaded book whose flag call returns false opens in a new reader that removes
 			// this page from the back stack; any other book goes to its details page.
-			if (ReadingProgress.IsBookDownloaded(book) && !repository.FlagBook(book, CallerCheck.GetString(1061116614)))
+			if (ReadingProgress.IsBookDownloaded(book) && !repository.IsFileMissing(book, CallerCheck.GetString(1061116614)))
 			{
 				try
 				{

@@ -46,7 +46,7 @@ namespace App.Views
             }
 
             var dateTime = AppUtilities.ParseDateExact(convertedString, CallerCheck.GetText(1061145337));
-            var now = Clock.Now();
+            var now = Clock.GetNow();
             bool unAvailable;
             var sub = dateTime - now;
             unAvailable = false;

@@ -60,7 +60,7 @@ namespace App.Views {
 				// If neither separator is present, both values stay empty and are still sent.
 				Result result = await asyncOperations.CompleteSignInAsync(privilegesicle, codesube);
 				if (result.IsSuccess) {
-					await bookRepository.RefreshAsync();
+					await bookRepository.UpdateCompanyAsync();
 					// Steps back, then pushes a fresh MainPage so the signed-in data shows.
 					geriButonu(null, null);
 					MainPage tempo = new MainPage();
