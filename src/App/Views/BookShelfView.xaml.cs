@@ -244,7 +244,7 @@ namespace App.Views
         /// </summary>
         public async void OnDownloadProgressChanged()
         {
-            var result = await ServiceRegistry.GetFileStore().GetLatestAppVersionAsync(false);
+            var result = await ServiceRegistry.GetFileStore().CheckForUpdateAsync(false);
             if (result.IsSuccess)
             {
                 var latest = result.Value;

@@ -302,7 +302,7 @@ namespace App.Views
         /// </summary>
         public async void CheckAutoUpdateAsync(bool forceUpdate)
         {
-            var updateResult = await ServiceRegistry.GetFileStore().GetLatestAutoUpdateAppVerAsync(forceUpdate);
+            var updateResult = await ServiceRegistry.GetFileStore().CheckForUpdateAsync(forceUpdate);
             if (updateResult.IsSuccess)
             {
                 var latestVersion = updateResult.Value;

@@ -176,7 +176,7 @@ namespace App.Views
         }
         public async void CheckForUpdates(bool forceCheck)
         {
-            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().GetLatestAutoUpdateAppVer(forceCheck);
+            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().CheckForUpdateAsync(forceCheck);
             if (result.IsSuccess)
             {
                 GetLatestAutoUpdateAppVerResponse data = result.Value;
