@@ -83,7 +83,7 @@ namespace App.Views {
         }
         private async void OnOpenLinkClick(object sender, RoutedEventArgs e) {
             if (ConnectionChecker.IsConnected() == false) {
-                MessageDialog2 dialog = new MessageDialog2(StringExtensions.Translate(CallerCheck.anw(1061135773)), StringExtensions.Translate(CallerCheck.anw(1061149263)));
+                MessageDialog dialog = new MessageDialog(StringExtensions.Translate(CallerCheck.anw(1061135773)), StringExtensions.Translate(CallerCheck.anw(1061149263)));
                 dialog.SetWidth(280);
                 dialog.Owner = Window.GetWindow(this);
                 dialog.ShowDialog();
@@ -94,7 +94,7 @@ namespace App.Views {
                 if (!string.IsNullOrEmpty(link)
                     && Uri.TryCreate(link, UriKind.Absolute, out Uri target)
                     && (target.Scheme == Uri.UriSchemeHttp || target.Scheme == Uri.UriSchemeHttps)) {
-                    Process.Start(target.AbsoluteUri);
+                    Process.Start(new ProcessStartInfo(target.AbsoluteUri) { UseShellExecute = true });
                 }
             } catch (Exception) {
             }

@@ -473,7 +473,7 @@ namespace valtara.Business.MyBook.Model
         public ReadingState DownloadState
         {
             get { return _downloadState; }
-            set { _downloadState = value; RaisePropertyChanged("Thumb"); }
+            set { _downloadState = value; RaisePropertyChanged(nameof(DownloadState)); }
         }
 
         private double _downloadPercent = 0;
@@ -483,7 +483,7 @@ namespace valtara.Business.MyBook.Model
             set
             {
                 _downloadPercent = value;
-                RaisePropertyChanged("Thumb");
+                RaisePropertyChanged(nameof(DownloadPercent));
             }
         }
 
