@@ -247,9 +247,9 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		}
 	}
 
-	public string MarkAllActionText => StringExtensions.evu(CallerCheck.anw(1061100625));
+	public string MarkAllActionText => StringExtensions.Translate(CallerCheck.anw(1061100625));
 
-	public string SeeLikelyLinkText => StringExtensions.evu(CallerCheck.anw(1061100669));
+	public string SeeLikelyLinkText => StringExtensions.Translate(CallerCheck.anw(1061100669));
 
 	public bool IsFilterActive
 	{
@@ -406,7 +406,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		}
 	}
 
-	public string SearchPlaceHolderText => StringExtensions.evu(CallerCheck.anw(1061141574));
+	public string SearchPlaceHolderText => StringExtensions.Translate(CallerCheck.anw(1061141574));
 
 	public System.Windows.Input.ICommand SearchCommand
 	{
@@ -483,17 +483,17 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	private void InitializeSettings()
 	{
 		SetFilterKey(ConfigTexts.ConfigText01);
-		if (!string.IsNullOrEmpty(asyncOperations.__nbe2bc90c911b2f106699eb4e().SortBookBy))
+		if (!string.IsNullOrEmpty(asyncOperations.GetCurrentUser().SortBookBy))
 		{
-			SetSortKey(asyncOperations.__nbe2bc90c911b2f106699eb4e().SortBookBy);
+			SetSortKey(asyncOperations.GetCurrentUser().SortBookBy);
 		}
 		else
 		{
 			SetSortKey(DisplayStrings.CaptionKey);
 		}
-		if (!string.IsNullOrEmpty(asyncOperations.__nbe2bc90c911b2f106699eb4e().ShelfMode))
+		if (!string.IsNullOrEmpty(asyncOperations.GetCurrentUser().ShelfMode))
 		{
-			SetShelfMode(asyncOperations.__nbe2bc90c911b2f106699eb4e().ShelfMode);
+			SetShelfMode(asyncOperations.GetCurrentUser().ShelfMode);
 		}
 		else
 		{
@@ -507,7 +507,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	/// </summary>
 	public void LoadBooks()
 	{
-		System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book> books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(bookRepository.__n1b72ab3f0350ba271de39d78()) ?? new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>();
+		System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book> books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(bookRepository.GetBooks()) ?? new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>();
 		BookList = books;
 		System.Collections.Generic.List<BookShelfItem> created = CreateItems(BookList, true);
 		Items = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(created);
@@ -531,7 +531,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		System.Collections.Generic.List<BookShelfItem> result = new System.Collections.Generic.List<BookShelfItem>();
 		foreach (valtara.Business.MyBook.Model.Book item in books)
 		{
-			BookShelfItem shelfItem = new BookShelfItem(item, ShelfMode, bookRepository.__n1b72ab3f0350ba271de39d78(item), isSelected, IsManageBook);
+			BookShelfItem shelfItem = new BookShelfItem(item, ShelfMode, bookRepository.IsExpired(item), isSelected, IsManageBook);
 			result.Add(shelfItem);
 		}
 		return result;
@@ -548,7 +548,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		System.Collections.Generic.Dictionary<string, BookShelfItem> groups;
 		System.Collections.Generic.List<BookShelfItem> grouped = new System.Collections.Generic.List<BookShelfItem>();
 		groups = new System.Collections.Generic.Dictionary<string, BookShelfItem>();
-		System.Collections.Generic.List<string> bookIds = collectionStore.__n959fb65b149427f0c16f282a(CurrentCollectionID);
+		System.Collections.Generic.List<string> bookIds = collectionStore.LoadCollection(CurrentCollectionID);
 		// For the default collection id, books listed by the store for that id are left out; for
 		// any other id only the listed books are kept. BookList itself is replaced by the narrowed
 		// list, so it only holds the full set again after LoadBooks.
@@ -599,7 +599,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			}
 			// The expiry flag is overwritten for every book added, so a group keeps the value of
 			// its last book.
-			group.IsExpired = bookRepository.__n1b72ab3f0350ba271de39d78(item);
+			group.IsExpired = bookRepository.IsExpired(item);
 			if (!groups.ContainsKey(group.Tag))
 			{
 				groups.Add(group.Tag, group);
@@ -629,11 +629,11 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			{
 				continue;
 			}
-			if (asyncOperations.__nbe2bc90c911b2f106699eb4e().SortSeriesBy == CallerCheck.anw(1061143256))
+			if (asyncOperations.GetCurrentUser().SortSeriesBy == CallerCheck.anw(1061143256))
 			{
 				item.Books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderByDescending((valtara.Business.MyBook.Model.Book b) => b.SeriesIssueID));
 			}
-			else if (asyncOperations.__nbe2bc90c911b2f106699eb4e().SortSeriesBy == CallerCheck.anw(1061143208))
+			else if (asyncOperations.GetCurrentUser().SortSeriesBy == CallerCheck.anw(1061143208))
 			{
 				item.Books = new System.Collections.ObjectModel.ObservableCollection<valtara.Business.MyBook.Model.Book>(item.Books.OrderBy((valtara.Business.MyBook.Model.Book b) => b.SeriesIssueID));
 			}
@@ -761,8 +761,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		if (!string.IsNullOrEmpty(key))
 		{
 			sortKey = key;
-			asyncOperations.__nbe2bc90c911b2f106699eb4e(sortKey);
-			SortBookByTitle = StringExtensions.evu(sortKey);
+			asyncOperations.SubmitAsync(sortKey);
+			SortBookByTitle = StringExtensions.Translate(sortKey);
 		}
 	}
 
@@ -772,7 +772,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			ShelfMode = mode;
 			asyncOperations.SetThemeNameAsync(ShelfMode);
-			ShelfModeTitle = StringExtensions.evu(ShelfMode);
+			ShelfModeTitle = StringExtensions.Translate(ShelfMode);
 		}
 	}
 
@@ -783,7 +783,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	private void SetFilterKey(string key)
 	{
 		ActiveFilterKey = (string.IsNullOrEmpty(key) ? ActiveFilterKey : key);
-		FilterDisplayName = StringExtensions.evu(ActiveFilterKey);
+		FilterDisplayName = StringExtensions.Translate(ActiveFilterKey);
 		UpdateFilterActive();
 	}
 
@@ -931,7 +931,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			IsLikelyFinishedBanner = true;
 			IsMarkFinishedBannerVisible = ShownCount > 0;
-			MarkFinishedBannerText = string.Format(StringExtensions.evu(CallerCheck.anw(1061098317)), ShownCount);
+			MarkFinishedBannerText = string.Format(StringExtensions.Translate(CallerCheck.anw(1061098317)), ShownCount);
 			return;
 		}
 		if (ActiveFilterKey.Equals(ConfigTexts.ConfigText13))
@@ -939,7 +939,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			IsLikelyFinishedBanner = false;
 			bool flag = Items != null && Items.Any((BookShelfItem b) => b.IsLikelyFinished);
 			IsMarkFinishedBannerVisible = flag;
-			MarkFinishedBannerText = string.Format(StringExtensions.evu(CallerCheck.anw(1061098346)), ShownCount);
+			MarkFinishedBannerText = string.Format(StringExtensions.Translate(CallerCheck.anw(1061098346)), ShownCount);
 		}
 		else
 		{
@@ -972,16 +972,16 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 			{
 				if (ActiveFilterKey.Equals(ConfigTexts.ConfigText01))
 				{
-					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(CallerCheck.anw(1061137541)), ShownCount);
+					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(CallerCheck.anw(1061137541)), ShownCount);
 				}
 				else
 				{
-					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(ActiveFilterKey), ShownCount);
+					TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(ActiveFilterKey), ShownCount);
 				}
 			}
 			else
 			{
-				TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.evu(CallerCheck.anw(1061141611)), ShownCount);
+				TitleHeader = string.Format(CallerCheck.anw(1061098167), StringExtensions.Translate(CallerCheck.anw(1061141611)), ShownCount);
 			}
 		}
 		else
@@ -1072,7 +1072,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 
 	private void UpdateSelectedAllTitle()
 	{
-		SelectedAllTitle = ((!isAllSelected) ? StringExtensions.evu(CallerCheck.anw(1061139335)) : StringExtensions.evu(CallerCheck.anw(1061135137)));
+		SelectedAllTitle = ((!isAllSelected) ? StringExtensions.Translate(CallerCheck.anw(1061139335)) : StringExtensions.Translate(CallerCheck.anw(1061135137)));
 	}
 
 	/// <summary>
@@ -1087,13 +1087,13 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		await collectionStore.SaveListAsync(menuItem.DataContext as string, categorySelectedTags);
 		if (CurrentCollectionID != CallerCheck.anw(1061127153))
 		{
-			await collectionStore.__n3acb80baffba287b753d2fd7(CurrentCollectionID, categorySelectedTags);
+			await collectionStore.RemoveAsync(CurrentCollectionID, categorySelectedTags);
 		}
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	public async void OnRemoveItemClick(object sender, RoutedEventArgs e)
@@ -1105,7 +1105,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1114,12 +1114,12 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async void OnRemoveSelectedClick(object sender, RoutedEventArgs e)
 	{
 		List<string> categorySelectedTags = (((MenuItem)sender).DataContext as List<BookShelfItem>).SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		await collectionStore.__n3acb80baffba287b753d2fd7(CurrentCollectionID, categorySelectedTags);
+		await collectionStore.RemoveAsync(CurrentCollectionID, categorySelectedTags);
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1129,16 +1129,16 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async void OnRemoveFromAllCollectionsClick(object sender, RoutedEventArgs e)
 	{
 		List<string> categorySelectedTags = (((MenuItem)sender).DataContext as List<BookShelfItem>).SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> reqModel = collectionStore.__n959fb65b149427f0c16f282a();
+		List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> reqModel = collectionStore.GetUserCollections();
 		foreach (valtara.DataAccess.Database.CollectionDB.CollectionDBTable item in reqModel)
 		{
-			await collectionStore.__n3acb80baffba287b753d2fd7(item.collection_id, categorySelectedTags);
+			await collectionStore.RemoveAsync(item.collection_id, categorySelectedTags);
 		}
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
 		UiEvents(ServiceEndpoints.SecondaryEndpoint);
-		await collectionStore.__n3acb80baffba287b753d2fd7();
+		await collectionStore.SyncAllUserCollectionAsync();
 	}
 
 	/// <summary>
@@ -1148,7 +1148,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async System.Threading.Tasks.Task ResetSelectionAsync(List<BookShelfItem> selectedItems)
 	{
 		List<string> selectedBook = selectedItems.Select((BookShelfItem b) => b.Books.FirstOrDefault().BookID).ToList();
-		await bookRepository.__n1b72ab3f0350ba271de39d78(selectedBook);
+		await bookRepository.MarkBooksUnfinishedAsync(selectedBook);
 		foreach (BookShelfItem item in selectedItems)
 		{
 			if (BookSelectionMap.ContainsKey(item.Books.FirstOrDefault().BookID))
@@ -1166,7 +1166,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async System.Threading.Tasks.Task<bool> TryRemoveItemsAsync(List<BookShelfItem> selectedItems)
 	{
 		List<string> books = selectedItems.SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		FluentResults.Result result = await bookRepository.__n1b72ab3f0350ba271de39d78(books);
+		FluentResults.Result result = await bookRepository.RemoveBooksAsync(books);
 		if (result.IsSuccess)
 		{
 			await bookRepository.SyncBookAsync(0);
@@ -1197,11 +1197,11 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		{
 			if (CurrentCollectionID == CallerCheck.anw(1061127153))
 			{
-				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.evu(CallerCheck.anw(1061139517)), StringExtensions.evu(CallerCheck.anw(1061139947)), CallerCheck.anw(1061098151));
+				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.Translate(CallerCheck.anw(1061139517)), StringExtensions.Translate(CallerCheck.anw(1061139947)), CallerCheck.anw(1061098151));
 			}
 			else
 			{
-				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.evu(CallerCheck.anw(1061139485)), StringExtensions.evu(CallerCheck.anw(1061139889)), CallerCheck.anw(1061098151));
+				EmptyModel = new valtara.CustomView.EmptyView.EmptyGridModel(StringExtensions.Translate(CallerCheck.anw(1061139485)), StringExtensions.Translate(CallerCheck.anw(1061139889)), CallerCheck.anw(1061098151));
 			}
 		}
 		else

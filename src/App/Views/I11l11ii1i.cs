@@ -1114,7 +1114,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(name);
+                return StringExtensions.Translate(name);
             }
             set
             {
@@ -1127,7 +1127,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(option);
+                return StringExtensions.Translate(option);
             }
             set
             {
