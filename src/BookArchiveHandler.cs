@@ -122,7 +122,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
                 else
                     window.ShowMessage(failure.Message);
 
-                RaiseStateChanged(JobEventKind.Failed);
+                RaiseStateChanged(JobEventKind.ErrorOcurred);
                 return list;
             }
         }
@@ -130,13 +130,13 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         // 이미 준비된 책
         if (pageCount >= minPageCount)
         {
-            RaiseStateChanged(JobEventKind.Completed);
+            RaiseStateChanged(JobEventKind.Finished);
             return list;
         }
 
         if (encKey == null || encKey.Length == 0)
         {
-            RaiseStateChanged(JobEventKind.Failed);
+            RaiseStateChanged(JobEventKind.ErrorOcurred);
             return list;
         }
 

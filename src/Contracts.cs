@@ -126,6 +126,11 @@ internal interface IEventSubscriber
 
 internal interface IEventSource
 {
+    string Id { get; }
+    App.Views.ReadingState DownloadStatus { get; }
+    float Progress { get; }
+    void Pause();
+    void Cancel();
     void AddProgressHandler(EventHandler<ValueChangedEventArgs> handler);
     void RemoveProgressHandler(EventHandler<ValueChangedEventArgs> handler);
     void SetEnabled(bool enabled);

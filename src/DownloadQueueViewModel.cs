@@ -152,7 +152,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 		Stop();
 		_service.AddChanged(OnDownloadServiceStateChanged);
 		_service.AddTaskCompleted(OnDownloadServiceCompleted);
-		_service.AddTaskFailed(OnDownloadServiceFailed);
+		_service.AddTaskStopped(OnDownloadServiceFailed);
 		RebuildItems();
 	}
 
@@ -160,7 +160,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		_service.RemoveChanged(OnDownloadServiceStateChanged);
 		_service.RemoveTaskCompleted(OnDownloadServiceCompleted);
-		_service.RemoveTaskFailed(OnDownloadServiceFailed);
+		_service.RemoveTaskStopped(OnDownloadServiceFailed);
 	}
 
 	private void OnDownloadServiceStateChanged(object sender, EventArgs e)
@@ -175,7 +175,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		InvokeOnDispatcher(() =>
 		{
-			_pendingBookIds.Remove(e.BookId);
+			_pendingBookIds.Remove(e.Id);
 			StartRefresh();
 		});
 	}
@@ -187,7 +187,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		InvokeOnDispatcher(() =>
 		{
-			_itemCache.Remove(e.BookId);
+			_itemCache.Remove(e.Id);
 			StartRefresh();
 		});
 	}
@@ -218,11 +218,11 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 		// Pending IDs that now appear among finished tasks are removed so they are not also shown
 		// as queued.
-		_pendingBookIds.RemoveAll(id => failedTasks.Any(task => task.BookId == id));
+		_pendingBookIds.RemoveAll(id => failedTasks.Any(task => task.Id == id));
 		entries.AddRange(_pendingBookIds.Select(id => (id, (IEventSource)null, DownloadState.Queued)));
-		entries.AddRange(activeTasks.Select(task => (task.BookId, task, DownloadState.Downloading)));
-		entries.AddRange(pendingTasks.Select(task => (task.BookId, task, DownloadState.Queued)));
-		entries.AddRange(failedTasks.Select(task => (task.BookId, task, DownloadState.Failed)));
+		entries.AddRange(activeTasks.Select(task => (task.Id, task, DownloadState.Started)));
+		entries.AddRange(pendingTasks.Select(task => (task.Id, task, DownloadState.Queued)));
+		entries.AddRange(failedTasks.Select(task => (task.Id, task, DownloadState.Failed)));
 
 		var items = new List<DownloadItemViewModel>();
 		foreach (var entry in entries)
@@ -337,7 +337,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 		var pendingTasks = _service.GetPendingTasks();
 		// If the target is not pending, FindIndex gives -1, clamped to 0.
-		var index = Math.Max(0, pendingTasks.FindIndex(task => task.BookId == target.BookId));
+		var index = Math.Max(0, pendingTasks.FindIndex(task => task.Id == target.BookId));
 		_service.MoveTask(item.BookId, index);
 	}
 

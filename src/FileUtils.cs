@@ -16,7 +16,7 @@ internal sealed class FileUtils
 		{
 			return 0;
 		}
-		return Directory.GetFiles(directory).Count((string file) => !file.Contains(extension));
+		return Directory.GetFiles(directory, extension).Length;
 	}
 
 	public static bool IsTransientIoException(Exception exception)

@@ -112,7 +112,7 @@ internal sealed class TaskScheduler2
         {
             return;
         }
-        String key = task.GetKey();
+        String key = task.Id;
         // A key that is already running is ignored, so a duplicate add never replaces a job that
         // is in progress.
         if (this.runningTasks.ContainsKey(key))
@@ -129,7 +129,7 @@ internal sealed class TaskScheduler2
                 // A paused job with the same key resumes in place and the new task object is
                 // dropped. Its progress handler is already attached, so taskAdded is not raised
                 // again.
-                if (existing.GetState() == ReadingState.PAUSED)
+                if (existing.DownloadStatus == ReadingState.PAUSED)
                 {
                     this.runningTasks.Add(key, existing);
                     existing.BeginUpdate();
@@ -163,11 +163,11 @@ internal sealed class TaskScheduler2
             IEventSource task = (IEventSource)sender;
             switch (args.GetValue())
             {
-                case JobEventKind.FINISHED:
+                case JobEventKind.Finished:
                     lock (this.syncRoot)
                     {
-                        this.runningTasks.Remove(task.GetKey());
-                        this.allTasks.Remove(task.GetKey());
+                        this.runningTasks.Remove(task.Id);
+                        this.allTasks.Remove(task.Id);
                         this.queuedTasks.Remove(task);
                     }
                     this.taskCompleted?.Invoke(this, task);
@@ -175,11 +175,11 @@ internal sealed class TaskScheduler2
                     this.TryStartNext();
                     this.NotifyChanged();
                     break;
-                case JobEventKind.CANCELED:
+                case JobEventKind.Canceled:
                     lock (this.syncRoot)
                     {
-                        this.runningTasks.Remove(task.GetKey());
-                        this.allTasks.Remove(task.GetKey());
+                        this.runningTasks.Remove(task.Id);
+                        this.allTasks.Remove(task.Id);
                         this.queuedTasks.Remove(task);
                     }
                     this.taskStopped?.Invoke(this, task);
@@ -187,7 +187,7 @@ internal sealed class TaskScheduler2
                     this.TryStartNext();
                     this.NotifyChanged();
                     break;
-                case JobEventKind.FAILED:
+                case JobEventKind.ErrorOcurred:
                     {
                         // Refresh is called before the lists are updated. The failed entry then
                         // moves to the end of failedTasks, and any older failure with the same key
@@ -195,10 +195,10 @@ internal sealed class TaskScheduler2
                         task.Refresh();
                         lock (this.syncRoot)
                         {
-                            this.runningTasks.Remove(task.GetKey());
-                            this.allTasks.Remove(task.GetKey());
+                            this.runningTasks.Remove(task.Id);
+                            this.allTasks.Remove(task.Id);
                             this.queuedTasks.Remove(task);
-                            this.RemoveFailedTask(task.GetKey());
+                            this.RemoveFailedTask(task.Id);
                             this.failedTasks.AddLast(task);
                         }
                         this.taskStopped?.Invoke(this, task);
@@ -209,10 +209,10 @@ internal sealed class TaskScheduler2
                     }
                 // A paused job goes back to the head of the queue and keeps its progress handler,
                 // so it is the first one TryStartNext resumes.
-                case JobEventKind.PAUSED:
+                case JobEventKind.Updated:
                     lock (this.syncRoot)
                     {
-                        this.runningTasks.Remove(task.GetKey());
+                        this.runningTasks.Remove(task.Id);
                         if (!this.queuedTasks.Contains(task))
                         {
                             this.queuedTasks.AddFirst(task);
@@ -222,8 +222,8 @@ internal sealed class TaskScheduler2
                     this.TryStartNext();
                     this.NotifyChanged();
                     break;
-                // The QUEUED event is reported through taskFailed and does not change any list.
-                case JobEventKind.QUEUED:
+                // Progress (and resume) is reported through taskFailed and does not change any list.
+                case JobEventKind.ProgressChanged:
                     this.taskFailed?.Invoke(this, task);
                     break;
             }
@@ -235,7 +235,7 @@ internal sealed class TaskScheduler2
         {
             return;
         }
-        String key = task.GetKey();
+        String key = task.Id;
         if (this.runningTasks.ContainsKey(key))
         {
             return;
@@ -247,7 +247,7 @@ internal sealed class TaskScheduler2
             {
                 // A key that is already known is enqueued again only if its current job has
                 // failed; otherwise the call does nothing.
-                if (this.allTasks[key].GetState() != ReadingState.FAILED)
+                if (this.allTasks[key].DownloadStatus != ReadingState.FAILED)
                 {
                     return;
                 }
@@ -336,7 +336,7 @@ internal sealed class TaskScheduler2
     {
         lock (this.syncRoot)
         {
-            IEventSource task = this.queuedTasks.FirstOrDefault(c => c.GetKey() == key);
+            IEventSource task = this.queuedTasks.FirstOrDefault(c => c.Id == key);
             if (task == null)
             {
                 return;
@@ -356,7 +356,7 @@ internal sealed class TaskScheduler2
         bool flag;
         lock (this.syncRoot)
         {
-            flag = this.queuedTasks.Any(c => c.GetKey() == key);
+            flag = this.queuedTasks.Any(c => c.Id == key);
         }
         if (!flag)
         {
@@ -455,7 +455,7 @@ internal sealed class TaskScheduler2
     }
     private bool RemoveFailedTask(string key) //Remove tasker error
     {
-        IEventSource currentTasker = this.failedTasks.FirstOrDefault(c => c.GetKey() == key);
+        IEventSource currentTasker = this.failedTasks.FirstOrDefault(c => c.Id == key);
         return currentTasker != null && this.failedTasks.Remove(currentTasker);
     }
     private void NotifyChanged()
@@ -481,7 +481,7 @@ internal sealed class TaskScheduler2
         if (this.queuedTasks.Count > 0)
         {
             // Paused jobs left in runningTasks do not count against the limit.
-            if (runningTasks.Values.Count(t => t.GetState() != ReadingState.PAUSED) >= MaxConcurrentTasks)
+            if (runningTasks.Values.Count(t => t.DownloadStatus != ReadingState.PAUSED) >= MaxConcurrentTasks)
             {
                 return;
             }
@@ -491,19 +491,19 @@ internal sealed class TaskScheduler2
                 this.queuedTasks.RemoveFirst();
                 // A paused job is resumed with BeginUpdate; a new job is started with
                 // SetEnabled(false).
-                if (currentTasker.GetState() == ReadingState.PAUSED)
+                if (currentTasker.DownloadStatus == ReadingState.PAUSED)
                 {
-                    this.runningTasks.Add(currentTasker.GetKey(), currentTasker);
+                    this.runningTasks.Add(currentTasker.Id, currentTasker);
                     currentTasker.BeginUpdate();
                 }
                 else
                 {
-                    this.runningTasks.Add(currentTasker.GetKey(), currentTasker);
+                    this.runningTasks.Add(currentTasker.Id, currentTasker);
 
                     currentTasker.SetEnabled(false);
                 }
                 IEventSource runningTask;
-                if (this.taskStarted != null && this.runningTasks.TryGetValue(currentTasker.GetKey(), out runningTask) && runningTask == currentTasker)
+                if (this.taskStarted != null && this.runningTasks.TryGetValue(currentTasker.Id, out runningTask) && runningTask == currentTasker)
                 {
                     this.taskStarted(this, currentTasker);
                 }

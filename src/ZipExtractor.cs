@@ -151,4 +151,12 @@ public sealed partial class ZipExtractor
         }
         return true;
     }
+
+    /// <summary>
+    /// Packs the folder SourcePath into the zip file TargetPath (the re-pack after unzipping).
+    /// </summary>
+    private static void DeleteDirectory(string SourcePath, string TargetPath)
+    {
+        ZipFile.CreateFromDirectory(SourcePath, TargetPath);
+    }
 }

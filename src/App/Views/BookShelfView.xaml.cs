@@ -1189,9 +1189,9 @@ namespace App.Views
             foreach (BookShelfItem item in viewModel.GetActiveItems())
             {
                 Book book = item.Books.FirstOrDefault();
-                if (book.BookID == source.GetBookId())
+                if (book.BookID == source.Id)
                 {
-                    book.DownloadPercent = source.GetProgress() * 100f;
+                    book.DownloadPercent = source.Progress * 100f;
                     book.DownloadState = ReadingState.RUNNING;
                     return;
                 }
@@ -1203,7 +1203,7 @@ namespace App.Views
             foreach (BookShelfItem item in viewModel.GetActiveItems())
             {
                 Book book = item.Books.FirstOrDefault();
-                if (book.BookID == source.GetBookId())
+                if (book.BookID == source.Id)
                 {
                     book.DownloadState = ReadingState.COMPLETED;
                     item.IsBookDownloadFinish = true;
@@ -1223,7 +1223,7 @@ namespace App.Views
             foreach (BookShelfItem item in viewModel.GetActiveItems())
             {
                 Book book = item.Books.FirstOrDefault();
-                if (book.BookID == source.GetBookId())
+                if (book.BookID == source.Id)
                 {
                     // Only a cancelled book goes back to STARTING; any other state is kept.
                     if (book.DownloadState == ReadingState.CANCELED)
@@ -1240,7 +1240,7 @@ namespace App.Views
             foreach (BookShelfItem item in viewModel.GetActiveItems())
             {
                 Book book = item.Books.FirstOrDefault();
-                if (book.BookID == source.GetBookId())
+                if (book.BookID == source.Id)
                 {
                     book.DownloadState = ReadingState.STARTING;
                     return;
@@ -1253,7 +1253,7 @@ namespace App.Views
             foreach (BookShelfItem item in viewModel.GetActiveItems())
             {
                 Book book = item.Books.FirstOrDefault();
-                if (book.BookID == source.GetBookId())
+                if (book.BookID == source.Id)
                 {
                     // A stopped download empties the progress bar and hides the cancel button.
                     book.DownloadPercent = 0d;

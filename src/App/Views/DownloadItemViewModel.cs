@@ -222,7 +222,7 @@ public sealed class DownloadItemViewModel : NotifyingModel {
         else if(download != null && newState != DownloadState.Failed) {
             // The download's fraction (0..1) is scaled to a whole percent and truncated, e.g.
             // 0.457 gives 45.
-            int percent = (int)(download.GetProgress() * 100f);
+            int percent = (int)(download.Progress * 100f);
             // A running task is capped at 99 so that 100% appears only once the state is
             // Completed.
             Progress = percent >= 100 ? 99 : percent;
