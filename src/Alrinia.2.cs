@@ -223,7 +223,7 @@ internal sealed class BookRepository : LocalDatabase
             try
             {
                 connection.Open();
-                connection.DeleteAsync(list);
+                connection.DeleteAsync(list).GetAwaiter().GetResult();
             }
             catch (SQLiteException)
             {

@@ -81,7 +81,7 @@ internal sealed class AppPaths {
 
 	public static string GetDatabaseFolder() {
 		if (databaseFolderCache == string.Empty || databaseFolderCache == null) {
-			databaseFolderCache = ConfigProvider.hmf().ltl();
+			databaseFolderCache = ConfigProvider.GetInstance().GetBookFolderPath();
 		}
 
 		if (databaseFolderCache == string.Empty || databaseFolderCache == null) {

@@ -17,10 +17,10 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
     private readonly string _basePath = basePath;
 
     /// <summary>
-    /// Returns the content unchanged.
+    /// Checks the downloaded archive; null means it is valid.
     /// </summary>
-    protected override Task<string> ExecuteAsync(ClientSettings _, string content) =>
-        Task.Run(() => content);
+    protected override Task<string> ValidateDownloadAsync(ClientSettings _, string content) =>
+        Task.Run(() => ValidateArchive(content));
 
     /// <summary>
     /// 파일을 ZIP archive 로 열어 MANIFEST.json entry 를 끝까지 읽어 본다.
@@ -70,7 +70,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
     }
 
     /// <summary>책 폴더 상태를 보고 내려받을 항목이 있으면 큐에 넣는다.</summary>
-    protected override async Task<LinkedList<ClientSettings>> ExecuteAsync(bool refresh)
+    protected override async Task<LinkedList<ClientSettings>> FetchQueueAsync(bool refresh)
     {
         var list         = new LinkedList<ClientSettings>();
         var book         = _repository.GetBook(_bookId);
@@ -174,7 +174,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
     }
 
     /// <summary>내려받은 archive 를 검증·해제·후처리한 뒤 다시 묶어 원본과 교체한다.</summary>
-    protected override async Task<bool> ExecuteAsync()
+    protected override async Task<bool> FinalizeAsync()
     {
         var rootPath = string.Concat(_basePath, _bookId);
         var archives = Directory.GetFiles(rootPath)
@@ -253,7 +253,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
             }
             else if (await ReplaceArchiveAsync(archivePath, tempPath))
             {
-                // The marker is an empty file. Its presence is what ExecuteAsync(bool) counts as a
+                // The marker is an empty file. Its presence is what FetchQueueAsync counts as a
                 // ready book.
                 File.WriteAllText(Path.Combine(rootPath, CallerCheck.GetString(1061145040)), string.Empty);
             }

@@ -49,9 +49,10 @@ internal sealed partial class CollectionRepository : LocalDatabase
 
         try
         {
-            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, order_id, status, edit_date, books) VALUES(@user_name, @collection_name, @server_collection_id, @order_id, @status, @edit_date, @books);";
+            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, server_collection_id, order_id, status, edit_date, books) VALUES(@user_name, @collection_name, @collection_id, @server_collection_id, @order_id, @status, @edit_date, @books);";
             using var command = new SQLiteCommand(sql, connection, transaction);
             command.Parameters.AddWithValue("@user_name", table.user_name);
+            command.Parameters.AddWithValue("@collection_id", table.collection_id);
             command.Parameters.AddWithValue("@collection_name", table.collection_name);
             // A missing server id, edit date or book list is stored as an empty string, not as
             // NULL.
@@ -83,7 +84,7 @@ internal sealed partial class CollectionRepository : LocalDatabase
 
         try
         {
-            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, order_id, status, edit_date, books, server_collection_id) VALUES(@user_name, @collection_name, @server_collection_id, @order_id, @status, @edit_date, @books, @server_collection_id);";
+            var sql = "UPDATE collection SET user_name = @user_name, collection_name = @collection_name, order_id = @order_id, status = @status, edit_date = @edit_date, books = @books WHERE server_collection_id = @server_collection_id;";
             using var command = new SQLiteCommand(sql, connection, transaction);
             command.Parameters.AddWithValue("@user_name", table.user_name);
             command.Parameters.AddWithValue("@collection_name", table.collection_name);
@@ -290,6 +291,24 @@ internal sealed partial class CollectionRepository : LocalDatabase
         // sharing a collection_id. Running this again at every startup is harmless because of IF
         // NOT EXISTS.
         QueryFirstOrDefault("CREATE TABLE IF NOT EXISTS collection(collection_id TEXT, server_collection_id TEXT, user_name TEXT, collection_name TEXT, order_id INTEGER, status INTEGER, edit_date TEXT, books TEXT);", null);
+    }
+
+    /// <summary>
+    /// The user's collections in their order; empty when the file is missing or the query fails.
+    /// </summary>
+    private List<CollectionDBTable> QueryCollectionTable(string user_name)
+    {
+        return QueryList<CollectionDBTable>("SELECT * FROM collection WHERE user_name = @user_name ORDER BY order_id;", new { user_name }) ?? new List<CollectionDBTable>();
+    }
+
+    private List<CollectionDBTable> getCollectionTables()
+    {
+        return QueryCollectionTable(ServiceRegistry.GetHostProvider().GetUser().UserName);
+    }
+
+    private List<CollectionDBTable> getServerCollection(string server_collection_id)
+    {
+        return QueryList<CollectionDBTable>("SELECT * FROM collection WHERE server_collection_id = @server_collection_id;", new { server_collection_id });
     }
 
     private void ExecuteWithParameters(string sql, object parameters)

@@ -20,6 +20,33 @@ internal sealed partial class ConfigProvider : LocalDatabase
     }
 
     /// <summary>
+    /// Creates the appdata table (columns as in AppDataDbTable) and its one row, with the defaults
+    /// ResetDefaults writes.
+    /// </summary>
+    public void CreateTable()
+    {
+        base.QueryFirstOrDefault("CREATE TABLE IF NOT EXISTS appdata(id INTEGER PRIMARY KEY AUTOINCREMENT, book_folder_path TEXT, " +
+            "last_check_update_app_version_timestamp TEXT, win_latest_app_ver TEXT, salt TEXT, uuid TEXT, migrate_device_id INTEGER, mac_address TEXT)", null);
+        this.InsertRecord(new AppDataDbTable() { book_folder_path = AppPaths.GetFallbackPath(), migrate_device_id = 1 });
+    }
+
+    /// <summary>
+    /// The settings row, or null when there is none.
+    /// </summary>
+    public AppDataDbTable AppDataDbGetter()
+    {
+        return base.QueryFirstOrDefault<AppDataDbTable>("SELECT * FROM appdata", null);
+    }
+
+    /// <summary>
+    /// The stored MAC address that identifies this device, or null before it is registered.
+    /// </summary>
+    public string GetWinId()
+    {
+        return this.AppDataDbGetter()?.mac_address;
+    }
+
+    /// <summary>
     /// The stored query runs first, and only then is a fresh row inserted with default values.
     /// </summary>
     public void ResetDefaults()
@@ -161,7 +188,7 @@ internal sealed partial class ConfigProvider : LocalDatabase
         try
         {
             connection.Open();
-            connection.UpdateAsync(model);
+            connection.UpdateAsync(model).GetAwaiter().GetResult();
         }
         catch (SQLiteException)
         {
@@ -201,7 +228,7 @@ internal sealed partial class ConfigProvider : LocalDatabase
         try
         {
             connection.Open();
-            connection.InsertAsync(model);
+            connection.InsertAsync(model).GetAwaiter().GetResult();
         }
         catch (SQLiteException)
         {

@@ -88,7 +88,7 @@ public sealed class DeviceIdentity
     {
         if (string.IsNullOrEmpty(_deviceSerial))
         {
-            var setting = ConfigProvider.Get();
+            var setting = ConfigProvider.GetInstance();
             string serial = null;
             try
             {
@@ -109,17 +109,17 @@ public sealed class DeviceIdentity
                 {
                     serial = CreateDeviceSerial();
                     _deviceSerial = serial;
-                    setting.SetBiosSerial(serial);
+                    setting.SetUuid(serial);
                 }
             }
             catch
             {
                 serial = CreateDeviceSerial();
                 _deviceSerial = serial;
-                setting.SetBiosSerial(serial);
+                setting.SetUuid(serial);
             }
 
-            setting.SetDeviceKey(TextCrypto.ComputeMd5Hex(_deviceSerial));
+            setting.SetSalt(TextCrypto.ComputeMd5Hex(_deviceSerial));
         }
         return _deviceSerial;
     }
@@ -131,7 +131,7 @@ public sealed class DeviceIdentity
 
     private static string CreateDeviceSerial()
     {
-        string serial = ConfigProvider.Get().GetBiosSerial();
+        string serial = ConfigProvider.GetInstance().GetUuid();
         if (serial == null || serial == string.Empty)
         {
             serial = Guid.NewGuid().ToString();
@@ -162,7 +162,7 @@ public sealed class DeviceIdentity
 
         var isRegistered = await RegisterAsync();
         _isChecked = true;
-        return !isRegistered;
+        return isRegistered || GetStoredIdentifier() != null;
     }
 
     public async Task<bool> RegisterAsync()
@@ -181,7 +181,7 @@ public sealed class DeviceIdentity
             return false;
         }
 
-        await ConfigProvider.Get().SetWinIdAsync(winId);
+        await ConfigProvider.GetInstance().SetMacAddressAsync(winId);
         return true;
     }
 
@@ -212,7 +212,7 @@ public sealed class DeviceIdentity
 
     public string GetStoredIdentifier()
     {
-        return ConfigProvider.Get().GetWinId();
+        return ConfigProvider.GetInstance().GetWinId();
     }
 
     #endregion Methods

@@ -587,16 +587,39 @@ internal abstract partial class DownloadJob : IEventSource
     {
         public string SourcePath;
         public ItemPaths Paths;
+
+        /// <summary>Copies the resource file into the folder of the downloaded file.</summary>
+        public void CopyResource()
+        {
+            System.IO.File.Copy(SourcePath, System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Paths.FinalPath), System.IO.Path.GetFileName(SourcePath)), true);
+        }
     }
 
     private sealed partial class ResourceContext
     {
         public string ResourceName;
+
+        public void Cleanup()
+        {
+            System.IO.File.Delete(ResourceName);
+        }
     }
 
     private sealed partial class ItemPaths
     {
         public string DownloadPath;
         public string FinalPath;
+
+        /// <summary>Makes the folder the part file is written to.</summary>
+        public void PrepareDownload()
+        {
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(DownloadPath));
+        }
+
+        /// <summary>Gives the finished part file its final name.</summary>
+        public void CompleteDownload()
+        {
+            System.IO.File.Move(DownloadPath, FinalPath, true);
+        }
     }
 }

@@ -260,7 +260,7 @@ internal class LocalDatabase
             {
                 try
                 {
-                    connection.UpdateAsync(entityToUpdate, transaction);
+                    connection.UpdateAsync(entityToUpdate, transaction).GetAwaiter().GetResult();
                     transaction.Commit();
                 }
                 catch (SQLiteException)

@@ -5,6 +5,11 @@ using System.Threading.Tasks;
 
 public sealed class ResumableDownload
 {
+    /// <summary>
+    /// Added to a file's name while it is still being downloaded.
+    /// </summary>
+    public const string UNCONFIRM_FILE_NAME = ".unconfirm";
+
     private volatile bool _isDownloading;
     private string _url;
     private string _destinationFilePath;

@@ -38,7 +38,7 @@ internal static class StorageFactory {
             byte value = sample[i];
             stream.ExchangeByte(i, ref value);
         }
-        if (stream.GetCount() != sample.Length) {
+        if (stream.GetLength() != sample.Length) {
             return false;
         }
         for (int i = 0; i < sample.Length; i++) {
@@ -49,7 +49,7 @@ internal static class StorageFactory {
             }
         }
         stream.Clear();
-        if (stream.GetCount() != 0) {
+        if (stream.GetLength() != 0) {
             return false;
         }
         return true;

@@ -256,7 +256,8 @@ internal sealed class TaskScheduler2
             this.allTasks.Add(key, task);
             if (!this.queuedTasks.Contains(task))
             {
-                this.queuedTasks.AddLast(task);
+                // enabled puts the job at the head of the queue (download first).
+                if (enabled) this.queuedTasks.AddFirst(task); else this.queuedTasks.AddLast(task);
             }
         }
         task.AddProgressHandler(this.OnTaskProgress);

@@ -129,7 +129,7 @@ namespace App.Views
             ((MainApplication)Application.Current).SubscribeCoreEvents();
             // The token is migrated once. The flag is cleared even when decryption yields an empty
             // token, so a missing token is not retried on every start.
-            if (ConfigProvider.GetInstance().NeedsTokenMigration())
+            if (!ConfigProvider.GetInstance().IsDeviceMigrated())
             {
                 string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetSettings().EncToken);
                 if (!string.IsNullOrEmpty(token))
@@ -139,7 +139,7 @@ namespace App.Views
                     this.asyncOperations.ClearSessionAsync();
                     this.NavigateAndShowDialog();
                 }
-                ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
+                ConfigProvider.GetInstance().SetDeviceMigrated(true);
             }
             string userToken = this.asyncOperations.GetUserToken();
             // An empty or missing user token clears the session and opens the login page;

@@ -117,17 +117,16 @@ namespace valtara.Business.User.Model
             StatusAgreementList = userDBTable.status_agreement_list;
             LastSyncConsentTimeStamp = userDBTable.last_sync_consent_timestamp;
             isFullScreenMode = userDBTable.is_full_screen_mode;
-            // A row with migrate_optkey of 1 reads as true; any other value, 0 included, reads as
+            // A row with migrate_uuid of 1 reads as true; any other value, 0 included, reads as
             // false.
-            migrateOptkey = userDBTable.migrate_optkey == 1;
+            migrateOptkey = userDBTable.migrate_uuid == 1;
             EnableReaderTransition = userDBTable.enable_reader_transition;
             TimeStampDiff = userDBTable.timestamp_diff;
             MacAddress = userDBTable.mac_address;
             SystemTheme = userDBTable.system_theme;
             AnonyMousReview = userDBTable.anonymous_review;
             ipAddress = userDBTable.ip_address;
-            // migrateNewOptkey reads the same migrate_optkey column as migrateOptkey, so both
-            // flags always load with the same value.
+            // migrateNewOptkey is stored in migrate_optkey (see UserDBTable).
             migrateNewOptkey = userDBTable.migrate_optkey == 1;
             Enable2FA = Convert.ToBoolean(userDBTable.enable_2fa);
             EnableOriginalFont = Convert.ToBoolean(userDBTable.enable_original_font);

@@ -1,17 +1,16 @@
 using valtara.Business.MyCollection.Model;
-using valtara.Manager;
 using Dapper.Contrib.Extensions;
 using valtara.Helper;
 
 namespace valtara.DataAccess.Database.CollectionDB
 {
     /// <summary>
-    /// Maps one reader's collection to a row in the collections table.
+    /// Maps one reader's collection to a row in the collection table.
     /// </summary>
-    [Table("collections")]
+    [Table("collection")]
     class CollectionDBTable
     {
-        UserManager userManager = UserManager.Instance;
+        IAsyncOperations userManager = ServiceRegistry.GetHostProvider();
 
         /// <summary>
         /// Takes user_name from the current signed-in user, not from the collection, so a

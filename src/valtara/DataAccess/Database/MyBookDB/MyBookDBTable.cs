@@ -2,7 +2,6 @@ using valtara.Business.MyBook.Model;
 using Dapper.Contrib.Extensions;
 using Newtonsoft.Json;
 using System;
-using valtara.Enum;
 
 namespace valtara.DataAccess.Database.MyBookDB
 {

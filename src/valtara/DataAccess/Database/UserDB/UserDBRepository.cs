@@ -2,8 +2,6 @@ using Dapper.Contrib.Extensions;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using Dapper;
-using valtara.Enum;
-using valtara.Manager;
 using valtara.Helper;
 using System.Windows;
 using FluentResults;
@@ -112,6 +110,15 @@ namespace valtara.DataAccess.Database.UserDB
                     sConnection.Close();
                 }
             }
+        }
+
+        /// <summary>
+        /// The stored user row (ClearCurrentLoggedInUser removes it); null when there is none.
+        /// </summary>
+        public UserDBTable? GetCurrentLoggedInUser()
+        {
+            var users = GetAllUser();
+            return users == null || users.Count == 0 ? null : users[0];
         }
 
         /// <summary>
