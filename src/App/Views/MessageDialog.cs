@@ -21,6 +21,17 @@ namespace App.Views {
 			BodyText.Text = title;
 		}
 
+		public void SetWidth(int width) {
+			Width = width;
+		}
+
+		/// <summary>
+		/// Sets the body text under the heading.
+		/// </summary>
+		public void SetDetail(string detail) {
+			BodyText.Text = detail;
+		}
+
 		void btnOk_Click(object a, RoutedEventArgs e) {
 			Choice = DialogChoice.Ok;
 			DialogResult = true;

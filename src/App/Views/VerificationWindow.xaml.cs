@@ -642,7 +642,7 @@ namespace App.Views
 
                 resendTimer.Stop();
 
-                resendTimer.Tick -= ExpiryTimer_Tick;
+                resendTimer.Tick -= ResendTimer_Tick;
 
                 resendTimer = null;
 
@@ -735,7 +735,7 @@ namespace App.Views
 
         {
 
-            MessageDialog2 s = new MessageDialog2()
+            MessageDialog s = new MessageDialog()
 
             {
 
