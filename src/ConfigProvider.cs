@@ -182,6 +182,19 @@ internal sealed partial class ConfigProvider : LocalDatabase
         }
     }
 
+    /// <summary>
+    /// The stored token still needs migrating while the row is not marked as migrated.
+    /// </summary>
+    public bool NeedsTokenMigration()
+    {
+        return !IsDeviceMigrated();
+    }
+
+    public void SetNeedsTokenMigration(bool value)
+    {
+        SetDeviceMigrated(!value);
+    }
+
     public void SaveRecord(AppDataDbTable model)
     {
         using var connection = this.CreateConnection();

@@ -129,7 +129,7 @@ namespace App.Views
             ((MainApplication)Application.Current).SubscribeCoreEvents();
             // The token is migrated once. The flag is cleared even when decryption yields an empty
             // token, so a missing token is not retried on every start.
-            if (!ConfigProvider.GetInstance().IsDeviceMigrated())
+            if (ConfigProvider.GetInstance().NeedsTokenMigration())
             {
                 string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetSettings().EncToken);
                 if (!string.IsNullOrEmpty(token))
@@ -144,7 +144,7 @@ namespace App.Views
                     this.RunUpdaters();
                     return;
                 }
-                ConfigProvider.GetInstance().SetDeviceMigrated(true);
+                ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
             }
             string userToken = this.asyncOperations.GetUserToken();
             // An empty or missing user token clears the session and opens the login page;
