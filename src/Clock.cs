@@ -1,13 +1,22 @@
+using System;
+
 /// <summary>
-/// Time stamps as the server and the local rows hold them.
+/// The local time as the app uses it: a date, or seconds since 1970 for signing.
 /// </summary>
 internal static class Clock
 {
-    /// <summary>
-    /// The current time in whole seconds since 1970-01-01 UTC, as text.
-    /// </summary>
+    public static int CurrentTime()
+    {
+        return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+    }
+
     public static string GetUnixTime()
     {
-        return System.DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
+        return CurrentTime().ToString();
+    }
+
+    public static DateTime GetNow()
+    {
+        return DateTime.Now;
     }
 }

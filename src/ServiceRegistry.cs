@@ -74,7 +74,7 @@ internal sealed class ServiceRegistry
 	{
 		if (dialogService == null)
 		{
-			dialogService = new CloudClient();
+			dialogService = new CloudSearchService();
 		}
 		return dialogService;
 	}
@@ -110,7 +110,7 @@ internal sealed class ServiceRegistry
 	{
 		if (clipboardService == null)
 		{
-			clipboardService = new ConsentService2();
+			clipboardService = new ConsentClient();
 		}
 		return clipboardService;
 	}

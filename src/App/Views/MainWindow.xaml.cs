@@ -131,7 +131,7 @@ namespace App.Views
             // token, so a missing token is not retried on every start.
             if (ConfigProvider.GetInstance().NeedsTokenMigration())
             {
-                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetSettings().EncToken);
+                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetCurrentUser().EncToken);
                 if (!string.IsNullOrEmpty(token))
                 {
                     await this.asyncOperations.LoginWithTokenAsync(token);
@@ -146,7 +146,7 @@ namespace App.Views
                 }
                 ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
             }
-            string userToken = this.asyncOperations.GetUserToken();
+            string userToken = this.asyncOperations.GetAccessToken();
             // An empty or missing user token clears the session and opens the login page;
             // otherwise the saved session is synced and the main page opens.
             if (userToken == null || userToken == string.Empty)
@@ -176,12 +176,12 @@ namespace App.Views
             // The dialog is owned by the application's main window, so it stays modal over it and
             // centred on it.
             MessageDialog dialog = new MessageDialog() { Owner = (MainWindow2)Application.Current.MainWindow };
-            dialog.SetDetail(StringExtensions.Localize(""));
+            dialog.SetDetail(StringExtensions.Translate(""));
             dialog.ShowDialog();
         }
         public async void CheckForUpdates(bool forceCheck)
         {
-            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().GetLatestAutoUpdateAppVer(forceCheck);
+            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().CheckForUpdateAsync(forceCheck);
             if (result.IsSuccess)
             {
                 GetLatestAutoUpdateAppVerResponse data = result.Value;
@@ -201,7 +201,7 @@ namespace App.Views
             {
                 this.bookRepository.MarkBookError(book, source + "" + ex.GetType().Name);
             }
-            this.ShowMessage(StringExtensions.Localize(isAccessError ? "" : ""));
+            this.ShowMessage(StringExtensions.Translate(isAccessError ? "" : ""));
             return isAccessError;
         }
         public void NavigateBackFrom(Page page, bool removeBackEntry, string message)
@@ -262,7 +262,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow runtimeSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    runtimeSplash.SetMessage(StringExtensions.Localize("") + "");
+                    runtimeSplash.SetMessage(StringExtensions.Translate("") + "");
                     runtimeSplash.SetProgress(1);
                     // The progress range is two steps per installer. With both missing the maximum
                     // is 4: the runtime goes 1 to 2, then WebView2 goes 3 to 4. With only WebView2
@@ -294,7 +294,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow webViewSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    webViewSplash.SetMessage(StringExtensions.Localize("") + "");
+                    webViewSplash.SetMessage(StringExtensions.Translate("") + "");
                     webViewSplash.SetProgress(installCount == 2 ? 3 : 0);
                     webViewSplash.SetMaximum(2 * installCount);
                     webViewSplash.Show();

@@ -60,7 +60,7 @@ namespace App.Views {
 				// If neither separator is present, both values stay empty and are still sent.
 				Result result = await asyncOperations.CompleteSignInAsync(privilegesicle, codesube);
 				if (result.IsSuccess) {
-					await bookRepository.RefreshAsync();
+					await bookRepository.UpdateCompanyAsync();
 					// Steps back, then pushes a fresh MainPage so the signed-in data shows.
 					geriButonu(null, null);
 					MainPage tempo = new MainPage();
@@ -69,9 +69,9 @@ namespace App.Views {
 					Failure failure = (Failure)result.Errors[0];
 					// Auth failures clear the token and session and hand off to the main window;
 					// other failures show their message.
-					if (failure.Code == Failure.FailureCode.AuthError) {
-						await asyncOperations.SetTokenAsync(null);
-						asyncOperations.ClearSession();
+					if (failure.Code == Failure.FailureCode.AuthExpired) {
+						await asyncOperations.SetAccessTokenAsync(null);
+						asyncOperations.ClearSessionAsync();
 						((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
 					} else {
 						MessageDialog muh = new MessageDialog {
