@@ -317,7 +317,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
             {
                 foreach (Book book in item.BookList)
                 {
-                    if (!_bookService.IsDownloaded(book))
+                    if (!_bookService.HasBook(book))
                     {
                         tasks.Add(RefreshBookStatusAsync(book));
                     }
@@ -340,7 +340,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         {
             foreach (Book item in b.BookList)
             {
-                if (!_bookService.IsDownloaded(item))
+                if (!_bookService.HasBook(item))
                 {
                     await RefreshBookStatusAsync(item);
                 }
@@ -385,7 +385,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
 
     public async Task RefreshBookStatusAsync(Book item)
     {
-        FluentResults.Result<string> pid = await _bookService.GetDownloadIdAsync(item);
+        FluentResults.Result<string> pid = await _bookService.DownloadAsync(item);
 
         if (pid.IsSuccess)
         {

@@ -1185,7 +1185,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		GC.WaitForPendingFinalizers();
 		foreach (valtara.Business.MyBook.Model.Book book in BookList)
 		{
-			bookPathResolver.__n8c1a586244fcc3b68e7c299a(book);
+			bookPathResolver.ProcessBook(book);
 		}
 	}
 
