@@ -303,7 +303,7 @@ internal sealed partial class CollectionRepository : LocalDatabase
 
     private List<CollectionDBTable> getCollectionTables()
     {
-        return QueryCollectionTable(ServiceRegistry.GetHostProvider().GetUser().UserName);
+        return QueryCollectionTable(ServiceRegistry.GetHostProvider().GetCurrentUser().UserName);
     }
 
     private List<CollectionDBTable> getServerCollection(string server_collection_id)

@@ -20,7 +20,7 @@ namespace valtara.DataAccess.Database.CollectionDB
         {
             this.collection_id = collection.CollectionID;
 #pragma warning disable CS0618
-            this.user_name = userManager.GetUser().UserName;
+            this.user_name = userManager.GetCurrentUser().UserName;
 #pragma warning restore CS0618
             this.collection_name = collection.CollectionName;
             this.server_collection_id = collection.CollectionID;
