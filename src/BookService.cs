@@ -102,6 +102,15 @@ internal sealed class BookService : IBookRepository
         return books.FirstOrDefault(book => book.SeriesID == seriesId && book.SeriesIssueID == seriesIssueId);
     }
 
+    /// <summary>
+    /// What the EPUB reader opens the book with: its id, the date of the locally saved position and
+    /// whether it opens at the start.
+    /// </summary>
+    public ViewerOptions GetViewerOptions(string bookId, bool fromStart)
+    {
+        return new ViewerOptions { PageIndex = bookId, Edition = GetBook(bookId)?.ReadingEpubDate, IsEnabled = fromStart };
+    }
+
     public bool SaveBook(Book book)
     {
         if (book == null || string.IsNullOrEmpty(UserName))

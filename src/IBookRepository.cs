@@ -28,6 +28,7 @@ internal interface IBookRepository
     Book GetBook(int seriesId, int seriesIssueId);
     Book GetBook(string bookId);
     Task<string> GetBookStructureAsync(string bookId);
+    ViewerOptions GetViewerOptions(string bookId, bool fromStart);
     bool CanDeleteBook(Book book);
     bool SaveBook(Book book);
     bool SaveBook(Book book, bool isAlter);
