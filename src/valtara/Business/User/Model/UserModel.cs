@@ -1,6 +1,5 @@
 using valtara.DataAccess.Database.UserDB;
 using valtara.Helper;
-using valtara.Manager;
 using Newtonsoft.Json;
 using System;
 
