@@ -106,6 +106,20 @@ internal static class AppUtilities
         }
     }
 
+    /// <summary>
+    /// Moves the books to the chosen folder: copies what the current folder holds, then makes the
+    /// chosen folder the book folder.
+    /// </summary>
+    public static void ApplyFolderSelection(string folder, string currentFolder)
+    {
+        if (Directory.Exists(currentFolder))
+        {
+            CopyDirectory(new DirectoryInfo(currentFolder), new DirectoryInfo(folder));
+        }
+        ConfigProvider.GetInstance().SetBookFolderPath(folder);
+        AppPaths.databaseFolderCache = folder;
+    }
+
     public static int CompareDates(DateTime first, DateTime second)
     {
         return DateTime.Compare(first, second);

@@ -206,6 +206,14 @@ internal sealed class AuthService : IAsyncOperations
         return new PasscodeService().ResendPasscodeAsync(new UserResendPasscodeRequest(tempToken, token));
     }
 
+    /// <summary>
+    /// The folder that holds the users' books.
+    /// </summary>
+    public string GetFolderSettings()
+    {
+        return AppPaths.GetDatabaseFolder();
+    }
+
     public Task<string> GetFeedbackUrlAsync()
     {
         return Task.FromResult(AppPaths.ServerSupportRoot + CallerCheck.GetText(1061145717) + GetAccessToken());

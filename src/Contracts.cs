@@ -108,6 +108,7 @@ internal interface IAsyncOperations
     string GetMacAddress();
     Task<string> GetFeedbackUrlAsync();
     Task<string> GetDefaultNewsUrlAsync();
+    string GetFolderSettings();
 }
 
 public delegate void MessageHandler(string message);
