@@ -199,7 +199,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<AskUsernameResponse>> AskUsername(AskUsernameRequest request)
     {
-        // The token is fetched with onlyToken set and sent as a header. No unique id is generated
+        // The web token is fetched first and sent as a header. No unique id is generated
         // here, because the request body is serialised as plain JSON rather than encrypted.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
