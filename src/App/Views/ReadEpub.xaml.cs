@@ -1488,8 +1488,8 @@ namespace App.Views
             }
             else
             {
-                BookPage page = new BookPage(true);
-                page.OpenBook(book, BookPageMode);
+                DownloadPage page = new DownloadPage(true);
+                page.StartDownload(book, BookPageMode);
                 NavigationService.Navigate(page);
             }
         }

@@ -833,8 +833,8 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 			}
 			else
 			{
-				BookPage bookPage = new BookPage(true);
-				bookPage.ShowBook(book, CallerCheck.GetString(1061145167));
+				DownloadPage bookPage = new DownloadPage(true);
+				bookPage.StartDownload(book, CallerCheck.GetString(1061145167));
 				mainWindow.contentFrame.NavigationService.Navigate(bookPage);
 			}
 		}
