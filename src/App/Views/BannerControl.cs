@@ -108,6 +108,15 @@ namespace App.Views {
         private sealed partial class ImageLoadContext {
             public BannerControl Owner;
             public string ImageUrl;
+
+            // DownloadCompleted and DownloadFailed both end here; only a failure carries ExceptionEventArgs.
+            public void OnDownloadEnded(object sender, EventArgs e) {
+                this.Owner.OnImageLoaded(this.ImageUrl, !(e is System.Windows.Media.ExceptionEventArgs));
+            }
+
+            public void OnDecodeFailed(object sender, System.Windows.Media.ExceptionEventArgs e) {
+                this.Owner.OnImageLoaded(this.ImageUrl, false);
+            }
         }
     }
 }
