@@ -146,6 +146,14 @@ internal sealed partial class BlockCache
         {
             SetData(buffer, offset, count, allowPartial);
         }
+
+        // Keeps its own copy of the written bytes.
+        public void SetData(byte[] buffer, int offset, int count, bool allowPartial)
+        {
+            Data = new byte[count];
+            Buffer.BlockCopy(buffer, offset, Data, 0, count);
+            AllowPartial = allowPartial;
+        }
     }
 
     /// <summary>
@@ -637,6 +645,15 @@ public sealed partial class XmlItemLoader
     private sealed partial class LoadContext
     {
         public XNamespace XmlNamespace;
+
+        // One entry per book element: its name attribute and its text.
+        public NameValue CreateItem(XElement book)
+        {
+            NameValue item = new NameValue();
+            item.SetName((string)book.Attribute("name"));
+            item.SetValue(book.Value);
+            return item;
+        }
     }
 
     [Serializable]
@@ -645,6 +662,12 @@ public sealed partial class XmlItemLoader
         public static readonly PredicateCache Instance = new PredicateCache();
 
         public static Func<NameValue, bool> CachedPredicate;
+
+        // Entries without a name are left out.
+        public bool Accept(NameValue item)
+        {
+            return !string.IsNullOrEmpty(item.GetName());
+        }
     }
 
     /// <summary>
@@ -882,6 +905,27 @@ internal sealed partial class BookState
         {
             SetHandle(pointer);
             SetFlags(value);
+        }
+
+        public nint GetHandle()
+        {
+            return handle;
+        }
+
+        public void SetHandle(nint value)
+        {
+            handle = value;
+        }
+
+        /// <summary>The id of the book stream the handle reads (StreamRegistry).</summary>
+        public int GetFlags()
+        {
+            return flags;
+        }
+
+        public void SetFlags(int value)
+        {
+            flags = value;
         }
     }
 
