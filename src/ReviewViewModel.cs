@@ -177,6 +177,23 @@ internal sealed class ReviewViewModel : NotifyingModel
         LoadUserInfo();
     }
 
+    /// <summary>
+    /// Sends the rating, the comments and the checkbox (as the spoiler flag) for the book; on success
+    /// the window shows its success view, otherwise the server's message.
+    /// </summary>
+    public async void SubmitReview()
+    {
+        IsEnableSendButton = false;
+        FluentResults.Result result = await new BookReviewService().AddBookReviewAsync(new valtara.DataAccess.WebService.MyBookAPI.Request.AddBookReviewRequest(hostProvider.GetAccessToken(), GetCurrentBook().BookID, Rating.ToString(), Comments, IsBusy ? 1 : 0));
+        IsEnableSendButton = true;
+        if (result.IsSuccess)
+        {
+            IsShowSuccessView = true;
+            return;
+        }
+        feedbackWindow.ShowMessage(result.Errors[0].Message);
+    }
+
     private void LoadUserInfo()
     {
         DisplayName = hostProvider.__nbe2bc90c911b2f106699eb4e().DisplayName;

@@ -235,7 +235,7 @@ namespace App.Views
             Close();
         }
 
-        private void ShowMessage(String message)
+        internal void ShowMessage(String message)
         {
             MessageDialog dialog = new MessageDialog(evu(anw(1061135773)), message);
             dialog.SetWidth(280);
