@@ -3,14 +3,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using valtara.Business.Common;
 using valtara.Business.MyCloud.Model;
 using valtara.Common;
 using valtara.Common.Enum.SelectableOption;
 using valtara.DataAccess.Database.CollectionDB;
-using valtara.UI.ViewModel.BookStore_ViewModel;
-using valtara.UI.ViewModel.Mypage_ViewModel;
-using valtara.ViewModel.ReadBook_ViewModel;
 
 /// <summary>
 /// Sidebar state: menu entries, store visibility, user name and picture, tag collections with an
@@ -106,7 +102,7 @@ internal sealed class BookStoreViewModel : NotifyingModel
                 Items[0].Selected = true;
             // Returns true only when the menu was rebuilt, so the caller can refresh the bound
             // list.
-            RaisePropertyChanged(MYPAGE_MESSAGE.PROPERTY_EDIT_ITEMS);
+            RaisePropertyChanged(nameof(Items));
             return true;
         }
         return false;
@@ -146,10 +142,10 @@ internal sealed class BookStoreViewModel : NotifyingModel
     {
         Username = userManager.GetLocalUserInfo().UserName;
         var thumbUrlQueryKey = Clock.GetThumbQueryKey();
-        var thumbUrlQueryValue = ReadOnlyContainer.GetReadOnly().CodeTableReadOnly.THUMB_NORMAL_SIZE_QUERY_VALUE;
+        var thumbUrlQueryValue = CallerCheck.anw(1061127153);
         // Picture path is the page folder plus the user ID plus a query string built from the
         // thumb key and size value.
-        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetLocalUserInfo().UserID, string.Format(HTML_CONSTANTS.QUESTION_CHARACTER_STRING_FORMAT, thumbUrlQueryKey, thumbUrlQueryValue));
+        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetLocalUserInfo().UserID, string.Format(CallerCheck.anw(1061104574), thumbUrlQueryKey, thumbUrlQueryValue));
     }
 
     public bool SelectMenuItem(FilterGroupItem selectedTarget)
@@ -183,7 +179,7 @@ internal sealed class BookStoreViewModel : NotifyingModel
     {
         await collectionDBManager.AddCollectionAsync(collectionName);
         ReloadCollections();
-        Items[1].RaisePropertyChanged(MYPAGE_MESSAGE.PROPERTY_FILTER_COLLECTION_MENU);
+        Items[1].RaisePropertyChanged(nameof(FilterGroupItem.FilterCollectionMenu));
     }
 
     public void ToggleEditMode()
@@ -196,7 +192,7 @@ internal sealed class BookStoreViewModel : NotifyingModel
             if (null != item)
             {
                 item.IsEditMode = IsEditing;
-                Items[1].RaisePropertyChanged(MYPAGE_MESSAGE.PROPERTY_FILTER_COLLECTION_MENU);
+                Items[1].RaisePropertyChanged(nameof(FilterGroupItem.FilterCollectionMenu));
             }
         }
 
@@ -263,7 +259,7 @@ internal sealed class BookStoreViewModel : NotifyingModel
 
             //편집모드 종료
             IsEditing = false;
-            mypageSearchItem.RaisePropertyChanged(MYPAGE_MESSAGE.PROPERTY_FILTER_COLLECTION_MENU);
+            mypageSearchItem.RaisePropertyChanged(nameof(FilterGroupItem.FilterCollectionMenu));
         }
 
         Items[1].FilterCollectionMenu = collectionMenu;
