@@ -140,12 +140,12 @@ internal sealed class BookStoreViewModel : NotifyingModel
 
     public void LoadUserInfo()
     {
-        Username = userManager.GetLocalUserInfo().UserName;
+        Username = userManager.GetCurrentUser().UserName;
         var thumbUrlQueryKey = Clock.GetThumbQueryKey();
         var thumbUrlQueryValue = CallerCheck.anw(1061127153);
         // Picture path is the page folder plus the user ID plus a query string built from the
         // thumb key and size value.
-        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetLocalUserInfo().UserID, string.Format(CallerCheck.anw(1061104574), thumbUrlQueryKey, thumbUrlQueryValue));
+        Thumbnail = string.Concat(AppPaths.PageFolderName, userManager.GetCurrentUser().UserID, string.Format(CallerCheck.anw(1061104574), thumbUrlQueryKey, thumbUrlQueryValue));
     }
 
     public bool SelectMenuItem(FilterGroupItem selectedTarget)

@@ -1158,7 +1158,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(name);
+                return StringExtensions.Translate(name);
             }
             set
             {
@@ -1171,7 +1171,7 @@ namespace App.Views
         {
             get
             {
-                return StringExtensions.Localize(option);
+                return StringExtensions.Translate(option);
             }
             set
             {

@@ -131,17 +131,22 @@ namespace App.Views
             // token, so a missing token is not retried on every start.
             if (ConfigProvider.GetInstance().NeedsTokenMigration())
             {
-                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetSettings().EncToken);
+                string token = await AppUtilities.DecryptAsync(this.asyncOperations.GetCurrentUser().EncToken);
                 if (!string.IsNullOrEmpty(token))
                 {
                     await this.asyncOperations.LoginWithTokenAsync(token);
-                    this.asyncOperations.SetFlagsAsync(true, true, false);
-                    this.asyncOperations.ClearSessionAsync();
+                    await this.asyncOperations.SetFlagsAsync(true, true, false);
+                    await this.asyncOperations.ClearSessionAsync();
+                    // The login page with its notice is the first page; the token check below
+                    // would navigate a second time.
+                    ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
                     this.NavigateAndShowDialog();
+                    this.RunUpdaters();
+                    return;
                 }
                 ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
             }
-            string userToken = this.asyncOperations.GetUserToken();
+            string userToken = this.asyncOperations.GetAccessToken();
             // An empty or missing user token clears the session and opens the login page;
             // otherwise the saved session is synced and the main page opens.
             if (userToken == null || userToken == string.Empty)
@@ -170,13 +175,13 @@ namespace App.Views
             this.contentFrame.NavigationService.Navigate(loginPage);
             // The dialog is owned by the application's main window, so it stays modal over it and
             // centred on it.
-            MessageDialog2 dialog = new MessageDialog2() { Owner = (MainWindow2)Application.Current.MainWindow };
-            dialog.SetDetail(StringExtensions.Localize(""));
+            MessageDialog dialog = new MessageDialog() { Owner = (MainWindow2)Application.Current.MainWindow };
+            dialog.SetDetail(StringExtensions.Translate(""));
             dialog.ShowDialog();
         }
         public async void CheckForUpdates(bool forceCheck)
         {
-            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().GetLatestAutoUpdateAppVer(forceCheck);
+            FluentResults.Result<GetLatestAutoUpdateAppVerResponse> result = await ServiceRegistry.GetFileStore().CheckForUpdateAsync(forceCheck);
             if (result.IsSuccess)
             {
                 GetLatestAutoUpdateAppVerResponse data = result.Value;
@@ -196,7 +201,7 @@ namespace App.Views
             {
                 this.bookRepository.MarkBookError(book, source + "" + ex.GetType().Name);
             }
-            this.ShowMessage(StringExtensions.Localize(isAccessError ? "" : ""));
+            this.ShowMessage(StringExtensions.Translate(isAccessError ? "" : ""));
             return isAccessError;
         }
         public void NavigateBackFrom(Page page, bool removeBackEntry, string message)
@@ -221,7 +226,7 @@ namespace App.Views
         }
         public async void ShowMessage(string message)
         {
-            MessageDialog2 dialog = new MessageDialog2() { Owner = (MainWindow2)Application.Current.MainWindow };
+            MessageDialog dialog = new MessageDialog() { Owner = (MainWindow2)Application.Current.MainWindow };
             dialog.SetDetail(message);
             dialog.ShowDialog();
         }
@@ -257,7 +262,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow runtimeSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    runtimeSplash.SetMessage(StringExtensions.Localize("") + "");
+                    runtimeSplash.SetMessage(StringExtensions.Translate("") + "");
                     runtimeSplash.SetProgress(1);
                     // The progress range is two steps per installer. With both missing the maximum
                     // is 4: the runtime goes 1 to 2, then WebView2 goes 3 to 4. With only WebView2
@@ -289,7 +294,7 @@ namespace App.Views
                 try
                 {
                     SplashWindow webViewSplash = new SplashWindow() { Owner = Window.GetWindow(this) };
-                    webViewSplash.SetMessage(StringExtensions.Localize("") + "");
+                    webViewSplash.SetMessage(StringExtensions.Translate("") + "");
                     webViewSplash.SetProgress(installCount == 2 ? 3 : 0);
                     webViewSplash.SetMaximum(2 * installCount);
                     webViewSplash.Show();
@@ -307,6 +312,14 @@ namespace App.Views
         }
         public void OnOverlayMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+        }
+        /// <summary>
+        /// The window has no system title bar: a press on the strip beside its buttons drags it and a
+        /// double click maximizes it, as TitleBarPage does.
+        /// </summary>
+        private void OnChromeMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            new TitleBarPage().HandleTitleBarMouseDown(sender, e);
         }
         public void ReapplyTheme()
         {

@@ -132,10 +132,10 @@ internal sealed class PageViewModel :
     isRotatedSideways = sideways;
   }
 
-  public string ReviewText => StringExtensions.evu("");
-  public string BookmarkText => StringExtensions.evu("");
-  public string ShareText => StringExtensions.evu("");
-  public string TOCDisplay => StringExtensions.evu("");
+  public string ReviewText => StringExtensions.Translate("");
+  public string BookmarkText => StringExtensions.Translate("");
+  public string ShareText => StringExtensions.Translate("");
+  public string TOCDisplay => StringExtensions.Translate("");
 
   public bool HasToc
   {
@@ -164,10 +164,10 @@ internal sealed class PageViewModel :
 
   public string FullScreenDisplay
   {
-    get => isFullScreen ? StringExtensions.evu("") : StringExtensions.evu("");
+    get => isFullScreen ? StringExtensions.Translate("") : StringExtensions.Translate("");
   }
 
-  public string MediaDisplay => StringExtensions.evu("");
+  public string MediaDisplay => StringExtensions.Translate("");
 
   public int currentPage
   {
@@ -529,7 +529,7 @@ internal sealed class PageViewModel :
       pageTracker.SetInitialPage(ToTrackerPage(currentPage), state.PageCount(), IsDoublePageMode ? 2 : 1);
     }
 
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
       ReadingTimer.Instance.StartTimer("");
     }
@@ -1000,9 +1000,9 @@ internal sealed class PageViewModel :
   public async Task LoadPagesAsync(ReaderState2 state)
   {
     var page = state.CurrentPageIndex();
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
-      var result = await repository.GetMyBookPdfReadingRecord(state.CurrentBook().BookID);
+      var result = await repository.OpenBookAsync(state.CurrentBook().BookID);
       if (result.IsSuccess)
       {
         var record = result.Value;
@@ -1714,7 +1714,7 @@ internal sealed class PageViewModel :
     }
     else if (entry.GetDetail().Title == "")
     {
-      string text = entry.GetDetail().Category + "" + settings.GetSettings();
+      string text = entry.GetDetail().Category + "" + settings.GetCurrentUser();
       ViewHost.SetLabelsVisible(text, string.Empty, false);
     }
   }
@@ -1734,7 +1734,7 @@ internal sealed class PageViewModel :
     }
     else
     {
-      string text3 = await repository.GetTokenAsync(BookSession.lvn().BookID);
+      string text3 = await repository.GetBookStructureAsync(BookSession.lvn().BookID);
       Directory.CreateDirectory(text);
       FileUtils.WriteFileText(text3, text2);
       structureModel = new ModelImporter(text3);
@@ -1815,28 +1815,28 @@ internal sealed class PageViewModel :
       book.LastOpenDate = newLastOpenDate;
     }
 
-    bool result = repository.IsBookDownloaded(book);
+    bool result = repository.SaveBook(book);
     if (reader)
     {
       SyncNewEdition(book);
     }
 
     BookSession.ifp(book);
-    repository.GetBookChangedCallback().Invoke();
+    repository.GetSyncOptions().Invoke();
     return result;
   }
 
   private async void SyncNewEdition(Book book)
   {
-    if (settings.GetSettings().IsSyncReadingPage == 1)
+    if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
       int seconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(""));
       int pageCount = pageTracker != null ? pageTracker.ReadingPageCount : 0;
       pageTracker?.ResetCount();
-      await repository.CreateUserAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty, seconds, pageCount);
+      await repository.SetCurrentReadingPageAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty, seconds, pageCount);
       return;
     }
-    await repository.LoginAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty);
+    await repository.SetCurrentReadingPageAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty);
   }
 
   public void AddBookmark()
@@ -1909,7 +1909,7 @@ internal sealed class PageViewModel :
   private void SaveBookmarks()
   {
     BookSession.lvn().PdfBookmarks = JsonConvert.SerializeObject(BookSession.lvp());
-    repository.IsBookDownloaded(BookSession.lvn());
+    repository.SaveBook(BookSession.lvn());
   }
 
   public void SetPageIndex(int bookmarkIndex)

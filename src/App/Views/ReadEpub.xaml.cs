@@ -838,7 +838,7 @@ namespace App.Views
             Style itemStyle = (Style)Application.Current.FindResource(MenuItemStyleKey);
 
             MenuItem title = new MenuItem();
-            title.Header = StringExtensions.Localize(FontMenuTitle);
+            title.Header = StringExtensions.Translate(FontMenuTitle);
             title.IsEnabled = false;
             Separator separator = new Separator();
             menu_tool.Items.Add(title);
@@ -847,8 +847,8 @@ namespace App.Views
             string customFont = Path.GetFileNameWithoutExtension(DocumentHelper.GetLatestCollectionFile());
             string customLabel = string.IsNullOrEmpty(customFont) ? DefaultCustomFontLabel : customFont;
             string importText = string.IsNullOrEmpty(customFont)
-                ? StringExtensions.Localize(ImportFontText)
-                : StringExtensions.Localize(ChangeFontText);
+                ? StringExtensions.Translate(ImportFontText)
+                : StringExtensions.Translate(ChangeFontText);
 
             List<string> fonts = new List<string>(FontFamilyNames);
             fonts.Add(CustomFontPrefix + customLabel);
@@ -1127,7 +1127,7 @@ namespace App.Views
             Style itemStyle = (Style)Application.Current.FindResource(MenuItemStyleKey);
 
             MenuItem title = new MenuItem();
-            title.Header = StringExtensions.Localize(FontSizeMenuTitle);
+            title.Header = StringExtensions.Translate(FontSizeMenuTitle);
             title.IsEnabled = false;
             Separator separator = new Separator();
             menu_tool.Items.Add(title);
@@ -1165,7 +1165,7 @@ namespace App.Views
 
             ViewModel.CurrentTheme = ThemeHelper.ParseThemeLocalized(((MenuItem)sender).Header.ToString());
 
-            ViewModel.ApplyTheme(StringExtensions.AddTag(selectedHeader));
+            ViewModel.ApplyTheme(StringExtensions.TranslateBack(selectedHeader));
             UpdateDoublePageStateAsync();
             this.UC();
         }
@@ -1400,7 +1400,7 @@ namespace App.Views
                 if (!string.IsNullOrEmpty(note))
                 {
                     ClearAllOpenedPopup();
-                    MessageDialog2 dialog = new MessageDialog2(title, note);
+                    MessageDialog dialog = new MessageDialog(title, note);
                     dialog.SetFontSize(15);
                     dialog.Owner = Window.GetWindow(this);
                     dialog.Show();
@@ -1470,11 +1470,11 @@ namespace App.Views
         public void OpenBook(Book book)
         {
             IBookRepository repository = ServiceRegistry.GetAccountProvider();
-            if (book == null || repository.IsBookUnavailable(book))
+            if (book == null || repository.IsExpired(book))
             {
                 return;
             }
-            if (ReadingProgress.IsBookDownloaded(book) && !repository.HasAlternateFile(book, AlterFileType))
+            if (ReadingProgress.IsBookDownloaded(book) && !repository.IsFileMissing(book, AlterFileType))
             {
                 try
                 {
