@@ -141,7 +141,7 @@ internal sealed class BookStoreViewModel : NotifyingModel
     public void LoadUserInfo()
     {
         Username = userManager.GetCurrentUser().UserName;
-        var thumbUrlQueryKey = Clock.GetThumbQueryKey();
+        var thumbUrlQueryKey = Clock.GetUnixTime();
         var thumbUrlQueryValue = CallerCheck.anw(1061127153);
         // Picture path is the page folder plus the user ID plus a query string built from the
         // thumb key and size value.

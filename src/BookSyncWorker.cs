@@ -76,10 +76,10 @@ sealed class BookSyncWorker
         var standardCoverLibraries = new List<BookBatch>();
         void Capture()
         {
-            foreach (var library in _catalogue.SelectedBookCategories ?? Enumerable.Empty<BookShelfItem>())
+            foreach (var library in _catalogue.GetActiveItems() ?? Enumerable.Empty<BookShelfItem>())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                if (library.Child || library.Books is null)
+                if (library.Books is null)
                 {
                     continue;
                 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-public sealed class DownloadQueueViewModel : NotifyingModel
+internal sealed class DownloadQueueViewModel : NotifyingModel
 {
 	private bool _isPaused;
 	private bool _isReordering;

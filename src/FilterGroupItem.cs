@@ -9,8 +9,8 @@ internal sealed class FilterGroupItem : NotifyingModel
     /// The create label is fixed when the object is built and has no setter, so it never changes
     /// afterwards.
     /// </summary>
-    private string mCreateLabel = "DownloadList." + "CreateCategory"._();
-    private string mManageLabel = "ManageCategory"._();
+    private string mCreateLabel = StringExtensions.Translate("DownloadList." + "CreateCategory");
+    private string mManageLabel = StringExtensions.Translate("ManageCategory");
     private bool mIsEnabledCreateButton = true;
     private bool mIsEnableManageButton = true;
 
@@ -52,7 +52,7 @@ internal sealed class FilterGroupItem : NotifyingModel
             // whatever label was set.
             if (FilterCollectionMenu.Count > 0 && FilterCollectionMenu[0].IsEditMode)
             {
-                return "Cancel"._();
+                return StringExtensions.Translate("Cancel");
             }
             return mManageLabel;
         }

@@ -575,11 +575,23 @@ namespace App.Views
             public Button button;
 
             public DownloadQueuePage page;
+
+            // The menu opens below the button, its right edge on the button's right edge.
+            public System.Windows.Controls.Primitives.CustomPopupPlacement[] PlaceMenu(Size popupSize, Size targetSize, Point offset)
+            {
+                return new[] { new System.Windows.Controls.Primitives.CustomPopupPlacement(new Point(targetSize.Width - popupSize.Width, targetSize.Height), System.Windows.Controls.Primitives.PopupPrimaryAxis.Vertical) };
+            }
         }
 
         private sealed partial class ItemMenuContext
         {
             public Button button;
+
+            // The menu opens below the button, its right edge on the button's right edge.
+            public System.Windows.Controls.Primitives.CustomPopupPlacement[] PlaceMenu(Size popupSize, Size targetSize, Point offset)
+            {
+                return new[] { new System.Windows.Controls.Primitives.CustomPopupPlacement(new Point(targetSize.Width - popupSize.Width, targetSize.Height), System.Windows.Controls.Primitives.PopupPrimaryAxis.Vertical) };
+            }
         }
 
         [Serializable]
@@ -594,6 +606,28 @@ namespace App.Views
             public static Predicate<DownloadItemViewModel> ReorderMaxPredicate;
 
             public static readonly DownloadQueuePage.PredicateCache Instance = new DownloadQueuePage.PredicateCache();
+
+            // A queued row moves between the first row it may be dropped on (queued or downloading,
+            // as DownloadQueueViewModel.CanReorder allows) and the last queued row.
+            public bool MatchDragMin(DownloadItemViewModel item)
+            {
+                return item.IsQueued || item.IsStarted;
+            }
+
+            public bool MatchDragMax(DownloadItemViewModel item)
+            {
+                return item.IsQueued;
+            }
+
+            public bool MatchReorderMin(DownloadItemViewModel item)
+            {
+                return item.IsQueued || item.IsStarted;
+            }
+
+            public bool MatchReorderMax(DownloadItemViewModel item)
+            {
+                return item.IsQueued;
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ namespace App.Views;
 /// <summary>
 /// Download queue item view model.
 /// </summary>
-public sealed class DownloadItemViewModel : NotifyingModel {
+internal sealed class DownloadItemViewModel : NotifyingModel {
     private readonly string bookId;
     private readonly string bookName;
     private readonly string thumbPath;

@@ -34,11 +34,11 @@ namespace App.Views
 
         private void ApplyLocalizedText()
         {
-            String agreeText = evu(anw(1061138994));
+            String agreeText = StringExtensions.Translate(anw(1061138994));
 
             AgreeCheckBox.Content = agreeText;
 
-            TitleText.Text = evu(anw(1061098756));
+            TitleText.Text = StringExtensions.Translate(anw(1061098756));
         }
 
         private void OnContentRendered(object sender, EventArgs e)
@@ -70,7 +70,7 @@ namespace App.Views
         {
             if (!ConnectionChecker.IsConnected())
             {
-                ShowErrorAndClose(evu(anw(1061149263)));
+                ShowErrorAndClose(StringExtensions.Translate(anw(1061149263)));
                 return;
             }
             // The timer starts only after the connection check, so an offline start shows one
@@ -85,7 +85,7 @@ namespace App.Views
             }
             catch (Exception)
             {
-                ShowErrorAndClose(evu(anw(1061099048)));
+                ShowErrorAndClose(StringExtensions.Translate(anw(1061099048)));
                 return;
             }
 
@@ -125,7 +125,7 @@ namespace App.Views
             {
                 return;
             }
-            ShowErrorAndClose(evu(anw(1061099048)));
+            ShowErrorAndClose(StringExtensions.Translate(anw(1061099048)));
         }
 
         private void OnNavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs e)
@@ -161,7 +161,7 @@ namespace App.Views
 
             if (!e.IsSuccess)
             {
-                ShowErrorAndClose(evu(anw(1061099048)));
+                ShowErrorAndClose(StringExtensions.Translate(anw(1061099048)));
                 return;
             }
 
@@ -177,7 +177,7 @@ namespace App.Views
 
             if (!isReady)
             {
-                ShowErrorAndClose(evu(anw(1061099048)));
+                ShowErrorAndClose(StringExtensions.Translate(anw(1061099048)));
                 return;
             }
             isPageReady = true;
@@ -196,7 +196,7 @@ namespace App.Views
                 // A short 400 ms pause after the page becomes visible before the second script
                 // call.
                 await Task.Delay(400);
-                await WebView.CallScriptAsync(anw(1061098975));
+                await WebView.CallScriptAsync(anw(1061098975), new object[0]);
             }
             catch
             {
@@ -237,7 +237,7 @@ namespace App.Views
 
         internal void ShowMessage(String message)
         {
-            MessageDialog dialog = new MessageDialog(evu(anw(1061135773)), message);
+            MessageDialog dialog = new MessageDialog(StringExtensions.Translate(anw(1061135773)), message);
             dialog.SetWidth(280);
             dialog.Owner = this;
             dialog.ShowDialog();
@@ -273,7 +273,7 @@ namespace App.Views
         {
             if (!isPageReady)
             {
-                ShowMessage(evu(anw(1061099048)));
+                ShowMessage(StringExtensions.Translate(anw(1061099048)));
                 return;
             }
 
@@ -293,7 +293,7 @@ namespace App.Views
                 // instead of submitting.
                 if (comments == null)
                 {
-                    ShowMessage(evu(anw(1061099127)));
+                    ShowMessage(StringExtensions.Translate(anw(1061099127)));
                     return;
                 }
 
@@ -309,7 +309,7 @@ namespace App.Views
 
         private async Task<String> ReadCommentsAsync()
         {
-            return  Newtonsoft.Json.JsonConvert.DeserializeObject<string>(await WebView.CallScriptAsync(anw(1061099034)));
+            return  Newtonsoft.Json.JsonConvert.DeserializeObject<string>(await WebView.CallScriptAsync(anw(1061099034), new object[0]));
         }
 
 

@@ -1084,18 +1084,18 @@ internal sealed partial class BookState
     /// </summary>
     public void LoadFrom(ReaderState2 state)
     {
-        Title(state.FilePath());
-        Author(state.Suffix());
-        Subject(state.CacheRoot());
-        Isbn(state.BookKey());
-        CurrentPage = state.CurrentPageIndex();
-        TotalPages = state.PageGroup();
-        FirstRow = state.PageCount();
-        LastRow = state.PageCount();
-        IsInverted(state.CurrentBook().IsInvertReadDirection);
-        Book(state.CurrentBook());
-        Columns = state.PackSize();
-        Rows = state.Revision();
+        Title(state.FilePath);
+        Author(state.Suffix);
+        Subject(state.CacheRoot);
+        Isbn(state.BookKey);
+        CurrentPage = state.CurrentPageIndex;
+        TotalPages = state.PageGroup;
+        FirstRow = state.PageCount;
+        LastRow = state.PageCount;
+        IsInverted(state.CurrentBook.IsInvertReadDirection);
+        Book(state.CurrentBook);
+        Columns = state.PackSize;
+        Rows = state.Revision;
         // Stored bookmarks are not checked for repeated pages the way AddBookmark checks them.
         bookmarks.AddRange(LoadStoredBookmarks());
         foreach (BookmarkEntry item in bookmarks)

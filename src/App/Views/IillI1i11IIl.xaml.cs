@@ -99,7 +99,7 @@ namespace App.Views
 		{
 			if (book != null && source != null)
 			{
-				return source.__n57b3196ce76b8bd83a088f49() == book.BookID;
+				return source.Id == book.BookID;
 			}
 			return false;
 		}
@@ -117,12 +117,12 @@ namespace App.Views
 			statusText.Text = StringExtensions.Translate(CallerCheck.anw(1061136175)) + CallerCheck.anw(1061117530) + num.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061137075) + num2.ToString(CallerCheck.anw(1061117519)) + CallerCheck.anw(1061117556);
 			// The bar's Maximum is 1000, so a value of 0.425 fills it to 425. The fraction is
 			// truncated, not rounded.
-			progressBar.Value = (int)(source.__n57b3196ce76b8bd83a088f49() * 1000f);
+			progressBar.Value = (int)(source.Progress * 1000f);
 		}
 
 		private void OnTaskFailed(TaskScheduler2 sender, IEventSource source)
 		{
-			if (IsCurrentBook(source) && source.__n57b3196ce76b8bd83a088f49() == ReadingState.FAILED)
+			if (IsCurrentBook(source) && source.DownloadStatus == ReadingState.FAILED)
 			{
 				// Handlers are dropped before the retry button appears, so a retry starts again
 				// with no subscriptions.
