@@ -75,11 +75,11 @@ public sealed partial class DragScrollBorder : Border
 			dragTarget.ReleaseMouseCapture();
 			Cursor = Cursors.Arrow;
 			var t = DateTime.Now - pressTime;
-			// A short press with little movement counts as a click and is forwarded to kqn() as a
+			// A short press with little movement counts as a click and is forwarded to clickButton as a
 			// Click event. dragDelta is never updated in the code shown.
-			if (dragDelta.X < 5.0 && dragDelta.Y < 5.0 && t.TotalSeconds < 1.0 && kqn() != null)
+			if (dragDelta.X < 5.0 && dragDelta.Y < 5.0 && t.TotalSeconds < 1.0 && clickButton != null)
 			{
-				kqn().RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
+				clickButton.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
 			}
 		}
 	}
