@@ -529,6 +529,31 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         ShowPage(openBookArgs);
     }
 
+    /// <summary>
+    /// Opens the bound book: the downloaded archive in the book folder is extracted beside it
+    /// (once), its package is read and the current chapter loaded. Any failure is reported once.
+    /// </summary>
+    public async void ShowPage(ViewerOptions options)
+    {
+        try
+        {
+            CurrentBook = GetBook(options.PageIndex);
+            string bookFolder = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + settingsStore.__nbe2bc90c911b2f106699eb4e().UserName + CallerCheck.anw(1061127968) + CurrentBook.BookID;
+            string archivePath = Directory.GetFiles(bookFolder).First(f => f.EndsWith(CallerCheck.GetString(1061144731), StringComparison.OrdinalIgnoreCase));
+            bookRootPath = bookFolder + CallerCheck.anw(1061127968) + Path.GetFileNameWithoutExtension(archivePath);
+            epubRenderer = new CoreSession(options.Title, options.Subject, options.Keywords, options.Publisher, options.Language);
+            if (!await EnsureExtractedAsync(archivePath, bookRootPath))
+            {
+                throw new InvalidDataException("Extraction failed. / " + archivePath);
+            }
+            await LoadEpubAsync(bookRootPath);
+        }
+        catch (Exception ex)
+        {
+            ReportLoadError(ex);
+        }
+    }
+
     public void LoadSettings()
     {
         CurrentFont = settingsStore.__nbe2bc90c911b2f106699eb4e().FontFamily ?? "Batang";
@@ -634,6 +659,21 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         return string.Join(",", CssSelectors.Select((string b) => b + " " + a));
     }
 
+    private static string FormatTagRule(string tag)
+    {
+        return tag + " { line-height: inherit; }";
+    }
+
+    private static bool IncludeTagSelector(string tag)
+    {
+        return !string.IsNullOrEmpty(tag);
+    }
+
+    private static string FormatTagSelector(string tag)
+    {
+        return tag;
+    }
+
     public string BuildReaderHtml()
     {
         string text = "@font-face {    font-family: SelectFont;    src: url( '" + DocumentHelper.MapLocalizedLabel(CurrentFont) + CallerCheck.anw(1061106426);
@@ -658,16 +698,16 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         switch (CurrentTheme.ToString())
         {
-            case "GreenLight":
-                return "Helvetica";
-            case "Yellow":
-                return "Batang";
-            case "Blue":
-                return "Baskerville";
-            case "Night":
-                return "Baskerville";
+            case "normal":
+                return "#FFFFFF";
+            case "sepia":
+                return "#F4ECD8";
+            case "night":
+                return "#000000";
+            case "dark":
+                return "#2B2B2B";
             default:
-                return "Helvetica";
+                return "#FFFFFF";
         }
     }
 
@@ -692,16 +732,16 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         switch (CurrentTheme.ToString())
         {
-            case "GreenLight":
-                return "Baskerville";
-            case "Yellow":
-                return "Baskerville";
-            case "Blue":
-                return "Helvetica";
-            case "Night":
-                return "PingFangHKLight";
+            case "normal":
+                return "#000000";
+            case "sepia":
+                return "#5B4636";
+            case "night":
+                return "#BFBFBF";
+            case "dark":
+                return "#E0E0E0";
             default:
-                return "Baskerville";
+                return "#000000";
         }
     }
 
@@ -775,7 +815,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             return -1;
         }
         // An out-of-range current chapter resolves href with an empty base path.
-        string currentSpinePath = ((currentChapterIndex >= 0 && currentChapterIndex < obj.GetItems().Count) ? obj.GetItems()[currentChapterIndex].iep() : string.Empty);
+        string currentSpinePath = ((currentChapterIndex >= 0 && currentChapterIndex < obj.GetItems().Count) ? obj.GetItems()[currentChapterIndex].Location() : string.Empty);
         string text = EpubLinkResolver.ResolveRelativePath(currentSpinePath, href);
         if (text.Length == 0)
         {
@@ -783,7 +823,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
         for (int i = 0; i < obj.GetItems().Count; i++)
         {
-            if (EpubLinkResolver.NormalizePath(obj.GetItems()[i].iep()) == text)
+            if (EpubLinkResolver.NormalizePath(obj.GetItems()[i].Location()) == text)
             {
                 return i;
             }
@@ -791,7 +831,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         string fileName = EpubLinkResolver.GetFileName(text);
         for (int num = 0; num < obj.GetItems().Count; num++)
         {
-            if (EpubLinkResolver.GetFileName(EpubLinkResolver.NormalizePath(obj.GetItems()[num].iep())) == fileName)
+            if (EpubLinkResolver.GetFileName(EpubLinkResolver.NormalizePath(obj.GetItems()[num].Location())) == fileName)
             {
                 return num;
             }
@@ -801,7 +841,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private bool IsViewClosed()
     {
-        if (readerView == null || !readerView.IsClosed())
+        if (readerView == null || !readerView.IsClosing)
         {
             return false;
         }
@@ -889,7 +929,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
         if (catalog.GetDefaultItem() != null)
         {
-            TocEntries = await TocNode.LoadAsync(bookFolder + CallerCheck.anw(1061137075) + packageFolder + catalog.GetDefaultItem().iep());
+            TocEntries = await TocNode.LoadAsync(bookFolder + CallerCheck.anw(1061137075) + packageFolder + catalog.GetDefaultItem().Location());
         }
         else
         {
@@ -968,7 +1008,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
         if (settingsStore.__nbe2bc90c911b2f106699eb4e().IsSyncReadingPage == 1)
         {
-            ReadingTimer.Instance.StartTimer("reading");
+            ReadingTimer.Instance.StartTimer(ReadingTimer.CONTROLLER_EPUB);
         }
         currentChapterIndex = chapterIndex;
         LoadChapter(currentChapterIndex, pagePosition);
@@ -1042,7 +1082,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private bool RenameBookmark(string bookmarkId, string name)
     {
-        PackInfo bookmark = Bookmarks.Find((PackInfo a) => a.hxj == bookmarkId);
+        PackInfo bookmark = Bookmarks.Find((PackInfo a) => a.GetDisplayName() == bookmarkId);
         if (bookmark != null)
         {
             bookmark.Name = name;
@@ -1055,7 +1095,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private bool DeleteBookmark(string bookmarkId)
     {
-        PackInfo bookmark = Bookmarks.Find((PackInfo a) => a.hxj == bookmarkId);
+        PackInfo bookmark = Bookmarks.Find((PackInfo a) => a.GetDisplayName() == bookmarkId);
         if (bookmark != null)
         {
             Bookmarks.Remove(bookmark);
@@ -1101,7 +1141,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         TocNode match = null;
         foreach (TocNode item in TocEntries)
         {
-            match = item.FindByLink(catalog.GetItems()[chapterIndex].iep());
+            match = item.FindByLink(catalog.GetItems()[chapterIndex].Location());
             if (match != null)
             {
                 break;
@@ -1220,7 +1260,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         else if (BookActions.CanMarkAsFinished(CurrentBook, 1) && !reviewPromptShown)
         {
             reviewPromptShown = true;
-            readerView.ShowReviewPrompt();
+            readerView.ShowLoading();
         }
     }
 
@@ -1242,7 +1282,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         if (await BookActions.TryFinishBookAsync(readerView is Page page ? Window.GetWindow(page) : null, CurrentBook))
         {
-            readerView.CloseReader();
+            readerView.HideWebPanel();
         }
     }
 
@@ -1257,9 +1297,9 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             return false;
         }
-        double contentHeight = await readerView.GetContentHeightAsync();
-        double viewportHeight = await readerView.GetViewportHeightAsync();
-        int scrollPosition = await readerView.GetScrollPositionAsync();
+        double contentHeight = await readerView.ReadPageRatioAsync();
+        double viewportHeight = await readerView.ReadScrollTopAsync();
+        int scrollPosition = await readerView.ReadCurrentPageAsync();
         // A negative scroll position is saved as 1.
         if (scrollPosition < 0)
         {
@@ -1285,7 +1325,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
                 // Positions are stored in ten-thousandths of the chapter. For example, scroll 1500
                 // of height 6000 gives 1500*10000/6000 = 2500. Reaching the bottom of the last
                 // chapter forces 10000, so the book reads as complete.
-                int num2 = scrollPosition * 10000 / contentHeight;
+                int num2 = contentHeight > 0 ? scrollPosition * 10000 / contentHeight : 0;
                 if (scrollPosition + viewportHeight >= contentHeight && chapterIndex + 1 == GetCatalog().GetItems().Count)
                 {
                     num2 = 10000;
@@ -1296,7 +1336,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             {
                 // Horizontal mode uses the page index instead. Page 3 of 12 gives 3*10000/12 =
                 // 2500. Only the last page of the last chapter gives 10000.
-                int num3 = CurrentPage * 10000 / TotalPage;
+                int num3 = TotalPage > 0 ? CurrentPage * 10000 / TotalPage : 0;
                 if (CurrentPage + 1 == TotalPage && chapterIndex + 1 == GetCatalog().GetItems().Count)
                 {
                     num3 = 10000;
@@ -1337,7 +1377,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
                     // after the counts are passed to the sync.
                     readingTracker.UpdateProgress(progressPercentage);
                     readingTracker.EndSession();
-                    int readingTimeSeconds = (int)Math.Round(ReadingTimer.Instance.StopTimer("reading"));
+                    int readingTimeSeconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(ReadingTimer.CONTROLLER_EPUB));
                     int pagesReadCount = readingTracker.TotalPagesReadInSession;
                     SyncReadingSession(CurrentBook, readingTimeSeconds, pagesReadCount);
                     readingTracker.Reset();
@@ -1377,7 +1417,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     private Book GetNextBook()
     {
-        Book book = ((CurrentBook == null) ? GetBook(CurrentBook.BookID) : CurrentBook);
+        Book book = ((CurrentBook == null) ? GetBook(openBookArgs.PageIndex) : CurrentBook);
         return GetBook(book.SeriesID, book.SeriesIssueID + 1);
     }
 
@@ -1390,7 +1430,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         if (currentChapterIndex + step < 0)
         {
-            readerView.ShowStartOfBook();
+            readerView.ShowFirstNotice();
         }
         else if (currentChapterIndex + step >= GetCatalog().GetItems().Count)
         {
@@ -1403,7 +1443,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             }
             else
             {
-                readerView.ShowEndOfBook();
+                readerView.ShowSecondNotice();
             }
         }
         else
@@ -1424,7 +1464,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     public async void LoadChapter(int index, int direction)
     {
-        string spineHref = GetCatalog().GetItems()[index].iep();
+        string spineHref = GetCatalog().GetItems()[index].Location();
         currentChapterIndex = index;
         string contentFolder = bookRootPath + CallerCheck.anw(1061137075) + GetPackageFolder();
         string text2 = contentFolder + spineHref;
@@ -1443,7 +1483,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
         // Cuts anything after the last closing body tag; 7 is the length of "</body>", so the tag
         // itself is kept.
-        int num3 = html.LastIndexOf("</body>");
+        int num3 = html == null ? -1 : html.LastIndexOf("</body>");
         if (num3 >= 0)
         {
             html = html.Substring(0, num3 + 7);
@@ -1454,7 +1494,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         readerView.ShowBookStatus(originPath);
         SavedProgress = direction;
         // An empty render shows the open-failure message; the page state above is still updated.
-        if (html.Length == 0 || html == null)
+        if (html == null || html.Length == 0)
         {
             readerView.ShowBookTitle("Load_CellMessage_FailEbookOpen");
         }
@@ -1476,7 +1516,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             return 0;
         }
-        return int.Parse(result.ToString("yyyyMMddHHmmss", cultureInfo));
+        return int.Parse(result.ToString("yyyyMMdd", cultureInfo));
     }
 
     /// <summary>
@@ -1490,7 +1530,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             return string.Empty;
         }
-        string currentSpinePath = list[chapterIndex].iep();
+        string currentSpinePath = list[chapterIndex].Location();
         string contentFolder = bookRootPath + CallerCheck.anw(1061137075) + GetPackageFolder();
         string filePath = contentFolder + currentSpinePath;
         int num = currentSpinePath.LastIndexOf('/') + 1;
@@ -1552,17 +1592,17 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         double percent = 0.0;
         if (CurrentReadMode == PageDirection.Vertical)
         {
-            int scrollPosition = await readerView.GetScrollPositionAsync();
-            double contentHeight = await readerView.GetContentHeightAsync();
+            int scrollPosition = await readerView.ReadCurrentPageAsync();
+            double contentHeight = await readerView.ReadPageRatioAsync();
             // Uses the same ten-thousandths scale as the saved reading position, so bookmarks and
             // position compare directly.
-            position = (int)(scrollPosition * 10000 / contentHeight);
-            percent = scrollPosition * 100.0 / contentHeight;
+            position = contentHeight > 0 ? (int)(scrollPosition * 10000 / contentHeight) : 0;
+            percent = contentHeight > 0 ? scrollPosition * 100.0 / contentHeight : 0.0;
         }
         else
         {
-            position = CurrentPage * 10000 / TotalPage;
-            percent = CurrentPage * 100.0 / TotalPage;
+            position = TotalPage > 0 ? CurrentPage * 10000 / TotalPage : 0;
+            percent = TotalPage > 0 ? CurrentPage * 100.0 / TotalPage : 0.0;
         }
         PackInfo bookmark = new PackInfo
         {
@@ -1610,7 +1650,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
                 File.Delete(path);
             }
             File.Copy(fontFilePath, text2, overwrite: true);
-            string text3 = GetCatalog().GetItems()[currentChapterIndex].iep();
+            string text3 = GetCatalog().GetItems()[currentChapterIndex].Location();
             string text4 = Path.Combine(Path.GetDirectoryName(bookRootPath + CallerCheck.anw(1061137075) + GetPackageFolder() + text3), "CustomStyle");
             string text5 = Path.Combine(text4, Path.GetFileName(fontFilePath));
             files = Directory.GetFiles(text4);
@@ -1627,8 +1667,13 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         }
     }
 
+    private BookItem ToTocItem(TocNode node)
+    {
+        return new BookItem(node.Indent + node.Title) { Link = node.Link };
+    }
+
     private BookItem ToBookmarkItem(PackInfo bookmark)
     {
-        return new BookItem(bookmark.GetDisplayName(), true, DeleteBookmark, null);
+        return new BookItem(bookmark.GetDisplayName(), true, DeleteBookmark, RenameBookmark);
     }
 }

@@ -23,6 +23,14 @@ public interface IBookView : IPageListView
     /// Passes the book together with the exception so the view can show which book failed.
     /// </summary>
     void ShowBookError(Book book, System.Exception error);
+    bool IsClosing { get; }
+    void ShowLoading();
+    void HideWebPanel();
+    void ShowFirstNotice();
+    void ShowSecondNotice();
+    Task<double> ReadPageRatioAsync();
+    Task<double> ReadScrollTopAsync();
+    Task<int> ReadCurrentPageAsync();
 }
 
 internal interface IReaderView
@@ -33,18 +41,15 @@ internal interface IReaderView
 
     void ShowPage(ViewerOptions options);
     void LoadBook(Book book);
-    /// <summary>
-    /// Refresh has three overloads: no argument, a book, and a key.
-    /// </summary>
-    void Refresh(Book book);
-    void Refresh();
+    void SaveBookLocally(Book book);
+    void RefreshLibrary();
     string GetPageText(int page);
     /// <summary>
     /// The exact flag chooses between an exact match on the key and a looser one.
     /// </summary>
     ViewerOptions FindPage(string key, bool exact);
     void GoToPage(int page);
-    void Refresh(string key);
+    void SaveTheme(string theme);
     void SetFontSize(int size);
 
     ReadingTheme CurrentTheme { get; set; }
