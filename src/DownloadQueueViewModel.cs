@@ -20,17 +20,17 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	private readonly List<string> _pendingBookIds = new();
 	private readonly Dictionary<string, DownloadItemViewModel> _itemCache = new();
 	private readonly ObservableCollection<DownloadItemViewModel> _items = new();
-	private readonly string _pauseButtonLabel = StringExtensions.evu("PauseButtonLabel");
-	private readonly string _resumeButtonLabel = StringExtensions.evu("ResumeButtonLabel");
-	private readonly string _moreMenuToolTip = StringExtensions.evu("MoreMenuToolTip");
-	private readonly string _pausedTitle = StringExtensions.evu("PausedTitle");
-	private readonly string _pausedDescription = StringExtensions.evu("PausedDescription");
-	private readonly string _noInternetLabel = StringExtensions.evu("NoInternetLabel");
-	private readonly string _emptyTitle = StringExtensions.evu("EmptyTitle");
-	private readonly string _emptyDescriptionFirst = StringExtensions.evu("EmptyDescriptionFirst");
-	private readonly string _emptyDescriptionSecond = StringExtensions.evu("EmptyDescriptionSecond");
-	private readonly string _reorderToolTip = StringExtensions.evu("ReorderToolTip");
-	private string _title = StringExtensions.evu("DownloadQueue");
+	private readonly string _pauseButtonLabel = StringExtensions.Translate("PauseButtonLabel");
+	private readonly string _resumeButtonLabel = StringExtensions.Translate("ResumeButtonLabel");
+	private readonly string _moreMenuToolTip = StringExtensions.Translate("MoreMenuToolTip");
+	private readonly string _pausedTitle = StringExtensions.Translate("PausedTitle");
+	private readonly string _pausedDescription = StringExtensions.Translate("PausedDescription");
+	private readonly string _noInternetLabel = StringExtensions.Translate("NoInternetLabel");
+	private readonly string _emptyTitle = StringExtensions.Translate("EmptyTitle");
+	private readonly string _emptyDescriptionFirst = StringExtensions.Translate("EmptyDescriptionFirst");
+	private readonly string _emptyDescriptionSecond = StringExtensions.Translate("EmptyDescriptionSecond");
+	private readonly string _reorderToolTip = StringExtensions.Translate("ReorderToolTip");
+	private string _title = StringExtensions.Translate("DownloadQueue");
 
 	public DownloadQueueViewModel()
 	{
@@ -152,7 +152,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 		Stop();
 		_service.AddChanged(OnDownloadServiceStateChanged);
 		_service.AddTaskCompleted(OnDownloadServiceCompleted);
-		_service.AddTaskFailed(OnDownloadServiceFailed);
+		_service.AddTaskStopped(OnDownloadServiceFailed);
 		RebuildItems();
 	}
 
@@ -160,7 +160,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		_service.RemoveChanged(OnDownloadServiceStateChanged);
 		_service.RemoveTaskCompleted(OnDownloadServiceCompleted);
-		_service.RemoveTaskFailed(OnDownloadServiceFailed);
+		_service.RemoveTaskStopped(OnDownloadServiceFailed);
 	}
 
 	private void OnDownloadServiceStateChanged(object sender, EventArgs e)
@@ -175,7 +175,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		InvokeOnDispatcher(() =>
 		{
-			_pendingBookIds.Remove(e.BookId);
+			_pendingBookIds.Remove(e.Id);
 			StartRefresh();
 		});
 	}
@@ -187,7 +187,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 	{
 		InvokeOnDispatcher(() =>
 		{
-			_itemCache.Remove(e.BookId);
+			_itemCache.Remove(e.Id);
 			StartRefresh();
 		});
 	}
@@ -218,11 +218,11 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 		// Pending IDs that now appear among finished tasks are removed so they are not also shown
 		// as queued.
-		_pendingBookIds.RemoveAll(id => failedTasks.Any(task => task.BookId == id));
+		_pendingBookIds.RemoveAll(id => failedTasks.Any(task => task.Id == id));
 		entries.AddRange(_pendingBookIds.Select(id => (id, (IEventSource)null, DownloadState.Queued)));
-		entries.AddRange(activeTasks.Select(task => (task.BookId, task, DownloadState.Downloading)));
-		entries.AddRange(pendingTasks.Select(task => (task.BookId, task, DownloadState.Queued)));
-		entries.AddRange(failedTasks.Select(task => (task.BookId, task, DownloadState.Failed)));
+		entries.AddRange(activeTasks.Select(task => (task.Id, task, DownloadState.Started)));
+		entries.AddRange(pendingTasks.Select(task => (task.Id, task, DownloadState.Queued)));
+		entries.AddRange(failedTasks.Select(task => (task.Id, task, DownloadState.Failed)));
 
 		var items = new List<DownloadItemViewModel>();
 		foreach (var entry in entries)
@@ -235,7 +235,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 			if (!_itemCache.TryGetValue(entry.BookId, out var item)
 				|| (entry.Task != null && item.IsEpub != (entry.Task is BookArchiveHandler)))
 			{
-				var book = _booksDataProvider.__n1b72ab3f0350ba271de39d78(entry.BookId);
+				var book = _booksDataProvider.GetBook(entry.BookId);
 				if (book == null)
 					continue;
 
@@ -265,7 +265,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 		IsEmpty = items.Count == 0;
 		IsPaused = _service.IsPaused();
 		// The title shows the unfinished count only when it is above zero, e.g. "(3)".
-		Title = StringExtensions.evu("DownloadQueue") + (UnfinishedCount > 0 ? string.Format(" ({0})", UnfinishedCount) : string.Empty);
+		Title = StringExtensions.Translate("DownloadQueue") + (UnfinishedCount > 0 ? string.Format(" ({0})", UnfinishedCount) : string.Empty);
 	}
 
 	public void PauseAll()
@@ -287,11 +287,11 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 	public void EnqueueItemDownload(DownloadItemViewModel item)
 	{
-		var book = _booksDataProvider.__n1b72ab3f0350ba271de39d78(item.BookId);
+		var book = _booksDataProvider.GetBook(item.BookId);
 		if (book == null)
 			return;
 
-		var path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.__nbe2bc90c911b2f106699eb4e().UserName + @"\";
+		var path = AppPaths.GetEncodedDatabasePath() + @"\" + _settingService.GetCurrentUser().UserName + @"\";
 		IEventSource task;
 		if (item.IsEpub)
 			task = new BookArchiveHandler(book.BookID, _booksDataProvider, path);
@@ -337,7 +337,7 @@ public sealed class DownloadQueueViewModel : NotifyingModel
 
 		var pendingTasks = _service.GetPendingTasks();
 		// If the target is not pending, FindIndex gives -1, clamped to 0.
-		var index = Math.Max(0, pendingTasks.FindIndex(task => task.BookId == target.BookId));
+		var index = Math.Max(0, pendingTasks.FindIndex(task => task.Id == target.BookId));
 		_service.MoveTask(item.BookId, index);
 	}
 

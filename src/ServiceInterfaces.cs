@@ -96,13 +96,15 @@ internal interface ITokenProvider
 internal interface ICollectionStore
 {
     void SetDirty(bool dirty);
-    void LoadCollection(CollectionSyncRequest request);
-    /// <summary>
-    /// The three RemoveAsync overloads differ in scope: with no argument it clears everything, with
-    /// an id it removes one collection, and with an id and book ids it removes only those books
-    /// from that collection.
-    /// </summary>
-    Task RemoveAsync();
+    bool IsDirty();
+    object GetPendingMessage();
+    List<CollectionDBTable> GetUserCollections();
+    List<string> LoadCollection(string collectionId);
+    Task AddCollectionAsync(string collectionName);
+    Task RenameCollection(string collectionId, string collectionName);
+    Task SyncAllUserCollectionAsync();
+    Task UpdateCollectionFilterAsync(string collectionId);
+    void UpdateUserCollectionCountForEditMode();
     Task SaveModelAsync(MyCollectionDataModel model);
     Task SaveEntriesAsync(CollectionSyncRequest request, List<CollectionDBTable> entries);
     Task RemoveAsync(string collectionId);
@@ -124,8 +126,8 @@ internal interface ICloudService
     /// The search text is kept between calls, so a later search or paging step can reuse the last
     /// keyword.
     /// </summary>
-    void SetSearchText(string text);
-    string GetSearchText();
+    void SetSortOrder(string sortOrder);
+    string GetSortOrder();
 }
 
 internal interface IUserService
@@ -159,6 +161,8 @@ internal interface IUserService
     Task<ServerResponse<UserGetTokenWebResponse>> GetWebToken(UserGetTokenWebRequest request);
     Task<ServerResponse<UserVerify2FAPasscodeResponse>> Verify2FAPasscode(UserVerify2FAPasscodeRequest request);
     Task<ServerResponse<ResendPasscodeResponse>> ResendPasscode(UserResendPasscodeRequest request);
+    Task<ServerResponse<UserEnableMFAResponse>> UserEnableMFA(UserEnableMFARequest request);
+    Task<ServerResponse<object>> ConfirmEnableMfa(UserEnableMFARequest request);
 }
 
 internal interface IConsentQuery

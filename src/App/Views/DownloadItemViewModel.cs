@@ -15,7 +15,7 @@ public sealed class DownloadItemViewModel : NotifyingModel {
     private readonly string fileSizeText;
     private readonly bool isEpub;
     private IEventSource task;
-    private readonly string errorMessage = StringExtensions.Localize("SSA5BC7kAQsvJgt2XA==");
+    private readonly string errorMessage = StringExtensions.Translate("SSA5BC7kAQsvJgt2XA==");
     private DownloadState state = DownloadState.Queued;
     private int progress;
 
@@ -168,13 +168,13 @@ public sealed class DownloadItemViewModel : NotifyingModel {
         get {
             switch(state) {
                 case DownloadState.Started:
-                    return StringExtensions.Localize("SSQEUS5EAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUS5EAQsvJgt2XA==");
                 case DownloadState.Completed:
-                    return StringExtensions.Localize("SSQEUSFxAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUSFxAQsvJgt2XA==");
                 case DownloadState.Failed:
-                    return StringExtensions.Localize("SSQEUSFLAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSQEUSFLAQsvJgt2XA==");
                 default:
-                    return StringExtensions.Localize("SSA5BCVWAQsvJgt2XA==");
+                    return StringExtensions.Translate("SSA5BCVWAQsvJgt2XA==");
             }
         }
     }
@@ -222,7 +222,7 @@ public sealed class DownloadItemViewModel : NotifyingModel {
         else if(download != null && newState != DownloadState.Failed) {
             // The download's fraction (0..1) is scaled to a whole percent and truncated, e.g.
             // 0.457 gives 45.
-            int percent = (int)(download.GetProgress() * 100f);
+            int percent = (int)(download.Progress * 100f);
             // A running task is capped at 99 so that 100% appears only once the state is
             // Completed.
             Progress = percent >= 100 ? 99 : percent;

@@ -123,7 +123,7 @@ namespace App.Views
                     MenuItemsControl.Items.Refresh();
                     UpdateNotificationCount();
                 }
-                updateService.NotifyChanged();
+                updateService.RefreshIfDueAsync();
                 RefreshCollectionSelection();
                 await bookRepository.SyncAllAsync();
             }
@@ -140,7 +140,7 @@ namespace App.Views
 
         private async void OnMainWindowActivated(object a, EventArgs e)
         {
-            updateService.NotifyChanged();
+            updateService.RefreshIfDueAsync();
             if (bookshelfPage == null)
                 return;
 
@@ -187,23 +187,23 @@ namespace App.Views
             if (viewModel.SelectMenuItem(menuItem))
             {
                 MenuItemsControl.Items.Refresh();
-                if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061140887))))
+                if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061140887))))
                 {
                     ShowBookshelf();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061135173))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061135173))))
                 {
                     ShowCollection();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061141042))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061141042))))
                 {
                     ShowBookList();
                 }
-                else if (menuItem.Title.Equals(StringExtensions.Localize(CallerCheck.GetString(1061140911))))
+                else if (menuItem.Title.Equals(StringExtensions.Translate(CallerCheck.GetString(1061140911))))
                 {
                     ShowBrowser();
                 }
-                else if (menuItem.Title.Contains(StringExtensions.Localize(CallerCheck.GetString(1061140761))))
+                else if (menuItem.Title.Contains(StringExtensions.Translate(CallerCheck.GetString(1061140761))))
                 {
                     ShowWebView();
                 }
@@ -212,7 +212,7 @@ namespace App.Views
 
         private async void OnFeedbackClick(object s, RoutedEventArgs e)
         {
-            Process.Start(await hostProvider.GetFeedbackUrlAsync());
+            Process.Start(new ProcessStartInfo(await hostProvider.GetFeedbackUrlAsync()) { UseShellExecute = true });
         }
 
         private void OnCreateClick(object s, RoutedEventArgs e)
@@ -314,11 +314,11 @@ namespace App.Views
 
         private void OnNewCollectionClick(object a, System.Windows.RoutedEventArgs e)
         {
-            PasswordPromptWindow textInputDialog = new PasswordPromptWindow(StringExtensions.Localize(CallerCheck.GetString(1061134785)), StringExtensions.Localize(CallerCheck.GetString(1061135551)), Window.GetWindow(this));
+            PasswordPromptWindow textInputDialog = new PasswordPromptWindow(StringExtensions.Translate(CallerCheck.GetString(1061134785)), StringExtensions.Translate(CallerCheck.GetString(1061135551)), Window.GetWindow(this));
 
             if (textInputDialog.ShowDialog() == true)
             {
-                GetViewModel().SetCollectionFilter(textInputDialog.GetText());
+                GetViewModel().AddCollectionAsync(textInputDialog.GetText());
             }
         }
 
@@ -327,11 +327,11 @@ namespace App.Views
             if (!(((Button)s).DataContext is CollectionItemViewModel t))
                 return;
 
-            await GetViewModel().AddCollectionAsync(t.Collection.CollectionID);
+            GetViewModel().SetCollectionFilter(t.Collection.CollectionID);
 
             // Marking the bookshelf dirty makes the next ShowBookshelf reload it.
             bookRepository.SetBookshelfDirty(true);
-            collectionPage.LoadCollection(GetViewModel().SelectedCollectionId);
+            collectionPage?.LoadCollection(GetViewModel().SelectedCollectionId);
         }
 
         private void OnCollectionButtonDrop(object a, System.Windows.DragEventArgs e)

@@ -60,7 +60,7 @@ namespace App.Views {
 				// If neither separator is present, both values stay empty and are still sent.
 				Result result = await asyncOperations.CompleteSignInAsync(privilegesicle, codesube);
 				if (result.IsSuccess) {
-					await bookRepository.RefreshAsync();
+					await bookRepository.UpdateCompanyAsync();
 					// Steps back, then pushes a fresh MainPage so the signed-in data shows.
 					geriButonu(null, null);
 					MainPage tempo = new MainPage();
@@ -69,12 +69,12 @@ namespace App.Views {
 					Failure failure = (Failure)result.Errors[0];
 					// Auth failures clear the token and session and hand off to the main window;
 					// other failures show their message.
-					if (failure.Code == Failure.FailureCode.AuthError) {
-						await asyncOperations.SetTokenAsync(null);
-						asyncOperations.ClearSession();
+					if (failure.Code == Failure.FailureCode.AuthExpired) {
+						await asyncOperations.SetAccessTokenAsync(null);
+						asyncOperations.ClearSessionAsync();
 						((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
 					} else {
-						MessageDialog2 muh = new MessageDialog2 {
+						MessageDialog muh = new MessageDialog {
 							Owner = Window.GetWindow(this)
 						};
 						muh.SetDetail(failure.UserMessage());
@@ -87,7 +87,7 @@ namespace App.Views {
 					((WebView2)sender).CoreWebView2.CookieManager.DeleteAllCookies();
 				}
 			} else if (mailIm.Contains(CallerCheck.anw(1061097508))) {
-				MessageDialog2 hata = new MessageDialog2 {
+				MessageDialog hata = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
 				// Each page mode gets its own access-request message.
@@ -102,7 +102,7 @@ namespace App.Views {
 				// Runs after the modal closes, returning to the page that opened the browser.
 				NavigationService.GoBack();
 			} else if (mailIm.Contains(CallerCheck.anw(1061099392))) {
-				MessageDialog2 hata = new MessageDialog2 {
+				MessageDialog hata = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
 				hata.SetDetail(CallerCheck.anw(1061099451));
