@@ -41,10 +41,11 @@ sealed class ContextMenuBuilder
 
 
 
+        // Report and share: the click handlers tell the two entries apart by these headers.
         var icon_name_list = new System.Collections.Generic.List<string>
         {
-            "!!",
-            "!!",
+            CallerCheck.GetString(1061143669),
+            CallerCheck.GetString(1061143654),
         };
 
         foreach (var icon_name in icon_name_list)

@@ -8,7 +8,7 @@ public static class WebView2Extensions
 	/// Builds a call to the named page function with each argument serialized as JSON, then runs it
 	/// in the page.
 	/// </summary>
-	public static async Task<string> CallScriptAsync(this WebView2 webView, string functionName, object[] arguments)
+	public static async Task<string> CallScriptAsync(this WebView2 webView, string functionName, params object[] arguments)
 	{
 		string script = functionName + CallerCheck.anw(1061128381);
 		// An empty argument array still produces a call with no arguments.

@@ -54,7 +54,7 @@ namespace App.Views
         private const string LocalUriPrefix = "file:///";
         private const string EncodedSpace = "%20";
         private const string DecodedSpace = " ";
-        private const string AllowedUriMarker = "reader.example";
+        private const string AllowedUriMarker = LocalUriPrefix;
         private const string AllowedUriPrefix = "about:";
         private const string AnchorSeparator = "#";
 
@@ -68,7 +68,7 @@ namespace App.Views
         private const string ChangeFontText = "Change";
         private const string CustomFontPrefix = "Font: ";
         private const string OriginalFontLabel = "OriginalFont";
-        private const string CustomFontMarker = "CustomFont";
+        private const string CustomFontMarker = "BrowserFont";
         private const string ImportFontDialogTitle = "Import font";
         private const string ImportFontFilter = "Font files|*.ttf;*.otf";
 
@@ -79,20 +79,20 @@ namespace App.Views
         private const string OpenBookCaption = "Book";
         private const string OpenBookYesText = "Yes";
         private const string OpenBookNoText = "No";
-        private const string AlterFileType = "alter";
-        private const string BookPageMode = "view";
+        private static readonly string AlterFileType = CallerCheck.GetString(1061116614);
+        private static readonly string BookPageMode = CallerCheck.GetString(1061145003);
 
-        private const string ReportMenuHeader = "Report";
-        private const string ReportUrl = "https://service.example/report?id=";
-        private const string ReportUrlSuffix = "";
-        private const string ShareMenuHeader = "Share";
-        private const string ShareUrl = "https://service.example/share?id=";
-        private const string ShareUrlMiddle = "&name=";
-        private const string ShareUrlSuffix = "";
+        private static readonly string ReportMenuHeader = CallerCheck.GetString(1061143669);
+        private static readonly string ReportUrl = CallerCheck.GetString(1061101306);
+        private static readonly string ReportUrlSuffix = CallerCheck.GetString(1061093814);
+        private static readonly string ShareMenuHeader = CallerCheck.GetString(1061143654);
+        private static readonly string ShareUrl = CallerCheck.GetString(1061103180);
+        private static readonly string ShareUrlMiddle = CallerCheck.GetString(1061103024);
+        private static readonly string ShareUrlSuffix = CallerCheck.GetString(1061103010);
 
         private static readonly string[] ImageLinkMarkers = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".svg", ".webp", ".tif" };
         private static readonly string[] FontFamilyNames = { "Font1", "Font2", "Font3", "Font4", "Font5", "Font6", "Font7" };
-        private static readonly string[] FontSizeNames = { "FontSize1", "FontSize2", "FontSize3", "FontSize4", "FontSize5", "FontSize6", "FontSize7", "FontSize8", "FontSize9" };
+        private static readonly string[] FontSizeNames = { "Font_Size_XSmall", "Font_Size_Small", "Font_Size_Middle", "Font_Size_Big", "Font_Size_XBig", "Font_Size_XULarge", "Font_Size_Large", "Font_Size_XLarge", "Font_Size_XXLarge" };
 
         private ContextMenu menu_tool = new ContextMenu();
         private string Str_menu_return_sidebar = "回到前部选单";
@@ -443,7 +443,7 @@ namespace App.Views
             {
                 _isClosed = true;
                 ViewModel.RefreshProgress();
-                ReadingTimer.Instance.StopTimer("readepub");
+                ReadingTimer.Instance.StopTimer(ReadingTimer.CONTROLLER_EPUB);
                 WebView.Dispose();
             }
         }
@@ -788,7 +788,7 @@ namespace App.Views
                 {
                     if (WebView.CoreWebView2 != null)
                     {
-                        ViewModel.SetPageVisible(EpubReaderViewModel.NextChapterOffset, false);
+                        ViewModel.SetPageVisible(EpubReaderViewModel.ForwardStep, false);
                     }
                 }
                 else
@@ -812,7 +812,7 @@ namespace App.Views
                 {
                     if (WebView.CoreWebView2 != null)
                     {
-                        ViewModel.SetPageVisible(EpubReaderViewModel.PreviousChapterOffset, true);
+                        ViewModel.SetPageVisible(EpubReaderViewModel.BackwardStep, true);
                     }
                 }
                 else
@@ -994,7 +994,7 @@ namespace App.Views
         private void OnOriginalFontToggled(object sender, EventArgs e)
         {
             ToggleSwitch toggle = (ToggleSwitch)sender;
-            ViewModel.SetOriginalFont(toggle.IsOn());
+            ViewModel.SetOriginalFontEnabled(toggle.IsOn());
             UpdateFontMenuState();
             RestorePosition();
         }
@@ -1035,7 +1035,7 @@ namespace App.Views
 
             string fontName = font.Replace(CustomFontPrefix, string.Empty);
             ViewModel.CurrentFont = fontName;
-            ViewModel.ApplyFont(fontName);
+            ViewModel.SaveFontFamily(fontName);
             ContextMenu menu = FindParentContextMenu(item);
             if (menu != null)
             {
@@ -1165,7 +1165,7 @@ namespace App.Views
 
             ViewModel.CurrentTheme = ThemeHelper.ParseThemeLocalized(((MenuItem)sender).Header.ToString());
 
-            ViewModel.ApplyTheme(StringExtensions.TranslateBack(selectedHeader));
+            ViewModel.SaveTheme(StringExtensions.TranslateBack(selectedHeader));
             UpdateDoublePageStateAsync();
             this.UC();
         }
@@ -1376,7 +1376,7 @@ namespace App.Views
             }
             try
             {
-                Process.Start(uri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true });
             }
             catch (Exception)
             {
@@ -1395,7 +1395,7 @@ namespace App.Views
                 {
                     text = text.Substring(1, text.Length - 2);
                 }
-                string note = HtmlTextConverter.ToPlainText(text);
+                string note = (string)new HtmlToTextConverter().Convert(text, typeof(string), null, System.Globalization.CultureInfo.InvariantCulture);
                 // A fragment with no footnote text is treated as an in-chapter anchor.
                 if (!string.IsNullOrEmpty(note))
                 {
@@ -1488,8 +1488,8 @@ namespace App.Views
             }
             else
             {
-                BookPage page = new BookPage(true);
-                page.OpenBook(book, BookPageMode);
+                DownloadPage page = new DownloadPage(true);
+                page.StartDownload(book, BookPageMode);
                 NavigationService.Navigate(page);
             }
         }
@@ -1509,6 +1509,12 @@ namespace App.Views
             // Error handling is queued at background priority. It is skipped once the reader has
             // closed.
             this.Dispatcher.BeginInvoke(new Action(() => HandleBookError(book, error, isFileAccessError)), DispatcherPriority.Background);
+        }
+
+        private void HandleBookError(Book book, Exception error, bool isFileAccessError)
+        {
+            ((MainWindow2)Application.Current.MainWindow).ReportError(book, error, AlterFileType);
+            NavigationService.GoBack();
         }
 
         public void ShowBookStatus(string url)
@@ -1581,7 +1587,7 @@ namespace App.Views
                     int chapter = index;
                     // The chapter is the last catalog item whose href contains the link without
                     // its anchor. With no match, the list index is used.
-                    foreach (var (catalogItem, itemIndex) in ViewModel.GetPackage().GetCatalogItems().Select((item, i) => (item, i)))
+                    foreach (var (catalogItem, itemIndex) in ViewModel.GetCatalog().GetItems().Select((item, i) => (item, i)))
                     {
                         string link = selected.Link;
                         string target = link;
@@ -1589,7 +1595,7 @@ namespace App.Views
                         {
                             target = link.Substring(0, link.IndexOf(AnchorSeparator));
                         }
-                        if (catalogItem.GetHref().Contains(target))
+                        if (catalogItem.Location().Contains(target))
                         {
                             chapter = itemIndex;
                         }
