@@ -135,7 +135,7 @@ public sealed class ReaderState2
         Suffix = last10BookId;
 
         CurrentReadMode = !CurrentBook.IsVerticalReadDirection && _settingService.GetCurrentUser().IsVerticalScroll != 1
-            ? PageDirection.horizontal : PageDirection.vertical;
+            ? PageDirection.Horizontal : PageDirection.Vertical;
         DoublePageMode = !CurrentBook.IsVerticalReadDirection && _settingService.GetCurrentUser().DoublePageMode == 1;
         fitMode = FitModeConverter.FromFitModeIndex(_settingService.GetCurrentUser().IsPdfFitWidthMode);
         IsFullScreen = _settingService.GetCurrentUser().isFullScreenMode == 1;

@@ -118,8 +118,8 @@ internal interface IFlipViewReader : WPF.FlipView.FlipviewPageChangeCallback
     void SetCurrentPage(int page);
     void Refresh();
     void UpdateLayout();
-    void UpdatePage(int page);
-    void UpdatePage();
+    void UpdatePageSizes();
+    void UpdateVisiblePageSizes();
     /// <summary>
     /// Sets page mode, target page and animation in one call, so the layout changes only once.
     /// </summary>
@@ -132,7 +132,16 @@ internal interface IFlipViewReader : WPF.FlipView.FlipviewPageChangeCallback
     void GoToPage(int page);
     bool CanNavigate(bool forward);
     void SetPageIndex(int index);
-    void ClearPages();
+    void CloseDocument();
+    int GetCurrentPage();
+    bool IsVerticalMode();
+    bool IsFullScreenMode();
+    bool IsZoomed();
+    void ToggleMenuBar();
+    bool IsMenuBarVisible();
+    void SetDisplayScale(int scale);
+    void Rotate();
+    void AddBookmark();
     /// <summary>
     /// Selects count pages starting at start from the given set.
     /// </summary>

@@ -883,6 +883,32 @@ internal sealed partial class BookState
             SetHandle(pointer);
             SetFlags(value);
         }
+
+        /// <summary>
+        /// The open document's handle in the PDF engine.
+        /// </summary>
+        public nint Handle()
+        {
+            return handle;
+        }
+
+        /// <summary>
+        /// The number StreamRegistry keeps the document's stream under.
+        /// </summary>
+        public int StreamId()
+        {
+            return flags;
+        }
+
+        private void SetHandle(nint value)
+        {
+            handle = value;
+        }
+
+        private void SetFlags(int value)
+        {
+            flags = value;
+        }
     }
 
     public sealed class BookmarkEntry
@@ -1040,18 +1066,18 @@ internal sealed partial class BookState
     /// </summary>
     public void LoadFrom(ReaderState2 state)
     {
-        Title(state.FilePath());
-        Author(state.Suffix());
-        Subject(state.CacheRoot());
-        Isbn(state.BookKey());
-        CurrentPage = state.CurrentPageIndex();
-        TotalPages = state.PageGroup();
-        FirstRow = state.PageCount();
-        LastRow = state.PageCount();
-        IsInverted(state.CurrentBook().IsInvertReadDirection);
-        Book(state.CurrentBook());
-        Columns = state.PackSize();
-        Rows = state.Revision();
+        Title(state.FilePath);
+        Author(state.Suffix);
+        Subject(state.CacheRoot);
+        Isbn(state.BookKey);
+        CurrentPage = state.CurrentPageIndex;
+        TotalPages = state.PageGroup;
+        FirstRow = state.PageCount;
+        LastRow = state.PageCount;
+        IsInverted(state.CurrentBook.IsInvertReadDirection);
+        Book(state.CurrentBook);
+        Columns = state.PackSize;
+        Rows = state.Revision;
         // Stored bookmarks are not checked for repeated pages the way AddBookmark checks them.
         bookmarks.AddRange(LoadStoredBookmarks());
         foreach (BookmarkEntry item in bookmarks)

@@ -82,7 +82,7 @@ internal sealed class PageViewModel :
   {
     BookSession = new BookState();
     Pages = new ObservableCollection<PageImageModel>();
-    BookSession.ifp(new Dictionary<int, BookState.PageHandle>());
+    BookSession.Handles(new Dictionary<int, BookState.PageHandle>());
     mainWorker.WorkerSupportsCancellation = true;
     mainWorker.DoWork += OnRenderPage;
     mainWorker.RunWorkerCompleted += OnRenderCompleted;
@@ -149,7 +149,7 @@ internal sealed class PageViewModel :
 
   public bool isNotWebtoon
   {
-    get => readerState != null && !readerState.CurrentBook().IsVerticalReadDirection;
+    get => readerState != null && !readerState.CurrentBook.IsVerticalReadDirection;
   }
 
   public bool HasStruct
@@ -171,10 +171,10 @@ internal sealed class PageViewModel :
 
   public int currentPage
   {
-    get => BookSession.ifh;
+    get => BookSession.CurrentPage;
     set
     {
-      BookSession.ifh = value;
+      BookSession.CurrentPage = value;
       currentPageSliderLabel = value + 1;
       RaisePropertyChanged("");
       RaisePropertyChanged("");
@@ -187,7 +187,7 @@ internal sealed class PageViewModel :
       }
       else
       {
-        pageTracker.Update(ToTrackerPage(value), readerState.PageCount(), IsDoublePageMode ? 2 : 1);
+        pageTracker.Update(ToTrackerPage(value), readerState.PageCount, IsDoublePageMode ? 2 : 1);
       }
       ReadingTimer.Instance.UserDidInteract();
     }
@@ -214,9 +214,9 @@ internal sealed class PageViewModel :
       num2 = 1;
     }
 
-    if (this.readerState != null && num2 > this.readerState.PageCount())
+    if (this.readerState != null && num2 > this.readerState.PageCount)
     {
-      num2 = this.readerState.PageCount();
+      num2 = this.readerState.PageCount;
     }
 
     return num2;
@@ -224,10 +224,10 @@ internal sealed class PageViewModel :
 
   public int totalPages
   {
-    get => BookSession.ifk;
+    get => BookSession.LastRow;
     set
     {
-      BookSession.ifk = value;
+      BookSession.LastRow = value;
       RaisePropertyChanged("");
       RaisePropertyChanged("");
     }
@@ -304,7 +304,7 @@ internal sealed class PageViewModel :
       RaisePropertyChanged("");
       if (readerState != null)
       {
-        if (!readerState.CurrentBook().IsVerticalReadDirection)
+        if (!readerState.CurrentBook.IsVerticalReadDirection)
         {
           settings.SetAutoScrollAsync(isDoublePageMode);
         }
@@ -328,7 +328,7 @@ internal sealed class PageViewModel :
     set
     {
       fitModeValue = value;
-      if (value == FitMode.none)
+      if (value == FitMode.fit_auto)
       {
         UpdateFitWidthFromWindow();
       }
@@ -339,7 +339,7 @@ internal sealed class PageViewModel :
       RaisePropertyChanged("");
       if (readerState != null)
       {
-        if (!readerState.CurrentBook().IsVerticalReadDirection)
+        if (!readerState.CurrentBook.IsVerticalReadDirection)
         {
           settings.SetFitModeAsync(fitModeValue);
         }
@@ -462,7 +462,7 @@ internal sealed class PageViewModel :
   {
     ViewHost = host;
     readerState = state;
-    BookName = state.CurrentBook().BookName;
+    BookName = state.CurrentBook.BookName;
     lock (syncRoot)
     {
       isClosed = false;
@@ -472,29 +472,29 @@ internal sealed class PageViewModel :
     // while the state is being rebuilt. It is reattached and realigned afterwards.
     var tracker = pageTracker;
     pageTracker = null;
-    BookSession.ifp(state);
-    isInvertDirection = state.CurrentBook().IsInvertReadDirection;
+    BookSession.LoadFrom(state);
+    isInvertDirection = state.CurrentBook.IsInvertReadDirection;
     readMode = state.CurrentReadMode;
-    IsDoublePageMode = state.DoublePageMode();
+    IsDoublePageMode = state.DoublePageMode;
     fitMode = state.fitMode;
     currentTheme = state.CurrentTheme;
-    currentPage = state.CurrentPageIndex();
-    totalPages = state.PageCount();
-    isFullScreen = state.IsFullScreen();
-    isEnableTransition = state.IsTransitionEnabled();
+    currentPage = state.CurrentPageIndex;
+    totalPages = state.PageCount;
+    isFullScreen = state.IsFullScreen;
+    isEnableTransition = state.IsTransitionEnabled;
     hasPromptedEnd = false;
     hasPromptedFinish = false;
     // totalPages counts spreads as count/2 + 1, plus one more if the count is odd. Ten pages give
     // 6 spreads and eleven give 7, because spread 0 holds only the first page.
     if (IsDoublePageMode)
     {
-      totalPages = state.PageCount() / 2 + 1;
-      if (state.PageCount() % 2 > 0)
+      totalPages = state.PageCount / 2 + 1;
+      if (state.PageCount % 2 > 0)
       {
         totalPages++;
       }
 
-      if (currentPage == state.PageCount())
+      if (currentPage == state.PageCount)
       {
         currentPage = totalPages;
       }
@@ -502,8 +502,8 @@ internal sealed class PageViewModel :
       {
         // Converting a single page to a spread: index i becomes ceil(i/2). Index 5 becomes spread
         // 3, which holds pages 5 and 6.
-        currentPage = state.CurrentPageIndex() / 2;
-        if (state.CurrentPageIndex() % 2 > 0)
+        currentPage = state.CurrentPageIndex / 2;
+        if (state.CurrentPageIndex % 2 > 0)
         {
           currentPage++;
         }
@@ -526,12 +526,12 @@ internal sealed class PageViewModel :
     else
     {
       pageTracker = new PdfPageScrollTracker();
-      pageTracker.SetInitialPage(ToTrackerPage(currentPage), state.PageCount(), IsDoublePageMode ? 2 : 1);
+      pageTracker.SetInitialPage(ToTrackerPage(currentPage), state.PageCount, IsDoublePageMode ? 2 : 1);
     }
 
     if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
-      ReadingTimer.Instance.StartTimer("");
+      ReadingTimer.Instance.StartTimer(ReadingTimer.CONTROLLER_PDF);
     }
 
     RefreshBookmarks();
@@ -597,15 +597,15 @@ internal sealed class PageViewModel :
   private int ToSourcePage(int pageIndex)
   {
     var num = IsDoublePageMode ? 2 * pageIndex - 1 : pageIndex;
-    return Math.Max(0, Math.Min(num, BookSession.ifj - 1));
+    return Math.Max(0, Math.Min(num, BookSession.FirstRow - 1));
   }
 
   private void ResetSizeCacheIfBookChanged()
   {
-    if (sizeCacheFolder != BookSession.lvm())
+    if (sizeCacheFolder != BookSession.Title())
     {
       pageSizeCache.Clear();
-      sizeCacheFolder = BookSession.lvm();
+      sizeCacheFolder = BookSession.Title();
       sizeCacheLoaded = false;
       sizeCacheDirty = false;
     }
@@ -627,8 +627,8 @@ internal sealed class PageViewModel :
         return new Point2D(0.0, 0.0);
       }
 
-      var intPtr = GetDocumentHandle(BookSession.ifp(pageIndex));
-      value = renderer.lqk(intPtr, BookSession.ifq(pageIndex));
+      var intPtr = GetDocumentHandle(BookSession.RowOf(pageIndex));
+      value = renderer.lqk(intPtr, BookSession.ColumnOf(pageIndex));
     }
 
     // Only positive sizes are cached, so a failed measurement, or the 0x0 result after closing, is
@@ -644,12 +644,12 @@ internal sealed class PageViewModel :
 
   private string GetSizeCachePath()
   {
-    return BookSession.lvm() + "";
+    return BookSession.Title() + "";
   }
 
   private int GetEdition()
   {
-    return BookSession.lvn().isUseAlter != 1 ? BookSession.lvn().BookEdition : BookSession.lvn().AlterBookEdition;
+    return BookSession.Book().isUseAlter != 1 ? BookSession.Book().BookEdition : BookSession.Book().AlterBookEdition;
   }
 
   private void LoadSizeCache()
@@ -670,7 +670,7 @@ internal sealed class PageViewModel :
       SizeCacheFile cacheFile = JsonConvert.DeserializeObject<SizeCacheFile>(File.ReadAllText(GetSizeCachePath()));
       // The whole file is ignored if its edition or page count differs from the current book,
       // because sizes from another edition would misplace pages.
-      if (cacheFile == null || cacheFile.PageSizes == null || cacheFile.Edition != GetEdition() || cacheFile.PageCount != BookSession.ifj)
+      if (cacheFile == null || cacheFile.PageSizes == null || cacheFile.Edition != GetEdition() || cacheFile.PageCount != BookSession.FirstRow)
       {
         return;
       }
@@ -680,7 +680,7 @@ internal sealed class PageViewModel :
         double[] value = item.Value;
         // Each entry is validated on its own. Out-of-range keys and non-positive sizes are
         // skipped, and the other entries are kept.
-        if (item.Key >= 0 && item.Key < BookSession.ifj && value != null && value.Length == 2 && value[0] > 0.0 && value[1] > 0.0)
+        if (item.Key >= 0 && item.Key < BookSession.FirstRow && value != null && value.Length == 2 && value[0] > 0.0 && value[1] > 0.0)
         {
           pageSizeCache[item.Key] = new Point2D(value[0], value[1]);
         }
@@ -706,7 +706,7 @@ internal sealed class PageViewModel :
     {
       SizeCacheFile cacheFile = new SizeCacheFile();
       cacheFile.Edition = GetEdition();
-      cacheFile.PageCount = BookSession.ifj;
+      cacheFile.PageCount = BookSession.FirstRow;
       foreach (KeyValuePair<int, Point2D> item in pageSizeCache)
       {
         cacheFile.PageSizes[item.Key] = new double[2] { item.Value.eof, item.Value.Y };
@@ -723,9 +723,9 @@ internal sealed class PageViewModel :
 
   private async void LoadTocAsync()
   {
-    if (readerState.CurrentBook().hasToc() && readerState.CurrentBook().Toc == null)
+    if (readerState.CurrentBook.hasToc() && readerState.CurrentBook.Toc == null)
     {
-      string text = await repository.GetPdfTocAsync(BookSession.lvn().BookID);
+      string text = await repository.GetPdfTocAsync(BookSession.Book().BookID);
       if (text != null)
       {
         tocEntries = JsonConvert.DeserializeObject<PdfToc[]>(text);
@@ -844,11 +844,11 @@ internal sealed class PageViewModel :
     // -1 and shows only page 0 on its right side; spread 2, for example, shows pages 3 and 4.
     int num4 = (!flag) ? num : (2 * num - 1);
     int num5 = num4 + 1;
-    int index = BookSession.ifp(num4);
-    int index2 = BookSession.ifp(num5);
+    int index = BookSession.RowOf(num4);
+    int index2 = BookSession.RowOf(num5);
     // The right-hand page exists only when its source index is below the document page count. For
     // the last spread of an odd-length book it does not, and that side stays blank.
-    bool flag2 = flag && num5 < BookSession.ifj;
+    bool flag2 = flag && num5 < BookSession.FirstRow;
     Point2D size;
     lock (syncRoot)
     {
@@ -857,20 +857,20 @@ internal sealed class PageViewModel :
         return;
       }
       nint ptr = GetDocumentHandle(index);
-      BookSession.ifi = index;
+      BookSession.TotalPages = index;
       if (flag2)
       {
         GetDocumentHandle(index2);
       }
-      size = renderer.lqk(ptr, BookSession.ifq(num4));
+      size = renderer.lqk(ptr, BookSession.ColumnOf(num4));
       // If the left page size is invalid, for example at index -1 on spread 0, the right page's
       // size is used instead, so the spread still gets a layout.
       if (flag && !IsValidSize(size) && flag2)
       {
-        size = renderer.lqk(GetDocumentHandle(index2), BookSession.ifq(num5));
+        size = renderer.lqk(GetDocumentHandle(index2), BookSession.ColumnOf(num5));
       }
     }
-    bool flag3 = flag && num < BookSession.ifk;
+    bool flag3 = flag && num < BookSession.LastRow;
     ComputePageSize(size, worker.isRetry, out int widthPx, out int heightPx, out var boundWidth, out var boundHeight, num == currentPage && !flag3);
     if (flag)
     {
@@ -883,7 +883,7 @@ internal sealed class PageViewModel :
       return;
     }
     BitmapSource bitmapImage;
-    if (flag && num < BookSession.ifk)
+    if (flag && num < BookSession.LastRow)
     {
       Point2D size2;
       lock (syncRoot)
@@ -893,7 +893,7 @@ internal sealed class PageViewModel :
           return;
         }
         nint ptr2 = flag2 ? GetDocumentHandle(index2) : IntPtr.Zero;
-        size2 = renderer.lqk(ptr2, BookSession.ifq(num5));
+        size2 = renderer.lqk(ptr2, BookSession.ColumnOf(num5));
       }
       if (!IsValidSize(size2))
       {
@@ -999,10 +999,10 @@ internal sealed class PageViewModel :
   /// </summary>
   public async Task LoadPagesAsync(ReaderState2 state)
   {
-    var page = state.CurrentPageIndex();
+    var page = state.CurrentPageIndex;
     if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
-      var result = await repository.OpenBookAsync(state.CurrentBook().BookID);
+      var result = await repository.OpenBookAsync(state.CurrentBook.BookID);
       if (result.IsSuccess)
       {
         var record = result.Value;
@@ -1025,12 +1025,12 @@ internal sealed class PageViewModel :
         {
           serverDate = DateTime.MinValue;
         }
-        if (AppUtilities.CompareDates(AppUtilities.ParseDateExact(state.SavedPosition(), ""), serverDate) < 0)
+        if (AppUtilities.CompareDates(AppUtilities.ParseDateExact(state.SavedPosition, "yyyy-MM-dd HH:mm:ss"), serverDate) < 0)
           page = serverPage;
       }
     }
-    if (!state.IsPositionRestored())
-      state.CurrentPageIndex(page);
+    if (!state.IsPositionRestored)
+      state.CurrentPageIndex = page;
   }
 
   public int GetCurrentPage() => currentPage;
@@ -1180,7 +1180,7 @@ internal sealed class PageViewModel :
 
   public void onClickPreviousFinalPage()
   {
-    if (BookSession.lvo())
+    if (BookSession.IsInverted())
     {
       ViewHost.ShowToolbar();
       return;
@@ -1191,7 +1191,7 @@ internal sealed class PageViewModel :
 
   public void onClickNextFirstPage()
   {
-    if (BookSession.lvo())
+    if (BookSession.IsInverted())
     {
       OpenNextInSeries();
       return;
@@ -1201,7 +1201,7 @@ internal sealed class PageViewModel :
 
   private void OpenNextInSeries()
   {
-    Book series = repository.GetBook(BookSession.lvn().BookID);
+    Book series = repository.GetBook(BookSession.Book().BookID);
     Book book = repository.GetBook(series.SeriesID, series.SeriesIssueID + 1);
     if (book == null)
     {
@@ -1229,7 +1229,7 @@ internal sealed class PageViewModel :
       return;
     }
 
-    Book book = repository.GetBook(readerState.CurrentBook().BookID);
+    Book book = repository.GetBook(readerState.CurrentBook.BookID);
     if (book != null)
     {
       if (BookActions.CanMarkAsFinished(book, 2))
@@ -1283,7 +1283,7 @@ internal sealed class PageViewModel :
 
   public async void ReloadPages()
   {
-    Book book = repository.GetBook(readerState.CurrentBook().BookID);
+    Book book = repository.GetBook(readerState.CurrentBook.BookID);
     Window owner = ViewHost is Page page ? Window.GetWindow(page) : null;
     if (await BookActions.TryFinishBookAsync(owner, book))
     {
@@ -1310,31 +1310,31 @@ internal sealed class PageViewModel :
   private nint OpenDocumentHandle(int documentIndex)
   {
     // A negative index falls back to the document index that was last used for rendering.
-    int num2 = ((documentIndex >= 0) ? documentIndex : BookSession.ifi);
-    foreach (int item in BookSession.ifp().Keys.Where(nn => nn != num2).ToList())
+    int num2 = ((documentIndex >= 0) ? documentIndex : BookSession.TotalPages);
+    foreach (int item in BookSession.Handles().Keys.Where(nn => nn != num2).ToList())
     {
-      BookState.PageHandle handle = BookSession.ifp()[item];
-      StreamRegistry.Unregister(handle.lvr());
-      renderer.lqo(handle.ign());
-      BookSession.ifp().Remove(item);
+      BookState.PageHandle handle = BookSession.Handles()[item];
+      StreamRegistry.Unregister(handle.StreamId());
+      renderer.lqo(handle.Handle());
+      BookSession.Handles().Remove(item);
     }
 
-    if (BookSession.ifp().ContainsKey(num2))
+    if (BookSession.Handles().ContainsKey(num2))
     {
-      if (BookSession.ifp().TryGetValue(num2, out var value))
+      if (BookSession.Handles().TryGetValue(num2, out var value))
       {
-        return value.ign();
+        return value.Handle();
       }
     }
 
-    string text = PageRenderer.fea(repository.GetBookKey(BookSession.lvn().BookID.ToString()));
-    int fromResult = StreamRegistry.Register(File.OpenRead(BookSession.lvm() + "" + num2.ToString() + ""), text);
-    nint intPtr = renderer.fea((IntPtr)fromResult, BookSession.ifo.ToString(), num2.ToString(), BookSession.ifr(), BookSession.ifs(), StreamRegistry.Find(fromResult).Length);
+    string text = PageRenderer.fea(repository.GetBookKey(BookSession.Book().BookID.ToString()));
+    int fromResult = StreamRegistry.Register(File.OpenRead(BookSession.Title() + "" + num2.ToString() + ""), text);
+    nint intPtr = renderer.fea((IntPtr)fromResult, BookSession.Rows.ToString(), num2.ToString(), BookSession.Author(), BookSession.Isbn(), StreamRegistry.Find(fromResult).Length);
     try
     {
       // Add throws if the key already exists. That error is ignored, and the new handle is still
       // returned.
-      BookSession.ifp().Add(num2, new BookState.PageHandle(intPtr, fromResult));
+      BookSession.Handles().Add(num2, new BookState.PageHandle(intPtr, fromResult));
     }
     catch (ArgumentException)
     {
@@ -1412,7 +1412,7 @@ internal sealed class PageViewModel :
     // the two, so neither page is clipped.
     var num = 2 * pageIndex - 1;
     var num2 = num + 1;
-    var item = BookSession.ifj - 1;
+    var item = BookSession.FirstRow - 1;
     var size = GetPageSize(Math.Max(0, Math.Min((num >= 0) ? num : num2, item)));
     var size2 = (num2 <= item) ? GetPageSize(num2) : size;
     ComputePageSize(size, true, out var _, out var _, out var width1, out var height1, false);
@@ -1454,7 +1454,7 @@ internal sealed class PageViewModel :
       }
       else
       {
-        num = (100 + zoomPercent) * OriginalWindowWidth / 100.0 * (BookSession.lvn().IsVerticalReadDirection ? 0.5 : 1.0) * 0.98;
+        num = (100 + zoomPercent) * OriginalWindowWidth / 100.0 * (BookSession.Book().IsVerticalReadDirection ? 0.5 : 1.0) * 0.98;
         item = (int)(size.Y * num / size.eof / (IsDoublePageMode ? 2 : 1));
       }
 
@@ -1558,11 +1558,11 @@ internal sealed class PageViewModel :
   {
     // An index equal to the document page count is the missing right half of an odd final spread.
     // It is left blank.
-    if (pageIndex == BookSession.ifj)
+    if (pageIndex == BookSession.FirstRow)
     {
       return;
     }
-    nint ptr = renderer.lqm(document, BookSession.ifq(pageIndex));
+    nint ptr = renderer.lqm(document, BookSession.ColumnOf(pageIndex));
     CopyNativeToBitmap(ptr, target);
     renderer.lqe(ptr);
   }
@@ -1602,7 +1602,7 @@ internal sealed class PageViewModel :
   {
     OriginalWindowHeight = height;
     OriginalWindowWidth = width;
-    if (fitMode == FitMode.none)
+    if (fitMode == FitMode.fit_auto)
     {
       UpdateFitWidthFromWindow();
     }
@@ -1621,13 +1621,13 @@ internal sealed class PageViewModel :
       {
         isClosed = true;
         StreamRegistry.DisposeAll();
-        foreach (BookState.PageHandle value in BookSession.ifp().Values)
+        foreach (BookState.PageHandle value in BookSession.Handles().Values)
         {
-          renderer.lqo(value.ign());
+          renderer.lqo(value.Handle());
         }
 
         renderer.lqp();
-        BookSession.ifp().Clear();
+        BookSession.Handles().Clear();
       }
     }
 
@@ -1655,26 +1655,26 @@ internal sealed class PageViewModel :
   public void ToggleDoublePageMode()
   {
     IsDoublePageMode = !IsDoublePageMode;
-    readerState.PageGroup(BookSession.ifi);
+    readerState.PageGroup = BookSession.TotalPages;
     int num = currentPage;
     if (!IsDoublePageMode)
     {
       // Converting a spread to a single page: spread n becomes index 2n+1, capped at the page
       // count. Spread 3 becomes 7.
       num = currentPage * 2 + 1;
-      if (num > readerState.PageCount())
+      if (num > readerState.PageCount)
       {
-        num = readerState.PageCount();
+        num = readerState.PageCount;
       }
-      readerState.CurrentPageIndex(num);
+      readerState.CurrentPageIndex = num;
     }
     else
     {
-      readerState.CurrentPageIndex(currentPage + 1);
+      readerState.CurrentPageIndex = currentPage + 1;
     }
 
     CloseDocument();
-    readerState.DoublePageMode(IsDoublePageMode);
+    readerState.DoublePageMode = IsDoublePageMode;
     readerState.fitMode = fitMode;
     readerState.CurrentReadMode = CurrentReadMode;
     InitializeView(readerState, ViewHost);
@@ -1721,11 +1721,11 @@ internal sealed class PageViewModel :
 
   private async void LoadStructureAsync()
   {
-    if (!readerState.CurrentBook().HasStruct)
+    if (!readerState.CurrentBook.HasStruct)
     {
       return;
     }
-    string text = readerState.BookFolder() + "";
+    string text = readerState.BookFolder + "";
     string text2 = text + "";
     string s = FileUtils.ReadFileText(text2);
     if (!string.IsNullOrEmpty(s) && s.Length > 0)
@@ -1734,7 +1734,7 @@ internal sealed class PageViewModel :
     }
     else
     {
-      string text3 = await repository.GetBookStructureAsync(BookSession.lvn().BookID);
+      string text3 = await repository.GetBookStructureAsync(BookSession.Book().BookID);
       Directory.CreateDirectory(text);
       FileUtils.WriteFileText(text3, text2);
       structureModel = new ModelImporter(text3);
@@ -1787,7 +1787,7 @@ internal sealed class PageViewModel :
     {
       return false;
     }
-    Book book = repository.GetBook(readerState.CurrentBook().BookID);
+    Book book = repository.GetBook(readerState.CurrentBook.BookID);
     book.HasNewEdition = false;
     // The saved position is 1-based and in source pages. Spread n is stored as 2n+1, capped at the
     // page count.
@@ -1798,15 +1798,15 @@ internal sealed class PageViewModel :
     }
 
     num++;
-    if (num > readerState.PageCount())
+    if (num > readerState.PageCount)
     {
-      num = readerState.PageCount();
+      num = readerState.PageCount;
     }
 
     book.CurrentPagePdf = num;
     book.CurrentPage = num;
-    var newLastOpenDate = AppUtilities.FormatDate(DateTime.Now, "");
-    if (book.AlterIsAvailable && book.AlterFileType == "")
+    var newLastOpenDate = AppUtilities.FormatDate(DateTime.Now, "yyyy-MM-dd HH:mm:ss");
+    if (book.AlterIsAvailable && book.AlterFileType == "doc")
     {
       book.LastOpenDateAlter = newLastOpenDate;
     }
@@ -1821,7 +1821,7 @@ internal sealed class PageViewModel :
       SyncNewEdition(book);
     }
 
-    BookSession.ifp(book);
+    BookSession.Book(book);
     repository.GetSyncOptions().Invoke();
     return result;
   }
@@ -1830,7 +1830,7 @@ internal sealed class PageViewModel :
   {
     if (settings.GetCurrentUser().IsSyncReadingPage == 1)
     {
-      int seconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(""));
+      int seconds = (int)Math.Round(ReadingTimer.Instance.StopTimer(ReadingTimer.CONTROLLER_PDF));
       int pageCount = pageTracker != null ? pageTracker.ReadingPageCount : 0;
       pageTracker?.ResetCount();
       await repository.SetCurrentReadingPageAsync(book.BookID, book.CurrentPage.ToString(), string.Empty, string.Empty, seconds, pageCount);
@@ -1847,7 +1847,7 @@ internal sealed class PageViewModel :
       title = text,
       pageNumber = currentPage
     };
-    if (BookSession.ifp(entry))
+    if (BookSession.AddBookmark(entry))
     {
       SaveBookmarks();
       RefreshBookmarks();
@@ -1856,12 +1856,12 @@ internal sealed class PageViewModel :
 
   private void RefreshBookmarks()
   {
-    ViewHost.SetBookmarks(BookSession.lvp().ConvertAll(ToBookItem));
+    ViewHost.SetBookmarks(BookSession.Bookmarks().ConvertAll(ToBookItem));
   }
 
   private bool RetitleBookmark(string oldTitle, string newTitle)
   {
-    BookState.BookmarkEntry entry = BookSession.lvp().Find(nn => nn.title == oldTitle);
+    BookState.BookmarkEntry entry = BookSession.Bookmarks().Find(nn => nn.title == oldTitle);
     if (entry != null)
     {
       entry.title = newTitle;
@@ -1874,10 +1874,10 @@ internal sealed class PageViewModel :
 
   private bool RemoveBookmark(string title)
   {
-    BookState.BookmarkEntry entry = BookSession.lvp().Find(nn => nn.title == title);
+    BookState.BookmarkEntry entry = BookSession.Bookmarks().Find(nn => nn.title == title);
     if (entry != null)
     {
-      BookSession.lvp().Remove(entry);
+      BookSession.Bookmarks().Remove(entry);
       SaveBookmarks();
       RefreshBookmarks();
       return true;
@@ -1908,15 +1908,15 @@ internal sealed class PageViewModel :
 
   private void SaveBookmarks()
   {
-    BookSession.lvn().PdfBookmarks = JsonConvert.SerializeObject(BookSession.lvp());
-    repository.SaveBook(BookSession.lvn());
+    BookSession.Book().PdfBookmarks = JsonConvert.SerializeObject(BookSession.Bookmarks());
+    repository.SaveBook(BookSession.Book());
   }
 
   public void SetPageIndex(int bookmarkIndex)
   {
-    if (bookmarkIndex >= 0 && bookmarkIndex < BookSession.lvp().Count)
+    if (bookmarkIndex >= 0 && bookmarkIndex < BookSession.Bookmarks().Count)
     {
-      int num = BookSession.lvp()[bookmarkIndex].pageNumber;
+      int num = BookSession.Bookmarks()[bookmarkIndex].pageNumber;
       ViewHost.SetPageVisibleState(num, false);
     }
   }

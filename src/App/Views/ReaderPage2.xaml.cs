@@ -3,6 +3,7 @@ using valtara.Business.ReadingStats;
 using Microsoft.Web.WebView2.Core;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -162,7 +163,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 			{
 				viewModel.CanNavigate(true);
 			}
-			viewModel.IsFullScreen();
+			viewModel.CloseDocument();
 		}
 		webView.Dispose();
 		// Screen-capture protection is switched off here because it applies to the whole host
@@ -198,19 +199,19 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 			return;
 		}
 		hasFailed = true;
-		Book book = readerState?.CurrentBook();
+		Book book = readerState?.CurrentBook;
 		bool isAccessError = ReadingProgress.IsFileAccessError(error);
 		if (isAccessError)
 		{
 			ServiceRegistry.GetAccountProvider().MarkBookError(book, CallerCheck.GetString(1061116263) + error.GetType().Name);
 		}
-		// Deferred at Background priority so the window change does not run inside the failing
+		// Deferred at Background priority so leaving the page does not run inside the failing
 		// load's call stack; its own errors are logged rather than rethrown.
 		base.Dispatcher.BeginInvoke((Action)delegate
 		{
 			try
 			{
-				SetFullScreen(isAccessError);
+				((MainWindow2)Application.Current.MainWindow).NavigateBackFrom(this, false, error.Message);
 			}
 			catch (Exception ex)
 			{
@@ -253,7 +254,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		// The view model's page index is zero-based, while SetPageVisibleState takes a one-based
 		// page number.
 		SetPageVisibleState(viewModel.GetCurrentPage() + 1, true);
-		if (viewModel.IsFullScreen())
+		if (viewModel.IsFullScreenMode())
 		{
 			SetFullScreen(true);
 		}
@@ -340,7 +341,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 			{
 				flipView.MovePreviousPage();
 			}
-			if (viewModel.CanScrollPage())
+			if (viewModel.IsZoomed())
 			{
 				if (e.Key == Key.Up)
 				{
@@ -352,7 +353,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 				}
 			}
 		}
-		if (viewModel.IsFullScreen() && e.Key == Key.Escape)
+		if (viewModel.IsFullScreenMode() && e.Key == Key.Escape)
 		{
 			ToggleFullScreen();
 			ClosePopups();
@@ -397,7 +398,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		((MainWindow2)Application.Current.MainWindow).SetTheme(TextColorScheme.LINK);
 		// Books that do not allow capture turn on window protection; ReleaseResources turns it
 		// off.
-		if (!readerState.CurrentBook().checkAllowCapture())
+		if (!readerState.CurrentBook.checkAllowCapture())
 		{
 			AppUtilities.SetWindowProtection(true, hostWindow);
 		}
@@ -416,7 +417,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 	/// </summary>
 	private async void ShowDirectionHint()
 	{
-		if (!readerState.CurrentBook().IsInvertReadDirection)
+		if (!readerState.CurrentBook.IsInvertReadDirection)
 		{
 			return;
 		}
@@ -526,7 +527,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void ApplyZoom()
 	{
-		viewModel.ApplyScale();
+		viewModel.UpdateVisiblePageSizes();
 		RestartZoomTimer();
 	}
 
@@ -569,7 +570,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void OnToolbarToggleClick(object sender, RoutedEventArgs e)
 	{
-		viewModel.ToggleToolbar();
+		viewModel.ToggleMenuBar();
 	}
 
 	private void OnThemeClick(object sender, RoutedEventArgs e)
@@ -585,7 +586,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 	private void OnBackClick(object sender, RoutedEventArgs e)
 	{
 		NavigationService.GoBack();
-		if (viewModel.IsFullScreen())
+		if (viewModel.IsFullScreenMode())
 		{
 			SetFullScreen(false);
 		}
@@ -610,7 +611,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void OnDetailsClick(object sender, RoutedEventArgs e)
 	{
-		new FeedbackWindow(readerState.CurrentBook().BookID)
+		new FeedbackWindow(readerState.CurrentBook.BookID)
 		{
 			Owner = hostWindow
 		}.ShowDialog();
@@ -624,8 +625,8 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 	private void OnShareSelected(object sender, RoutedEventArgs e)
 	{
 		string text = ((MenuItem)sender).Header.ToString();
-		string bookID = readerState.CurrentBook().BookID;
-		string bookName = readerState.CurrentBook().BookName;
+		string bookID = readerState.CurrentBook.BookID;
+		string bookName = readerState.CurrentBook.BookName;
 		WebViewWindow2 webViewWindow = new WebViewWindow2(string.Empty);
 		if (text == CallerCheck.GetString(1061143669))
 		{
@@ -675,7 +676,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void ToggleFullScreen()
 	{
-		if (!viewModel.IsFullScreen())
+		if (!viewModel.IsFullScreenMode())
 		{
 			viewModel.SetFitWidth(true);
 			SetFullScreen(true);
@@ -748,8 +749,8 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		tocPopup.IsOpen = false;
 		markerPopup.IsOpen = false;
 		listPopup.IsOpen = false;
-		viewModel.CanScrollPage();
-		flipView.setShowNavigationButton(viewModel.ToggleToolbar());
+		viewModel.ToggleMenuBar();
+		flipView.setShowNavigationButton(viewModel.IsMenuBarVisible());
 	}
 
 	public void ShowToolbar()
@@ -851,7 +852,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 				// Converts a one-based page to a list index. With an inverted direction the list
 				// is reversed: for example, with 10 pages, page 1 maps to index 9, and without
 				// inversion to index 0.
-				num = ((!readerState.CurrentBook().IsInvertReadDirection) ? (page - 1) : (viewModel.totalPages - page));
+				num = ((!readerState.CurrentBook.IsInvertReadDirection) ? (page - 1) : (viewModel.totalPages - page));
 			}
 			// Out-of-range indices and an empty list are ignored rather than passed to
 			// ScrollIntoView.
@@ -940,6 +941,35 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		}
 	}
 
+	/// <summary>
+	/// In the vertical list, the page coming into view (the top one when scrolling up, the bottom
+	/// one when scrolling down) becomes the current page and is rendered; the bitmaps of pages far
+	/// from the ones in view are freed.
+	/// </summary>
+	private void UpdateVisiblePages(bool scrollingUp, ListView list, FrameworkElement container, bool force)
+	{
+		List<int> visible = new List<int>();
+		for (int i = 0; i < list.Items.Count; i++)
+		{
+			if (IsElementVisible(list.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement, container))
+			{
+				// The list is reversed for inverted books, so its index maps back to the page index.
+				visible.Add(readerState.CurrentBook.IsInvertReadDirection ? list.Items.Count - 1 - i : i);
+			}
+		}
+		if (visible.Count == 0)
+		{
+			return;
+		}
+		int page = scrollingUp ? visible.First() : visible.Last();
+		if (force || page != viewModel.GetCurrentPage())
+		{
+			viewModel.SetLayout(false, page, false);
+			viewModel.RefreshChapterButton();
+		}
+		viewModel.SelectPages(visible, visible.Min(), visible.Max());
+	}
+
 	private static bool IsElementVisible(FrameworkElement element, FrameworkElement container)
 	{
 		if (element == null)
@@ -980,13 +1010,17 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		if (key == markerListKey)
 		{
 			markerPopup.IsOpen = false;
-			viewModel.IsVerticalMode();
+			viewModel.AddBookmark();
 		}
 	}
 
 	public void BindList(ListBox listBox, string key)
 	{
 		int selectedIndex = listBox.SelectedIndex;
+		if (selectedIndex < 0)
+		{
+			return;
+		}
 		if (key == tocListKey)
 		{
 			viewModel.SetTransitionTime(selectedIndex);
@@ -1098,7 +1132,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		}
 		// Wheel turns pages only in horizontal mode when the page cannot scroll; otherwise the
 		// scroll viewer handles the wheel.
-		if (viewModel.IsVerticalMode() || viewModel.CanScrollPage())
+		if (viewModel.IsVerticalMode() || viewModel.IsZoomed())
 		{
 			return;
 		}
@@ -1151,7 +1185,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void OnContextCommandClick(object sender, RoutedEventArgs e)
 	{
-		viewModel.RunContextCommand();
+		viewModel.Rotate();
 	}
 
 	private void OnScrollViewerPreviewMouseWheel(object sender, MouseWheelEventArgs e)
@@ -1202,7 +1236,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private void OnResetZoomClick(object sender, RoutedEventArgs e)
 	{
-		viewModel.ApplyScale(0);
+		viewModel.SetDisplayScale(0);
 	}
 
 	private void OnZoomSliderChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
@@ -1212,7 +1246,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		// once more with the same value.
 		int num = (int)Math.Round(slider.Value) * 1;
 		slider.Value = num;
-		viewModel.ApplyScale(num);
+		viewModel.SetDisplayScale(num);
 		ApplyZoom();
 	}
 

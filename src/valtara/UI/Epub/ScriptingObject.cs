@@ -138,7 +138,7 @@ namespace valtara.UI.Epub
                     if (MouseWheelDownCount > 5 && MouseWheelDownCount != 0)
                     {
                         MouseWheelDownCount = 0;
-                        epubReader.UpdateProgressWithFlag(EpubReaderViewModel.NextPageStep, false);
+                        epubReader.UpdateProgressWithFlag(EpubReaderViewModel.ForwardStep, false);
                         return;
                     }
                 }
@@ -150,7 +150,7 @@ namespace valtara.UI.Epub
                     if (MouseWheelUpCount > 5 && MouseWheelUpCount != 0)
                     {
                         MouseWheelUpCount = 0;
-                        epubReader.UpdateProgressWithFlag(EpubReaderViewModel.PreviousPageStep, true);
+                        epubReader.UpdateProgressWithFlag(EpubReaderViewModel.BackwardStep, true);
                         return;
                     }
                 }
@@ -167,13 +167,13 @@ namespace valtara.UI.Epub
                 // A swipe turns the chapter on the first gesture, with no counter.
                 if ((currentOffsetX + clientWidth) >= totalWidth && direction == "Down")
                 {
-                    epubReader.UpdateProgressWithFlag(EpubReaderViewModel.NextPageStep, false);
+                    epubReader.UpdateProgressWithFlag(EpubReaderViewModel.ForwardStep, false);
                     return;
                 }
 
                 if (currentOffsetX <= 0 && direction == "Up")
                 {
-                    epubReader.UpdateProgressWithFlag(EpubReaderViewModel.PreviousPageStep, true);
+                    epubReader.UpdateProgressWithFlag(EpubReaderViewModel.BackwardStep, true);
                     return;
                 }
             }
