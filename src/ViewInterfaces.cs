@@ -142,6 +142,7 @@ internal interface IFlipViewReader : WPF.FlipView.FlipviewPageChangeCallback
     void SetDisplayScale(int scale);
     void Rotate();
     void AddBookmark();
+    void ToggleDoublePageMode();
     /// <summary>
     /// Selects count pages starting at start from the given set.
     /// </summary>

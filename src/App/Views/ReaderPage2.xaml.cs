@@ -987,6 +987,11 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		return rect2.Contains(rect.TopLeft) || rect2.Contains(rect.BottomRight);
 	}
 
+	private void OnPageModeClick(object sender, RoutedEventArgs e)
+	{
+		viewModel.ToggleDoublePageMode();
+	}
+
 	private void OnReadModeClick(object sender, RoutedEventArgs e)
 	{
 		PageDirection readMode = ((viewModel.CurrentReadMode != PageDirection.Vertical) ? PageDirection.Vertical : PageDirection.Horizontal);
