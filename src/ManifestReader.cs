@@ -11,15 +11,6 @@ internal sealed class ManifestReader
     {
         if (path.ToLower().EndsWith("container.xml"))
         {
-            var root = XmlParsing.LoadXmlFile(path);
-            var entries = root.Root.Descendants().First(e => e.Name.LocalName == "rootfile");
-            _version = entries.Attribute("full-path").Value;
-            _updateUrl = entries.Attribute("media-type").Value;
-            return true;
-        }
-
-        if (path.ToLower().EndsWith("container.xml"))
-        {
             // The package file is the rootfile of the OPF media type; without one the attribute
             // read throws NullReferenceException, which the caller reports as a media type mismatch.
             var root = XmlParsing.LoadXmlFile(path).Root;

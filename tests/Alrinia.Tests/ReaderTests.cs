@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Alrinia.Tests
@@ -80,6 +83,99 @@ namespace Alrinia.Tests
             Assert.Equal(IntPtr.Zero, document);
             Assert.Equal(0.0, renderer.lqk(document, 0).eof);
             StreamRegistry.Unregister(number);
+        }
+
+        // An EPUB as the reader finds it after extraction: the archive is made and unpacked here.
+        private static string MakeEpub(Dictionary<string, string> files)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "alrinia-epub-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            string archive = root + ".epub";
+            using (ZipArchive zip = ZipFile.Open(archive, ZipArchiveMode.Create))
+            {
+                foreach (var file in files)
+                {
+                    using StreamWriter writer = new StreamWriter(zip.CreateEntry(file.Key).Open());
+                    writer.Write(file.Value);
+                }
+            }
+            ZipFile.ExtractToDirectory(archive, root);
+            File.Delete(archive);
+            return root;
+        }
+
+        private const string Container = "<?xml version=\"1.0\"?><container version=\"1.0\" xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles><rootfile full-path=\"OEBPS/content.opf\" media-type=\"application/oebps-package+xml\"/></rootfiles></container>";
+
+        [Fact]
+        public async Task EpubPackageGivesChaptersInSpineOrderAndTheNcxContents()
+        {
+            string folder = MakeEpub(new Dictionary<string, string>
+            {
+                ["META-INF/container.xml"] = Container,
+                ["OEBPS/content.opf"] = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"2.0\"><metadata/><manifest>"
+                    + "<item id=\"c1\" href=\"text/one.xhtml\" media-type=\"application/xhtml+xml\"/>"
+                    + "<item id=\"ncx\" href=\"toc.ncx\" media-type=\"application/x-dtbncx+xml\"/>"
+                    + "<item id=\"c2\" href=\"text/two.xhtml\" media-type=\"application/xhtml+xml\"/>"
+                    + "<item id=\"pic\" href=\"img/a.png\" media-type=\"image/png\"/></manifest>"
+                    + "<spine toc=\"ncx\"><itemref idref=\"c2\"/><itemref idref=\"c1\"/><itemref idref=\"missing\"/></spine></package>",
+                ["OEBPS/toc.ncx"] = "<ncx xmlns=\"http://www.daisy.org/z3986/2005/ncx/\"><navMap>"
+                    + "<navPoint id=\"p1\"><navLabel><text>Part</text></navLabel><content src=\"text/two.xhtml\"/>"
+                    + "<navPoint id=\"p2\"><navLabel><text>Scene</text></navLabel><content src=\"text/two.xhtml#s\"/></navPoint></navPoint>"
+                    + "<navPoint id=\"p3\"><navLabel><text>End</text></navLabel><content src=\"text/one.xhtml\"/></navPoint></navMap></ncx>"
+            });
+            ManifestReader manifest = new ManifestReader();
+
+            Assert.True(await manifest.TryLoadAsync(folder + "/META-INF/container.xml"));
+            ItemCatalog catalog = new ItemCatalog();
+            Assert.True(await catalog.LoadAsync(folder + "/" + manifest.GetFirstAttribute(), "1"));
+            List<TocNode> toc = await TocNode.LoadAsync(folder + "/OEBPS/" + catalog.GetDefaultItem().Location());
+
+            Assert.Equal("OEBPS/content.opf", manifest.GetFirstAttribute());
+            Assert.Equal(new[] { "text/two.xhtml", "text/one.xhtml" }, catalog.GetItems().Select(item => item.Location()));
+            Assert.Equal(new[] { "Part", "  Scene", "End" }, toc.Select(node => node.Indent + node.Title));
+            Assert.Same(toc[2], toc[2].FindByLink(catalog.GetItems()[1].Location()));
+            Assert.Null(toc[2].FindByLink(catalog.GetItems()[0].Location()));
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task Epub3PackageTakesItsNavigationDocumentAsContents()
+        {
+            string folder = MakeEpub(new Dictionary<string, string>
+            {
+                ["META-INF/container.xml"] = Container,
+                ["OEBPS/content.opf"] = "<package xmlns=\"http://www.idpf.org/2007/opf\" version=\"3.0\"><manifest>"
+                    + "<item id=\"nav\" href=\"nav.xhtml\" media-type=\"application/xhtml+xml\" properties=\"nav\"/>"
+                    + "<item id=\"c1\" href=\"one.xhtml\" media-type=\"application/xhtml+xml\"/></manifest>"
+                    + "<spine><itemref idref=\"c1\"/></spine></package>",
+                ["OEBPS/nav.xhtml"] = "<!DOCTYPE html><html xmlns=\"http://www.w3.org/1999/xhtml\" xmlns:epub=\"http://www.idpf.org/2007/ops\"><body>"
+                    + "<nav epub:type=\"landmarks\"><ol><li><a href=\"one.xhtml\">Cover</a></li></ol></nav>"
+                    + "<nav epub:type=\"toc\"><ol><li><a href=\"one.xhtml\">One</a><ol><li><a href=\"one.xhtml#b\">Half</a></li></ol></li></ol></nav></body></html>"
+            });
+            ManifestReader manifest = new ManifestReader();
+            await manifest.TryLoadAsync(folder + "/META-INF/container.xml");
+            ItemCatalog catalog = new ItemCatalog();
+            await catalog.LoadAsync(folder + "/" + manifest.GetFirstAttribute(), "1");
+
+            List<TocNode> toc = await TocNode.LoadAsync(folder + "/OEBPS/" + catalog.GetDefaultItem().Location());
+
+            Assert.Equal("nav.xhtml", catalog.GetDefaultItem().Location());
+            Assert.Equal(new[] { "One", "  Half" }, toc.Select(node => node.Indent + node.Title));
+            Assert.Equal("one.xhtml#b", toc[1].Link);
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task ContainerWithoutAPackageFailsAsTheReaderExpects()
+        {
+            string folder = MakeEpub(new Dictionary<string, string>
+            {
+                ["META-INF/container.xml"] = "<container xmlns=\"urn:oasis:names:tc:opendocument:xmlns:container\"><rootfiles/></container>"
+            });
+
+            await Assert.ThrowsAsync<NullReferenceException>(() => new ManifestReader().TryLoadAsync(folder + "/META-INF/container.xml"));
+            Assert.False(await new ItemCatalog().LoadAsync(folder + "/META-INF/container.xml", "1"));
+            Directory.Delete(folder, true);
         }
     }
 }

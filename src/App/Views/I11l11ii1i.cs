@@ -775,51 +775,6 @@ internal sealed class BooleanValue : ValueBase
         return this;
     }
 }
-public sealed class CatalogItem
-{
-    private string name;
-
-    private string location;
-
-    private string tag;
-
-    public string Name()
-    {
-        return name;
-    }
-
-    public void Name(string value)
-    {
-        name = value;
-    }
-
-    public string Location()
-    {
-        return location;
-    }
-
-    public void Location(string value)
-    {
-        // Replace is called on the value, so a null value throws here. One fixed token is
-        // rewritten before the value is stored.
-        location = value.Replace("<atalo g>", "<catalog>");
-    }
-
-    public string Tag()
-    {
-        return tag;
-    }
-
-    public void Tag(string value)
-    {
-        tag = value;
-    }
-
-    public override string ToString()
-    {
-        return "{id: " + name + ", name: " + location + ", link: " + tag + "}";
-    }
-}
 internal sealed class BookRestoreService
 {
     private readonly IUserService userService = ServiceLocator.GetUserApi();
