@@ -839,28 +839,23 @@ internal sealed partial class BookState
             SetFlags(value);
         }
 
-        /// <summary>
-        /// The open document's handle in the PDF engine.
-        /// </summary>
-        public nint Handle()
+        public nint GetHandle()
         {
             return handle;
         }
 
-        /// <summary>
-        /// The number StreamRegistry keeps the document's stream under.
-        /// </summary>
-        public int StreamId()
-        {
-            return flags;
-        }
-
-        private void SetHandle(nint value)
+        public void SetHandle(nint value)
         {
             handle = value;
         }
 
-        private void SetFlags(int value)
+        /// <summary>The id of the book stream the handle reads (StreamRegistry).</summary>
+        public int GetFlags()
+        {
+            return flags;
+        }
+
+        public void SetFlags(int value)
         {
             flags = value;
         }

@@ -1314,8 +1314,8 @@ internal sealed class PageViewModel :
     foreach (int item in BookSession.Handles().Keys.Where(nn => nn != num2).ToList())
     {
       BookState.PageHandle handle = BookSession.Handles()[item];
-      StreamRegistry.Unregister(handle.StreamId());
-      renderer.lqo(handle.Handle());
+      StreamRegistry.Unregister(handle.GetFlags());
+      renderer.lqo(handle.GetHandle());
       BookSession.Handles().Remove(item);
     }
 
@@ -1323,7 +1323,7 @@ internal sealed class PageViewModel :
     {
       if (BookSession.Handles().TryGetValue(num2, out var value))
       {
-        return value.Handle();
+        return value.GetHandle();
       }
     }
 
@@ -1623,7 +1623,7 @@ internal sealed class PageViewModel :
         StreamRegistry.DisposeAll();
         foreach (BookState.PageHandle value in BookSession.Handles().Values)
         {
-          renderer.lqo(value.Handle());
+          renderer.lqo(value.GetHandle());
         }
 
         renderer.lqp();
