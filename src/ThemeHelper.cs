@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using App.Views;
 
 /// <summary>
@@ -31,9 +30,9 @@ internal static class ThemeHelper
         return ParseThemeInvariant(header);
     }
 
-    public static Style FindStyle(object key)
+    public static System.Windows.Style FindStyle(object key)
     {
-        return Application.Current.TryFindResource(key) as Style;
+        return System.Windows.Application.Current.TryFindResource(key) as System.Windows.Style;
     }
 
     public static bool IsDarkTheme()
