@@ -17,7 +17,7 @@ namespace App.Views
 
         public string ImageName { get; set; }
 
-        public string Name => StringExtensions.Localize(name);
+        public string Name => StringExtensions.Translate(name);
 
         public bool IsConnected { get; set; }
     }

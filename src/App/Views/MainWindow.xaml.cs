@@ -139,7 +139,7 @@ namespace App.Views
                     await this.asyncOperations.ClearSessionAsync();
                     // The login page with its notice is the first page; the token check below
                     // would navigate a second time.
-                    ConfigProvider.GetInstance().SetNeedsTokenMigration(false);
+                    ConfigProvider.GetInstance().SetDeviceMigrated(true);
                     this.NavigateAndShowDialog();
                     this.RunUpdaters();
                     return;

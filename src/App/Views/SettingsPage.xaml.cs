@@ -479,7 +479,7 @@ public sealed partial class SettingsPage : Page {
                 return;
             }
 
-            if (loadingItem.Name == StringExtensions.Localize(CallerCheck.GetText(1061145480))) {
+            if (loadingItem.Name == StringExtensions.Translate(CallerCheck.GetText(1061145480))) {
                 ItemPickerDialog languagePicker = new ItemPickerDialog(loadingItem.Name);
                 languagePicker.Owner = Window.GetWindow(this);
                 _ = service.GetCurrentUser().LanguageMode;
