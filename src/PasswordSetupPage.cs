@@ -34,7 +34,7 @@ namespace App.Views
 
         private async void OnOkClick(object sender, RoutedEventArgs e)
         {
-            Result result = await accountProvider.ChangePasswordAsync(hostProvider.GetUserToken(), currentPasswordBox.Password, newPasswordBox.Password, 0);
+            Result result = await accountProvider.ChangePasswordAsync(hostProvider.GetAccessToken(), currentPasswordBox.Password, newPasswordBox.Password, 0);
             if (result.IsSuccess)
             {
                 NavigationService.GoBack();
