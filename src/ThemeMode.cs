@@ -1,11 +1,14 @@
-/// <summary>
-/// The colour theme read from Windows or chosen by the user (ThemeWatcher, MainApplication).
-/// </summary>
-public enum ThemeMode
+namespace App.Views
 {
-    None,
-    Normal,
-    Light,
-    Dark,
-    HighContrast
+    /// <summary>
+    /// The colour theme read from Windows or chosen by the user (ThemeWatcher, MainApplication).
+    /// </summary>
+    public enum ThemeMode
+    {
+        None,
+        Normal,
+        Light,
+        Dark,
+        HighContrast
+    }
 }

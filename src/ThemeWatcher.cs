@@ -9,6 +9,8 @@ using System.Windows.Threading;
 using Microsoft.Win32;
 using App.Views;
 using valtara.Core.Helper;
+// WPF has a ThemeMode of its own in System.Windows.
+using ThemeMode = App.Views.ThemeMode;
 
 #endregion
 

@@ -321,12 +321,12 @@ namespace App.Views
                 bool? verified = verification.ShowDialog();
                 if (verified == expected && verification.newEmail != null && !System.Linq.EnumerableEx.IsEmpty(verification.newEmail))
                 {
-                    SubmitProfile(string.Empty, verification.newEmail, WebConsentPage.PendingResult.GetRecordThird() ?? string.Empty, WebConsentPage.PendingResult.GetRecordFourth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordFifth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordSixth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordSeventh() ?? string.Empty);
+                    SubmitProfile(string.Empty, verification.newEmail, WebConsentPage.PendingResult.GetFirstText() ?? string.Empty, WebConsentPage.PendingResult.GetSecondText() ?? string.Empty, WebConsentPage.PendingResult.GetThirdText() ?? string.Empty, WebConsentPage.PendingResult.GetFourthText() ?? string.Empty, WebConsentPage.PendingResult.GetFifthText() ?? string.Empty);
                 }
             }
             else
             {
-                SubmitProfile(string.Empty, string.Empty, WebConsentPage.PendingResult.GetRecordThird() ?? string.Empty, WebConsentPage.PendingResult.GetRecordFourth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordFifth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordSixth() ?? string.Empty, WebConsentPage.PendingResult.GetRecordSeventh() ?? string.Empty);
+                SubmitProfile(string.Empty, string.Empty, WebConsentPage.PendingResult.GetFirstText() ?? string.Empty, WebConsentPage.PendingResult.GetSecondText() ?? string.Empty, WebConsentPage.PendingResult.GetThirdText() ?? string.Empty, WebConsentPage.PendingResult.GetFourthText() ?? string.Empty, WebConsentPage.PendingResult.GetFifthText() ?? string.Empty);
             }
         }
 

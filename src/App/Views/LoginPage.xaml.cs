@@ -480,7 +480,9 @@ namespace App.Views
                 // not reported.
                 for (int attempt = 0; attempt < 2; attempt++)
                 {
-                    bool succeeded = await this.pkApi.TryRunAsync();
+                    // The local database is brought up to date; the attempt counts once its file exists.
+                    await this.pkApi.UpgradeAsync();
+                    bool succeeded = this.pkApi.Exists();
                     if (succeeded)
                     {
                         break;
