@@ -37,15 +37,7 @@ internal sealed class BookPageLoader(string id, IBookRepository repository, stri
             var result = await _repository.GetDownloadUrlsAsync(_bookId, isAlter);
             if (result.IsFailed)
             {
-                var failure = (Failure)result.Errors[0];
-                var window  = (MainWindow2)Application.Current.MainWindow;
-                if (failure.Code == Failure.FailureCode.UpdateRequired)
-                    window.CheckForUpdates(true);
-                else if (failure.Code == Failure.FailureCode.LoginRequired || failure.Code == Failure.FailureCode.SessionExpired)
-                    window.NavigateAndShowDialog();
-                else
-                    window.ShowMessage(failure.Message);
-
+                ReportFailure((Failure)result.Errors[0]);
                 RaiseStateChanged(JobEventKind.ErrorOcurred);
                 return list;
             }
@@ -79,6 +71,20 @@ internal sealed class BookPageLoader(string id, IBookRepository repository, stri
         else
             SetTotalBytes(book.IsSample ? book.SampleFileSize : book.BookFileSize);
         return list;
+    }
+
+    /// <summary>
+    /// As BookArchiveHandler: an update prompt, the login page, or the server's message.
+    /// </summary>
+    private static void ReportFailure(Failure failure)
+    {
+        var window = (MainWindow2)Application.Current.MainWindow;
+        if (failure.Code == Failure.FailureCode.UpdateRequired)
+            window.CheckForUpdates(true);
+        else if (failure.Code == Failure.FailureCode.LoginRequired || failure.Code == Failure.FailureCode.SessionExpired)
+            window.NavigateAndShowDialog();
+        else
+            window.ShowMessage(failure.Message);
     }
 
     /// <summary>Done when every pack of the book is in its folder.</summary>
