@@ -1100,7 +1100,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	{
 		MenuItem menuItem = (MenuItem)sender;
 		List<string> categorySelectedTags = ((menuItem.Parent as MenuItem).DataContext as List<BookShelfItem>).SelectMany((BookShelfItem c) => c.Books.Select((valtara.Business.MyBook.Model.Book b) => b.BookID)).ToList();
-		await collectionStore.SaveListAsync(menuItem.DataContext as string, categorySelectedTags);
+		await collectionStore.RemoveAsync(menuItem.DataContext as string, categorySelectedTags);
 		LoadBooks();
 		SetManageMode(false);
 		IsSeriesMode = false;
