@@ -248,13 +248,13 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
                     {
                         if (item.BookList.Length > 1)
                         {
-                            item.RaisePropertyChanged("InProgress");
-                            item.RaisePropertyChanged("InQueue");
-                            item.RaisePropertyChanged("Done");
+                            item.RaisePropertyChanged(nameof(BookItemViewModel.ThumbPath));
+                            item.RaisePropertyChanged(nameof(BookItemViewModel.ThumbPathTwo));
+                            item.RaisePropertyChanged(nameof(BookItemViewModel.ThumbPathThree));
                         }
                         else
                         {
-                            item.RaisePropertyChanged("InProgress");
+                            item.RaisePropertyChanged(nameof(BookItemViewModel.ThumbPath));
                         }
                         break;
                     }
