@@ -92,10 +92,9 @@ internal sealed class BookDownloadMonitor
                 else
                 {
                     item.IsBookDownloadFinish = ReadingProgress.IsBookDownloaded(item.Books.FirstOrDefault());
-                    // The map is written from the worker thread with no lock; Add throws if the
-                    // same BookID was already added, for example by two items sharing a first
-                    // book.
-                    viewModel.BookSelectionMap.Add(item.Books.FirstOrDefault().BookID, item.IsBookDownloadFinish);
+                    // The map is written from the worker thread with no lock; a BookID another
+                    // worker has just added is overwritten, not added twice.
+                    viewModel.BookSelectionMap[item.Books.FirstOrDefault().BookID] = item.IsBookDownloadFinish;
                 }
             }
             
