@@ -1014,6 +1014,8 @@ namespace App.Views
             MenuItem allShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.PrimaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
             MenuItem secondShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.SecondaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
             MenuItem thirdShelfItem = MenuItemFactory.CreateMenuItem(StringExtensions.Translate(KnownValues.TertiaryValue), new RoutedEventHandler(OnShelfModeItemClick), null, null, true);
+            AppUtilities.ApplyIconForHeader(allShelfItem, GetViewModel().ShelfModeTitle);
+            AppUtilities.ApplyIconForHeader(secondShelfItem, GetViewModel().ShelfModeTitle);
             AppUtilities.ApplyIconForHeader(thirdShelfItem, GetViewModel().ShelfModeTitle);
 
             contextMenu.Items.Add(allShelfItem);
