@@ -15,7 +15,7 @@ namespace Alrinia.Tests
     /// scheduler the queue page lists.
     /// </summary>
     [Collection("loopback")]
-    public class ShelfTests
+    public class ShelfTests : IAsyncLifetime
     {
         public ShelfTests()
         {
@@ -24,6 +24,11 @@ namespace Alrinia.Tests
             // screens' texts are their keys.
             typeof(ServiceRegistry).GetField("languageManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new KeysAsText());
         }
+
+        public Task InitializeAsync() => Task.CompletedTask;
+
+        // The next test class finds nobody signed in.
+        public Task DisposeAsync() => ServiceRegistry.GetHostProvider().ClearSessionAsync();
 
         private sealed class KeysAsText : ITextHandler
         {
