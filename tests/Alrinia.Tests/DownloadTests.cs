@@ -1,11 +1,7 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Threading;
 using System.Threading.Tasks;
 using App.Views;
 using Xunit;
@@ -80,6 +76,31 @@ namespace Alrinia.Tests
             scheduler.ResumeAll();
             Assert.Equal(ReadingState.RUNNING, a.DownloadStatus);
             Assert.False(b.Started);
+        }
+
+        [Fact]
+        public async Task FileStepsRetryOnlyWhileTheFileIsBrieflyLocked()
+        {
+            int calls = 0;
+            await FileUtils.RetryAsync(() => { if (++calls < 3) throw new IOException("in use", unchecked((int)0x80070020)); }, "t", null);
+            Assert.Equal(3, calls);
+
+            calls = 0;
+            await Assert.ThrowsAsync<FileNotFoundException>(() => FileUtils.RetryAsync(() => { calls++; throw new FileNotFoundException(); }, "t", null));
+            Assert.Equal(1, calls);
+            await Assert.ThrowsAsync<OperationCanceledException>(() => FileUtils.RetryAsync(() => { }, "t", () => true));
+        }
+
+        [Fact]
+        public void FilesOfABookFolderAreCountedByPattern()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "bk" + Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string name in new[] { "1.html", "2.html", "1.apk" })
+                File.WriteAllText(Path.Combine(folder, name), "");
+
+            Assert.Equal(2, FileUtils.CountFiles(folder, "*.html"));
+            Assert.Equal(1, FileUtils.CountFiles(folder, "*.apk"));
+            Assert.Equal(0, FileUtils.CountFiles(Path.Combine(folder, "none"), "*.apk"));
         }
     }
 }
