@@ -47,6 +47,35 @@ internal static class AppUtilities
         return Version.TryParse(version, out Version other) && other > new Version(AppPaths.AppVersion);
     }
 
+    /// <summary>
+    /// The runtime the reader's native core needs is there when the core library loads.
+    /// </summary>
+    public static bool IsRequiredVersionInstalled()
+    {
+        if (!NativeLibrary.TryLoad("AlriniaCore.dll", typeof(AppUtilities).Assembly, null, out IntPtr handle))
+        {
+            return false;
+        }
+        NativeLibrary.Free(handle);
+        return true;
+    }
+
+    /// <summary>
+    /// Makes sure this device is registered under its id.
+    /// </summary>
+    public static void EnsureRegistryId()
+    {
+        DeviceIdentity.GetInstance().RegisterAsync();
+    }
+
+    /// <summary>
+    /// The token as stored with the user; the sign-in keeps it as the server gave it.
+    /// </summary>
+    public static Task<string> DecryptAsync(string storedToken)
+    {
+        return Task.FromResult(storedToken);
+    }
+
     public static bool Is64Bit()
     {
         return Environment.Is64BitOperatingSystem;

@@ -20,6 +20,14 @@ internal static class Clock
         serverOffset = serverTime - DateTimeOffset.UtcNow.ToUnixTimeSeconds();
     }
 
+    /// <summary>
+    /// Back from sleep: the device clock is followed again until the server tells its time.
+    /// </summary>
+    public static void Resync()
+    {
+        serverOffset = 0;
+    }
+
     public static string GetUnixTime()
     {
         return CurrentTime().ToString();

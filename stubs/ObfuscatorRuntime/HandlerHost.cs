@@ -47,6 +47,8 @@ internal sealed class HandlerHost
     {
     }
 
+    public void Execute(Stream resource, string methodKey, object[] args) { }
+
     private static object DefaultOfCaller()
     {
         foreach (StackFrame frame in new StackTrace().GetFrames())
