@@ -79,11 +79,20 @@ internal sealed class BookService : IBookRepository
     public void Initialize()
     {
         string userName = UserName;
-        books = bookRepository.GetEncryptionKeys(userName).Keys
-            .Select(bookId => bookRepository.GetBookById(userName + "_" + bookId))
-            .Where(row => row != null)
-            .Select(row => new Book(row))
-            .ToList();
+        using (System.Data.SQLite.SQLiteConnection connection = bookRepository.CreateConnection())
+        {
+            try
+            {
+                books = Dapper.Contrib.Extensions.SqlMapperExtensions.GetAll<MyBookDBTable>(connection)
+                    .Where(row => row.user_name == userName)
+                    .Select(row => new Book(row))
+                    .ToList();
+            }
+            catch (System.Data.SQLite.SQLiteException)
+            {
+                books = new List<Book>();
+            }
+        }
     }
 
     public Task SyncBookAsync(int bookId)

@@ -54,6 +54,9 @@ namespace Alrinia.Tests
             LoopbackServer.Call login = LoopbackServer.Calls.Single(call => call.Method == "UserLoginStartAlriniaAndT1C");
             Assert.Equal("web-1", login.Headers[Constant.HeaderKeys.Token]);
             Assert.DoesNotContain("secret", login.Json);
+            IAsyncOperations restarted = new AuthService();
+            await restarted.LoadAsync();
+            Assert.Equal("T1", restarted.GetAccessToken());
         }
 
         [Fact]
@@ -111,6 +114,9 @@ namespace Alrinia.Tests
             await ServiceRegistry.GetAccountProvider().SyncAllAsync();
 
             Assert.Equal("Twelve", ServiceRegistry.GetAccountProvider().GetBook("12").BookName);
+            IBookRepository reloaded = new BookService();
+            reloaded.Initialize();
+            Assert.Equal("Twelve", reloaded.GetBook("12").BookName);
             Assert.Equal(5, ServiceRegistry.GetHostProvider().GetCurrentUser().MyBookVersion);
             JObject books = (JObject)JObject.Parse(LoopbackServer.Calls.Last().Json)["request_list"][0]["request_input_data"];
             Assert.Equal("T4", (string)books["token"]);
