@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Microsoft.Web.WebView2.Core;
 
 namespace App.Views {
 	public sealed partial class BrowserPage2 : Page {
@@ -28,6 +29,11 @@ namespace App.Views {
 				IsNavigating = false;
 				Browser.Source = new Uri(CallerCheck.anw(1061106731));
 			}
+		}
+
+		private void Browser_NavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs e) {
+			IsNavigating = true;
+			LastUrl = e.Uri;
 		}
 
 		private void geriButonu(object sender, RoutedEventArgs e) {

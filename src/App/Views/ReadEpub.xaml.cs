@@ -659,18 +659,9 @@ namespace App.Views
             {
                 e.Cancel = true;
                 ClearAllOpenedPopup();
-                // The folder is taken at whichever separator comes last, forward slash or
-                // backslash.
-                int index = ViewModel.CurrentFilePath.LastIndexOf(PathSeparator);
-                if (ViewModel.CurrentFilePath.LastIndexOf(AltPathSeparator) > index)
-                {
-                    index = ViewModel.CurrentFilePath.LastIndexOf(AltPathSeparator);
-                }
-                ImageViewerWindow viewer = new ImageViewerWindow(
-                    string.Concat(ViewModel.CurrentFilePath.Substring(0, index) + PathSeparator,
-                                  e.Uri.ToString().Replace(LocalUriPrefix, string.Empty))
-                          .Replace(EncodedSpace, DecodedSpace)
-                          .Replace('/', '\\'));
+                // The page resolves the image against the chapter, so the URI is already the
+                // image file's absolute address.
+                ImageViewerWindow viewer = new ImageViewerWindow(new Uri(e.Uri).LocalPath);
                 viewer.Show();
                 return;
             }
