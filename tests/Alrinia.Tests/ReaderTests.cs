@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
+using valtara.Business.ReadingStats;
 using Xunit;
 
 namespace Alrinia.Tests
@@ -176,6 +177,58 @@ namespace Alrinia.Tests
             await Assert.ThrowsAsync<NullReferenceException>(() => new ManifestReader().TryLoadAsync(folder + "/META-INF/container.xml"));
             Assert.False(await new ItemCatalog().LoadAsync(folder + "/META-INF/container.xml", "1"));
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void EpubPagesReadCountOnlyPagesTurnedThroughOnce()
+        {
+            var tracker = new EpubPageCountTracker();
+            tracker.StartSession(0, 10, 0.0);
+            tracker.UpdateProgress(0.1);
+            tracker.UpdateProgress(0.2);
+            tracker.UpdateProgress(0.1);
+            tracker.UpdateProgress(0.2);
+            tracker.UpdateProgress(0.8);   // a jump: the pages skipped are not read
+            tracker.UpdateProgress(0.9);
+            tracker.ChangeToChapter(1, 4, 0.0);
+            tracker.UpdateProgress(0.25);
+            tracker.EndSession();
+
+            Assert.Equal(3, tracker.GetPagesReadForChapter(0));
+            Assert.Equal(1, tracker.GetPagesReadForChapter(1));
+            Assert.Equal(4, tracker.TotalPagesReadInSession);
+        }
+
+        [Fact]
+        public void EpubChapterReadAgainAddsNoPages()
+        {
+            var tracker = new EpubPageCountTracker();
+            tracker.StartSession(0, 10, 0.0);
+            tracker.UpdateProgress(0.1);
+            tracker.UpdateProgress(0.2);
+            tracker.ChangeToChapter(0, 10, 0.0);
+            tracker.UpdateProgress(0.1);
+            tracker.UpdateProgress(0.2);
+            tracker.UpdateProgress(0.3);
+            tracker.EndSession();
+
+            Assert.Equal(3, tracker.TotalPagesReadInSession);
+        }
+
+        [Fact]
+        public void PdfPagesReadCountForwardStepsOnceAndNotJumps()
+        {
+            var tracker = new PdfPageScrollTracker();
+            tracker.SetInitialPage(3, 20, 2);
+            tracker.Update(5, 20, 2);
+            tracker.Update(3, 20, 2);
+            tracker.Update(5, 20, 2);
+            tracker.Update(15, 20, 2);
+            tracker.Update(16, 20, 2);
+            tracker.Update(21, 20, 2);
+
+            Assert.Equal(3, tracker.ReadingPageCount);
+            Assert.Equal(16, tracker.CurrentPage);
         }
     }
 }

@@ -92,7 +92,7 @@ namespace App.Views
 
         private static readonly string[] ImageLinkMarkers = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".svg", ".webp", ".tif" };
         private static readonly string[] FontFamilyNames = { "Font1", "Font2", "Font3", "Font4", "Font5", "Font6", "Font7" };
-        private static readonly string[] FontSizeNames = { "Font_Size_XSmall", "Font_Size_Small", "Font_Size_Middle", "Font_Size_Big", "Font_Size_XBig", "Font_Size_XULarge", "Font_Size_Large", "Font_Size_XLarge", "Font_Size_XXLarge" };
+        private static readonly string[] FontSizeNames = Enumerable.Range(-3, 9).Select(DocumentHelper.GetStatusName).ToArray();
 
         private ContextMenu menu_tool = new ContextMenu();
         private string Str_menu_return_sidebar = "回到前部选单";
