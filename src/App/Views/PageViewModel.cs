@@ -1328,7 +1328,7 @@ internal sealed class PageViewModel :
     }
 
     string text = PageRenderer.fea(repository.GetBookKey(BookSession.Book().BookID.ToString()));
-    int fromResult = StreamRegistry.Register(File.OpenRead(BookSession.Title() + "" + num2.ToString() + ""), text);
+    int fromResult = StreamRegistry.Register(File.OpenRead(BookSession.Title() + "" + num2.ToString() + ".apk"), text);
     nint intPtr = renderer.fea((IntPtr)fromResult, BookSession.Rows.ToString(), num2.ToString(), BookSession.Author(), BookSession.Isbn(), StreamRegistry.Find(fromResult).Length);
     try
     {
