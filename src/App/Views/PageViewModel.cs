@@ -1699,20 +1699,20 @@ internal sealed class PageViewModel :
     }
 
     StatusMessageBuilder entry = structureEntries[entryIndex];
-    if (entry.GetStatusText() == "")
+    if (entry.GetStatusText() == CallerCheck.anw(1061108071))
     {
       return;
     }
 
-    if (entry.GetDetail().Title == "")
+    if (entry.GetDetail().Title == CallerCheck.anw(1061117817))
     {
       ViewHost.SetLabelsVisible(structureModel.Title + entry.GetDetail().Message, entry.GetDetail().Message, true);
     }
-    else if (entry.GetDetail().Title == "")
+    else if (entry.GetDetail().Title == CallerCheck.anw(1061117811))
     {
       ViewHost.SetLabels(structureModel.Title + entry.GetDetail().Message, entry.GetDetail().Message);
     }
-    else if (entry.GetDetail().Title == "")
+    else if (entry.GetDetail().Title == CallerCheck.anw(1061117807))
     {
       string text = entry.GetDetail().Category + "" + settings.GetCurrentUser();
       ViewHost.SetLabelsVisible(text, string.Empty, false);
@@ -1753,7 +1753,7 @@ internal sealed class PageViewModel :
       if (structureModel.Groups[i].IntValue01 <= totalPages)
       {
         StatusMessageBuilder header = new StatusMessageBuilder();
-        header.SetStatusText("");
+        header.SetStatusText(CallerCheck.anw(1061108071));
         header.SetErrorCode(structureModel.Groups[i].IntValue01);
         structureEntries.Add(header);
         for (int idx = 0; idx < structureModel.Groups[i].ChapterEntries.Count(); idx++)
