@@ -1725,8 +1725,8 @@ internal sealed class PageViewModel :
     {
       return;
     }
-    string text = readerState.BookFolder + "";
-    string text2 = text + "";
+    string text = readerState.BookFolder + "\\structure";
+    string text2 = text + "\\structure.json";
     string s = FileUtils.ReadFileText(text2);
     if (!string.IsNullOrEmpty(s) && s.Length > 0)
     {
