@@ -92,7 +92,7 @@ namespace App.Views
 
         private static readonly string[] ImageLinkMarkers = { ".jpg", ".jpeg", ".png", ".gif", ".bmp", ".svg", ".webp", ".tif" };
         private static readonly string[] FontFamilyNames = { "Font1", "Font2", "Font3", "Font4", "Font5", "Font6", "Font7" };
-        private static readonly string[] FontSizeNames = { "Font_Size_XSmall", "Font_Size_Small", "Font_Size_Middle", "Font_Size_Big", "Font_Size_XBig", "Font_Size_XULarge", "Font_Size_Large", "Font_Size_XLarge", "Font_Size_XXLarge" };
+        private static readonly string[] FontSizeNames = Enumerable.Range(-3, 9).Select(DocumentHelper.GetStatusName).ToArray();
 
         private ContextMenu menu_tool = new ContextMenu();
         private string Str_menu_return_sidebar = "回到前部选单";
@@ -659,18 +659,9 @@ namespace App.Views
             {
                 e.Cancel = true;
                 ClearAllOpenedPopup();
-                // The folder is taken at whichever separator comes last, forward slash or
-                // backslash.
-                int index = ViewModel.CurrentFilePath.LastIndexOf(PathSeparator);
-                if (ViewModel.CurrentFilePath.LastIndexOf(AltPathSeparator) > index)
-                {
-                    index = ViewModel.CurrentFilePath.LastIndexOf(AltPathSeparator);
-                }
-                ImageViewerWindow viewer = new ImageViewerWindow(
-                    string.Concat(ViewModel.CurrentFilePath.Substring(0, index) + PathSeparator,
-                                  e.Uri.ToString().Replace(LocalUriPrefix, string.Empty))
-                          .Replace(EncodedSpace, DecodedSpace)
-                          .Replace('/', '\\'));
+                // The page resolves the image against the chapter, so the URI is already the
+                // image file's absolute address.
+                ImageViewerWindow viewer = new ImageViewerWindow(new Uri(e.Uri).LocalPath);
                 viewer.Show();
                 return;
             }
