@@ -9,7 +9,7 @@ namespace App.Views {
 
     public sealed class MainApplication : System.Windows.Application {
         public ThemeWatcher Core;
-        private ThemeMode currentTheme = ThemeMode.Normal;
+        private ThemeMode currentTheme = App.Views.ThemeMode.Normal;
 
         public static System.EventHandler<ThemeWatcher.ThemeChangedEventArgs> ViewChanged;
         public static bool IsStarted;
