@@ -1,0 +1,77 @@
+using System.Linq;
+using System.Threading.Tasks;
+using FluentResults;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using valtara.Business;
+using valtara.Business.User.Model;
+using Xunit;
+
+namespace Alrinia.Tests
+{
+    /// <summary>
+    /// The login page's failure branches and the two-step verification, as far as they run below the
+    /// views: what the page reads from the services it calls.
+    /// </summary>
+    [Collection("loopback")]
+    public class ShellTests
+    {
+        public ShellTests()
+        {
+            ServiceTestDatabase.Create();
+            LoopbackServer.Start();
+        }
+
+        private static string RefusedWith(int code, object data)
+        {
+            return JsonConvert.SerializeObject(new { Status = new { success = false, code, message = "refused", description = "refused" }, Data = data });
+        }
+
+        [Theory]
+        [InlineData(973, "TMP", "ann@example.org", null)]
+        [InlineData(111, null, null, "1700000000")]
+        public async Task RefusedSignInHandsTheLoginPageThePayloadOfItsCode(int code, string tempToken, string email, string serverTime)
+        {
+            await ServiceRegistry.GetHostProvider().ClearSessionAsync();
+            LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web-1" })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? RefusedWith(code, new { temp_token = tempToken, user_email = email, server_timestamp = serverTime })
+                : LoopbackServer.Refused(1, call.Method));
+
+            Result result = await ServiceRegistry.GetHostProvider().SignInAsync("ann", "secret");
+
+            PayloadFailure<UserLoginModel> failure = Assert.IsType<PayloadFailure<UserLoginModel>>(result.Errors[0]);
+            Assert.Equal(code, failure.Code);
+            Assert.Equal(tempToken, failure.GetPayload().TempToken);
+            Assert.Equal(email, failure.GetPayload().UserEmail);
+            Assert.Equal(serverTime, failure.GetPayload().ServerTimeStamp);
+            Assert.False(ServiceRegistry.GetHostProvider().IsReady());
+        }
+
+        [Fact]
+        public async Task TheTemporaryTokenSetsTheNewPasswordOfTheChangePasswordDialog()
+        {
+            LoopbackServer.Serve(call => LoopbackServer.Ok(null));
+
+            Result result = await ServiceRegistry.GetAccountProvider().ChangePasswordAsync("TMP", string.Empty, "n3w-secret", 0);
+
+            Assert.True(result.IsSuccess);
+            JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);
+            Assert.Equal("TMP", (string)sent["token"]);
+            Assert.Equal("n3w-secret", (string)sent["new_password"]);
+            Assert.Equal("n3w-secret", (string)sent["confirm_password"]);
+        }
+
+        [Fact]
+        public async Task LoginPasscodeGivesTheSessionTokenOrTheServersCode()
+        {
+            LoopbackServer.Serve(call => JObject.Parse(call.Json)["passcode"].ToString() == "123456" ? LoopbackServer.Ok(new { token = "T9" }) : LoopbackServer.Refused(3, "expired"));
+
+            Result<string> accepted = await ServiceRegistry.GetHostProvider().VerifyTwoFactorAsync("TMP", "123456");
+            Result<string> refused = await ServiceRegistry.GetHostProvider().VerifyTwoFactorAsync("TMP", "000000");
+
+            Assert.Equal("T9", accepted.Value);
+            Assert.Equal("TMP", (string)JObject.Parse(LoopbackServer.Calls.First().Json)["temp_token"]);
+            Assert.Equal(3, ((Failure)refused.Errors[0]).Code);
+        }
+    }
+}
