@@ -538,9 +538,9 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         try
         {
             CurrentBook = GetBook(options.PageIndex);
-            string bookFolder = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + settingsStore.GetCurrentUser().UserName + CallerCheck.anw(1061127968) + CurrentBook.BookID;
+            string bookFolder = AppPaths.GetEncodedDatabasePath() + @"\" + settingsStore.GetCurrentUser().UserName + @"\" + CurrentBook.BookID;
             string archivePath = Directory.GetFiles(bookFolder).First(f => f.EndsWith(CallerCheck.GetString(1061144731), StringComparison.OrdinalIgnoreCase));
-            bookRootPath = bookFolder + CallerCheck.anw(1061127968) + Path.GetFileNameWithoutExtension(archivePath);
+            bookRootPath = bookFolder + @"\" + Path.GetFileNameWithoutExtension(archivePath);
             epubRenderer = new CoreSession(options.Title, options.Subject, options.Keywords, options.Publisher, options.Language);
             if (!await EnsureExtractedAsync(archivePath, bookRootPath))
             {
