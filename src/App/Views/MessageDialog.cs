@@ -25,6 +25,10 @@ namespace App.Views {
 			Width = width;
 		}
 
+		public void SetFontSize(int size) {
+			BodyText.FontSize = size;
+		}
+
 		/// <summary>
 		/// Sets the body text under the heading.
 		/// </summary>
