@@ -16,10 +16,13 @@ namespace Alrinia.Tests
     [Collection("loopback")]
     public class DatabaseTests
     {
-        static DatabaseTests()
+        private static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "db" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public DatabaseTests()
         {
             // AppPaths puts Cache.db under the local application data folder, which on Linux is XDG_DATA_HOME.
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "db" + Guid.NewGuid().ToString("N"))).FullName);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Folder);
+            AppPaths.databaseFolderCache = string.Empty;
         }
 
         // SchemaMigrator.Run without its WPF message box: delete the file, then the start-up path builds it again.

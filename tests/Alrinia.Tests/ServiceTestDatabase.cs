@@ -15,17 +15,20 @@ namespace Alrinia.Tests
     {
         private static bool created;
 
+        private static readonly string folder = Path.Combine(Path.GetTempPath(), "alrinia-services-" + Guid.NewGuid().ToString("N"));
+
         public static void Create()
         {
             lock (typeof(ServiceTestDatabase))
             {
+                // Other test classes point the folder elsewhere, so each test points it back here.
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
+                AppPaths.databaseFolderCache = string.Empty;
                 if (created)
                 {
                     return;
                 }
-                string folder = Path.Combine(Path.GetTempPath(), "alrinia-services-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
                 string path = new LocalDatabase().GetDatabasePath();
                 SQLiteConnection.CreateFile(path);
                 using (SQLiteConnection connection = new LocalDatabase().CreateConnection())

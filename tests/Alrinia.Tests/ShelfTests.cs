@@ -143,6 +143,11 @@ namespace Alrinia.Tests
             queue.ReorderItem(queue.Items[2], queue.Items[1]);
             queue.RebuildItems();
             Assert.Equal(new[] { "701", "703", "702", "704" }, queue.Items.Select(item => item.BookId));
+
+            queue.RetryFailedItems();
+            IEventSource retried = scheduler.GetPendingTasks().Last();
+            Assert.Equal("704", retried.Id);
+            Assert.IsType<BookPageLoader>(retried);
             scheduler.RemoveAllTasks();
         }
 
