@@ -191,6 +191,22 @@ internal sealed class BookService : IBookRepository
         return SendBookListAsync(StringResources.Api_Request_MarkBooksUnfinishedController, bookIds, book => book.IsFinished = 0);
     }
 
+    /// <summary>
+    /// Deletes the downloaded files of the books (their folders under the user's book folder), so
+    /// the shelf shows them as not downloaded and a new download starts clean.
+    /// </summary>
+    public Task DeleteDownloadsAsync(List<string> bookIds)
+    {
+        string folder = AppPaths.GetEncodedDatabasePath() + @"\" + UserName + @"\";
+        return Task.Run(() =>
+        {
+            foreach (string bookId in bookIds.Where(id => System.IO.Directory.Exists(folder + id)))
+            {
+                System.IO.Directory.Delete(folder + bookId, true);
+            }
+        });
+    }
+
     public async Task<Result> RemoveBooksAsync(List<string> bookIds)
     {
         Result result = ToResult(await myBookService.RemoveBooks(StringResources.Api_Request_DeleteFromMyBookController, bookIds.ToArray()));

@@ -1148,7 +1148,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 	public async System.Threading.Tasks.Task ResetSelectionAsync(List<BookShelfItem> selectedItems)
 	{
 		List<string> selectedBook = selectedItems.Select((BookShelfItem b) => b.Books.FirstOrDefault().BookID).ToList();
-		await bookRepository.MarkBooksUnfinishedAsync(selectedBook);
+		await bookRepository.DeleteDownloadsAsync(selectedBook);
 		foreach (BookShelfItem item in selectedItems)
 		{
 			if (BookSelectionMap.ContainsKey(item.Books.FirstOrDefault().BookID))

@@ -22,6 +22,7 @@ internal interface IBookRepository
     List<Book> GetBooks();
     Task<Result> DeleteBooksAsync(List<string> bookIds);
     Task<Result> MarkBooksUnfinishedAsync(List<string> bookIds);
+    Task DeleteDownloadsAsync(List<string> bookIds);
     Task<Result> RemoveBooksAsync(List<string> bookIds);
     Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position);
     Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position, int readingTime, int readingPageCount);

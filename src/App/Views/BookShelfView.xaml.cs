@@ -535,7 +535,7 @@ namespace App.Views
         }
 
         /// <summary>
-        /// deleteFiles selects DeleteBooksAsync over RemoveBooksAsync. A null list, no connection,
+        /// deleteFiles selects DeleteBooksAsync (mark finished) over MarkBooksUnfinishedAsync. A null list, no connection,
         /// or no matching books returns before the loading flag is set.
         /// </summary>
         private async Task RemoveItemsAsync(List<BookShelfItem> items, bool deleteFiles)
@@ -568,7 +568,7 @@ namespace App.Views
             viewModel.isShowLoading = true;
             Result result = deleteFiles
                 ? await bookRepository.DeleteBooksAsync(bookIds)
-                : await bookRepository.RemoveBooksAsync(bookIds);
+                : await bookRepository.MarkBooksUnfinishedAsync(bookIds);
             viewModel.isShowLoading = false;
 
             // On success the shelf is resynced and rebuilt, with the same filter reset rule as
