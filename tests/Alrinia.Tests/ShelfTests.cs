@@ -10,9 +10,9 @@ using Xunit;
 namespace Alrinia.Tests
 {
     /// <summary>
-    /// The bookshelf, its collections and the download queue as the registries join them: the signed-in
-    /// user's books in the local database (BookService), the collections (CollectionSyncService2) and the
-    /// scheduler the queue page lists.
+    /// The shelf's tiles, the download queue page and the page-format download as the registries join
+    /// them: the signed-in user's books (BookService) and the scheduler. BookShelfViewModel itself can't
+    /// run here: every shelf rebuild makes an EmptyGridModel, which holds a WPF Visibility.
     /// </summary>
     [Collection("loopback")]
     public class ShelfTests : IAsyncLifetime
@@ -39,9 +39,9 @@ namespace Alrinia.Tests
             public void FlushText() { }
         }
 
-        private static Book NewBook(string id, string name, int seriesId = 0, int subsId = 0)
+        private static Book NewBook(string id, string name)
         {
-            return new Book { BookID = id, BookName = name, BookAuthor = "Author " + id, PublisherName = "Pub", CategoryName = "Cat", FileType = "doc", SeriesID = seriesId, SubsID = subsId };
+            return new Book { BookID = id, BookName = name, FileType = "doc" };
         }
 
         // Signs a user in against the loopback server and gives the shelf these books.
