@@ -96,6 +96,28 @@ namespace Alrinia.Tests
             Assert.False(new BookShelfItem(sampleAtTheEnd, "mode", false, true, false).IsLikelyFinished);
         }
 
+        [Fact]
+        public async Task CollectionConflictKeepsThePickOfEachPairAndSavesAfterTheLast()
+        {
+            await ShelfOfAsync("conflict", call => LoopbackServer.Ok(new { version = 2, collections = new object[0] }));
+            var local = new List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> { new() { collection_name = "Mine", books = "1,2,3", server_collection_id = "s1" }, new() { collection_name = "Old", books = "", server_collection_id = "s2" } };
+            var server = new List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> { new() { collection_name = "Theirs", books = "1", server_collection_id = "s1" }, new() { collection_name = "New", books = "4,5", server_collection_id = "s2" } };
+            TaskCompletionSource<bool> saved = new TaskCompletionSource<bool>();
+            CollectionConflictViewModel conflict = new CollectionConflictViewModel(new CollectionSyncRequest(local, server, null, 1));
+            conflict.AddResolvedCallback(() => saved.TrySetResult(true));
+
+            Assert.Equal("1 / 2", conflict.ConflictCount);
+            Assert.Equal("3권", conflict.LocalBookCount);
+            conflict.SelectLocal(null);
+            Assert.Equal("2 / 2", conflict.ConflictCount);
+            Assert.Equal("0권", conflict.LocalBookCount);
+            Assert.False(saved.Task.IsCompleted);
+            conflict.SelectServer(null);
+
+            Assert.True(await saved.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "Mine", "New" }, conflict.resolvedCollections.Select(table => table.collection_name));
+        }
+
         // A job the queue page can list without a network: it starts, fails or finishes when told.
         private sealed class QueuedJob : IEventSource
         {
