@@ -26,7 +26,7 @@ namespace App.Views {
 		}
 
 		public void SetFontSize(int size) {
-			BodyText.FontSize = size;
+			FontSize = size;
 		}
 
 		/// <summary>
