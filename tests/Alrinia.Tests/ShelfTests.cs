@@ -10,9 +10,9 @@ using Xunit;
 namespace Alrinia.Tests
 {
     /// <summary>
-    /// The bookshelf, its collections and the download queue as the registries join them: the signed-in
-    /// user's books in the local database (BookService), the collections (CollectionSyncService2) and the
-    /// scheduler the queue page lists.
+    /// The shelf's tiles, the download queue page and the page-format download as the registries join
+    /// them: the signed-in user's books (BookService) and the scheduler. BookShelfViewModel itself can't
+    /// run here: every shelf rebuild makes an EmptyGridModel, which holds a WPF Visibility.
     /// </summary>
     [Collection("loopback")]
     public class ShelfTests : IAsyncLifetime
@@ -39,9 +39,9 @@ namespace Alrinia.Tests
             public void FlushText() { }
         }
 
-        private static Book NewBook(string id, string name, int seriesId = 0, int subsId = 0)
+        private static Book NewBook(string id, string name)
         {
-            return new Book { BookID = id, BookName = name, BookAuthor = "Author " + id, PublisherName = "Pub", CategoryName = "Cat", FileType = "doc", SeriesID = seriesId, SubsID = subsId };
+            return new Book { BookID = id, BookName = name, FileType = "doc" };
         }
 
         // Signs a user in against the loopback server and gives the shelf these books.
@@ -96,6 +96,28 @@ namespace Alrinia.Tests
             Assert.False(new BookShelfItem(sampleAtTheEnd, "mode", false, true, false).IsLikelyFinished);
         }
 
+        [Fact]
+        public async Task CollectionConflictKeepsThePickOfEachPairAndSavesAfterTheLast()
+        {
+            await ShelfOfAsync("conflict", call => LoopbackServer.Ok(new { version = 2, collections = new object[0] }));
+            var local = new List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> { new() { collection_name = "Mine", books = "1,2,3", server_collection_id = "s1" }, new() { collection_name = "Old", books = "", server_collection_id = "s2" } };
+            var server = new List<valtara.DataAccess.Database.CollectionDB.CollectionDBTable> { new() { collection_name = "Theirs", books = "1", server_collection_id = "s1" }, new() { collection_name = "New", books = "4,5", server_collection_id = "s2" } };
+            TaskCompletionSource<bool> saved = new TaskCompletionSource<bool>();
+            CollectionConflictViewModel conflict = new CollectionConflictViewModel(new CollectionSyncRequest(local, server, null, 1));
+            conflict.AddResolvedCallback(() => saved.TrySetResult(true));
+
+            Assert.Equal("1 / 2", conflict.ConflictCount);
+            Assert.Equal("3권", conflict.LocalBookCount);
+            conflict.SelectLocal(null);
+            Assert.Equal("2 / 2", conflict.ConflictCount);
+            Assert.Equal("0권", conflict.LocalBookCount);
+            Assert.False(saved.Task.IsCompleted);
+            conflict.SelectServer(null);
+
+            Assert.True(await saved.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "Mine", "New" }, conflict.resolvedCollections.Select(table => table.collection_name));
+        }
+
         // A job the queue page can list without a network: it starts, fails or finishes when told.
         private sealed class QueuedJob : IEventSource
         {
@@ -143,6 +165,11 @@ namespace Alrinia.Tests
             queue.ReorderItem(queue.Items[2], queue.Items[1]);
             queue.RebuildItems();
             Assert.Equal(new[] { "701", "703", "702", "704" }, queue.Items.Select(item => item.BookId));
+
+            queue.RetryFailedItems();
+            IEventSource retried = scheduler.GetPendingTasks().Last();
+            Assert.Equal("704", retried.Id);
+            Assert.IsType<BookPageLoader>(retried);
             scheduler.RemoveAllTasks();
         }
 
