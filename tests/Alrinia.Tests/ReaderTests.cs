@@ -230,5 +230,17 @@ namespace Alrinia.Tests
             Assert.Equal(3, tracker.ReadingPageCount);
             Assert.Equal(16, tracker.CurrentPage);
         }
+
+        [Fact]
+        public void ChapterStatsAreCountedOnlyWhenNeitherServerNorLocalStatsFitTheBook()
+        {
+            string three = valtara.Business.MyBook.Model.ChapterStatItem.ToJsonString(new double[] { 10, 20, 30 });
+
+            Assert.True(ChapterStats.NeedsChapterStats(new valtara.Business.MyBook.Model.Book(), 3));
+            Assert.False(ChapterStats.NeedsChapterStats(new valtara.Business.MyBook.Model.Book { IsSample = true }, 3));
+            Assert.False(ChapterStats.NeedsChapterStats(new valtara.Business.MyBook.Model.Book { ChapterStat = three }, 3));
+            Assert.False(ChapterStats.NeedsChapterStats(new valtara.Business.MyBook.Model.Book { LocalChapterStat = three }, 3));
+            Assert.True(ChapterStats.NeedsChapterStats(new valtara.Business.MyBook.Model.Book { LocalChapterStat = three }, 4));
+        }
     }
 }
