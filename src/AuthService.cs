@@ -192,13 +192,12 @@ internal sealed class AuthService : IAsyncOperations
 
     public async Task<Result<string>> VerifyTwoFactorAsync(string tempToken, string passcode)
     {
-        ServerResponse<valtara.DataAccess.WebService.UserAPI.Response.UserVerify2FAPasscodeResponse> response = await ServiceLocator.GetUserApi().Verify2FAPasscode(new UserVerify2FAPasscodeRequest(tempToken, passcode));
-        Result result = ToResult(response);
+        Result<valtara.DataAccess.WebService.UserAPI.Response.UserVerify2FAPasscodeResponse> result = await new UserVerificationService().VerifyTwoFactorPasscodeAsync(new UserVerify2FAPasscodeRequest(tempToken, passcode));
         if (result.IsFailed)
         {
-            return result;
+            return result.ToResult();
         }
-        return Result.Ok(response.Data?.Token);
+        return Result.Ok(result.Value?.Token);
     }
 
     public Task<Result<string>> ResendPasscodeAsync(string tempToken, string token)
