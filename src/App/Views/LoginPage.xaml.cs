@@ -400,8 +400,8 @@ namespace App.Views
         }
 
         /// <summary>
-        /// Toggles between modes 0 and 1, setting page spacing to the same value as the language
-        /// mode. The texts are refreshed even when settings are null, but then nothing is toggled.
+        /// Toggles the language mode between 0 and 1 and reloads the texts in that language. The
+        /// texts are refreshed even when settings are null, but then nothing is toggled.
         /// </summary>
         private void OnLanguageMouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -410,15 +410,15 @@ namespace App.Views
                 if (this.hostProvider.GetCurrentUser().LanguageMode == 0)
                 {
                     this.hostProvider.SetLanguageModeAsync(1);
-                    // Not awaited; the highlight and texts update without waiting for the spacing
-                    // to be saved.
-                    this.hostProvider.SetLanguageModeAsync(1);
+                    // The language manager reloads its texts from the saved mode before the texts
+                    // are read again.
+                    ServiceRegistry.GetLanguageManager().ClearText();
                     this.SetLanguageHighlight(false);
                 }
                 else
                 {
                     this.hostProvider.SetLanguageModeAsync(0);
-                    this.hostProvider.SetLanguageModeAsync(0);
+                    ServiceRegistry.GetLanguageManager().ClearText();
                     this.SetLanguageHighlight(true);
                 }
             }

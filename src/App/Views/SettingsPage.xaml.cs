@@ -508,6 +508,7 @@ public sealed partial class SettingsPage : Page {
                 }
 
                 service.SetLanguageModeAsync(num2);
+                ServiceRegistry.GetLanguageManager().ClearText();
                 viewModel.GetAppOptionItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), text);
                 // Refresh redraws rows whose Option text changed without a collection change.
                 settingsList.Items.Refresh();
