@@ -10,8 +10,8 @@ using Xunit;
 namespace Alrinia.Tests
 {
     /// <summary>
-    /// The login page's failure branches and the two-step verification, as far as they run below the
-    /// views: what the page reads from the services it calls.
+    /// The settings rows, the login page's failure branches and the two-step verification, as far as they
+    /// run below the views: what the pages read from the view model and the services they call.
     /// </summary>
     [Collection("loopback")]
     public class ShellTests
@@ -20,6 +20,47 @@ namespace Alrinia.Tests
         {
             ServiceTestDatabase.Create();
             LoopbackServer.Start();
+        }
+
+        private sealed class KeysAsText : ITextHandler
+        {
+            public void ClearText() { }
+            public string FormatText(string text) => text;
+            public string TrimText(string text) => text;
+            public void ResetText() { }
+            public void FlushText() { }
+        }
+
+        [Fact]
+        public async Task SettingsRowsShowTheUsersLinksSwitchesAndStorage()
+        {
+            // The language files are not in the repository (their culture names are hidden), so the rows'
+            // names are their keys.
+            typeof(ServiceRegistry).GetField("languageManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new KeysAsText());
+            LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web" })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? LoopbackServer.Ok(new { token = "T-sam" })
+                : LoopbackServer.Ok(new { username = "sam", user_id = "9" }));
+            IAsyncOperations auth = ServiceRegistry.GetHostProvider();
+            Assert.True((await auth.SignInAsync("sam", "pw")).IsSuccess);
+            await auth.SetPageIndexAsync(1);
+            await auth.SetLineSpacingAsync(0);
+            await auth.SetBrightnessAsync(0);
+            await auth.SetNightModeAsync(true);
+            await auth.SetFullScreenAsync(true);
+            auth.GetCurrentUser().IsMatchLine = true;
+
+            SettingsViewModel settings = new SettingsViewModel();
+
+            Assert.Equal(new[] { false, false, true, false, false, false, false, true, false }, settings.GetAccountItems().Select(row => row.IsConnected));
+            Assert.Equal(new[] { true, false, false, true }, settings.GetToggleItems().Select(row => row.EnableSwitch));
+            Assert.Equal(4, settings.GetOptionItems().Count);
+            string size = await FileSizeHelper.GetTotalSizeAsync(settings.GetStoragePaths().Append(AppPaths.GetEncodedDatabasePath()).ToArray());
+            for (int wait = 0; wait < 50 && settings.GetAppOptionItems()[2].Option != size; wait++)
+            {
+                await Task.Delay(100);
+            }
+            Assert.Equal(size, settings.GetAppOptionItems()[2].Option);
+            await auth.ClearSessionAsync();
         }
 
         private static string RefusedWith(int code, object data)
