@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Alrinia.Tests
 {
+    [Collection("loopback")]
     public class RuntimeJobTests
     {
         private static string K(int id) => CallerCheck.anw(id);
