@@ -174,7 +174,7 @@ internal sealed class AuthService : IAsyncOperations
 
     public async Task<Result> UpdatePictureAsync(string token, string imageBase64)
     {
-        return ToResult(await ServiceLocator.GetUserApi().EditProfilePicture(new UserEditProfilePictureRequest(token, imageBase64)));
+        return (await new UserProfilePictureService().UpdateProfilePictureAsync(new UserEditProfilePictureRequest(token, imageBase64))).ToResult();
     }
 
     public Task<Result<string>> EnableTwoFactorAsync(string token, string passcode)

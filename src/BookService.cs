@@ -236,12 +236,12 @@ internal sealed class BookService : IBookRepository
 
     public async Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position)
     {
-        return ToResult(await myBookService.SetCurrentReadingPage(new UserSetCurrentReadingPageRequest(Token, bookId, page, chapter, position)));
+        return await new ReadingProgressService().SetCurrentReadingPageAsync(new UserSetCurrentReadingPageRequest(Token, bookId, page, chapter, position));
     }
 
     public async Task<Result> SetCurrentReadingPageAsync(string bookId, string page, string chapter, string position, int readingTime, int readingPageCount)
     {
-        return ToResult(await myBookService.SetCurrentReadingPage(new UserSetCurrentReadingPageRequest(Token, bookId, page, chapter, position, readingTime.ToString(), readingPageCount.ToString(), null)));
+        return await new ReadingProgressService().SetCurrentReadingPageAsync(new UserSetCurrentReadingPageRequest(Token, bookId, page, chapter, position, readingTime.ToString(), readingPageCount.ToString(), null));
     }
 
     public async Task<Result<UserOpenBookResponse>> OpenBookAsync(string bookId)
