@@ -235,7 +235,7 @@ internal sealed class AuthService : IAsyncOperations
     public Task SetThemeNameAsync(string shelfMode) { return Update(user => user.ShelfMode = shelfMode); }
     public Task SetPageIndexAsync(int isVerticalScroll) { return Update(user => user.IsVerticalScroll = isVerticalScroll); }
     public Task SetAutoScrollAsync(bool doublePageMode) { return Update(user => user.DoublePageMode = doublePageMode ? 1 : 0); }
-    public Task SetFitModeAsync(FitMode fitMode) { return Update(user => user.IsPdfFitWidthMode = (int)fitMode); }
+    public Task SetFitModeAsync(FitMode fitMode) { return Update(user => user.IsPdfFitWidthMode = FitModeConverter.ToFitModeIndex(fitMode)); }
     public Task SetLanguageAsync(string systemTheme) { return Update(user => user.SystemTheme = systemTheme); }
     public Task SetCoverImageAsync(string colorMode) { return Update(user => user.ColorMode = colorMode); }
     public Task SetLastPageAsync(int fontSize) { return Update(user => user.FontSize = fontSize); }

@@ -117,7 +117,7 @@ internal sealed class BookService : IBookRepository
     /// </summary>
     public ViewerOptions GetViewerOptions(string bookId, bool fromStart)
     {
-        return new ViewerOptions { PageIndex = bookId, Title = GetBook(bookId)?.BookName, Edition = GetBook(bookId)?.ReadingEpubDate, IsEnabled = fromStart };
+        return new ViewerOptions { PageIndex = bookId, Title = GetBook(bookId)?.BookName, Edition = GetBook(bookId)?.LastOpenDate, IsEnabled = fromStart };
     }
 
     public bool SaveBook(Book book)
