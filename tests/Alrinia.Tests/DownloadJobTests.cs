@@ -60,7 +60,10 @@ namespace Alrinia.Tests
 
             public Server()
             {
-                int port = new Random().Next(20000, 60000);
+                var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
                 Root = "http://127.0.0.1:" + port + "/";
                 listener.Prefixes.Add(Root);
                 listener.Start();
