@@ -60,8 +60,8 @@ internal sealed class CollectionSyncService2 : ICollectionStore
 
     public async Task AddCollectionAsync(string collectionName)
     {
-        // A new collection gets a numeric local id until the server names its own; the insert
-        // takes the id from server_collection_id.
+        // A new collection gets a numeric local id, stored as both of its ids, until the server
+        // names its own.
         string localId = (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond % int.MaxValue).ToString();
         CollectionDBTable table = new CollectionDBTable(new Collections { CollectionID = localId, CollectionName = collectionName, EditDate = Clock.GetUnixTime() });
         table.status = Collections.COLLECTION_STATUS_NEW;
