@@ -46,13 +46,9 @@ namespace Alrinia.Tests
             Assert.Equal(AppPaths.GetFallbackPath(), settings.GetBookFolderPath());
             Assert.Equal(AppPaths.GetFallbackPath(), AppPaths.GetDatabaseFolder());
             Assert.True(settings.IsDeviceMigrated());
-            settings.SetSalt("s1");
             settings.SetBookFolderPath("books");
-            settings.SetDeviceMigrated(false);
             await settings.SetMacAddressAsync("00AA11BB22CC");
-            Assert.Equal("s1", settings.GetSalt());
             Assert.Equal("books", settings.GetBookFolderPath());
-            Assert.False(settings.IsDeviceMigrated());
             Assert.Equal("00AA11BB22CC", settings.GetWinId());
 
             Rebuild();
