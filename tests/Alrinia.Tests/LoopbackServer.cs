@@ -42,6 +42,9 @@ namespace Alrinia.Tests
 
         private static HttpListener listener;
 
+        // Held so the ten-minute stop is not collected before it fires.
+        private static Timer stopTimer;
+
         public static void Start()
         {
             lock (Calls)
@@ -61,7 +64,7 @@ namespace Alrinia.Tests
                 AppPaths.ServerHost = url;
                 AppPaths.FeedbackHost = url;
                 Task.Run(ServeAsync);
-                new Timer(_ => listener.Close(), null, TimeSpan.FromMinutes(10), Timeout.InfiniteTimeSpan);
+                stopTimer = new Timer(_ => listener.Close(), null, TimeSpan.FromMinutes(10), Timeout.InfiniteTimeSpan);
                 AppDomain.CurrentDomain.ProcessExit += (s, e) => listener.Close();
             }
         }
