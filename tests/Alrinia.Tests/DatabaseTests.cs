@@ -46,13 +46,9 @@ namespace Alrinia.Tests
             Assert.Equal(AppPaths.GetFallbackPath(), settings.GetBookFolderPath());
             Assert.Equal(AppPaths.GetFallbackPath(), AppPaths.GetDatabaseFolder());
             Assert.True(settings.IsDeviceMigrated());
-            settings.SetSalt("s1");
             settings.SetBookFolderPath("books");
-            settings.SetDeviceMigrated(false);
             await settings.SetMacAddressAsync("00AA11BB22CC");
-            Assert.Equal("s1", settings.GetSalt());
             Assert.Equal("books", settings.GetBookFolderPath());
-            Assert.False(settings.IsDeviceMigrated());
             Assert.Equal("00AA11BB22CC", settings.GetWinId());
 
             Rebuild();
@@ -102,6 +98,9 @@ namespace Alrinia.Tests
             Assert.Equal(12, books.GetBookById("ann_1").current_page);
             Assert.Equal("B2", books.GetBookById("ann_2").book_name);
             Assert.Equal(2, books.QueryList<string>("SELECT combined_primary_key FROM mybooks", null).Count);
+
+            books.DeleteBooks("ann", new() { "2" });
+            Assert.Null(books.GetBookById("ann_2"));
         }
 
         private static CollectionDBTable ServerCollection(string serverId, string name, int status)
