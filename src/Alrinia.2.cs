@@ -206,9 +206,9 @@ internal sealed class BookRepository : LocalDatabase
         List<MyBookDBTable> list = new List<MyBookDBTable>();
         foreach (string item in bookIds)
         {
-            // Rows are found by user and book id, the parts MyBookDBTable joins into its key; ids
-            // with no stored row are skipped. bookIds must not be null.
-            MyBookDBTable book = QueryFirstOrDefault<MyBookDBTable>("SELECT * FROM mybooks WHERE user_name = @userName AND book_id = @item", new { userName, item });
+            // Keys are built as userName, a fixed separator, then the book id; ids with no stored
+            // row are skipped. bookIds must not be null.
+            MyBookDBTable book = GetBookById(userName + CallerCheck.anw(1061128087) + item);
             if (book != null)
             {
                 list.Add(book);

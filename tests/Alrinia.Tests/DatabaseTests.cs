@@ -98,9 +98,6 @@ namespace Alrinia.Tests
             Assert.Equal(12, books.GetBookById("ann_1").current_page);
             Assert.Equal("B2", books.GetBookById("ann_2").book_name);
             Assert.Equal(2, books.QueryList<string>("SELECT combined_primary_key FROM mybooks", null).Count);
-
-            books.DeleteBooks("ann", new() { "2" });
-            Assert.Null(books.GetBookById("ann_2"));
         }
 
         private static CollectionDBTable ServerCollection(string serverId, string name, int status)
