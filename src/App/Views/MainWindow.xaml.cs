@@ -141,6 +141,7 @@ namespace App.Views
                     // would navigate a second time.
                     ConfigProvider.GetInstance().SetDeviceMigrated(true);
                     this.NavigateAndShowDialog();
+                    MainApplication.IsStarted = true;
                     this.RunUpdaters();
                     return;
                 }
