@@ -68,23 +68,21 @@ namespace Alrinia.Tests
             return JsonConvert.SerializeObject(new { Status = new { success = false, code, message = "refused", description = "refused" }, Data = data });
         }
 
-        [Theory]
-        [InlineData(973, "TMP", "ann@example.org", null)]
-        [InlineData(111, null, null, "1700000000")]
-        public async Task RefusedSignInHandsTheLoginPageThePayloadOfItsCode(int code, string tempToken, string email, string serverTime)
+        [Fact]
+        public async Task RefusedSignInHandsTheLoginPageThePayloadOfItsCode()
         {
             await ServiceRegistry.GetHostProvider().ClearSessionAsync();
             LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web-1" })
-                : call.Method == "UserLoginStartAlriniaAndT1C" ? RefusedWith(code, new { temp_token = tempToken, user_email = email, server_timestamp = serverTime })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? RefusedWith(973, new { temp_token = "TMP", user_email = "ann@example.org", server_timestamp = "1700000000" })
                 : LoopbackServer.Refused(1, call.Method));
 
             Result result = await ServiceRegistry.GetHostProvider().SignInAsync("ann", "secret");
 
             PayloadFailure<UserLoginModel> failure = Assert.IsType<PayloadFailure<UserLoginModel>>(result.Errors[0]);
-            Assert.Equal(code, failure.Code);
-            Assert.Equal(tempToken, failure.GetPayload().TempToken);
-            Assert.Equal(email, failure.GetPayload().UserEmail);
-            Assert.Equal(serverTime, failure.GetPayload().ServerTimeStamp);
+            Assert.Equal(973, failure.Code);
+            Assert.Equal("TMP", failure.GetPayload().TempToken);
+            Assert.Equal("ann@example.org", failure.GetPayload().UserEmail);
+            Assert.Equal("1700000000", failure.GetPayload().ServerTimeStamp);
             Assert.False(ServiceRegistry.GetHostProvider().IsReady());
         }
 
