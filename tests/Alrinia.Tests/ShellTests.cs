@@ -87,6 +87,19 @@ namespace Alrinia.Tests
         }
 
         [Fact]
+        public async Task TwoFactorIsTurnedOffWithTheTokenAndTheTypedPasscode()
+        {
+            LoopbackServer.Serve(call => LoopbackServer.Ok(null));
+
+            Result result = await ServiceRegistry.GetHostProvider().SetOptionAsync("T1", "654321");
+
+            Assert.True(result.IsSuccess);
+            JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);
+            Assert.Equal("T1", (string)sent["token"]);
+            Assert.Equal("654321", (string)sent["passcode"]);
+        }
+
+        [Fact]
         public async Task TheTemporaryTokenSetsTheNewPasswordOfTheChangePasswordDialog()
         {
             LoopbackServer.Serve(call => LoopbackServer.Ok(null));
