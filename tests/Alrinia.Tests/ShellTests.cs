@@ -100,6 +100,19 @@ namespace Alrinia.Tests
         }
 
         [Fact]
+        public async Task ProfilePictureIsSentAsTheEncodedImageOfTheUser()
+        {
+            LoopbackServer.Serve(call => LoopbackServer.Ok(null));
+
+            Result result = await ServiceRegistry.GetHostProvider().UpdatePictureAsync("T1", "data:image/png;base64,iVBORw0K");
+
+            Assert.True(result.IsSuccess);
+            JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);
+            Assert.Equal("T1", (string)sent["token"]);
+            Assert.Equal("data:image/png;base64,iVBORw0K", (string)sent["user_logo_file_base64"]);
+        }
+
+        [Fact]
         public async Task TheTemporaryTokenSetsTheNewPasswordOfTheChangePasswordDialog()
         {
             LoopbackServer.Serve(call => LoopbackServer.Ok(null));
