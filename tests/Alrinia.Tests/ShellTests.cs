@@ -63,6 +63,22 @@ namespace Alrinia.Tests
             await auth.ClearSessionAsync();
         }
 
+        [Fact]
+        public async Task LogOutLeavesNoTokenSoTheNextStartOpensTheLoginPage()
+        {
+            LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web" })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? LoopbackServer.Ok(new { token = "T-ann" })
+                : LoopbackServer.Ok(new { username = "ann", user_id = "7" }));
+            IAsyncOperations auth = ServiceRegistry.GetHostProvider();
+            Assert.True((await auth.SignInAsync("ann", "pw")).IsSuccess);
+
+            Assert.True((await auth.ClearSessionAsync()).IsSuccess);
+
+            IAsyncOperations restarted = new AuthService();
+            await restarted.LoadAsync();
+            Assert.True(string.IsNullOrEmpty(restarted.GetAccessToken()));
+        }
+
         private static string RefusedWith(int code, object data)
         {
             return JsonConvert.SerializeObject(new { Status = new { success = false, code, message = "refused", description = "refused" }, Data = data });
