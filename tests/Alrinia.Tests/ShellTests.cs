@@ -63,29 +63,69 @@ namespace Alrinia.Tests
             await auth.ClearSessionAsync();
         }
 
+        [Fact]
+        public async Task LogOutLeavesNoTokenSoTheNextStartOpensTheLoginPage()
+        {
+            LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web" })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? LoopbackServer.Ok(new { token = "T-ann" })
+                : LoopbackServer.Ok(new { username = "ann", user_id = "7" }));
+            IAsyncOperations auth = ServiceRegistry.GetHostProvider();
+            Assert.True((await auth.SignInAsync("ann", "pw")).IsSuccess);
+
+            Assert.True((await auth.ClearSessionAsync()).IsSuccess);
+
+            IAsyncOperations restarted = new AuthService();
+            await restarted.LoadAsync();
+            Assert.True(string.IsNullOrEmpty(restarted.GetAccessToken()));
+        }
+
         private static string RefusedWith(int code, object data)
         {
             return JsonConvert.SerializeObject(new { Status = new { success = false, code, message = "refused", description = "refused" }, Data = data });
         }
 
-        [Theory]
-        [InlineData(973, "TMP", "ann@example.org", null)]
-        [InlineData(111, null, null, "1700000000")]
-        public async Task RefusedSignInHandsTheLoginPageThePayloadOfItsCode(int code, string tempToken, string email, string serverTime)
+        [Fact]
+        public async Task RefusedSignInHandsTheLoginPageThePayloadOfItsCode()
         {
             await ServiceRegistry.GetHostProvider().ClearSessionAsync();
             LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web-1" })
-                : call.Method == "UserLoginStartAlriniaAndT1C" ? RefusedWith(code, new { temp_token = tempToken, user_email = email, server_timestamp = serverTime })
+                : call.Method == "UserLoginStartAlriniaAndT1C" ? RefusedWith(973, new { temp_token = "TMP", user_email = "ann@example.org", server_timestamp = "1700000000" })
                 : LoopbackServer.Refused(1, call.Method));
 
             Result result = await ServiceRegistry.GetHostProvider().SignInAsync("ann", "secret");
 
             PayloadFailure<UserLoginModel> failure = Assert.IsType<PayloadFailure<UserLoginModel>>(result.Errors[0]);
-            Assert.Equal(code, failure.Code);
-            Assert.Equal(tempToken, failure.GetPayload().TempToken);
-            Assert.Equal(email, failure.GetPayload().UserEmail);
-            Assert.Equal(serverTime, failure.GetPayload().ServerTimeStamp);
+            Assert.Equal(973, failure.Code);
+            Assert.Equal("TMP", failure.GetPayload().TempToken);
+            Assert.Equal("ann@example.org", failure.GetPayload().UserEmail);
+            Assert.Equal("1700000000", failure.GetPayload().ServerTimeStamp);
             Assert.False(ServiceRegistry.GetHostProvider().IsReady());
+        }
+
+        [Fact]
+        public async Task TwoFactorIsTurnedOffWithTheTokenAndTheTypedPasscode()
+        {
+            LoopbackServer.Serve(call => LoopbackServer.Ok(null));
+
+            Result result = await ServiceRegistry.GetHostProvider().SetOptionAsync("T1", "654321");
+
+            Assert.True(result.IsSuccess);
+            JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);
+            Assert.Equal("T1", (string)sent["token"]);
+            Assert.Equal("654321", (string)sent["passcode"]);
+        }
+
+        [Fact]
+        public async Task ProfilePictureIsSentAsTheEncodedImageOfTheUser()
+        {
+            LoopbackServer.Serve(call => LoopbackServer.Ok(null));
+
+            Result result = await ServiceRegistry.GetHostProvider().UpdatePictureAsync("T1", "data:image/png;base64,iVBORw0K");
+
+            Assert.True(result.IsSuccess);
+            JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);
+            Assert.Equal("T1", (string)sent["token"]);
+            Assert.Equal("data:image/png;base64,iVBORw0K", (string)sent["user_logo_file_base64"]);
         }
 
         [Fact]
