@@ -126,4 +126,19 @@ namespace Alrinia.Tests
     public sealed class LoopbackCollection
     {
     }
+
+    /// <summary>
+    /// The language culture names are hidden, so the tests read every text key as its own text.
+    /// </summary>
+    internal sealed class KeysAsText : ITextHandler
+    {
+        public static void Install() =>
+            typeof(ServiceRegistry).GetField("languageManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new KeysAsText());
+
+        public void ClearText() { }
+        public string FormatText(string text) => text;
+        public string TrimText(string text) => text;
+        public void ResetText() { }
+        public void FlushText() { }
+    }
 }

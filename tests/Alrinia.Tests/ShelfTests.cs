@@ -22,22 +22,13 @@ namespace Alrinia.Tests
             ServiceTestDatabase.Create();
             // The language files are not in the repository (their culture names are hidden), so the
             // screens' texts are their keys.
-            typeof(ServiceRegistry).GetField("languageManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new KeysAsText());
+            KeysAsText.Install();
         }
 
         public Task InitializeAsync() => Task.CompletedTask;
 
         // The next test class finds nobody signed in.
         public Task DisposeAsync() => ServiceRegistry.GetHostProvider().ClearSessionAsync();
-
-        private sealed class KeysAsText : ITextHandler
-        {
-            public void ClearText() { }
-            public string FormatText(string text) => text;
-            public string TrimText(string text) => text;
-            public void ResetText() { }
-            public void FlushText() { }
-        }
 
         private static Book NewBook(string id, string name)
         {

@@ -22,21 +22,12 @@ namespace Alrinia.Tests
             LoopbackServer.Start();
         }
 
-        private sealed class KeysAsText : ITextHandler
-        {
-            public void ClearText() { }
-            public string FormatText(string text) => text;
-            public string TrimText(string text) => text;
-            public void ResetText() { }
-            public void FlushText() { }
-        }
-
         [Fact]
         public async Task SettingsRowsShowTheUsersLinksSwitchesAndStorage()
         {
             // The language files are not in the repository (their culture names are hidden), so the rows'
             // names are their keys.
-            typeof(ServiceRegistry).GetField("languageManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new KeysAsText());
+            KeysAsText.Install();
             LoopbackServer.Serve(call => call.Method == "UserGetTokenWeb" ? LoopbackServer.Ok(new { token = "web" })
                 : call.Method == "UserLoginStartAlriniaAndT1C" ? LoopbackServer.Ok(new { token = "T-sam" })
                 : LoopbackServer.Ok(new { username = "sam", user_id = "9" }));
