@@ -10,37 +10,9 @@ using Newtonsoft.Json;
 /// Wraps the cloud library search into a Result; a refused request becomes a failure holding the
 /// status code and message.
 /// </summary>
-internal sealed class CloudSearchService : ICloudService
+internal sealed class CloudSearchService
 {
     readonly IMyBookService myBookService = ServiceLocator.GetConfigApi();
-
-    readonly IAsyncOperations operations = ServiceRegistry.GetHostProvider();
-
-    public Task<Result<CloudResult>> SearchAsync(int page, string keyword)
-    {
-        return SearchCloudAsync(new UserSearchMyCloudRequest(operations.GetAccessToken(), page, keyword, string.Empty, 0, GetSortOrder(), string.Empty));
-    }
-
-    public Task<Result> ArchiveAsync(int folderId, int[] bookIds)
-    {
-        return new MoveBookService().MoveBookFromCloudToArchiveAsync(new UserMoveBookFromMyCloudToArchiveRequest(operations.GetAccessToken(), bookIds));
-    }
-
-    public async Task<Result> RemoveAsync(int[] bookIds)
-    {
-        ServerResponse<object> response = await myBookService.RemoveBooks(StringResources.Api_Request_Controller_, System.Array.ConvertAll(bookIds, id => id.ToString()));
-        return response.Status.success ? Result.Ok() : Result.Fail(new Failure(response.Status.code, response.Status.message));
-    }
-
-    public void SetSortOrder(string sortOrder)
-    {
-        operations.SaveSortOrder(sortOrder);
-    }
-
-    public string GetSortOrder()
-    {
-        return operations.GetCurrentUser().SortMyCloud;
-    }
 
 
     // [마이클라우드(전체) 도서 목록 조회]

@@ -49,10 +49,9 @@ internal sealed partial class CollectionRepository : LocalDatabase
 
         try
         {
-            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, server_collection_id, order_id, status, edit_date, books) VALUES(@user_name, @collection_name, @collection_id, @server_collection_id, @order_id, @status, @edit_date, @books);";
+            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, order_id, status, edit_date, books) VALUES(@user_name, @collection_name, @server_collection_id, @order_id, @status, @edit_date, @books);";
             using var command = new SQLiteCommand(sql, connection, transaction);
             command.Parameters.AddWithValue("@user_name", table.user_name);
-            command.Parameters.AddWithValue("@collection_id", table.collection_id);
             command.Parameters.AddWithValue("@collection_name", table.collection_name);
             // A missing server id, edit date or book list is stored as an empty string, not as
             // NULL.
@@ -84,7 +83,7 @@ internal sealed partial class CollectionRepository : LocalDatabase
 
         try
         {
-            var sql = "UPDATE collection SET user_name = @user_name, collection_name = @collection_name, order_id = @order_id, status = @status, edit_date = @edit_date, books = @books WHERE server_collection_id = @server_collection_id;";
+            var sql = "INSERT INTO collection(user_name, collection_name, collection_id, order_id, status, edit_date, books, server_collection_id) VALUES(@user_name, @collection_name, @server_collection_id, @order_id, @status, @edit_date, @books, @server_collection_id);";
             using var command = new SQLiteCommand(sql, connection, transaction);
             command.Parameters.AddWithValue("@user_name", table.user_name);
             command.Parameters.AddWithValue("@collection_name", table.collection_name);
@@ -268,6 +267,8 @@ internal sealed partial class CollectionRepository : LocalDatabase
                 }
                 else
                 {
+                    // The given insert adds a row, so the local copy goes first.
+                    await LogServerIdAsync(table);
                     taskList.Add(SaveCollectionAsync(table));
                 }
             }
@@ -276,6 +277,9 @@ internal sealed partial class CollectionRepository : LocalDatabase
                 if (table.status != Collections.COLLECTION_STATUS_REMOVE)
                 {
                     taskList.Add(AddCollectionAsync(table));
+                    // The insert stores the server id as collection_id only (it runs before the call
+                    // returns); the row takes it as its server id too, so the next sync finds it.
+                    taskList.Add(LogNamePairAsync(table.server_collection_id, table.server_collection_id));
                 }
             }
         }

@@ -60,7 +60,8 @@ internal sealed class CollectionSyncService2 : ICollectionStore
 
     public async Task AddCollectionAsync(string collectionName)
     {
-        // A new collection gets a numeric local id, stored as both of its ids, until the server
+        // A new collection gets a numeric local id, handed in server_collection_id, which the
+        // repository's insert stores as collection_id; the server id stays empty until the server
         // names its own.
         string localId = (DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond % int.MaxValue).ToString();
         CollectionDBTable table = new CollectionDBTable(new Collections { CollectionID = localId, CollectionName = collectionName, EditDate = Clock.GetUnixTime() });

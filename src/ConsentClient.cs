@@ -9,25 +9,9 @@ using System.Threading.Tasks;
 /// <summary>
 /// Turns the consent service response into a FluentResults success or failure.
 /// </summary>
-internal sealed class ConsentClient : IConsentQuery
+internal sealed class ConsentClient
 {
     private readonly IConsentService consentService = ServiceLocator.GetProfileApi();
-
-    public async System.Threading.Tasks.Task<FluentResults.Result<AgreementData[]>> GetAgreements(string userType)
-    {
-        FluentResults.Result<UserGetRegisterAgreementDescriptionResponse> result = await new ConsentAgreementService().GetRegisterAgreementDescription(new valtara.DataAccess.WebService.ConsentAPI.Request.UserGetRegisterAgreementDescriptionRequest(userType));
-        return result.IsSuccess ? FluentResults.Result.Ok(result.Value?.AgreementList) : result.ToResult();
-    }
-
-    public System.Threading.Tasks.Task<FluentResults.Result<ConsentModel>> GetConsentModel(int nonSelectOnly)
-    {
-        return GetConsentAsync(new UserGetConsentRequest(ServiceRegistry.GetHostProvider().GetAccessToken(), nonSelectOnly));
-    }
-
-    public System.Threading.Tasks.Task<FluentResults.Result<object>> SubmitConsents(System.Collections.Generic.List<ConsentRecord> consents)
-    {
-        return new UserConsentService().SetConsentAsync(new valtara.DataAccess.WebService.ConsentAPI.Request.UserSetConsentRequest(ServiceRegistry.GetHostProvider().GetAccessToken(), consents));
-    }
 
     public async System.Threading.Tasks.Task<FluentResults.Result<ConsentModel>> GetConsentAsync(UserGetConsentRequest requestData)
     {

@@ -74,7 +74,7 @@ internal sealed class ServiceRegistry
 	{
 		if (dialogService == null)
 		{
-			dialogService = new CloudSearchService();
+			dialogService = new CloudClient();
 		}
 		return dialogService;
 	}
@@ -110,7 +110,7 @@ internal sealed class ServiceRegistry
 	{
 		if (clipboardService == null)
 		{
-			clipboardService = new ConsentClient();
+			clipboardService = new ConsentService2();
 		}
 		return clipboardService;
 	}

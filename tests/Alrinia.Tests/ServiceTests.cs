@@ -132,10 +132,12 @@ namespace Alrinia.Tests
 
             await store.AddCollectionAsync("Fav");
             await store.SyncAllUserCollectionAsync();
+            await store.SyncAllUserCollectionAsync();
 
             Assert.Equal("Fav", (string)JObject.Parse(LoopbackServer.Calls.First(call => call.Method == StringResources.Api_Request_UserUpdateCollection).Json)["create_collection_list"][0]["collection_name"]);
             CollectionDBTable fav = Assert.Single(store.GetUserCollections());
             Assert.Equal("900", fav.collection_id);
+            Assert.Equal("900", fav.server_collection_id);
             Assert.Equal(new List<string> { "12" }, store.LoadCollection("900"));
         }
 
