@@ -15,4 +15,11 @@ internal interface BookPathResolver
     Task<Result<string>> DownloadAsync(Book book);
 
     void ProcessBook(Book book);
+
+    // The cover worker's names for the same operations.
+    bool CoverExists(Book book) => HasBook(book);
+
+    string GetCoverPath(Book book) => GetBookText(book);
+
+    Task<Result<string>> DownloadCoverAsync(Book book) => DownloadAsync(book);
 }

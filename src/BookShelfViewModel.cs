@@ -513,6 +513,8 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		Items = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(created);
 	}
 
+	public System.Collections.ObjectModel.ObservableCollection<BookShelfItem> SelectedBookCategories => GetActiveItems();
+
 	public System.Collections.ObjectModel.ObservableCollection<BookShelfItem> GetActiveItems()
 	{
 		if (!IsSeriesMode)

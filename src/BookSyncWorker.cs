@@ -76,10 +76,10 @@ sealed class BookSyncWorker
         var standardCoverLibraries = new List<BookBatch>();
         void Capture()
         {
-            foreach (var library in _catalogue.GetActiveItems() ?? Enumerable.Empty<BookShelfItem>())
+            foreach (var library in _catalogue.SelectedBookCategories ?? Enumerable.Empty<BookShelfItem>())
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                if (library.Books is null)
+                if (library.Child || library.Books is null)
                 {
                     continue;
                 }
@@ -145,13 +145,13 @@ sealed class BookSyncWorker
     {
         // The loop stops on cancellation, on the operations host becoming unavailable, or on an
         // empty queue. Items still queued are dropped, not retried.
-        while (!cancellationToken.IsCancellationRequested && _operations.IsReady()
+        while (!cancellationToken.IsCancellationRequested && _operations.IsAvailable()
                && queue.TryDequeue(out var item))
         {
             // An existing file counts as done. It is still reported to the view if it was written
             // within two seconds before Start, so a cover finished by a cancelled earlier run also
             // shows.
-            if (_pathResolver.HasBook(item.Path))
+            if (_pathResolver.CoverExists(item.Path))
             {
                 if (item.ContentType is not null && IsRecentlyWritten(item.Path))
                 {
@@ -161,7 +161,7 @@ sealed class BookSyncWorker
                 continue;
             }
 
-            var result = await _pathResolver.DownloadAsync(item.Path).ConfigureAwait(false);
+            var result = await _pathResolver.DownloadCoverAsync(item.Path).ConfigureAwait(false);
             // Only the front covers notify the view. Later covers download silently, and failed
             // downloads are ignored.
             if (result.IsSuccess && item.ContentType is not null)
@@ -177,7 +177,7 @@ sealed class BookSyncWorker
         {
             // A file written at Start minus 1.5 s counts as recent, but one written at minus 3 s
             // does not. Any I/O error means not recent.
-            return System.IO.File.GetLastWriteTimeUtc(_pathResolver.GetBookText(book)) >= _staleAfterUtc - FreshCoverWindow;
+            return System.IO.File.GetLastWriteTimeUtc(_pathResolver.GetCoverPath(book)) >= _staleAfterUtc - FreshCoverWindow;
         }
         catch
         {

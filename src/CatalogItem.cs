@@ -6,6 +6,12 @@ public sealed class CatalogItem
 
     private string tag;
 
+    private string url;
+
+    private string originalUrl;
+
+    private string newUrl;
+
     public string Name()
     {
         return name;
@@ -36,6 +42,31 @@ public sealed class CatalogItem
     public void Tag(string value)
     {
         tag = value;
+    }
+
+    public string GetURL()
+    {
+        return url;
+    }
+
+    public void SetURL(string value)
+    {
+        url = value;
+    }
+
+    public string GetOriginalUrl()
+    {
+        return originalUrl;
+    }
+
+    public void SetOriginalUrl(string value)
+    {
+        originalUrl = value;
+    }
+
+    public void SetNewUrl(string value)
+    {
+        newUrl = value;
     }
 
     public override string ToString()

@@ -12,7 +12,7 @@ internal sealed partial class CollectionRepository : LocalDatabase
     {
         // The user name is read before the connection opens. Only this user's collections are
         // queried.
-        string user_name = ServiceRegistry.GetHostProvider().GetCurrentUser().UserName;
+        string user_name = ServiceRegistry.GetHostProvider().GetUser().UserName;
         var collectionList = new List<CollectionDBTable>();
 
         using var connection = CreateConnection();

@@ -81,6 +81,8 @@ internal interface IAsyncOperations
     bool IsReady();
     Task<FluentResults.Result> SetOptionAsync(string key, string value);
     valtara.Business.User.Model.UserModel GetCurrentUser();
+    valtara.Business.User.Model.UserModel GetUser() => GetCurrentUser();
+    bool IsAvailable() => IsReady();
     string GetAccessToken();
     Task<string> GetAccessTokenAsync();
     Task SetAccessTokenAsync(string token);

@@ -14,14 +14,83 @@ public sealed class ItemCatalog
     private string file = String.Empty;
 
     /// <summary>
-    /// Returns false for any file without an .opf extension or when the document cannot be loaded;
+    /// Returns false for any file without an .xml extension or when the document cannot be loaded;
     /// the list is reset to empty before either check.
+    /// An .opf file is read as an EPUB package.
     /// </summary>
     public async Task<bool> LoadAsync(string file, string webContent)
     {
         _images = new List<CatalogItem>();
         this.file = file;
                             
+        if (file.ToLower().EndsWith(".xml"))
+        {
+            var xDocument = XmlParsing.LoadXmlFile(file);
+            if (xDocument != null)
+            {
+                var currentImages = xDocument.Root.Element("CurrentImages");
+                Dictionary<string, CatalogItem> allImages = new Dictionary<string, CatalogItem>();
+                List<string> currentNames = new List<string>();
+                var OverlayUrl = xDocument.Root.Element("Overlay");
+                var overlayFileUrl = "";
+                
+                // The Overlay element is required, and a missing one throws; the Image attribute
+                // is optional and yields null.
+                overlayFileUrl = OverlayUrl.Attribute("Image")?.Value;
+
+                var schemeImageNodes = currentImages.Elements("Image");
+                foreach (var schemeImageNode in schemeImageNodes)
+                {
+                    var key = schemeImageNode.Attribute("key")?.Value ?? string.Empty;
+                    
+                    var sImage = new CatalogItem();
+                    // Url, OriginalUrl and NewUrl are required on every image; a missing one
+                    // throws.
+                    sImage.SetURL(schemeImageNode.Attribute("Url").Value);
+                    sImage.SetOriginalUrl(schemeImageNode.Attribute("OriginalUrl").Value);
+                    sImage.SetNewUrl(schemeImageNode.Attribute("NewUrl").Value);
+                    
+                    if (key == "BackgroundImage")
+                    {
+                        this._overlayImage = sImage;
+                    }
+                    else
+                    {
+                        // Keyed by Url, so two images with the same Url make Add throw.
+                        allImages.Add(sImage.GetURL(), sImage);
+                    }
+                }
+
+                var currentListNodes = OverlayUrl.Elements("CurrentName");
+                foreach (var currentListNode in currentListNodes)
+                {
+                    currentNames.Add(currentListNode.Attribute("Name").Value);
+                }
+
+                // An overlay named by Url replaces any image keyed BackgroundImage picked up
+                // earlier.
+                if (overlayFileUrl != null && allImages.ContainsKey(overlayFileUrl))
+                {
+                    this._overlayImage = allImages[overlayFileUrl];
+                }
+
+                // The result keeps the order of the CurrentName entries and skips names with no
+                // matching Url.
+                foreach (var key in currentNames)
+                {
+                    if (allImages.ContainsKey(key))
+                    {
+                        this._images.Add(allImages[key]);
+                    }
+                }
+
+                return true;
+            }
+
+            return false;
+        }
+
+        // An .opf file is an EPUB package: its manifest items in the order of its spine.
         if (file.ToLower().EndsWith(".opf"))
         {
             var xDocument = XmlParsing.LoadXmlFile(file);
@@ -70,17 +139,17 @@ public sealed class ItemCatalog
     }
 
     /// <summary>
-    /// Adds the item only when its href and id are both non-null, and reports whether it was
+    /// Adds the item only when Url and OriginalUrl are both non-null, and reports whether it was
     /// added.
     /// </summary>
     public bool AddItem(CatalogItem schemeImage)
     {
-        if (schemeImage.Location() != null && schemeImage.Name() != null)
+        if (schemeImage.GetURL() != null && schemeImage.GetOriginalUrl() != null)
         {
             this._images.Add(schemeImage);
         }
 
-        return (schemeImage.Location() != null && schemeImage.Name() != null);
+        return (schemeImage.GetURL() != null && schemeImage.GetOriginalUrl() != null);
     }
 
     public List<CatalogItem>? GetItems()

@@ -9,6 +9,15 @@ internal sealed class ManifestReader
 
     public async Task<bool> TryLoadAsync(string path)
     {
+        if (path.ToLower().EndsWith("versions.xml"))
+        {
+            var root = XmlParsing.LoadXmlFile(path);
+            var entries = root.Element("Versions").Element("Win").Element("Practice01");
+            _version = entries.Attribute("Version").Value;
+            _updateUrl = entries.Attribute("Url").Value;
+            return true;
+        }
+        // The EPUB reader hands in META-INF/container.xml: its OPF package path and media type.
         if (path.ToLower().EndsWith("container.xml"))
         {
             // The package file is the rootfile of the OPF media type; without one the attribute

@@ -9,13 +9,19 @@ using Newtonsoft.Json;
 using FluentResults;
 
 using valtara.DataAccess.Common.LoginHelpers;
+using valtara.DataAccess.CustomException;
 using valtara.Business.User;
+using valtara.Database;
+using valtara.Database.Models;
+using valtara.DataAccess.ResultStateHandler;
 using valtara.DataAccess.Common;
 using valtara.Business.User.Model;
 using valtara.DataAccess.WebService;
 using valtara.DataAccess.WebService.UserAPI.Request;
 using valtara.DataAccess.WebService.UserAPI.Response;
+using valtara.Database.User;
 using valtara.DataAccess.Common.KeyHelper;
+using valtara.DataAccess.Common.LoggerManager;
 
 /// <summary>
 /// This client wraps the user-account endpoints on top of WebServiceClient. The three login methods
@@ -38,7 +44,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // puts null into the Token header, and the login request is still sent.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               token: null
+               onlyToken: true
            )
        );
 
@@ -53,7 +59,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource, 
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -62,7 +68,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         );
         // Credentials are written to safe storage only after the server reports success, so a
         // rejected attempt leaves the previously stored login untouched.
-        if (response.Status.success)
+        if (response.Successful)
         {
             // This runs after the response has arrived but before it is returned. A caller
             // awaiting this method therefore sees the credentials already saved.
@@ -78,7 +84,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
     {
         var getTokenResult = await GetWebToken(
             new UserGetTokenWebRequest(
-                token: null
+                onlyToken: true
             )
         );
 
@@ -92,7 +98,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -102,7 +108,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // This is the same rule as the plain login: storage is written only when the
         // hashed-password login succeeds. The helper receives request.Password as the request
         // holds it.
-        if (response.Status.success)
+        if (response.Successful)
         {
             await new LoginSafeStorageHelper(request.Username, request.Password).SaveLoginInfoToSafeStorage();
         }
@@ -131,9 +137,10 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<UserModel>> GetUserInfo(GetUserInfoRequest request)
     {
+        // The token travels inside the JSON body as authorization_token, not as a header.
         var response = await GetDataFromServer<UserModel>(
             apiType: ApiType.UserInfo,
-            data: JsonConvert.SerializeObject(request)
+            data: JsonConvert.SerializeObject(new { authorization_token = request.Token })
         );
 
         return response;
@@ -141,9 +148,13 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<object>> RestoreDeletedBook(UserRestoreDeletedBookRequest request)
     {
+        // The book id and telecode are encoded, but the authorization token is passed through
+        // unchanged.
         var response = await GetDataFromServer<object>(
             apiType: ApiType.UserRestoreDeletedBook,
-            data: JsonConvert.SerializeObject(request)
+            data: JsonConvert.SerializeObject(new UserRestoreDeletedBookRequestSub(
+                ubookid: request.u_book_id.Encode(), istc: request.simple_telecode.Encode(), authorization_token: request.authorization_token
+            ))
         );
 
         return response;
@@ -199,11 +210,11 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
 
     public async Task<ServerResponse<AskUsernameResponse>> AskUsername(AskUsernameRequest request)
     {
-        // The web token is fetched first and sent as a header. No unique id is generated
+        // The token is fetched with onlyToken set and sent as a header. No unique id is generated
         // here, because the request body is serialised as plain JSON rather than encrypted.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               token: null
+               onlyToken: true
            )
        );
 
@@ -213,7 +224,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: null,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -229,7 +240,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         // AskUsernameResponse.
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               token: null
+               onlyToken: true
            )
        );
         var response = await GetDataFromServer<AskUsernameResponse>(
@@ -238,7 +249,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: null,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -296,7 +307,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
     {
         var getTokenResult = await GetWebToken(
            new UserGetTokenWebRequest(
-               token: null
+               onlyToken: true
            )
        );
 
@@ -310,7 +321,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
             cancellationTokenSource: cancellationTokenSource,
             headers:new NameValueCollection()
             {
-                { Constant.HeaderKeys.Token, getTokenResult?.Data?.Token },
+                { Constant.HeaderKeys.Token, getTokenResult?.Value?.Token },
                 { Constant.HeaderKeys.IsOfflineLogin, Constant.HeaderValues.IsOfflineLoginFalse },
                 { Constant.HeaderKeys.IsVpatch, Constant.HeaderValues.IsVpatchTrue },
             },
@@ -319,7 +330,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         );
         // Saving happens only on success, so a failed remote login never overwrites stored
         // credentials.
-        if (response.Status.success)
+        if (response.Successful)
         {
             await new LoginSafeStorageHelper(request.Username, request.Password).SaveLoginInfoToSafeStorage();
         }

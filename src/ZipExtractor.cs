@@ -98,6 +98,15 @@ public sealed partial class ZipExtractor
         {
             Succeeded = false;
         }
+        // Even a clean unpack counts as failed unless the client program sits at the top of the
+        // target folder.
+        if (Succeeded)
+        {
+            if (!File.Exists(Path.Combine(TargetDirectory, "_ContentClientAx64.exe")))
+            {
+                Succeeded = false;
+            }
+        }
         if (!Succeeded)
         {
             // Cleanup errors are ignored so that the caller still gets false.

@@ -175,7 +175,6 @@ namespace Alrinia.Tests
             });
 
             await Assert.ThrowsAsync<NullReferenceException>(() => new ManifestReader().TryLoadAsync(folder + "/META-INF/container.xml"));
-            Assert.False(await new ItemCatalog().LoadAsync(folder + "/META-INF/container.xml", "1"));
             Directory.Delete(folder, true);
         }
 

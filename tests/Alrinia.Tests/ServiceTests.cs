@@ -127,14 +127,15 @@ namespace Alrinia.Tests
         {
             await SignInAsync("T5", call => call.Method == StringResources.Api_Request_UserUpdateCollection
                 ? LoopbackServer.Ok(new { version = 4, match_create_collection = new[] { new { client_collection_id = (string)JObject.Parse(call.Json)["create_collection_list"][0]["client_collection_id"], collection_id = "900" } } })
-                : LoopbackServer.Ok(new { version = 4, collections = new[] { new { collection_id = "900", collection_name = "Fav", book_id_list = new[] { "12" } } } }));
+                : LoopbackServer.Ok(new { version = 4, collections = new[] { new { collection_id = "900", collection_name = "Best", book_id_list = new[] { "12" } } } }));
             ICollectionStore store = ServiceRegistry.GetNetworkClient();
 
             await store.AddCollectionAsync("Fav");
+            await store.RenameCollection(store.GetUserCollections()[0].collection_id, "Best");
             await store.SyncAllUserCollectionAsync();
             await store.SyncAllUserCollectionAsync();
 
-            Assert.Equal("Fav", (string)JObject.Parse(LoopbackServer.Calls.First(call => call.Method == StringResources.Api_Request_UserUpdateCollection).Json)["create_collection_list"][0]["collection_name"]);
+            Assert.Equal("Best", (string)JObject.Parse(LoopbackServer.Calls.First(call => call.Method == StringResources.Api_Request_UserUpdateCollection).Json)["create_collection_list"][0]["collection_name"]);
             CollectionDBTable fav = Assert.Single(store.GetUserCollections());
             Assert.Equal("900", fav.collection_id);
             Assert.Equal("900", fav.server_collection_id);

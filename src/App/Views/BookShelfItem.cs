@@ -145,6 +145,22 @@ namespace App.Views
                 this.shelfMode = value;
             }
         }
+        private bool child;
+
+        /// <summary>
+        /// Marks an entry that the cover worker passes over; false unless something sets it.
+        /// </summary>
+        public bool Child
+        {
+            get
+            {
+                return this.child;
+            }
+            set
+            {
+                this.child = value;
+            }
+        }
         public bool selectedFlag;
         /// <summary>
         /// Setting this raises two notifications because IsOpacity is derived from it and has no

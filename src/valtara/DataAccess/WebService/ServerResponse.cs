@@ -17,5 +17,7 @@ namespace valtara.DataAccess.WebService
         }
         public ResponseStatus Status { get; set; }
         public T Data { get; set; }
+        public T Value => Data;
+        public bool Successful => Status.success;
     }
 }

@@ -11,6 +11,13 @@ namespace valtara.DataAccess.WebService.UserAPI.Request
             this.Token = token;
         }
 
+        /// <summary>
+        /// Asks for a web token alone, before any app token is held.
+        /// </summary>
+        public UserGetTokenWebRequest(bool onlyToken) : this((string)null)
+        {
+        }
+
         [Newtonsoft.Json.JsonProperty("token")]
         public string Token
         {

@@ -24,5 +24,10 @@ namespace valtara.DataAccess.WebService.UserAPI.Request
         /// </summary>
         [JsonProperty("book_id_list")]
         public int[] BookIdList { get; set; }
+
+        // The names UserApiClient reads them under.
+        public string u_book_id => BookId.ToString();
+        public string simple_telecode => BookIdList == null ? null : string.Join(",", BookIdList);
+        public string authorization_token => Token;
     }
 }
