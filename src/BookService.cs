@@ -157,6 +157,11 @@ internal sealed class BookService : IBookRepository
     public void MarkBookError(Book book, string reason)
     {
         DebugLog.Log(book?.BookID + " " + reason);
+        // The broken copy goes, so the shelf shows the book as not downloaded and it downloads again.
+        if (book != null)
+        {
+            DeleteDownloadsAsync(new List<string> { book.BookID }).Wait();
+        }
     }
 
     public int GetPageCount(Book book)
@@ -171,7 +176,7 @@ internal sealed class BookService : IBookRepository
 
     public string GetResourcePath(string resourceId)
     {
-        return AppPaths.GetEncodedDatabasePath() + "\\" + UserName + "\\" + resourceId;
+        return AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + UserName + CallerCheck.anw(1061127968) + resourceId;
     }
 
     public void ResetBooks(bool dirty)
@@ -197,7 +202,7 @@ internal sealed class BookService : IBookRepository
     /// </summary>
     public Task DeleteDownloadsAsync(List<string> bookIds)
     {
-        string folder = AppPaths.GetEncodedDatabasePath() + @"\" + UserName + @"\";
+        string folder = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + UserName + CallerCheck.anw(1061127968);
         return Task.Run(() =>
         {
             foreach (string bookId in bookIds.Where(id => System.IO.Directory.Exists(folder + id)))
@@ -301,6 +306,7 @@ internal sealed class BookService : IBookRepository
 
     public async Task SyncAllAsync()
     {
+        Initialize();
         await SyncLibraryAsync(false);
     }
 

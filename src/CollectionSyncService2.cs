@@ -23,8 +23,6 @@ internal sealed class CollectionSyncService2 : ICollectionStore
 
     private CollectionSyncRequest pendingConflict;
 
-    private string filterCollectionId;
-
     public void SetDirty(bool dirty) { this.dirty = dirty; }
     public bool IsDirty() { return dirty; }
     public object GetPendingMessage() { return pendingConflict; }
@@ -130,7 +128,8 @@ internal sealed class CollectionSyncService2 : ICollectionStore
 
     public async Task UpdateCollectionFilterAsync(string collectionId)
     {
-        filterCollectionId = collectionId;
+        // The edit-mode row button: with an id, RemoveAsync removes that one collection.
+        await RemoveAsync(collectionId);
         await ReloadAsync();
     }
 
@@ -221,7 +220,12 @@ internal sealed class CollectionSyncService2 : ICollectionStore
             await repository.LogCollectionIdAsync(table);
         }
         await repository.SyncTablesAsync(taken);
-        ServiceRegistry.GetHostProvider().GetCurrentUser().MyCollectionVersion = model.Version;
+        valtara.Business.User.Model.UserModel user = ServiceRegistry.GetHostProvider().GetCurrentUser();
+        user.MyCollectionVersion = model.Version;
+        if (!string.IsNullOrEmpty(user.UserName))
+        {
+            new valtara.DataAccess.Database.UserDB.UserDBRepository().SaveUser(new valtara.DataAccess.Database.UserDB.UserDBTable(user));
+        }
         await ReloadAsync();
         SetDirty(true);
     }

@@ -130,6 +130,11 @@ internal sealed class MyBookServiceClient : WebServiceClient, IMyBookService
         return await SendRequest<T>( controller, string.Format( StringResources.Api_Request_RequestUrlParams1, medId ), temp, null );
     }
 
+    public async Task<ServerResponse<valtara.Business.MyBook.Model.BookDataModel>> SyncMyBooks(SyncMyBooksRequest req)
+    {
+        return await SendGetRequest<valtara.Business.MyBook.Model.BookDataModel>(StringResources.Api_Request_SyncMyBooksRequestMethodName, req);
+    }
+
     public async Task<ServerResponse<UserGetBookTocResponse>> GetBookToc(UserGetBookTocRequest req)
     {
         return await SendGetRequest<UserGetBookTocResponse>(StringResources.Api_Request_UserGetBookToc, req);

@@ -27,6 +27,7 @@ internal interface IMyBookService
     /// </summary>
     Task<(ResponseStatus, ServerResponse<T1>, ServerResponse<T2>, ServerResponse<T3>)> FetchBatch<T1, T2, T3>(string url, int page, int pageSize, TokenRecord token);
     Task<ServerResponse<T>> FetchResponse<T>(string url, int page, int pageSize, TokenRecord token);
+    Task<ServerResponse<valtara.Business.MyBook.Model.BookDataModel>> SyncMyBooks(SyncMyBooksRequest request);
     Task<ServerResponse<UserOpenBookResponse>> OpenBook(UserOpenBookRequest request);
     /// <summary>
     /// Returns the raw start response rather than a ServerResponse wrapper, so callers read its

@@ -96,19 +96,27 @@ namespace Alrinia.Tests
             Assert.Equal("T2", (string)JObject.Parse(save.Json)["token"]);
         }
 
-        [Fact]
-        public async Task SyncOfMyBooksStoresTheBooksOfTheBatchReply()
+        /// <summary>
+        /// The sync's batch reply: the first page of books and no collections.
+        /// </summary>
+        private static string Batch(object books)
         {
-            string batch = JsonConvert.SerializeObject(new
+            return JsonConvert.SerializeObject(new
             {
                 Status = new { success = true },
                 request_count = 3,
                 request_list = new object[]
                 {
-                    new { request_name = StringResources.Api_Request_SyncMyBooksRequestType, request_output_data = new { Status = new { success = true }, Data = new { version = 5, books = new[] { new { book_id = "12", book_name = "Twelve" } } } } },
+                    new { request_name = StringResources.Api_Request_SyncMyBooksRequestType, request_output_data = new { Status = new { success = true }, Data = books } },
                     new { request_name = StringResources.Api_Request_UserSyncCollectionReqMethodName, request_output_data = new { Status = new { success = true }, Data = new { version = 3, collections = new object[0] } } }
                 }
             });
+        }
+
+        [Fact]
+        public async Task SyncOfMyBooksStoresTheBooksOfTheBatchReply()
+        {
+            string batch = Batch(new { version = 5, books = new[] { new { book_id = "12", book_name = "Twelve" } } });
             await SignInAsync("T4", call => call.Method == null ? batch : null);
 
             await ServiceRegistry.GetAccountProvider().SyncAllAsync();
@@ -120,6 +128,48 @@ namespace Alrinia.Tests
             Assert.Equal(5, ServiceRegistry.GetHostProvider().GetCurrentUser().MyBookVersion);
             JObject books = (JObject)JObject.Parse(LoopbackServer.Calls.Last().Json)["request_list"][0]["request_input_data"];
             Assert.Equal("T4", (string)books["token"]);
+        }
+
+        [Fact]
+        public async Task SyncAsksForTheNextPageOfBooksWithItsNumber()
+        {
+            string batch = Batch(new { version = 6, has_next_page = 1, books = new[] { new { book_id = "21", book_name = "One" } } });
+            await SignInAsync("T7", call => call.Method == null ? batch
+                : call.Method == StringResources.Api_Request_SyncMyBooksRequestMethodName ? LoopbackServer.Ok(new { version = 6, has_next_page = 0, books = new[] { new { book_id = "21", book_name = "One, page two" } } }) : null);
+
+            await ServiceRegistry.GetAccountProvider().SyncAllAsync();
+
+            JObject page = JObject.Parse(LoopbackServer.Calls.Single(call => call.Method == StringResources.Api_Request_SyncMyBooksRequestMethodName).Json);
+            Assert.Equal("2", (string)page["page_no"]);
+            Assert.Equal("T7", (string)page["token"]);
+            // One book in all: saving two or more stops at the hidden statement (README).
+            Assert.Equal("One, page two", ServiceRegistry.GetAccountProvider().GetBook("21").BookName);
+        }
+
+        [Fact]
+        public async Task ARestartWithASavedSessionSyncsTheSavedShelf()
+        {
+            string batch = Batch(new { version = 0 });
+            await SignInAsync("T8", call => call.Method == null ? batch : null);
+            new BookService().SaveBook(new valtara.Business.MyBook.Model.Book { BookID = "31", BookName = "Kept" });
+
+            IBookRepository restarted = new BookService();
+            await restarted.SyncAllAsync();
+
+            Assert.Equal("Kept", restarted.GetBook("31").BookName);
+        }
+
+        [Fact]
+        public async Task TheEditModeRowButtonRemovesItsCollection()
+        {
+            await SignInAsync("T9");
+            ICollectionStore store = ServiceRegistry.GetNetworkClient();
+            await store.AddCollectionAsync("Old");
+            string id = store.GetUserCollections().Single(table => table.collection_name == "Old").collection_id;
+
+            await store.UpdateCollectionFilterAsync(id);
+
+            Assert.DoesNotContain(store.GetUserCollections(), table => table.collection_id == id);
         }
 
         [Fact]
@@ -140,6 +190,9 @@ namespace Alrinia.Tests
             Assert.Equal("900", fav.collection_id);
             Assert.Equal("900", fav.server_collection_id);
             Assert.Equal(new List<string> { "12" }, store.LoadCollection("900"));
+            IAsyncOperations restarted = new AuthService();
+            await restarted.LoadAsync();
+            Assert.Equal(4, restarted.GetCurrentUser().MyCollectionVersion);
         }
 
         [Fact]

@@ -294,6 +294,14 @@ namespace App.Views
 
         private async void SubmitProfile(string password, string twoFactorCode, string recordThird, string recordFourth, string recordFifth, string recordSixth, string recordSeventh)
         {
+            // The page's edits go into the user that UpdateProfileAsync sends.
+            valtara.Business.User.Model.UserModel user = operations.GetCurrentUser();
+            user.DisplayName = displayNameBox.Text;
+            user.FirstName = firstNameBox.Text;
+            user.LastName = lastNameBox.Text;
+            user.Birthday = birthdayPicker.SelectedDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? string.Empty;
+            user.Gender = GetSelectedGender();
+            user.AnonyMousReview = GetSelectedReviewMode();
             string userToken = operations.GetAccessToken();
             Result result = await operations.UpdateProfileAsync(userToken, password, twoFactorCode, recordThird, recordFourth, recordFifth, recordSixth, recordSeventh);
             if (result.IsSuccess)

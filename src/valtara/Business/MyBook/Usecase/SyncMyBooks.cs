@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using valtara.Business.Bundle.Model;
 using valtara.Business.MyCollection.Model;
 using valtara.DataAccess.WebService;
+using valtara.DataAccess.WebService.MyBookAPI.Request;
 using valtara.Business.MyBook.Model;
 
 namespace valtara.Business.MyBook.Usecase
@@ -62,7 +63,7 @@ namespace valtara.Business.MyBook.Usecase
 				{
 					break;
 				}
-				ServerResponse<BookDataModel> next = await api.FetchResponse<BookDataModel>(StringResources.Api_Request_SyncMyBooksRequestMethodName, pageNo + 1, page.ResultPerPage ?? 0, null);
+				ServerResponse<BookDataModel> next = await api.SyncMyBooks(new SyncMyBooksRequest(token, string.Format(StringResources.Api_Request_RequestUrlParams3Format, bookVersion), new string[] { StringResources.Api_Request_IsOfflinePropertyName, StringResources.Api_Request_BookActivationCodePropertyName }, pageNo + 1));
 				page = next?.Status != null && next.Status.success ? next.Data : null;
 			}
 			return result;
