@@ -313,13 +313,8 @@ namespace App.Views
         }
         public void OnOverlayMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-        }
-        /// <summary>
-        /// The window has no system title bar: a press on the strip beside its buttons drags it and a
-        /// double click maximizes it, as TitleBarPage does.
-        /// </summary>
-        private void OnChromeMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
+            // The window has no system title bar: a press on a free area drags it, a double click
+            // maximizes it.
             new TitleBarPage().HandleTitleBarMouseDown(sender, e);
         }
         public void ReapplyTheme()
