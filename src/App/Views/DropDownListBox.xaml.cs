@@ -1,6 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
+// The default style of ListChoiceControl is in Themes/Generic.xaml of this assembly.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace App.Views;
 
 /// <summary>
@@ -63,7 +66,28 @@ public sealed class ListChoiceControl : ContentControl
 		closeButton.Click += OnCloseClick;
 		bottomButton.Click += OnBottomButtonClick;
 		listBox.SelectionChanged += OnSelectionChanged;
+		listBox.AddHandler(Button.ClickEvent, new RoutedEventHandler(OnItemButtonClick));
 		listBox.ItemsSource = choiceSource.Items;
+	}
+
+	/// <summary>
+	/// A button of an editable row that carries the text typed in the row renames the item to it;
+	/// the row's other button deletes the item.
+	/// </summary>
+	private void OnItemButtonClick(object sender, RoutedEventArgs e)
+	{
+		Button button = e.OriginalSource as Button;
+		if (button?.DataContext is BookItem item && item.Editable)
+		{
+			if (button.CommandParameter is string title)
+			{
+				item.Rename(item.Title, title);
+			}
+			else
+			{
+				item.Delete(item.Title);
+			}
+		}
 	}
 
 	/// <summary>
