@@ -245,6 +245,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             progress = value;
             RaisePropertyChanged("ProgressDisplay");
+            RaisePropertyChanged(nameof(Progress));
         }
     }
 
@@ -264,6 +265,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         {
             totalProgress = value;
             RaisePropertyChanged("TotalProgressDisplay");
+            RaisePropertyChanged(nameof(TotalProgress));
         }
     }
 
@@ -1213,6 +1215,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         RaisePropertyChanged("ChapterProgress");
         RaisePropertyChanged("ProgressDisplay");
         RaisePropertyChanged("TotalProgressDisplay");
+        RaisePropertyChanged(nameof(TotalProgress));
         // A zero height gives a fraction of 0 rather than a division by zero.
         double progressFraction = c > 0 ? ScrollOffset / c : 0.0;
         readingTracker.UpdateProgress(progressFraction);
