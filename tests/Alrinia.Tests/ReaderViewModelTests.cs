@@ -162,6 +162,34 @@ namespace Alrinia.Tests
         }
 
         [Fact]
+        public async Task PdfBookmarksLoadedAgainForAnotherPageModeAreNotDoubled()
+        {
+            Book book = PdfBook(null);
+            book.PdfBookmarks = "[{\"title\":\"a\",\"pageNumber\":4}]";
+            await SignInAsync(book, call => LoopbackServer.Ok(null));
+            BookState session = new BookState();
+
+            session.LoadFrom(new ReaderState2("1042"));
+            session.LoadFrom(new ReaderState2("1042"));
+
+            Assert.Equal(new[] { 4 }, session.Bookmarks().Select(mark => mark.pageNumber));
+        }
+
+        [Fact]
+        public async Task PdfPageOfADeletedBookmarkCanBeMarkedAgain()
+        {
+            Book book = PdfBook(null);
+            book.PdfBookmarks = "[{\"title\":\"a\",\"pageNumber\":4}]";
+            await SignInAsync(book, call => LoopbackServer.Ok(null));
+            BookState session = new BookState();
+            session.LoadFrom(new ReaderState2("1042"));
+
+            session.RemoveBookmark(session.Bookmarks()[0]);
+
+            Assert.True(session.AddBookmark(new BookState.BookmarkEntry { title = "b", pageNumber = 4 }));
+        }
+
+        [Fact]
         public async Task PdfContentsComeFromTheServersReply()
         {
             Book book = PdfBook(null);

@@ -815,8 +815,7 @@ internal sealed partial class BookState
 
     /// <summary>
     /// Book(...) must be set before LoadStoredBookmarks runs, because that method reads
-    /// PdfBookmarks from this book. The call appends, so loading twice duplicates bookmarks and
-    /// their pages.
+    /// PdfBookmarks from this book. Each call replaces the bookmarks and their pages.
     /// </summary>
     public void LoadFrom(ReaderState2 state)
     {
@@ -832,6 +831,8 @@ internal sealed partial class BookState
         Book(state.CurrentBook);
         Columns = state.PackSize;
         Rows = state.Revision;
+        bookmarks.Clear();
+        bookmarkPages.Clear();
         // Stored bookmarks are not checked for repeated pages the way AddBookmark checks them.
         bookmarks.AddRange(LoadStoredBookmarks());
         foreach (BookmarkEntry item in bookmarks)
@@ -854,6 +855,15 @@ internal sealed partial class BookState
         }
 
         return false;
+    }
+
+    /// <summary>
+    /// Removes the bookmark and its page, so AddBookmark accepts that page again.
+    /// </summary>
+    public void RemoveBookmark(BookmarkEntry entry)
+    {
+        bookmarks.Remove(entry);
+        bookmarkPages.Remove(entry.pageNumber);
     }
 
     /// <summary>

@@ -1877,7 +1877,7 @@ internal sealed class PageViewModel :
     BookState.BookmarkEntry entry = BookSession.Bookmarks().Find(nn => nn.title == title);
     if (entry != null)
     {
-      BookSession.Bookmarks().Remove(entry);
+      BookSession.RemoveBookmark(entry);
       SaveBookmarks();
       RefreshBookmarks();
       return true;
@@ -1917,7 +1917,8 @@ internal sealed class PageViewModel :
     if (bookmarkIndex >= 0 && bookmarkIndex < BookSession.Bookmarks().Count)
     {
       int num = BookSession.Bookmarks()[bookmarkIndex].pageNumber;
-      ViewHost.SetPageVisibleState(num, false);
+      // The bookmark keeps the zero-based page; SetPageVisibleState takes a one-based page.
+      ViewHost.SetPageVisibleState(num + 1, false);
     }
   }
 
