@@ -202,7 +202,7 @@ internal sealed class BookService : IBookRepository
     /// </summary>
     public Task DeleteDownloadsAsync(List<string> bookIds)
     {
-        string folder = AppPaths.GetEncodedDatabasePath() + CallerCheck.anw(1061127968) + UserName + CallerCheck.anw(1061127968);
+        string folder = GetResourcePath(string.Empty);
         return Task.Run(() =>
         {
             foreach (string bookId in bookIds.Where(id => System.IO.Directory.Exists(folder + id)))
