@@ -296,9 +296,11 @@ namespace App.Views
         {
             // The page's edits go into the user that UpdateProfileAsync sends.
             valtara.Business.User.Model.UserModel user = operations.GetCurrentUser();
+            user.Email = emailBox.Text;
             user.DisplayName = displayNameBox.Text;
             user.FirstName = firstNameBox.Text;
             user.LastName = lastNameBox.Text;
+            user.Phone = phoneBox.Text;
             user.Birthday = birthdayPicker.SelectedDate?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture) ?? string.Empty;
             user.Gender = GetSelectedGender();
             user.AnonyMousReview = GetSelectedReviewMode();
