@@ -77,7 +77,7 @@ namespace App.Views {
 		}
 
 		private static void SegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
-			(d as CircularProgress).SetSegmentColor((SolidColorBrush)e.NewValue);
+			(d as CircularProgress).ArcPath.Stroke = (Brush)e.NewValue;
 		}
 
 		private static void StrokeThicknessChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
