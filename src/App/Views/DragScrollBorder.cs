@@ -62,6 +62,7 @@ public sealed partial class DragScrollBorder : Border
 		{
 			pressTime = DateTime.Now;
 			startPoint = e.GetPosition(scrollViewer);
+			dragDelta = new Point();
 			startOffset = new Point(scrollViewer.HorizontalOffset, scrollViewer.VerticalOffset);
 			Cursor = Cursors.Hand;
 			dragTarget.CaptureMouse();
@@ -76,7 +77,7 @@ public sealed partial class DragScrollBorder : Border
 			Cursor = Cursors.Arrow;
 			var t = DateTime.Now - pressTime;
 			// A short press with little movement counts as a click and is forwarded to clickButton as a
-			// Click event. dragDelta is never updated in the code shown.
+			// Click event. dragDelta holds the largest pointer travel since the press.
 			if (dragDelta.X < 5.0 && dragDelta.Y < 5.0 && t.TotalSeconds < 1.0 && clickButton != null)
 			{
 				clickButton.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
@@ -93,6 +94,8 @@ public sealed partial class DragScrollBorder : Border
 			// pointer's travel.
 			var num = startOffset.X + (startPoint.X - e.GetPosition(scrollViewer).X);
 			var num2 = startOffset.Y + (startPoint.Y - e.GetPosition(scrollViewer).Y);
+			var pos = e.GetPosition(scrollViewer);
+			dragDelta = new Point(Math.Max(dragDelta.X, Math.Abs(startPoint.X - pos.X)), Math.Max(dragDelta.Y, Math.Abs(startPoint.Y - pos.Y)));
 			scrollViewer.ScrollToVerticalOffset(num2);
 			scrollViewer.ScrollToHorizontalOffset(num);
 		}
