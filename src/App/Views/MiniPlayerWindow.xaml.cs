@@ -69,15 +69,22 @@ public sealed partial class ImageViewerWindow : Window
 		rotationAngle %= 360.0;
 		// The bitmap is reloaded from disk each time and rotated from the original, so rotations
 		// do not compound on an already rotated image.
-		var bitmapImage = new BitmapImage();
-		bitmapImage.BeginInit();
-		bitmapImage.UriSource = new Uri(imagePath);
-		bitmapImage.EndInit();
-		var transformedBitmap = new TransformedBitmap();
-		transformedBitmap.BeginInit();
-		transformedBitmap.Source = bitmapImage;
-		transformedBitmap.Transform = new RotateTransform(rotationAngle);
-		transformedBitmap.EndInit();
-		PreviewImage.Source = transformedBitmap;
+		try
+		{
+			var bitmapImage = new BitmapImage();
+			bitmapImage.BeginInit();
+			bitmapImage.UriSource = new Uri(imagePath);
+			bitmapImage.EndInit();
+			var transformedBitmap = new TransformedBitmap();
+			transformedBitmap.BeginInit();
+			transformedBitmap.Source = bitmapImage;
+			transformedBitmap.Transform = new RotateTransform(rotationAngle);
+			transformedBitmap.EndInit();
+			PreviewImage.Source = transformedBitmap;
+		}
+		catch (Exception ex)
+		{
+			MessageBox.Show(ex.Message);
+		}
 	}
 }
