@@ -48,6 +48,10 @@ public sealed partial class WebViewWindow2 : Window
 
 	private async void OnUnloaded(object sender, RoutedEventArgs e)
 	{
+		if (webView.CoreWebView2 == null)
+		{
+			return;
+		}
 		try
 		{
 			// Suspending can throw a COMException; in that case the page is replaced with empty
