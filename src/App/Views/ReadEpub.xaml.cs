@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -665,9 +666,9 @@ namespace App.Views
                 viewer.Show();
                 return;
             }
-            // Only URIs containing the allowed marker, or starting with about:, may load in the
-            // reader. All others are cancelled.
-            if (!e.Uri.Contains(AllowedUriMarker) && !e.Uri.StartsWith(AllowedUriPrefix))
+            // Only URIs starting with the allowed marker or with about: may load in the reader.
+            // All others are cancelled.
+            if (!e.Uri.StartsWith(AllowedUriMarker) && !e.Uri.StartsWith(AllowedUriPrefix))
             {
                 e.Cancel = true;
             }
@@ -1380,11 +1381,11 @@ namespace App.Views
             {
                 string result = await WebView2Extensions.CallScriptAsync(WebView, ScriptGetFootnote, fragment);
                 string text = result == null || result == JsonNull ? string.Empty : result;
-                // The script result arrives as a JSON string, so the outer quotes are stripped. A
-                // JSON null becomes empty.
+                // The script result arrives as a JSON string, so the outer quotes are stripped and
+                // its escapes decoded. A JSON null becomes empty.
                 if (text.Length >= 2 && text.StartsWith(Quote) && text.EndsWith(Quote))
                 {
-                    text = text.Substring(1, text.Length - 2);
+                    text = Regex.Unescape(text.Substring(1, text.Length - 2));
                 }
                 string note = (string)new HtmlToTextConverter().Convert(text, typeof(string), null, System.Globalization.CultureInfo.InvariantCulture);
                 // A fragment with no footnote text is treated as an in-chapter anchor.
