@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Navigation;
 using FluentResults;
 using valtara.Business.User.Model;
 using Microsoft.Win32;
@@ -659,8 +660,14 @@ public sealed partial class SettingsPage : Page {
         FluentResults.Result result = await service.ClearSessionAsync();
         if (result.IsSuccess) {
             LoginPage loginPage = new LoginPage();
-            NavigationService.Navigate(loginPage);
-            NavigationService.RemoveBackEntry();
+            var nav = NavigationService;
+            NavigatedEventHandler handler = null;
+            handler = (s, args) => {
+                nav.Navigated -= handler;
+                nav.RemoveBackEntry();
+            };
+            nav.Navigated += handler;
+            nav.Navigate(loginPage);
         }
         else {
             MessageBox.Show(CallerCheck.GetText(1061120991));
@@ -682,7 +689,14 @@ public sealed partial class SettingsPage : Page {
     /// </summary>
     public async void UploadPictureAsync(string imagePath) {
         string token = service.GetAccessToken();
-        string encodedImage = EncodeImageBase64(imagePath);
+        string encodedImage;
+        try {
+            encodedImage = EncodeImageBase64(imagePath);
+        }
+        catch (Exception ex) {
+            MessageBox.Show(ex.Message);
+            return;
+        }
         FluentResults.Result result = await service.UpdatePictureAsync(token, encodedImage);
 
         if (result.IsSuccess) {
