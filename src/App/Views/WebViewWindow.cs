@@ -36,7 +36,10 @@ public sealed partial class WebViewWindow : Window
 	{
 		try
 		{
-			await WebView.CoreWebView2.TrySuspendAsync();
+			if (WebView.CoreWebView2 != null)
+			{
+				await WebView.CoreWebView2.TrySuspendAsync();
+			}
 		}
 		catch (COMException)
 		{
