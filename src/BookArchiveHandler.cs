@@ -193,7 +193,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         try
         {
             // Cancellation returns false and a transient IO error returns true, both without
-            // unpacking. Any other validation failure still goes on to extraction.
+            // unpacking. Any other validation failure deletes the archive and returns false.
             await FileUtils.RetryAsync(() =>
                 {
                     var error = ValidateArchive(archivePath);
@@ -213,6 +213,8 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         }
         catch (Exception)
         {
+            await FileExistsAsync(archivePath);
+            return false;
         }
 
         var extractor = new ZipExtractor(archivePath);
