@@ -223,11 +223,11 @@ internal sealed class BookStoreViewModel : NotifyingModel
         if (null == collectionList)
         {
             await collectionDBManager.SyncAllUserCollectionAsync();
-            collectionList = collectionDBManager.GetUserCollections();
+            collectionList = collectionDBManager.GetUserCollections() ?? new List<CollectionDBTable>();
         }
 
         List<CollectionItemViewModel> collectionMenu = new List<CollectionItemViewModel>();
-        // The second read after sync is used as is; a null result there would fail in this loop.
+        // A null result from the second read after sync is treated as an empty list.
         foreach (CollectionDBTable tag in collectionList)
         {
             CollectionItemViewModel item = new CollectionItemViewModel(tag, false);
