@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
@@ -89,10 +90,10 @@ internal sealed class DocumentHelper
                 string s = text2.Substring(num + 1, num2 - 1 - num);
                 try
                 {
-                    double num3 = double.Parse(s);
+                    double num3 = double.Parse(s, CultureInfo.InvariantCulture);
                     // The value is scaled by a percentage. For example, with d = 200 and a parsed
                     // value of 50, the result is 100.
-                    string text3 = CallerCheck.GetString(1061127949) + (d * num3 / 100.0) + CallerCheck.GetString(1061127994);
+                    string text3 = CallerCheck.GetString(1061127949) + (d * num3 / 100.0).ToString(CultureInfo.InvariantCulture) + CallerCheck.GetString(1061127994);
                     text = text.Replace(text2, text3);
                 }
                 catch (Exception)
