@@ -187,6 +187,7 @@ internal abstract partial class DownloadJob : IEventSource
         mDownloadIndex = 0;
         mRetryCount = 0;
         mIsFiledDownloaded = false;
+        mIsCancelled = false;
     }
 
     public void BeginUpdate()
