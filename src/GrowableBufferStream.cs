@@ -548,8 +548,8 @@ sealed class GrowableBufferStream : ByteStreamBase, IDisposable
         }
 
         // The bytes are combined in little-endian order: the lowest address is the lowest byte.
-        return this._buffer[newPos - 1] << 24 | this._buffer[newPos - 2] << 8 |
-            this._buffer[newPos - 3] << 16 | this._buffer[newPos - 4];
+        return this._buffer[newPos - 1] << 24 | this._buffer[newPos - 2] << 16 |
+            this._buffer[newPos - 3] << 8 | this._buffer[newPos - 4];
     }
 
     #endregion
