@@ -96,11 +96,20 @@ internal sealed class JsonReader
             return defaultValue;
         }
 
-        // When a value is not numeric the int cast throws, so the code jumps to the catch and
-        // returns the default before the text and bool checks run.
+        // When a value is not numeric the int cast throws, so the 1 and 0 checks are skipped and
+        // the text and bool checks run next.
         try
         {
-            int num = (int)value;
+            int? num = null;
+            try
+            {
+                num = (int)value;
+            }
+            catch (Exception)
+            {
+                num = null;
+            }
+
             if (num == 1)
             {
                 return true;
