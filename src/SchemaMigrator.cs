@@ -1,5 +1,6 @@
 using System;
 using System.Data.SQLite;
+using System.Linq;
 using System.Threading.Tasks;
 using Dapper;
 
@@ -41,9 +42,9 @@ internal sealed class SchemaMigrator : LocalDatabase
                 }
                 else
                 {
-                    // This reads the first column of the first row returned. On an empty table
-                    // Dapper yields default(int), which is 0.
-                    int version = connection.ExecuteScalar<int>("Select Surum from Surumler");
+                    // Each step chain inserts a row, so the highest stored version is the current
+                    // one. An empty table gives 0.
+                    int version = connection.Query<int>("Select Surum from Surumler").DefaultIfEmpty().Max();
                     if (version != currentVersion) // içerden okunan sürüm şuandaki sürümden farklıysa
                     {
                         // A version of 0 is handled like version 1, so the chain starts at its
