@@ -479,6 +479,7 @@ internal sealed class TaskScheduler2
         {
             return;
         }
+        lock (this.syncRoot)
         if (this.queuedTasks.Count > 0)
         {
             // Paused jobs left in runningTasks do not count against the limit.
