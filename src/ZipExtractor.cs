@@ -39,10 +39,9 @@ public sealed partial class ZipExtractor
                         string[] parts = entry.FullName.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                         if (parts.Length == 0) continue;
                         string fileName = parts[parts.Length - 1];
-                        // Replace removes every occurrence of the file name, not only the last
-                        // one, so an entry whose folder shares the name produces a different
-                        // subPath.
-                        string subPath = entry.FullName.Replace(fileName, string.Empty);
+                        // Only the last occurrence of the file name is removed, so an entry whose
+                        // folder shares the name keeps that folder in subPath.
+                        string subPath = entry.FullName.Remove(entry.FullName.LastIndexOf(fileName, StringComparison.Ordinal), fileName.Length);
                         try
                         {
                             string entryDirectoryPath = TargetDirectory + CallerCheck.anw(1061127968) + subPath;
