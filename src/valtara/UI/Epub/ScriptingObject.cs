@@ -25,7 +25,7 @@ namespace valtara.UI.Epub
         /// The last key offset, compared on the next key press to detect that the page did not
         /// move.
         /// </summary>
-        private int TempOffset = 0;
+        private int TempOffset = int.MinValue;
 
         public ScriptingObject(ReaderPage reader)
         {
@@ -216,7 +216,7 @@ namespace valtara.UI.Epub
                 if (TempOffset == offset)
                 {
                     // Reset so that the next press at the same edge needs a repeat again.
-                    TempOffset = 0;
+                    TempOffset = int.MinValue;
 
                     if (direction == "Up")
                     {
