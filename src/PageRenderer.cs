@@ -74,7 +74,7 @@ internal sealed class PageRenderer
     /// <summary>
     /// The password of a book's page packs, from the book key. The key itself is used.
     /// </summary>
-    public static string fea(string key)
+    public static string GetPackPassword(string key)
     {
         return key;
     }
@@ -88,7 +88,7 @@ internal sealed class PageRenderer
     /// Opens the stream registered under streamId as a document; the naming strings (revision,
     /// pack, book parts) are not needed by the engine. Returns IntPtr.Zero when it can't be opened.
     /// </summary>
-    public IntPtr fea(IntPtr streamId, string revision, string pack, string first, string second, long length)
+    public IntPtr OpenDocument(IntPtr streamId, string revision, string pack, string first, string second, long length)
     {
         lock (engineLock)
         {
@@ -138,7 +138,7 @@ internal sealed class PageRenderer
     /// <summary>
     /// The size in points of a page; 0 x 0 when there is no document or no such page.
     /// </summary>
-    public Point2D lqk(IntPtr document, int pageIndex)
+    public Point2D GetPageSize(IntPtr document, int pageIndex)
     {
         lock (engineLock)
         {
@@ -150,7 +150,7 @@ internal sealed class PageRenderer
         }
     }
 
-    public IntPtr lqm(IntPtr document, int pageIndex)
+    public IntPtr LoadPage(IntPtr document, int pageIndex)
     {
         lock (engineLock)
         {
@@ -161,7 +161,7 @@ internal sealed class PageRenderer
     /// <summary>
     /// Renders a page into a 24-bit BGR buffer of width x height at the given stride, on white.
     /// </summary>
-    public void lqi(IntPtr buffer, IntPtr page, int width, int height, int startX, int startY, int sizeX, int sizeY, int stride, bool annotations)
+    public void RenderPage(IntPtr buffer, IntPtr page, int width, int height, int startX, int startY, int sizeX, int sizeY, int stride, bool annotations)
     {
         if (page == IntPtr.Zero)
         {
@@ -176,7 +176,7 @@ internal sealed class PageRenderer
         }
     }
 
-    public void lqe(IntPtr page)
+    public void ClosePage(IntPtr page)
     {
         if (page != IntPtr.Zero)
         {
@@ -187,7 +187,7 @@ internal sealed class PageRenderer
         }
     }
 
-    public void lqo(IntPtr document)
+    public void CloseDocument(IntPtr document)
     {
         lock (engineLock)
         {
@@ -206,13 +206,13 @@ internal sealed class PageRenderer
     /// <summary>
     /// Closes what is left open and releases the engine; the next open starts it again.
     /// </summary>
-    public void lqp()
+    public void ReleaseEngine()
     {
         lock (engineLock)
         {
             foreach (IntPtr document in new List<IntPtr>(fileAccesses.Keys))
             {
-                lqo(document);
+                CloseDocument(document);
             }
             if (initialized)
             {
@@ -226,7 +226,7 @@ internal sealed class PageRenderer
     /// Tints a rendered 24-bit page for the reading theme: sepia tones it warm, night and dark
     /// invert it (dark a little dimmer); normal leaves it as it is.
     /// </summary>
-    public void fea(Bitmap bitmap, ReadingTheme theme)
+    public void ApplyTheme(Bitmap bitmap, ReadingTheme theme)
     {
         if (theme == ReadingTheme.normal)
         {

@@ -1,15 +1,15 @@
 /// <summary>
-/// A page size in PDF points: eof is the width, Y the height.
+/// A page size in PDF points: X is the width, Y the height.
 /// </summary>
 internal struct Point2D
 {
-    public double eof;
+    public double X;
 
     public double Y;
 
     public Point2D(double x, double y)
     {
-        eof = x;
+        X = x;
         Y = y;
     }
 }

@@ -58,18 +58,18 @@ namespace Alrinia.Tests
             int number = HoldInRegistry(pdf);
             var renderer = new PageRenderer();
 
-            IntPtr document = renderer.fea((IntPtr)number, "1", "0", "", "", StreamRegistry.Find(number).Length);
+            IntPtr document = renderer.OpenDocument((IntPtr)number, "1", "0", "", "", StreamRegistry.Find(number).Length);
 
             Assert.NotEqual(IntPtr.Zero, document);
-            Point2D first = renderer.lqk(document, 0);
-            Point2D second = renderer.lqk(document, 1);
-            Assert.Equal((200.0, 300.0), (first.eof, first.Y));
-            Assert.Equal((400.0, 100.0), (second.eof, second.Y));
-            Assert.Equal((0.0, 0.0), (renderer.lqk(document, 2).eof, renderer.lqk(document, 2).Y));
-            IntPtr page = renderer.lqm(document, 1);
+            Point2D first = renderer.GetPageSize(document, 0);
+            Point2D second = renderer.GetPageSize(document, 1);
+            Assert.Equal((200.0, 300.0), (first.X, first.Y));
+            Assert.Equal((400.0, 100.0), (second.X, second.Y));
+            Assert.Equal((0.0, 0.0), (renderer.GetPageSize(document, 2).X, renderer.GetPageSize(document, 2).Y));
+            IntPtr page = renderer.LoadPage(document, 1);
             Assert.NotEqual(IntPtr.Zero, page);
-            renderer.lqe(page);
-            renderer.lqo(document);
+            renderer.ClosePage(page);
+            renderer.CloseDocument(document);
             StreamRegistry.Unregister(number);
         }
 
@@ -79,10 +79,10 @@ namespace Alrinia.Tests
             int number = HoldInRegistry(Encoding.ASCII.GetBytes("not a pdf at all"));
             var renderer = new PageRenderer();
 
-            IntPtr document = renderer.fea((IntPtr)number, "1", "0", "", "", StreamRegistry.Find(number).Length);
+            IntPtr document = renderer.OpenDocument((IntPtr)number, "1", "0", "", "", StreamRegistry.Find(number).Length);
 
             Assert.Equal(IntPtr.Zero, document);
-            Assert.Equal(0.0, renderer.lqk(document, 0).eof);
+            Assert.Equal(0.0, renderer.GetPageSize(document, 0).X);
             StreamRegistry.Unregister(number);
         }
 

@@ -628,12 +628,12 @@ internal sealed class PageViewModel :
       }
 
       var intPtr = GetDocumentHandle(BookSession.RowOf(pageIndex));
-      value = renderer.lqk(intPtr, BookSession.ColumnOf(pageIndex));
+      value = renderer.GetPageSize(intPtr, BookSession.ColumnOf(pageIndex));
     }
 
     // Only positive sizes are cached, so a failed measurement, or the 0x0 result after closing, is
     // tried again next time.
-    if (value.eof > 0.0 && value.Y > 0.0)
+    if (value.X > 0.0 && value.Y > 0.0)
     {
       pageSizeCache[pageIndex] = value;
       sizeCacheDirty = true;
@@ -709,7 +709,7 @@ internal sealed class PageViewModel :
       cacheFile.PageCount = BookSession.FirstRow;
       foreach (KeyValuePair<int, Point2D> item in pageSizeCache)
       {
-        cacheFile.PageSizes[item.Key] = new double[2] { item.Value.eof, item.Value.Y };
+        cacheFile.PageSizes[item.Key] = new double[2] { item.Value.X, item.Value.Y };
       }
 
       File.WriteAllText(GetSizeCachePath(), JsonConvert.SerializeObject(cacheFile));
@@ -862,12 +862,12 @@ internal sealed class PageViewModel :
       {
         GetDocumentHandle(index2);
       }
-      size = renderer.lqk(ptr, BookSession.ColumnOf(num4));
+      size = renderer.GetPageSize(ptr, BookSession.ColumnOf(num4));
       // If the left page size is invalid, for example at index -1 on spread 0, the right page's
       // size is used instead, so the spread still gets a layout.
       if (flag && !IsValidSize(size) && flag2)
       {
-        size = renderer.lqk(GetDocumentHandle(index2), BookSession.ColumnOf(num5));
+        size = renderer.GetPageSize(GetDocumentHandle(index2), BookSession.ColumnOf(num5));
       }
     }
     bool flag3 = flag && num < BookSession.LastRow;
@@ -893,7 +893,7 @@ internal sealed class PageViewModel :
           return;
         }
         nint ptr2 = flag2 ? GetDocumentHandle(index2) : IntPtr.Zero;
-        size2 = renderer.lqk(ptr2, BookSession.ColumnOf(num5));
+        size2 = renderer.GetPageSize(ptr2, BookSession.ColumnOf(num5));
       }
       if (!IsValidSize(size2))
       {
@@ -921,18 +921,18 @@ internal sealed class PageViewModel :
       using Bitmap bitmap3 = new Bitmap(bitmap.Width + bitmap2.Width, num6, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
       if (num4 >= 0)
       {
-        renderer.fea(bitmap, CurrentTheme);
+        renderer.ApplyTheme(bitmap, CurrentTheme);
       }
       if (flag2)
       {
-        renderer.fea(bitmap2, CurrentTheme);
+        renderer.ApplyTheme(bitmap2, CurrentTheme);
       }
       CombinePages(bitmap, bitmap2, bitmap3);
       bitmapImage = BitmapConverter.ToBitmapSource(bitmap3);
     }
     else
     {
-      renderer.fea(bitmap, CurrentTheme);
+      renderer.ApplyTheme(bitmap, CurrentTheme);
       if (GetRotation() > 0)
       {
         if (BitmapConverter.RotateRightAngle(bitmap, GetRotation()))
@@ -1110,7 +1110,7 @@ internal sealed class PageViewModel :
     try
     {
       bitmapData = target.LockBits(new System.Drawing.Rectangle(0, 0, target.Width, target.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, target.PixelFormat);
-      renderer.lqi(bitmapData.Scan0, source, target.Width, target.Height, 0, 0, target.Width, target.Height, bitmapData.Stride, true);
+      renderer.RenderPage(bitmapData.Scan0, source, target.Width, target.Height, 0, 0, target.Width, target.Height, bitmapData.Stride, true);
     }
     catch
     {
@@ -1315,7 +1315,7 @@ internal sealed class PageViewModel :
     {
       BookState.PageHandle handle = BookSession.Handles()[item];
       StreamRegistry.Unregister(handle.GetFlags());
-      renderer.lqo(handle.GetHandle());
+      renderer.CloseDocument(handle.GetHandle());
       BookSession.Handles().Remove(item);
     }
 
@@ -1327,9 +1327,9 @@ internal sealed class PageViewModel :
       }
     }
 
-    string text = PageRenderer.fea(repository.GetBookKey(BookSession.Book().BookID.ToString()));
+    string text = PageRenderer.GetPackPassword(repository.GetBookKey(BookSession.Book().BookID.ToString()));
     int fromResult = StreamRegistry.Register(File.OpenRead(BookSession.Title() + "" + num2.ToString() + ".apk"), text);
-    nint intPtr = renderer.fea((IntPtr)fromResult, BookSession.Rows.ToString(), num2.ToString(), BookSession.Author(), BookSession.Isbn(), StreamRegistry.Find(fromResult).Length);
+    nint intPtr = renderer.OpenDocument((IntPtr)fromResult, BookSession.Rows.ToString(), num2.ToString(), BookSession.Author(), BookSession.Isbn(), StreamRegistry.Find(fromResult).Length);
     try
     {
       // Add throws if the key already exists. That error is ignored, and the new handle is still
@@ -1397,7 +1397,7 @@ internal sealed class PageViewModel :
 
   private static bool IsValidSize(Point2D size)
   {
-    return size.eof > 0.0 && size.Y > 0.0;
+    return size.X > 0.0 && size.Y > 0.0;
   }
 
   private void MeasurePage(int pageIndex, bool updateView, out double width, out double height)
@@ -1439,7 +1439,7 @@ internal sealed class PageViewModel :
       if (!isFitWidthMode)
       {
         item = (100 + zoomPercent) * OriginalWindowHeight / 100.0;
-        num = (int)(size.eof * item / size.Y);
+        num = (int)(size.X * item / size.Y);
         if (IsDoublePageMode)
         {
           // A spread is twice as wide as one page. If it overflows the window, it is shrunk to 98%
@@ -1448,14 +1448,14 @@ internal sealed class PageViewModel :
           if (num > OriginalWindowWidth)
           {
             num = OriginalWindowWidth * 0.98;
-            item = (int)(size.Y * num / size.eof / 2.0);
+            item = (int)(size.Y * num / size.X / 2.0);
           }
         }
       }
       else
       {
         num = (100 + zoomPercent) * OriginalWindowWidth / 100.0 * (BookSession.Book().IsVerticalReadDirection ? 0.5 : 1.0) * 0.98;
-        item = (int)(size.Y * num / size.eof / (IsDoublePageMode ? 2 : 1));
+        item = (int)(size.Y * num / size.X / (IsDoublePageMode ? 2 : 1));
       }
 
       num = AppUtilities.RoundToGrid(num, AppUtilities.GetDpiScaleX(), IsDoublePageMode);
@@ -1562,9 +1562,9 @@ internal sealed class PageViewModel :
     {
       return;
     }
-    nint ptr = renderer.lqm(document, BookSession.ColumnOf(pageIndex));
+    nint ptr = renderer.LoadPage(document, BookSession.ColumnOf(pageIndex));
     CopyNativeToBitmap(ptr, target);
-    renderer.lqe(ptr);
+    renderer.ClosePage(ptr);
   }
 
   /// <summary>
@@ -1623,10 +1623,10 @@ internal sealed class PageViewModel :
         StreamRegistry.DisposeAll();
         foreach (BookState.PageHandle value in BookSession.Handles().Values)
         {
-          renderer.lqo(value.GetHandle());
+          renderer.CloseDocument(value.GetHandle());
         }
 
-        renderer.lqp();
+        renderer.ReleaseEngine();
         BookSession.Handles().Clear();
       }
     }
