@@ -233,18 +233,18 @@ internal sealed partial class PasswordKeyDeriver : DeriveBytes
         this.password = (byte[])password.Clone();
         this.salt = (byte[])salt.Clone();
         this.iterations = iterations;
-        this.blockBuffer = new byte[this.hashProvider.fiu()];
+        this.blockBuffer = new byte[this.hashProvider.GetMacSize()];
     }
 
     public override byte[] GetBytes(int cb)
     {
         byte[] output;
-        int blockSize = this.hashProvider.fiu();
+        int blockSize = this.hashProvider.GetMacSize();
         int blockCount = (cb + blockSize - 1) / blockSize;
         byte[] blockIndex = new byte[4];
         output = new byte[blockCount * blockSize];
         int offset = 0;
-        this.hashProvider.fiu(this.password);
+        this.hashProvider.SetKey(this.password);
         for (int block = 1; block <= blockCount; block++)
         {
             int position = 3;
@@ -252,7 +252,7 @@ internal sealed partial class PasswordKeyDeriver : DeriveBytes
             {
                 position--;
             }
-            this.cvi(this.salt, this.iterations, blockIndex, output, offset);
+            this.ComputeBlock(this.salt, this.iterations, blockIndex, output, offset);
             offset += blockSize;
         }
         if (cb < output.Length)

@@ -92,7 +92,7 @@ internal sealed class AppPaths {
 	}
 
 	public static string GetEncodedDatabasePath() {
-		return PathHelper.fhs(GetDatabaseFolder());
+		return PathHelper.TrimSeparator(GetDatabaseFolder());
 	}
 
 	public static string GetCachePath() {

@@ -20,7 +20,7 @@ internal sealed class BookDownloadService
             TokenRecord token = await TokenRecord.RequestTokenAsync();
             if (token == null)
             {
-                return Result.Fail(new Failure(Failure.FailureCode.lca, string.Empty));
+                return Result.Fail(new Failure(Failure.FailureCode.NO_TOKEN, string.Empty));
             }
 
             BookDownloadStartResponse response = await myBookService.StartBookDownload(request, token);
@@ -28,7 +28,7 @@ internal sealed class BookDownloadService
             // value.
             if (response == null)
             {
-                return Result.Fail(new Failure(Failure.FailureCode.lby, CallerCheck.anw(1061144767)));
+                return Result.Fail(new Failure(Failure.FailureCode.RESPONSE_ERROR, CallerCheck.anw(1061144767)));
             }
 
             if (response.status.success)
@@ -40,7 +40,7 @@ internal sealed class BookDownloadService
         }
         catch (JsonException ex)
         {
-            return Result.Fail(new Failure(Failure.FailureCode.lby, ex.Message));
+            return Result.Fail(new Failure(Failure.FailureCode.RESPONSE_ERROR, ex.Message));
         }
     }
 }

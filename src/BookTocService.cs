@@ -17,7 +17,7 @@ internal sealed class BookTocService {
 		try {
 			ServerResponse<UserGetBookTocResponse> result = await service.GetBookToc(new UserGetBookTocRequest(bookId));
 			if (result == null) {
-				return Result.Fail<UserGetBookTocResponse>(new Failure(Failure.FailureCode.lby, CallerCheck.anw(1061144767)));
+				return Result.Fail<UserGetBookTocResponse>(new Failure(Failure.FailureCode.RESPONSE_ERROR, CallerCheck.anw(1061144767)));
 			}
 
 			if (result.Status.success) {
@@ -27,7 +27,7 @@ internal sealed class BookTocService {
 			return Result.Fail<UserGetBookTocResponse>(new Failure(result.Status.code, result.Status.message));
 		}
 		catch (JsonException ex) {
-			return Result.Fail<UserGetBookTocResponse>(new Failure(Failure.FailureCode.lby, ex.Message));
+			return Result.Fail<UserGetBookTocResponse>(new Failure(Failure.FailureCode.RESPONSE_ERROR, ex.Message));
 		}
 	}
 }

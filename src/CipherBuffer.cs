@@ -37,7 +37,7 @@ internal sealed class CipherBuffer
     /// <summary>
     /// Number of bytes of the unsigned big-endian form.
     /// </summary>
-    public int fuh()
+    public int GetByteLength()
     {
         return (GetBitLength() + 7) / 8;
     }
@@ -45,9 +45,9 @@ internal sealed class CipherBuffer
     /// <summary>
     /// Writes the unsigned big-endian form at offset and returns the number of bytes written.
     /// </summary>
-    public int fue(byte[] destination, int offset)
+    public int WriteBytes(byte[] destination, int offset)
     {
-        int count = fuh();
+        int count = GetByteLength();
         value.TryWriteBytes(new Span<byte>(destination, offset, count), out int written, true, true);
         return written;
     }
@@ -55,7 +55,7 @@ internal sealed class CipherBuffer
     /// <summary>
     /// This value raised to exponent, modulo modulus.
     /// </summary>
-    public CipherBuffer fue(CipherBuffer exponent, CipherBuffer modulus)
+    public CipherBuffer ModPow(CipherBuffer exponent, CipherBuffer modulus)
     {
         return new CipherBuffer(BigInteger.ModPow(value, exponent.value, modulus.value));
     }

@@ -1,8 +1,9 @@
 using System;
 
 /// <summary>
-/// HMAC-SHA1 over Sha1Hasher, used by PasswordKeyDeriver. fiu() gives the MAC size, fiu(key) sets
-/// the key; the hasher states after the inner and the outer pad are kept and restored for each MAC.
+/// HMAC-SHA1 over Sha1Hasher, used by PasswordKeyDeriver. GetMacSize() gives the MAC size,
+/// SetKey(key) sets the key; the hasher states after the inner and the outer pad are kept and
+/// restored for each MAC.
 /// </summary>
 internal sealed class HashProvider
 {
@@ -12,12 +13,12 @@ internal sealed class HashProvider
 
     private Sha1Hasher outerState;
 
-    public int fiu()
+    public int GetMacSize()
     {
         return digest.GetDigestSize();
     }
 
-    public void fiu(byte[] key)
+    public void SetKey(byte[] key)
     {
         int blockSize = digest.GetBlockSize();
         byte[] innerPad = new byte[blockSize];

@@ -5,7 +5,7 @@ internal sealed partial class PasswordKeyDeriver
     /// <summary>
     /// One PBKDF2 block: U1 = MAC(salt || blockIndex), Un = MAC(Un-1), output = U1 xor ... xor Uc.
     /// </summary>
-    private void cvi(byte[] salt, int iterations, byte[] blockIndex, byte[] output, int offset)
+    private void ComputeBlock(byte[] salt, int iterations, byte[] blockIndex, byte[] output, int offset)
     {
         this.hashProvider.BlockUpdate(salt, 0, salt.Length);
         this.hashProvider.BlockUpdate(blockIndex, 0, blockIndex.Length);

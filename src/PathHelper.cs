@@ -6,7 +6,7 @@ internal static class PathHelper
     /// <summary>
     /// The folder without a trailing separator; callers append the separator and the next part.
     /// </summary>
-    public static string fhs(string path)
+    public static string TrimSeparator(string path)
     {
         return path.TrimEnd('\\', '/');
     }

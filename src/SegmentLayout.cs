@@ -82,10 +82,10 @@ internal sealed class SegmentLayout
 	{
 		// Zero fill covers from offset up to EndIndex minus the buffer's reported size; a negative
 		// count makes Array.Clear throw.
-		int count = ((this.EndIndex() - buffer.fuh()));
+		int count = ((this.EndIndex() - buffer.GetByteLength()));
 		System.Array.Clear(output, offset, count);
 		offset += count;
-		buffer.fue(output, offset);
+		buffer.WriteBytes(output, offset);
 
 		// Returns the end index, not the number of bytes written.
 		return this.EndIndex();
@@ -97,6 +97,6 @@ internal sealed class SegmentLayout
 	public CipherBuffer Finish(CipherBuffer buffer)
 	{
 		// Throws if Initialize has not run, because endpoints is still null.
-		return buffer.fue(endpoints.GetSecondary(), endpoints.GetPrimary());
+		return buffer.ModPow(endpoints.GetSecondary(), endpoints.GetPrimary());
 	}
 }

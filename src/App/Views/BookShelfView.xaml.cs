@@ -212,7 +212,7 @@ namespace App.Views
             {
                 mainWindow.NavigateAndShowDialog();
             }
-            else if (failure.Code != Failure.FailureCode.FailProgramData && failure.Code != Failure.FailureCode.lbx)
+            else if (failure.Code != Failure.FailureCode.FailProgramData && failure.Code != Failure.FailureCode.UNEXPECTED_RESPONSE)
             {
                 mainWindow.ShowMessage(failure.Message);
             }

@@ -64,8 +64,8 @@ class Failure: Error {
         public static int FailProgramData = -1;
         public static int UNKNOWN_ERROR = -2;
         public static int JSON_ERROR = -3;
-        public static int lbx = -4;
-        public static int lby = -5;
-        public static int lca = -6;
+        public static int UNEXPECTED_RESPONSE = -4;
+        public static int RESPONSE_ERROR = -5;
+        public static int NO_TOKEN = -6;
     }
 }
