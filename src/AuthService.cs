@@ -185,9 +185,9 @@ internal sealed class AuthService : IAsyncOperations
     /// <summary>
     /// Turns two-factor sign-in off for the token, confirmed by the passcode.
     /// </summary>
-    public async Task<Result> SetOptionAsync(string token, string passcode)
+    public async Task<Result> DisableTwoFactorAsync(string token, string passcode)
     {
-        return ToResult(await ServiceLocator.GetUserApi().ConfirmEnableMfa(new UserEnableMFARequest(token, passcode)));
+        return ToResult(await ServiceLocator.GetUserApi().DisableMfa(new UserEnableMFARequest(token, passcode)));
     }
 
     public async Task<Result<string>> VerifyTwoFactorAsync(string tempToken, string passcode)

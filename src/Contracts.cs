@@ -79,7 +79,7 @@ internal interface IAsyncOperations
     /// Callers can check this before sending settings.
     /// </summary>
     bool IsReady();
-    Task<FluentResults.Result> SetOptionAsync(string key, string value);
+    Task<FluentResults.Result> DisableTwoFactorAsync(string token, string passcode);
     valtara.Business.User.Model.UserModel GetCurrentUser();
     valtara.Business.User.Model.UserModel GetUser() => GetCurrentUser();
     bool IsAvailable() => IsReady();

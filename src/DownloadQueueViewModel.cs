@@ -280,7 +280,7 @@ internal sealed class DownloadQueueViewModel : NotifyingModel
 		_service.ResumeAll();
 	}
 
-	public void StartItem(DownloadItemViewModel item)
+	public void CancelItem(DownloadItemViewModel item)
 	{
 		_service.RemoveTask(item.BookId);
 	}

@@ -163,7 +163,7 @@ internal interface IUserService
     Task<ServerResponse<UserVerify2FAPasscodeResponse>> Verify2FAPasscode(UserVerify2FAPasscodeRequest request);
     Task<ServerResponse<ResendPasscodeResponse>> ResendPasscode(UserResendPasscodeRequest request);
     Task<ServerResponse<UserEnableMFAResponse>> UserEnableMFA(UserEnableMFARequest request);
-    Task<ServerResponse<object>> ConfirmEnableMfa(UserEnableMFARequest request);
+    Task<ServerResponse<object>> DisableMfa(UserEnableMFARequest request);
 }
 
 internal interface IConsentQuery

@@ -360,7 +360,7 @@ internal sealed class UserApiClient : WebServiceClient, IUserService
         return response;            
     }
 
-    public async Task<ServerResponse<object>> ConfirmEnableMfa(UserEnableMFARequest request)
+    public async Task<ServerResponse<object>> DisableMfa(UserEnableMFARequest request)
     {
         var response = await GetDataFromServer<object>(
             apiType: ApiType.UserDisableMFA,

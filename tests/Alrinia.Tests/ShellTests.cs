@@ -98,7 +98,7 @@ namespace Alrinia.Tests
         {
             LoopbackServer.Serve(call => LoopbackServer.Ok(null));
 
-            Result result = await ServiceRegistry.GetHostProvider().SetOptionAsync("T1", "654321");
+            Result result = await ServiceRegistry.GetHostProvider().DisableTwoFactorAsync("T1", "654321");
 
             Assert.True(result.IsSuccess);
             JObject sent = JObject.Parse(LoopbackServer.Calls.Single().Json);

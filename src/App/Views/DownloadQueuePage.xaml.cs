@@ -185,7 +185,7 @@ namespace App.Views
                 {
                     this.contextMenu.Items.Add(this.CreateMenuItem(CallerCheck.GetString(1061104945), CallerCheck.GetString(1061105519), new RoutedEventHandler(this.OnRetryItemClick), false, item));
                 }
-                this.contextMenu.Items.Add(this.CreateMenuItem(CallerCheck.GetString(1061104966), CallerCheck.GetString(1061105386), new RoutedEventHandler(this.OnStartItemClick), true, item));
+                this.contextMenu.Items.Add(this.CreateMenuItem(CallerCheck.GetString(1061104966), CallerCheck.GetString(1061105386), new RoutedEventHandler(this.OnCancelItemClick), true, item));
                 this.contextMenu.PlacementTarget = context.button;
                 this.contextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Custom;
                 this.contextMenu.CustomPopupPlacementCallback = new System.Windows.Controls.Primitives.CustomPopupPlacementCallback(context.PlaceMenu);
@@ -229,13 +229,13 @@ namespace App.Views
             }
         }
 
-        private void OnStartItemClick(object sender, RoutedEventArgs e)
+        private void OnCancelItemClick(object sender, RoutedEventArgs e)
         {
             DownloadItemViewModel item = (sender as MenuItem).DataContext as DownloadItemViewModel;
             bool flag = item != null;
             if (flag)
             {
-                this.viewModel.StartItem(item);
+                this.viewModel.CancelItem(item);
             }
         }
 

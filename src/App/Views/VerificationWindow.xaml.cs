@@ -377,7 +377,7 @@ namespace App.Views
 
                     Result telefonResult =
 
-                        await operations.SetOptionAsync(ad, code);
+                        await operations.DisableTwoFactorAsync(ad, code);
 
                     if (telefonResult.IsSuccess)
                     {
@@ -568,7 +568,7 @@ namespace App.Views
 
                 FluentResults.Result birlesmeKontrol =
 
-                await operations.SetOptionAsync(ad, string.Empty);
+                await operations.DisableTwoFactorAsync(ad, string.Empty);
 
                 if (birlesmeKontrol.IsSuccess == false)
                 {
