@@ -225,27 +225,27 @@ internal sealed class AuthService : IAsyncOperations
 
     public Task SetLanguageModeAsync(int languageMode) { return Update(user => user.LanguageMode = languageMode); }
     public Task SetPageSpacingAsync(int languageMode) { return SetLanguageModeAsync(languageMode); }
-    public Task SetLineSpacingAsync(int isSyncReadingPage) { return Update(user => user.IsSyncReadingPage = isSyncReadingPage); }
-    public Task SetMarginAsync(int isSyncAcrossDevice) { return Update(user => user.IsSyncAcrossDevice = isSyncAcrossDevice); }
-    public Task SetNightModeAsync(bool enableOriginalFont) { return Update(user => user.EnableOriginalFont = enableOriginalFont); }
-    public Task SetBrightnessAsync(int enableReaderTransition) { return Update(user => user.EnableReaderTransition = enableReaderTransition); }
-    public Task SetZoomAsync(int preferredReadingFormat) { return Update(user => user.PreferredReadingFormat = preferredReadingFormat); }
-    public Task SetVolumeAsync(int markAsFinishOption) { return Update(user => user.MarkAsFinishOption = markAsFinishOption); }
-    public Task SetFontNameAsync(string lastCloseNewsFeedBubbleDate) { return Update(user => user.LastCloseNewsFeedBubbleDate = lastCloseNewsFeedBubbleDate); }
-    public Task SetThemeNameAsync(string shelfMode) { return Update(user => user.ShelfMode = shelfMode); }
-    public Task SetPageIndexAsync(int isVerticalScroll) { return Update(user => user.IsVerticalScroll = isVerticalScroll); }
-    public Task SetAutoScrollAsync(bool doublePageMode) { return Update(user => user.DoublePageMode = doublePageMode ? 1 : 0); }
+    public Task SetSyncReadingPageAsync(int isSyncReadingPage) { return Update(user => user.IsSyncReadingPage = isSyncReadingPage); }
+    public Task SetSyncAcrossDeviceAsync(int isSyncAcrossDevice) { return Update(user => user.IsSyncAcrossDevice = isSyncAcrossDevice); }
+    public Task SetOriginalFontAsync(bool enableOriginalFont) { return Update(user => user.EnableOriginalFont = enableOriginalFont); }
+    public Task SetReaderTransitionAsync(int enableReaderTransition) { return Update(user => user.EnableReaderTransition = enableReaderTransition); }
+    public Task SetPreferredReadingFormatAsync(int preferredReadingFormat) { return Update(user => user.PreferredReadingFormat = preferredReadingFormat); }
+    public Task SetMarkAsFinishOptionAsync(int markAsFinishOption) { return Update(user => user.MarkAsFinishOption = markAsFinishOption); }
+    public Task SetLastCloseNewsFeedBubbleDateAsync(string lastCloseNewsFeedBubbleDate) { return Update(user => user.LastCloseNewsFeedBubbleDate = lastCloseNewsFeedBubbleDate); }
+    public Task SetShelfModeAsync(string shelfMode) { return Update(user => user.ShelfMode = shelfMode); }
+    public Task SetVerticalScrollAsync(int isVerticalScroll) { return Update(user => user.IsVerticalScroll = isVerticalScroll); }
+    public Task SetDoublePageModeAsync(bool doublePageMode) { return Update(user => user.DoublePageMode = doublePageMode ? 1 : 0); }
     public Task SetFitModeAsync(FitMode fitMode) { return Update(user => user.IsPdfFitWidthMode = FitModeConverter.ToFitModeIndex(fitMode)); }
-    public Task SetLanguageAsync(string systemTheme) { return Update(user => user.SystemTheme = systemTheme); }
-    public Task SetCoverImageAsync(string colorMode) { return Update(user => user.ColorMode = colorMode); }
-    public Task SetLastPageAsync(int fontSize) { return Update(user => user.FontSize = fontSize); }
-    public Task SetRotationAsync(int isFullScreenMode) { return Update(user => user.isFullScreenMode = isFullScreenMode); }
-    public Task SetFullScreenAsync(bool enable2FA) { return Update(user => user.Enable2FA = enable2FA); }
-    public Task SetMaxFileSizeAsync(string sortSeriesBy) { return Update(user => user.SortSeriesBy = sortSeriesBy); }
-    public Task SetOptionFlagAsync(int anonymousReview) { return Update(user => user.AnonyMousReview = anonymousReview); }
+    public Task SetSystemThemeAsync(string systemTheme) { return Update(user => user.SystemTheme = systemTheme); }
+    public Task SetColorModeAsync(string colorMode) { return Update(user => user.ColorMode = colorMode); }
+    public Task SetFontSizeAsync(int fontSize) { return Update(user => user.FontSize = fontSize); }
+    public Task SetFullScreenModeAsync(int isFullScreenMode) { return Update(user => user.isFullScreenMode = isFullScreenMode); }
+    public Task SetEnable2FAAsync(bool enable2FA) { return Update(user => user.Enable2FA = enable2FA); }
+    public Task SetSortSeriesByAsync(string sortSeriesBy) { return Update(user => user.SortSeriesBy = sortSeriesBy); }
+    public Task SetAnonymousReviewAsync(int anonymousReview) { return Update(user => user.AnonyMousReview = anonymousReview); }
     public Task SetFontFamilyAsync(string fontFamily) { return Update(user => user.FontFamily = fontFamily); }
-    public Task SubmitAsync(string sortBookBy) { return Update(user => user.SortBookBy = sortBookBy); }
-    public Task SaveSortOrder(string sortMyCloud) { return Update(user => user.SortMyCloud = sortMyCloud); }
+    public Task SetSortBookByAsync(string sortBookBy) { return Update(user => user.SortBookBy = sortBookBy); }
+    public Task SetSortMyCloudAsync(string sortMyCloud) { return Update(user => user.SortMyCloud = sortMyCloud); }
 
     public Task SetFlagsAsync(bool migrateOptkey, bool migrateNewOptkey, bool migrateDeviceId)
     {

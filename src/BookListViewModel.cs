@@ -480,7 +480,7 @@ internal sealed class BookListViewModel : INotifyPropertyChanged
         if (!string.IsNullOrEmpty(sortType))
         {
             string order = sortType;
-            _settings.SaveSortOrder(order);
+            _settings.SetSortMyCloudAsync(order);
             SortBookByTitle = StringExtensions.Translate(order);
         }
     }

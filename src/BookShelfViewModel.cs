@@ -763,7 +763,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		if (!string.IsNullOrEmpty(key))
 		{
 			sortKey = key;
-			asyncOperations.SubmitAsync(sortKey);
+			asyncOperations.SetSortBookByAsync(sortKey);
 			SortBookByTitle = StringExtensions.Translate(sortKey);
 		}
 	}
@@ -773,7 +773,7 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 		if (!string.IsNullOrEmpty(mode))
 		{
 			ShelfMode = mode;
-			asyncOperations.SetThemeNameAsync(ShelfMode);
+			asyncOperations.SetShelfModeAsync(ShelfMode);
 			ShelfModeTitle = StringExtensions.Translate(ShelfMode);
 		}
 	}

@@ -57,24 +57,24 @@ internal interface ICryptoOperations
 
 internal interface IAsyncOperations
 {
-    Task SetLineSpacingAsync(int spacing);
-    Task SetMarginAsync(int margin);
-    Task SetNightModeAsync(bool enabled);
-    Task SetBrightnessAsync(int brightness);
-    Task SetZoomAsync(int zoom);
-    Task SetVolumeAsync(int volume);
-    Task SetFontNameAsync(string fontName);
-    Task SetThemeNameAsync(string themeName);
-    Task SetPageIndexAsync(int pageIndex);
-    Task SetAutoScrollAsync(bool enabled);
+    Task SetSyncReadingPageAsync(int isSyncReadingPage);
+    Task SetSyncAcrossDeviceAsync(int isSyncAcrossDevice);
+    Task SetOriginalFontAsync(bool enableOriginalFont);
+    Task SetReaderTransitionAsync(int enableReaderTransition);
+    Task SetPreferredReadingFormatAsync(int preferredReadingFormat);
+    Task SetMarkAsFinishOptionAsync(int markAsFinishOption);
+    Task SetLastCloseNewsFeedBubbleDateAsync(string lastCloseNewsFeedBubbleDate);
+    Task SetShelfModeAsync(string shelfMode);
+    Task SetVerticalScrollAsync(int isVerticalScroll);
+    Task SetDoublePageModeAsync(bool doublePageMode);
     Task SetFitModeAsync(FitMode fitMode);
     Task SetPageSpacingAsync(int spacing);
-    Task SetLanguageAsync(string language);
-    Task SetCoverImageAsync(string coverImage);
-    Task SetLastPageAsync(int page);
-    Task SetRotationAsync(int rotation);
-    Task SetFullScreenAsync(bool enabled);
-    Task SetFlagsAsync(bool first, bool second, bool third);
+    Task SetSystemThemeAsync(string systemTheme);
+    Task SetColorModeAsync(string colorMode);
+    Task SetFontSizeAsync(int fontSize);
+    Task SetFullScreenModeAsync(int isFullScreenMode);
+    Task SetEnable2FAAsync(bool enable2FA);
+    Task SetFlagsAsync(bool migrateOptkey, bool migrateNewOptkey, bool migrateDeviceId);
     /// <summary>
     /// Callers can check this before sending settings.
     /// </summary>
@@ -101,11 +101,11 @@ internal interface IAsyncOperations
     Task<FluentResults.Result<string>> VerifyTwoFactorAsync(string tempToken, string passcode);
     Task<FluentResults.Result<string>> ResendPasscodeAsync(string tempToken, string token);
     Task SetLanguageModeAsync(int languageMode);
-    Task SetMaxFileSizeAsync(string sortSeriesBy);
-    Task SetOptionFlagAsync(int anonymousReview);
+    Task SetSortSeriesByAsync(string sortSeriesBy);
+    Task SetAnonymousReviewAsync(int anonymousReview);
     Task SetFontFamilyAsync(string fontFamily);
-    Task SubmitAsync(string sortBookBy);
-    Task SaveSortOrder(string sortMyCloud);
+    Task SetSortBookByAsync(string sortBookBy);
+    Task SetSortMyCloudAsync(string sortMyCloud);
     bool IsNewsFeedEnabled();
     string GetMacAddress();
     Task<string> GetFeedbackUrlAsync();

@@ -282,7 +282,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             RaisePropertyChanged(nameof(FullScreenModeDisplay));
             RaisePropertyChanged(nameof(FullScreenModeImage));
             // Full screen is saved as 1 or 0 through the rotation setting.
-            settingsStore.SetRotationAsync(value ? 1 : 0);
+            settingsStore.SetFullScreenModeAsync(value ? 1 : 0);
         }
     }
 
@@ -334,7 +334,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
         set
         {
             currentTheme = value;
-            settingsStore.SetCoverImageAsync(currentTheme.ToString());
+            settingsStore.SetColorModeAsync(currentTheme.ToString());
             RaisePropertyChanged(nameof(ThemeDisplay));
             RaisePropertyChanged(nameof(ThemeImage));
             RaisePropertyChanged(nameof(CurrentTheme));
@@ -372,7 +372,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
             doublePageMode = value;
             RaisePropertyChanged(nameof(IsDoublePageActive));
             // Double-page mode is saved even when it is not currently active.
-            settingsStore.SetAutoScrollAsync(value);
+            settingsStore.SetDoublePageModeAsync(value);
         }
     }
 
@@ -1173,7 +1173,7 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     public void SetOriginalFontEnabled(bool val)
     {
         EnableOriginalFont = val;
-        settingsStore.SetNightModeAsync(val);
+        settingsStore.SetOriginalFontAsync(val);
     }
 
     public void RefreshLibrary()
@@ -1193,17 +1193,17 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
 
     public void GoToPage(int pageIndex)
     {
-        settingsStore.SetPageIndexAsync(pageIndex);
+        settingsStore.SetVerticalScrollAsync(pageIndex);
     }
 
     public void SaveTheme(string theme)
     {
-        settingsStore.SetCoverImageAsync(theme);
+        settingsStore.SetColorModeAsync(theme);
     }
 
     public void SetFontSize(int lastPage)
     {
-        settingsStore.SetLastPageAsync(lastPage);
+        settingsStore.SetFontSizeAsync(lastPage);
     }
 
     public void UpdateProgress(int a, double b, double c)

@@ -400,7 +400,7 @@ internal sealed class NewsBubbleManager : IEventSubscriber
     {
         string today = Clock.GetNow().ToString(CallerCheck.GetString(1061146218), CultureInfo.InvariantCulture);
         // Saving starts first, and the bubble is hidden without waiting for the save to finish.
-        Task saveTask = operations.SetFontNameAsync(today);
+        Task saveTask = operations.SetLastCloseNewsFeedBubbleDateAsync(today);
         UpdateActiveBubble();
         await saveTask;
     }

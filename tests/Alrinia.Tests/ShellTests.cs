@@ -33,11 +33,11 @@ namespace Alrinia.Tests
                 : LoopbackServer.Ok(new { username = "sam", user_id = "9" }));
             IAsyncOperations auth = ServiceRegistry.GetHostProvider();
             Assert.True((await auth.SignInAsync("sam", "pw")).IsSuccess);
-            await auth.SetPageIndexAsync(1);
-            await auth.SetLineSpacingAsync(0);
-            await auth.SetBrightnessAsync(0);
-            await auth.SetNightModeAsync(true);
-            await auth.SetFullScreenAsync(true);
+            await auth.SetVerticalScrollAsync(1);
+            await auth.SetSyncReadingPageAsync(0);
+            await auth.SetReaderTransitionAsync(0);
+            await auth.SetOriginalFontAsync(true);
+            await auth.SetEnable2FAAsync(true);
             auth.GetCurrentUser().IsMatchLine = true;
 
             SettingsViewModel settings = new SettingsViewModel();

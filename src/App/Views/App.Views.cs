@@ -181,17 +181,17 @@ namespace App.Views
                     return;
                 }
 
-                operations.SetVolumeAsync(2);
+                operations.SetMarkAsFinishOptionAsync(2);
                 Hide();
             }
             else if (option == 0)
             {
-                operations.SetVolumeAsync(0);
+                operations.SetMarkAsFinishOptionAsync(0);
                 Hide();
             }
             else
             {
-                operations.SetVolumeAsync(1);
+                operations.SetMarkAsFinishOptionAsync(1);
             }
         }
 

@@ -418,7 +418,7 @@ namespace App.Views
                         // not shown again for such books.
                         if (chooser.IsConfirmed())
                         {
-                            asyncOperations.SetZoomAsync(1);
+                            asyncOperations.SetPreferredReadingFormatAsync(1);
                         }
                         Proceed(pageFormat);
                         return;
@@ -427,7 +427,7 @@ namespace App.Views
                     {
                         if (chooser.IsConfirmed())
                         {
-                            asyncOperations.SetZoomAsync(2);
+                            asyncOperations.SetPreferredReadingFormatAsync(2);
                         }
                         Proceed(archiveFormat);
                     }

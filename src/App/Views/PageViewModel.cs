@@ -306,7 +306,7 @@ internal sealed class PageViewModel :
       {
         if (!readerState.CurrentBook.IsVerticalReadDirection)
         {
-          settings.SetAutoScrollAsync(isDoublePageMode);
+          settings.SetDoublePageModeAsync(isDoublePageMode);
         }
       }
     }
@@ -355,7 +355,7 @@ internal sealed class PageViewModel :
       isFullScreenValue = value;
       RaisePropertyChanged("");
       RaisePropertyChanged("");
-      settings.SetRotationAsync(value ? 1 : 0);
+      settings.SetFullScreenModeAsync(value ? 1 : 0);
     }
   }
 
@@ -390,7 +390,7 @@ internal sealed class PageViewModel :
     set
     {
       currentTheme = value;
-      settings.SetCoverImageAsync(currentTheme.ToString());
+      settings.SetColorModeAsync(currentTheme.ToString());
       RaisePropertyChanged("");
       readerState.CurrentTheme = currentTheme;
     }
@@ -419,7 +419,7 @@ internal sealed class PageViewModel :
       RaisePropertyChanged("");
       RaisePropertyChanged("");
       RaisePropertyChanged("");
-      settings.SetPageIndexAsync((int)readMode);
+      settings.SetVerticalScrollAsync((int)readMode);
       if (ViewHost == null) return;
       if (readMode == PageDirection.Vertical && readerState != null)
       {

@@ -357,7 +357,7 @@ public sealed partial class SettingsPage : Page {
                     return;
                 }
 
-                service.SubmitAsync(displayPicker.GetSelectedName());
+                service.SetSortBookByAsync(displayPicker.GetSelectedName());
                 // GetDisplayItems is indexed by position: 0 for this row, 1 for the size row, 2
                 // for the mode row. Reordering those items breaks these updates.
                 viewModel.GetOptionItems()[0].Option = string.Format(CallerCheck.GetText(1061137877), displayPicker.GetSelectedName());
@@ -383,7 +383,7 @@ public sealed partial class SettingsPage : Page {
                 // The picker shows canonical labels, and the service receives the legacy form
                 // produced by LabelMapper.MapToLegacy.
                 string defaultMaxFileSize = LabelMapper.MapToLegacy(sizePicker.GetSelectedName());
-                service.SetMaxFileSizeAsync(defaultMaxFileSize);
+                service.SetSortSeriesByAsync(defaultMaxFileSize);
                 viewModel.GetOptionItems()[1].Option = string.Format(CallerCheck.GetText(1061137877), sizePicker.GetSelectedName());
                 returnKey = KeyNames.TertiaryKey;
                 return;
@@ -407,7 +407,7 @@ public sealed partial class SettingsPage : Page {
                 // ModeLabels converts between 0–2 and labels in both directions. The picker offers
                 // only those three values.
                 int defaultMaxUploadCount = ModeLabels.FromLabel(modePicker.GetSelectedName());
-                service.SetZoomAsync(defaultMaxUploadCount);
+                service.SetPreferredReadingFormatAsync(defaultMaxUploadCount);
                 viewModel.GetOptionItems()[2].Option = string.Format(CallerCheck.GetText(1061137877), modePicker.GetSelectedName());
                 return;
             }
@@ -440,7 +440,7 @@ public sealed partial class SettingsPage : Page {
                 }
 
                 if (flag2) {
-                    service.SetVolumeAsync(num);
+                    service.SetMarkAsFinishOptionAsync(num);
                     loadingItem.Option = string.Format(CallerCheck.GetText(1061137877), statusPicker.GetSelectedName());
                 }
 
@@ -558,7 +558,7 @@ public sealed partial class SettingsPage : Page {
                     text = "72336677";
                 }
 
-                service.SetLanguageAsync(text);
+                service.SetSystemThemeAsync(text);
                 // Looked up by its localised name. If no row matches, only the service setting
                 // changes.
                 NamedOption translationItem = viewModel.GetAppOptionItems().FirstOrDefault(x => x.Name == StringExtensions.Translate(CallerCheck.GetText(1061138445)));
@@ -622,38 +622,38 @@ public sealed partial class SettingsPage : Page {
         if (dataContext is SwitchItemViewModel) {
             SwitchItemViewModel item = dataContext as SwitchItemViewModel;
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061138830))) {
-                service.SetMarginAsync(toggle.IsOn() ? 1 : 0);
+                service.SetSyncAcrossDeviceAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140163))) {
-                service.SetPageIndexAsync(toggle.IsOn() ? 1 : 0);
+                service.SetVerticalScrollAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061140158))) {
-                service.SetOptionFlagAsync(toggle.IsOn() ? 1 : 0);
+                service.SetAnonymousReviewAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061139040))) {
-                service.SetLineSpacingAsync(toggle.IsOn() ? 1 : 0);
+                service.SetSyncReadingPageAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061142277))) {
-                service.SetBrightnessAsync(toggle.IsOn() ? 1 : 0);
+                service.SetReaderTransitionAsync(toggle.IsOn() ? 1 : 0);
                 return;
             }
 
             if (item.Name == StringExtensions.Translate(CallerCheck.GetText(1061142464))) {
-                service.SetNightModeAsync(toggle.IsOn());
+                service.SetOriginalFontAsync(toggle.IsOn());
             }
         }
     }
 
     /// <summary>
-    /// Calls SubmitAsync with null. On success it goes to the login page and then removes the back
+    /// Calls ClearSessionAsync. On success it goes to the login page and then removes the back
     /// entry, so Back cannot return to settings. RemoveBackEntry has to come after Navigate.
     /// </summary>
     private async void ValidateSession() {

@@ -331,7 +331,7 @@ namespace App.Views
 
                         {
 
-                            await operations.SetFullScreenAsync(true);
+                            await operations.SetEnable2FAAsync(true);
 
                             isVerified = true;
 
@@ -351,7 +351,7 @@ namespace App.Views
                         if (failure.Code == 5)
                         {
 
-                            await operations.SetFullScreenAsync(true);
+                            await operations.SetEnable2FAAsync(true);
 
                             isVerified = true;
 
@@ -386,7 +386,7 @@ namespace App.Views
 
                         {
 
-                            await operations.SetFullScreenAsync(false);
+                            await operations.SetEnable2FAAsync(false);
 
                             isVerified = true;
 
@@ -406,7 +406,7 @@ namespace App.Views
                         if (failure.Code == 5)
                         {
 
-                            await operations.SetFullScreenAsync(false);
+                            await operations.SetEnable2FAAsync(false);
 
                             isVerified = true;
 
