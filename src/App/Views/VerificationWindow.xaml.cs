@@ -315,15 +315,15 @@ namespace App.Views
                 if (mode == DialogMode.AD_SOYAD)
 
                 {
-                    string ad =
+                    string token =
 
                         operations.GetAccessToken();
 
-                    Result<string> adResult =
+                    Result<string> enableResult =
 
-                        await operations.EnableTwoFactorAsync(ad, code);
+                        await operations.EnableTwoFactorAsync(token, code);
 
-                    if (adResult.IsSuccess)
+                    if (enableResult.IsSuccess)
 
                     {
 
@@ -342,7 +342,7 @@ namespace App.Views
                     else
                     {
 
-                        Failure failure = (Failure)adResult.Errors[0];
+                        Failure failure = (Failure)enableResult.Errors[0];
 
                         errorMessage = failure.Description;
 
@@ -373,13 +373,13 @@ namespace App.Views
                 else if (mode == DialogMode.TELEFON)
 
                 {
-                    string ad = operations.GetAccessToken();
+                    string token = operations.GetAccessToken();
 
-                    Result telefonResult =
+                    Result disableResult =
 
-                        await operations.DisableTwoFactorAsync(ad, code);
+                        await operations.DisableTwoFactorAsync(token, code);
 
-                    if (telefonResult.IsSuccess)
+                    if (disableResult.IsSuccess)
                     {
 
                         if (!string.IsNullOrEmpty(code) && !code.IsEmpty())
@@ -397,7 +397,7 @@ namespace App.Views
                     else
                     {
 
-                        Failure failure = (Failure)telefonResult.Errors[0];
+                        Failure failure = (Failure)disableResult.Errors[0];
 
                         errorMessage = failure.Description;
 
@@ -540,19 +540,19 @@ namespace App.Views
             if (mode == DialogMode.AD_SOYAD)
 
             {
-                string ad = operations.GetAccessToken();
+                string token = operations.GetAccessToken();
 
-                FluentResults.Result<string> namaResult =
+                FluentResults.Result<string> enableResult =
 
-                await operations.EnableTwoFactorAsync(ad, string.Empty);
+                await operations.EnableTwoFactorAsync(token, string.Empty);
 
-                if (namaResult.IsSuccess)
-                    maskedEmail = MaskEmail(namaResult.Value);
+                if (enableResult.IsSuccess)
+                    maskedEmail = MaskEmail(enableResult.Value);
 
                 else
                 {
 
-                    Failure failure = (Failure)namaResult.Errors[0];
+                    Failure failure = (Failure)enableResult.Errors[0];
 
                     errorMessage = failure.Description;
 
@@ -564,16 +564,16 @@ namespace App.Views
             else if (mode == DialogMode.TELEFON)
 
             {
-                string ad = operations.GetAccessToken();
+                string token = operations.GetAccessToken();
 
-                FluentResults.Result birlesmeKontrol =
+                FluentResults.Result disableResult =
 
-                await operations.DisableTwoFactorAsync(ad, string.Empty);
+                await operations.DisableTwoFactorAsync(token, string.Empty);
 
-                if (birlesmeKontrol.IsSuccess == false)
+                if (disableResult.IsSuccess == false)
                 {
 
-                    Failure failure = (Failure)birlesmeKontrol.Errors[0];
+                    Failure failure = (Failure)disableResult.Errors[0];
 
                     errorMessage = failure.Description;
 
@@ -586,19 +586,19 @@ namespace App.Views
             else if (mode == DialogMode.FCM_G_T)
 
             {
-                string ad = operations.GetAccessToken();
+                string token = operations.GetAccessToken();
 
-                FluentResults.Result<string> kimlikResult =
+                FluentResults.Result<string> resendResult =
 
-                await operations.ResendPasscodeAsync(string.Empty, ad);
+                await operations.ResendPasscodeAsync(string.Empty, token);
 
-                if (kimlikResult.IsSuccess)
-                    maskedEmail = MaskEmail(kimlikResult.Value);
+                if (resendResult.IsSuccess)
+                    maskedEmail = MaskEmail(resendResult.Value);
 
                 else
                 {
 
-                    Failure failure = (Failure)kimlikResult.Errors[0];
+                    Failure failure = (Failure)resendResult.Errors[0];
 
                     errorMessage = failure.Description;
 
@@ -611,16 +611,16 @@ namespace App.Views
             else
             {
 
-                string kimlikNo = identifier;
+                string tempToken = identifier;
 
-                FluentResults.Result<string> vericek =
+                FluentResults.Result<string> resendResult =
 
-                await operations.ResendPasscodeAsync(kimlikNo, string.Empty);
+                await operations.ResendPasscodeAsync(tempToken, string.Empty);
 
-                if (!vericek.IsSuccess)
+                if (!resendResult.IsSuccess)
                 {
 
-                    Failure failure = (Failure)vericek.Errors[0];
+                    Failure failure = (Failure)resendResult.Errors[0];
 
                     errorMessage = failure.Description;
 
