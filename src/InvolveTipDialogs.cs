@@ -38,16 +38,16 @@ internal sealed class ThemeMenuBuilder
         BackColorItems.Add(ReadingTheme.dark);
         foreach (var item in BackColorItems)
         {
-            var nmi = new System.Windows.Controls.MenuItem();
+            var menuItem = new System.Windows.Controls.MenuItem();
 
-            nmi.Header = StringExtensions.Translate(item.ToString());
-            nmi.Click += theme_Clicked;
-            nmi.Style = itemstyle;
+            menuItem.Header = StringExtensions.Translate(item.ToString());
+            menuItem.Click += theme_Clicked;
+            menuItem.Style = itemstyle;
             // The icon is chosen from the current colorMode, not from the item being added, so
             // every item gets the same header value for the icon lookup.
-            AppUtilities.ApplyIconForHeader(nmi, StringExtensions.Translate(colorMode.ToString()));
+            AppUtilities.ApplyIconForHeader(menuItem, StringExtensions.Translate(colorMode.ToString()));
 
-            arrowContextMenu.Items.Add(nmi);
+            arrowContextMenu.Items.Add(menuItem);
         }
         arrowContextMenu.PlacementTarget = arrowButton;
         arrowContextMenu.IsOpen = true;

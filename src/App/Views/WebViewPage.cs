@@ -38,33 +38,33 @@ namespace App.Views {
 		}
 
 		async void Browser_NavigationStarting(object sender, CoreWebView2NavigationStartingEventArgs e) {
-			string mailIm = string.Empty;
+			string address = string.Empty;
 			if (e.Uri != null) {
-				mailIm = e.Uri.ToString();
+				address = e.Uri.ToString();
 			}
 			// Only redirect addresses carrying both markers complete sign-in; the two values sit
 			// between fixed markers.
-			if (mailIm.Contains(CallerCheck.anw(1061097722)) && mailIm.Contains(CallerCheck.anw(1061097706))) {
-				string privilegesicle = string.Empty, codesube = string.Empty;
-				if (mailIm.Contains(CallerCheck.anw(1061097498))) {
+			if (address.Contains(CallerCheck.anw(1061097722)) && address.Contains(CallerCheck.anw(1061097706))) {
+				string token = string.Empty, code = string.Empty;
+				if (address.Contains(CallerCheck.anw(1061097498))) {
 					// The 9, 14 and 10 offsets skip the marker text, so they must change if the
 					// markers change.
-					mailIm = mailIm.Substring(mailIm.IndexOf(CallerCheck.anw(1061097722)) + 9);
-					privilegesicle = mailIm.Substring(0, mailIm.IndexOf(CallerCheck.anw(1061097498)));
-					codesube = mailIm.Substring(mailIm.IndexOf(CallerCheck.anw(1061097498)) + 14);
-				} else if (mailIm.Contains(CallerCheck.anw(1061097525))) {
-					mailIm = mailIm.Substring(mailIm.IndexOf(CallerCheck.anw(1061097722)) + 9);
-					privilegesicle = mailIm.Substring(0, mailIm.IndexOf(CallerCheck.anw(1061097525)));
-					codesube = mailIm.Substring(mailIm.IndexOf(CallerCheck.anw(1061097525)) + 10);
+					address = address.Substring(address.IndexOf(CallerCheck.anw(1061097722)) + 9);
+					token = address.Substring(0, address.IndexOf(CallerCheck.anw(1061097498)));
+					code = address.Substring(address.IndexOf(CallerCheck.anw(1061097498)) + 14);
+				} else if (address.Contains(CallerCheck.anw(1061097525))) {
+					address = address.Substring(address.IndexOf(CallerCheck.anw(1061097722)) + 9);
+					token = address.Substring(0, address.IndexOf(CallerCheck.anw(1061097525)));
+					code = address.Substring(address.IndexOf(CallerCheck.anw(1061097525)) + 10);
 				}
 				// If neither separator is present, both values stay empty and are still sent.
-				Result result = await asyncOperations.CompleteSignInAsync(privilegesicle, codesube);
+				Result result = await asyncOperations.CompleteSignInAsync(token, code);
 				if (result.IsSuccess) {
 					await bookRepository.UpdateCompanyAsync();
 					// Steps back, then pushes a fresh MainPage so the signed-in data shows.
 					geriButonu(null, null);
-					MainPage tempo = new MainPage();
-					NavigationService.Navigate(tempo);
+					MainPage mainPage = new MainPage();
+					NavigationService.Navigate(mainPage);
 				} else {
 					Failure failure = (Failure)result.Errors[0];
 					// Auth failures clear the token and session and hand off to the main window;
@@ -74,11 +74,11 @@ namespace App.Views {
 						asyncOperations.ClearSessionAsync();
 						((MainWindow2)Application.Current.MainWindow).NavigateAndShowDialog();
 					} else {
-						MessageDialog muh = new MessageDialog {
+						MessageDialog dialog = new MessageDialog {
 							Owner = Window.GetWindow(this)
 						};
-						muh.SetDetail(failure.UserMessage());
-						muh.ShowDialog();
+						dialog.SetDetail(failure.UserMessage());
+						dialog.ShowDialog();
 					}
 				}
 				// Cookies are cleared after every sign-in attempt, success or failure, so the next
@@ -86,27 +86,27 @@ namespace App.Views {
 				if (sender is WebView2) {
 					((WebView2)sender).CoreWebView2.CookieManager.DeleteAllCookies();
 				}
-			} else if (mailIm.Contains(CallerCheck.anw(1061097508))) {
-				MessageDialog hata = new MessageDialog {
+			} else if (address.Contains(CallerCheck.anw(1061097508))) {
+				MessageDialog dialog = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
 				// Each page mode gets its own access-request message.
 				if (moduleType == PageMode.tab_allocation_one) {
-					hata.SetDetail(CallerCheck.anw(1061097552));
+					dialog.SetDetail(CallerCheck.anw(1061097552));
 				} else if (moduleType == PageMode.tab_allocation_two) {
-					hata.SetDetail(CallerCheck.anw(1061097545));
+					dialog.SetDetail(CallerCheck.anw(1061097545));
 				} else {
-					hata.SetDetail(CallerCheck.anw(1061099410));
+					dialog.SetDetail(CallerCheck.anw(1061099410));
 				}
-				hata.ShowDialog();
+				dialog.ShowDialog();
 				// Runs after the modal closes, returning to the page that opened the browser.
 				NavigationService.GoBack();
-			} else if (mailIm.Contains(CallerCheck.anw(1061099392))) {
-				MessageDialog hata = new MessageDialog {
+			} else if (address.Contains(CallerCheck.anw(1061099392))) {
+				MessageDialog dialog = new MessageDialog {
 					Owner = (MainWindow2)Application.Current.MainWindow
 				};
-				hata.SetDetail(CallerCheck.anw(1061099451));
-				hata.ShowDialog();
+				dialog.SetDetail(CallerCheck.anw(1061099451));
+				dialog.ShowDialog();
 				NavigationService.GoBack();
 			}
 		}
