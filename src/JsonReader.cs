@@ -107,7 +107,6 @@ internal sealed class JsonReader
             }
             catch (Exception)
             {
-                num = null;
             }
 
             if (num == 1)
