@@ -188,7 +188,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         var extractDir  = string.Concat(_basePath, _bookId, CallerCheck.GetString(1061127968), name);
 
         // Removes any leftover extraction folder before unpacking.
-        await DirectoryExistsAsync(extractDir);
+        await DeleteDirectoryAsync(extractDir);
 
         try
         {
@@ -213,7 +213,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         }
         catch (Exception)
         {
-            await FileExistsAsync(archivePath);
+            await DeleteFileAsync(archivePath);
             return false;
         }
 
@@ -222,8 +222,8 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         {
             // After a failed extraction both the archive and the folder are deleted, so the next
             // run finds no marker and no file and queues the download again.
-            await FileExistsAsync(archivePath);
-            await DirectoryExistsAsync(extractDir);
+            await DeleteFileAsync(archivePath);
+            await DeleteDirectoryAsync(extractDir);
             return false;
         }
 
@@ -236,21 +236,21 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
             await RemoteCalls.SendInternalAsync(extractDir, _bookId);
             await RemoteCalls.NotifyAsync(extractDir);
             // This entry is deleted so it is not packed back in.
-            await FileExistsAsync(Path.Combine(extractDir, CallerCheck.GetString(1061145086)));
+            await DeleteFileAsync(Path.Combine(extractDir, CallerCheck.GetString(1061145086)));
             // Any stale temp file is removed before packing starts.
-            await FileExistsAsync(tempPath);
+            await DeleteFileAsync(tempPath);
 
             var packed = await extractor.CopyPathAsync(extractDir, tempPath);
             // The extraction folder is dropped whether or not packing succeeded.
-            await DirectoryExistsAsync(extractDir);
+            await DeleteDirectoryAsync(extractDir);
 
             if (!packed)
             {
-                await FileExistsAsync(tempPath);
+                await DeleteFileAsync(tempPath);
             }
             else if (IsJobCanceled())
             {
-                await FileExistsAsync(tempPath);
+                await DeleteFileAsync(tempPath);
                 return false;
             }
             else if (await ReplaceArchiveAsync(archivePath, tempPath))
@@ -262,8 +262,8 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
         }
         catch (Exception)
         {
-            await DirectoryExistsAsync(extractDir);
-            await FileExistsAsync(tempPath);
+            await DeleteDirectoryAsync(extractDir);
+            await DeleteFileAsync(tempPath);
         }
 
         // The result only reports whether the archive is still on disk.
@@ -288,14 +288,14 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
 
         if (IsJobCanceled())
         {
-            await FileExistsAsync(tempPath);
+            await DeleteFileAsync(tempPath);
             return false;
         }
 
         // The original is still in place, so it is kept and the temp file discarded.
         if (File.Exists(filePath))
         {
-            await FileExistsAsync(tempPath);
+            await DeleteFileAsync(tempPath);
             return false;
         }
 
@@ -304,14 +304,14 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
             await FileUtils.RetryAsync(() => File.Move(tempPath, filePath),
                 string.Concat(CallerCheck.GetString(1061094168), _bookId, CallerCheck.GetString(1061094262)),
                 () => IsJobCanceled());
-            await FileExistsAsync(tempPath);
+            await DeleteFileAsync(tempPath);
             return true;
         }
         catch (Exception)
         {
             // When the move fails both files are deleted, leaving nothing half-written.
-            await FileExistsAsync(filePath);
-            await FileExistsAsync(tempPath);
+            await DeleteFileAsync(filePath);
+            await DeleteFileAsync(tempPath);
             return false;
         }
     }
@@ -320,7 +320,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
     /// Deletes the file if it exists and returns true only when it was deleted. Forward slashes are
     /// turned into backslashes first.
     /// </summary>
-    public async Task<bool> FileExistsAsync(string path)
+    public async Task<bool> DeleteFileAsync(string path)
     {
         try
         {
@@ -339,7 +339,7 @@ internal sealed class BookArchiveHandler(string id, IBookRepository repository, 
     /// <summary>
     /// Deletes the folder recursively if it exists and returns true only when it was deleted.
     /// </summary>
-    public async Task<bool> DirectoryExistsAsync(string path)
+    public async Task<bool> DeleteDirectoryAsync(string path)
     {
         try
         {
