@@ -155,7 +155,7 @@ public sealed partial class BookListPage
     
     private async void NewBookButton_Click(object sender, RoutedEventArgs e)
     {
-        ConfirmDialog2 win = new(StringExtensions.Translate(tt.pu_btn_search), StringExtensions.Translate(tt.pu_btn_explore_book))
+        ConfirmDialog2 win = new(StringExtensions.Translate(BookListTexts.pu_btn_search), StringExtensions.Translate(BookListTexts.pu_btn_explore_book))
         {
             Owner = Window.GetWindow(this)
         };
@@ -255,9 +255,9 @@ public sealed partial class BookListPage
 
     public void ApplyLocalizedText()
     {
-        newBookButton.Content = StringExtensions.Translate(tt.pu_btn_snpurlnd);
-        clearAllButton.Content = StringExtensions.Translate(tt.pu_btn_clear);
-        searchHint.Text = StringExtensions.Translate(tt.pu_btn_search);
+        newBookButton.Content = StringExtensions.Translate(BookListTexts.pu_btn_snpurlnd);
+        clearAllButton.Content = StringExtensions.Translate(BookListTexts.pu_btn_clear);
+        searchHint.Text = StringExtensions.Translate(BookListTexts.pu_btn_search);
     }
     
     private void SortButton_Click(object sender, RoutedEventArgs e)

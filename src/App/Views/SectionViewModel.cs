@@ -24,7 +24,7 @@ namespace App.Views {
 		/// </summary>
 		public string SectionName {
 			get {
-				// The stored name is passed through evu on every read; the setter stores the raw
+				// The stored name is passed through Translate on every read; the setter stores the raw
 				// value.
 				return StringExtensions.Translate(sectionName);
 			}

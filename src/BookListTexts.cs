@@ -1,8 +1,8 @@
 /// <summary>
 /// Resource keys of the cloud list's toolbar buttons and search hint (BookListPage), looked up with
-/// StringExtensions.evu; each key is its own name.
+/// StringExtensions.Translate; each key is its own name.
 /// </summary>
-internal static class tt
+internal static class BookListTexts
 {
 	public const string pu_btn_search = nameof(pu_btn_search);
 
