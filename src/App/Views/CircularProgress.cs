@@ -77,7 +77,7 @@ namespace App.Views {
 		}
 
 		private static void SegmentChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
-			(d as CircularProgress).ArcPath.Stroke = (Brush)e.NewValue;
+			(d as CircularProgress).SetSegmentColor((Brush)e.NewValue);
 		}
 
 		private static void StrokeThicknessChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
@@ -106,7 +106,7 @@ namespace App.Views {
 			ArcPath.StrokeThickness = thickness;
 		}
 
-		public void SetSegmentColor(SolidColorBrush colorBrush) {
+		public void SetSegmentColor(Brush colorBrush) {
 			ArcPath.Stroke = colorBrush;
 		}
 
