@@ -309,13 +309,15 @@ internal sealed class TaskScheduler2
     }
     /// <summary>
     /// Despite its name, this method pauses the job. The job's PAUSED event then requeues it at the
-    /// head of the queue.
+    /// head of the queue; suppressTrigger keeps that event from resuming it straight away.
     /// </summary>
     public void StartTask(string key) //Pause
     {
         if (this.allTasks.ContainsKey(key))
         {
-            this.allTasks[key].Pause();
+            suppressTrigger = true;
+            try { this.allTasks[key].Pause(); }
+            finally { suppressTrigger = false; }
         }
     }
     public void PauseAll()

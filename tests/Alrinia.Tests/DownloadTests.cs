@@ -76,6 +76,11 @@ namespace Alrinia.Tests
             scheduler.ResumeAll();
             Assert.Equal(ReadingState.RUNNING, a.DownloadStatus);
             Assert.False(b.Started);
+
+            // One job paused from its row stays paused instead of being resumed by its own requeue.
+            scheduler.StartTask("a");
+            Assert.Equal(ReadingState.PAUSED, a.DownloadStatus);
+            Assert.False(b.Started);
         }
 
         [Fact]
