@@ -91,6 +91,10 @@ internal sealed partial class ConfigProvider : LocalDatabase
     public void SetBookFolderPath(string value)
     {
         var model = this.AppDataDbGetter();
+        if (model is null)
+        {
+            return;
+        }
 
         model.book_folder_path = value;
         this.SaveRecord(model);
@@ -124,6 +128,10 @@ internal sealed partial class ConfigProvider : LocalDatabase
     public void SetWinLatestAppVersion(string value)
     {
         var model = this.AppDataDbGetter();
+        if (model is null)
+        {
+            return;
+        }
 
         model.win_latest_app_ver = value;
         this.SaveRecord(model);
@@ -141,6 +149,10 @@ internal sealed partial class ConfigProvider : LocalDatabase
     public void SetSalt(string value)
     {
         var model = this.AppDataDbGetter();
+        if (model is null)
+        {
+            return;
+        }
 
         model.salt = value;
         this.SaveRecord(model);
@@ -258,7 +270,7 @@ internal sealed partial class ConfigProvider : LocalDatabase
         // The address is cached in the row. Only when it is null is it read from the host provider
         // and stored. The store is not awaited, so the address is returned before the write
         // finishes.
-        var address = this.AppDataDbGetter().mac_address;
+        var address = this.AppDataDbGetter()?.mac_address;
 
         if (address is null)
         {

@@ -56,6 +56,14 @@ namespace Alrinia.Tests
             Assert.Equal(AppPaths.GetFallbackPath(), settings.GetBookFolderPath());
             Assert.Null(settings.GetWinId());
             Assert.Single(db.QueryList<long>("SELECT id FROM appdata", null));
+
+            // Without its row the setters write nothing, and the device address comes from the host.
+            db.QueryFirstOrDefault("DELETE FROM appdata", null);
+            settings.SetBookFolderPath("books");
+            settings.SetWinLatestAppVersion("2.0");
+            settings.SetSalt("salt");
+            Assert.Equal(ServiceRegistry.GetHostProvider().GetMacAddress(), settings.GetMacAddress());
+            Assert.Empty(db.QueryList<long>("SELECT id FROM appdata", null));
         }
 
         [Fact]
