@@ -858,11 +858,13 @@ internal sealed class PageViewModel :
       }
       nint ptr = GetDocumentHandle(index);
       BookSession.TotalPages = index;
+      // Measured before the right page's document is opened, which closes this one's handle when
+      // the two pages lie in different files.
+      size = renderer.GetPageSize(ptr, BookSession.ColumnOf(num4));
       if (flag2)
       {
         GetDocumentHandle(index2);
       }
-      size = renderer.GetPageSize(ptr, BookSession.ColumnOf(num4));
       // If the left page size is invalid, for example at index -1 on spread 0, the right page's
       // size is used instead, so the spread still gets a layout.
       if (flag && !IsValidSize(size) && flag2)
