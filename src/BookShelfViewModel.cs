@@ -671,15 +671,17 @@ internal sealed class BookShelfViewModel : NotifyingModel, IShelfPresenter
 
 	/// <summary>
 	/// Rebuilds the open series from the freshly filtered shelf. It matches on the SeriesID of the
-	/// first shown book. If that series is no longer on the shelf, the old SeriesItems stay as they
-	/// are.
+	/// first shown book, or on its SubsID for a subscription group. If that group is no longer on
+	/// the shelf, the old SeriesItems stay as they are.
 	/// </summary>
 	public void RefreshSeriesView()
 	{
 		if (IsSeriesMode && SeriesItems != null && !SeriesItems.IsEmpty())
 		{
 			int seriesId = SeriesItems.FirstOrDefault().Books.FirstOrDefault().SeriesID;
-			System.Collections.ObjectModel.ObservableCollection<BookShelfItem> matches = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(FilteredItems.Where((BookShelfItem item) => item.Books.FirstOrDefault()?.SeriesID == seriesId).ToList());
+			// A subscription group has no series id (0), so it is matched on its subscription id.
+			int subsId = SeriesItems.FirstOrDefault().Books.FirstOrDefault().SubsID;
+			System.Collections.ObjectModel.ObservableCollection<BookShelfItem> matches = new System.Collections.ObjectModel.ObservableCollection<BookShelfItem>(FilteredItems.Where((BookShelfItem item) => item.Books.FirstOrDefault()?.SeriesID == seriesId && (seriesId > 0 || item.Books.FirstOrDefault()?.SubsID == subsId)).ToList());
 			if (matches.Count == 0)
 			{
 				return;
