@@ -878,9 +878,9 @@ public sealed partial class EpubReaderViewModel : NotifyingModel, IReaderView
     {
         try
         {
-            // Any non-empty target folder counts as already extracted, so nothing is unpacked
-            // again.
-            if (await Task.Run(() => Directory.Exists(targetFolder) && Directory.EnumerateFileSystemEntries(targetFolder).Any()))
+            // A folder counts as already extracted only once it holds the ".complete" marker, so
+            // an unpack that was cut short is run again (files already there are kept).
+            if (await Task.Run(() => File.Exists(Path.Combine(targetFolder, ".complete"))))
             {
                 return true;
             }
