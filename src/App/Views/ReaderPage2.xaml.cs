@@ -54,6 +54,8 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private DispatcherTimer middleScrollTimer;
 
+	private MouseButtonEventHandler mouseButtonHandler;
+
 	private string markerListKey = CallerCheck.GetString(1061103558);
 
 	private string tocListKey = CallerCheck.GetString(1061136632);
@@ -237,7 +239,7 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		thumbnailList.PreviewMouseWheel += HandlePreviewMouseWheel;
 		base.PreviewKeyDown += HandlePreviewKeyDown;
 		base.PreviewKeyUp += HandlePreviewKeyUp;
-		base.PreviewMouseDown += delegate(object sender, MouseButtonEventArgs e)
+		base.PreviewMouseDown += mouseButtonHandler = delegate(object sender, MouseButtonEventArgs e)
 		{
 			if (e.ChangedButton == MouseButton.XButton1 || e.ChangedButton == MouseButton.XButton2)
 			{
@@ -431,6 +433,13 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 		hostWindow.Deactivated -= OnWindowDeactivated;
 		hostWindow.LocationChanged -= OnWindowLocationChanged;
 		Application.Current.Exit -= OnApplicationExit;
+		// The input handlers are added again when the page is loaded again.
+		progressBar.RemoveConfirmed(OnNotificationConfirmed);
+		flipView.PreviewMouseWheel -= HandlePreviewMouseWheel;
+		thumbnailList.PreviewMouseWheel -= HandlePreviewMouseWheel;
+		base.PreviewKeyDown -= HandlePreviewKeyDown;
+		base.PreviewKeyUp -= HandlePreviewKeyUp;
+		base.PreviewMouseDown -= mouseButtonHandler;
 		ReleaseResources();
 	}
 
