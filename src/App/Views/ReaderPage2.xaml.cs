@@ -175,6 +175,15 @@ public sealed partial class ReaderPage2 : Page, IReaderControl, IPageListView
 
 	private async void OnReaderLoaded(object sender, RoutedEventArgs e)
 	{
+		// The web view was disposed when the page was left, so a page that comes back gets a new
+		// one in its place.
+		if (isReleased)
+		{
+			int index = loadingPanel.Children.IndexOf(webView);
+			loadingPanel.Children.RemoveAt(index);
+			webView = new Microsoft.Web.WebView2.Wpf.WebView2();
+			loadingPanel.Children.Insert(index, webView);
+		}
 		// Loaded fires again when the page returns from the back stack, so the released flag is
 		// reset before initializing anew.
 		isReleased = false;
